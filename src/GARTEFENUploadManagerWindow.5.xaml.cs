@@ -1,0 +1,354 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.IO;
+using TeldaLin.GARTEFENClasses;
+using TeldaLin.Resources;
+
+namespace TeldaLin
+{
+    public partial class GARTEFENUploadManagerWindow : UserControl
+    {
+        #region Private Methods
+        /// <summary>
+        /// Both counters cover every item in rt, whatever its FileItemType: tt gets the summed
+        /// FileSize and ts gets the item count.
+        /// </summary>
+        private void RefreshMultiDownloadItemCountAnimationValue()
+        {
+            double TotalFileSize = 0.0;
+            foreach (GARTEFENFileItem oItem in rt)
+                TotalFileSize += oItem.FileSize;
+            tt.Value = TotalFileSize;
+            ts.Value = rt.Count;
+        }
+
+        /// <summary>
+        /// Method for Button Event handler - GARTEFENUploadMulitFile(OpenFile)
+        /// </summary>
+        private void GARTEFENSelectOpenFile()
+        {
+            //Upload Data adding
+            if (!td)
+                return;
+
+            try
+            {
+                // The filter string is rebuilt from the resource only while sq is set, so later
+                // dialogs reuse the text already in ss.
+                if (sq)
+                {
+                    sq = false;
+                    ss.Clear();
+                    ss.Append(LocaleResource.DEXTUPLOAD_FILEFILTER);
+                }
+
+                #region Version 1 - File open
+                OpenFileDialog FileDialog = new OpenFileDialog();
+                FileDialog.Multiselect = true;
+
+                //Specify File Filter
+                FileDialog.Filter = ss.ToString();
+                
+                FileDialog.FilterIndex = 1;
+
+                // ShowDialog returns a nullable bool, and both false and null (cancel or close)
+                // count as no selection here.
+                if (Convert.ToBoolean(FileDialog.ShowDialog()))
+                {
+                    // Files chosen here skip FilterFileItem, because the dialog filter already
+                    // limits what can be picked. Only the drag-and-drop path checks extensions
+                    // again.
+                    foreach (FileInfo oFile in FileDialog.Files)
+                    {
+                        //进行限制判断
+                        if (!CheckLimitAboutUploadItem(oFile))
+                            return;
+
+                        //新增更新列表
+                        GARTEFENFileItem oItem = new GARTEFENFileItem();
+                        oItem.FileItemType = GARTEFENConstants.FILEITEM_TYPE_UPLOAD;
+                        // The post-increment gives this item the current sw and moves sw on, so
+                        // each added item gets a different Key.
+                        oItem.Key = sw++;
+                        oItem.UploadedID = string.Empty;
+                        oItem.DownloadURL = string.Empty;
+
+                        //初始化File Para
+                        oItem.FileName = oFile.Name;
+                        oItem.FileSize = oFile.Length;
+                        oItem.UploadStream = oFile.OpenRead();
+                        oItem.DownloadStream = null;
+                        oItem.TransferedSize = 0;
+                        oItem.FileUploadStatus = TeldaLin.GARTEFENClasses.GARTEFENConstants.FileUploadStatus.UP_READY;
+                        oItem.FileDownloadStatus = TeldaLin.GARTEFENClasses.GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
+                        oItem.IsCheckedMultiDownloadItem = false;
+                        oItem.ToolTipFileName = string.Empty;
+                        oItem["FileName"] = oFile.Name;
+                        // The "0,0" format adds group separators, so 1234567 is shown as
+                        // "1,234,567".
+                        oItem["FileSize"] = string.Format("{0:0,0}", oFile.Length);
+
+                        // The item is added to rt before the totals are refreshed, so the counters
+                        // include it.
+                        rt.Add(oItem);
+
+                        //Multi Upload Progress Bar refresh action
+                        RefreshMultiDownloadItemCountAnimationValue();
+                    }
+                }
+                #endregion
+            }
+            catch (Exception ex)
+            {
+                // Items added before the exception stay in rt.
+                FireOnErrorEvent("GARTEFENUploadManagerWindow.XAML.CS - GARTEFENSelectOpenFile()", ex.Message, ex.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Check whether the file can be uploaded or not.
+        /// This function check whether the extension of the selected file os in the upload file filter.
+        /// If it is false, the function will call FireOnErrorEvent method with warning message.
+        /// </summary>
+        /// <param name="oFile">Selected file information for uploading</param>
+        /// <returns>true: this file can be uploaded. false:there is a problem.</returns>
+        private bool FilterFileItem(FileInfo oFile)
+        {
+            bool IsAddableItem = true;
+
+            try
+            {
+                string sTempExtension = Path.GetExtension(oFile.Name);
+
+                //Filtering Item with FileFilter
+                if (string.IsNullOrEmpty(ss.ToString()))
+                    IsAddableItem = true;
+                else if (ss.ToString().Contains("*.*"))
+                    IsAddableItem = true;
+                else if (ss.ToString().Contains("<unreadable>") || !ss.ToString().ToLower().Contains(sTempExtension.ToLower()))
+                {
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_FILEFILTER, sTempExtension);
+                    FireOnErrorEvent(LocaleResource.MANAGER_TITLE_IMITATION, WarningMessage, string.Empty);
+                    IsAddableItem = false;
+                }
+                else
+                    IsAddableItem = true;
+            }
+            catch (Exception ex)
+            {
+                FireOnErrorEvent(LocaleResource.MANAGER_CAP_EXCEPTION, ex.Message, string.Empty);
+                IsAddableItem = false;
+            }
+
+            return IsAddableItem;
+        }
+
+        /// <summary>
+        /// 입력된 파일에 대해서 다음단계의 처리 진행여부를 결정하는 메소드
+        /// </summary>
+        /// <param name="fileInformation"></param>
+        /// <returns></returns>
+        private bool CheckLimitAboutUploadItem(FileInfo fileInformation)
+        {
+            bool IsAddableItem = true;
+
+            try
+            {
+                //[CHECK 1] 업로드 갯수
+                if (sg <= rt.Count)
+                {
+                    IsAddableItem = false;
+
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXCOUNT, sg);
+                    FireOnErrorEvent(LocaleResource.MANAGER_TITLE_PROHIBITED, WarningMessage, string.Empty);
+                    return IsAddableItem;
+                }
+
+                //[CHECK 2] 업로드 파일 제한
+                string sTempExtension = string.Empty;
+                if (fileInformation.Name.IndexOf(".") > 0 || fileInformation.Name.LastIndexOf(".") < fileInformation.Name.Length)
+                {
+                    try
+                    {
+                        // This takes the text after the last dot, lower-cased and without the dot,
+                        // so "a.b.EXE" gives "exe". Entries in rx must be lower case and have no
+                        // dot, because Equals compares them exactly.
+                        sTempExtension = fileInformation.Name.ToLower().Substring(fileInformation.Name.LastIndexOf(".") + 1, fileInformation.Name.Length - fileInformation.Name.LastIndexOf(".") - 1);
+                    }
+                    catch (Exception ex)
+                    {
+                        FireOnErrorEvent(LocaleResource.MANAGER_CAP_EXCEPTION, ex.Message, ex.StackTrace);
+                        IsAddableItem = false;
+                        return IsAddableItem;
+                    }
+
+                    foreach (string sTemp in rx)
+                    {
+                        if (sTempExtension.Equals(sTemp))
+                        {
+                            IsAddableItem = false;
+
+                            string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_RFILTER, fileInformation.Name);
+                            FireOnErrorEvent(LocaleResource.MANAGER_TITLE_PROHIBITED, WarningMessage, string.Empty);
+                            return IsAddableItem;
+                        }
+                    }
+                }
+
+                //[CHECK 3] 개별 파일 업로드 사이즈 제한
+                if (sh < fileInformation.OpenRead().Length)
+                {
+                    IsAddableItem = false;
+
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXSIZE, sh, fileInformation.Name);
+                    FireOnErrorEvent(LocaleResource.MANAGER_TITLE_EXCEEDED, WarningMessage, string.Empty);
+                    return IsAddableItem;
+                }
+
+                //[CHECK 4] 총 업로드 파일 사이즈 제한
+                double TotalUploadFileSize = 0.0;
+                // Only upload items count towards the total, and the size is read from their open
+                // UploadStream rather than FileSize.
+                foreach (GARTEFENFileItem oTempItem in rt)
+                {
+                    if (oTempItem.FileItemType == GARTEFENConstants.FILEITEM_TYPE_UPLOAD)
+                        TotalUploadFileSize += oTempItem.UploadStream.Length;
+                }
+
+                // The new file is added to the running total before the comparison. With si = 100
+                // MB and 70 MB already queued, a 40 MB file gives 110 MB and is refused, while a
+                // 30 MB file gives exactly 100 MB and passes.
+                if (si < TotalUploadFileSize + fileInformation.OpenRead().Length)
+                {
+                    IsAddableItem = false;
+
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXTOTALSIZE, si);
+                    FireOnErrorEvent(LocaleResource.MANAGER_TITLE_EXCEEDED, WarningMessage, string.Empty);
+                    return IsAddableItem;
+                }
+            }
+            catch (Exception ex)
+            {
+                FireOnErrorEvent(LocaleResource.MANAGER_CAP_EXCEPTION, ex.Message, string.Empty);
+                IsAddableItem = false;
+            }
+
+            return IsAddableItem;
+        }
+
+        /// <summary>
+        /// Drop
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void MultiDownloadControl_FileDropped(object sender, System.Windows.DragEventArgs e)
+        {
+            if (!td)
+                return;
+
+            var data = e.Data;
+            // Drops that carry no file list are ignored.
+            if (data.GetDataPresent(DataFormats.FileDrop))
+            {
+                var files = data.GetData(DataFormats.FileDrop) as FileInfo[];
+                foreach (var file in files)
+                {
+                    // Dropped files bypass the dialog filter, so the extension is checked here
+                    // first and then the limits.
+                    if (!FilterFileItem(file))
+                        return;
+
+                    if (!CheckLimitAboutUploadItem(file))
+                        return;
+
+                    TeldaLin.GARTEFENClasses.GARTEFENFileItem oItem = new TeldaLin.GARTEFENClasses.GARTEFENFileItem();
+                    oItem.FileItemType = GARTEFENConstants.FILEITEM_TYPE_UPLOAD;
+                    oItem.Key = sw++;
+                    oItem.UploadedID = string.Empty;
+                    oItem.DownloadURL = string.Empty;
+                    oItem.FileName = file.Name;
+                    oItem.FileSize = file.Length;
+                    oItem.UploadStream = file.OpenRead();
+                    oItem.DownloadStream = null;
+                    oItem.TransferedSize = 0;
+                    oItem.FileUploadStatus = TeldaLin.GARTEFENClasses.GARTEFENConstants.FileUploadStatus.UP_READY;
+                    oItem.FileDownloadStatus = TeldaLin.GARTEFENClasses.GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
+                    oItem.IsCheckedMultiDownloadItem = false;
+                    oItem.ToolTipFileName = string.Empty;
+                    oItem["FileName"] = file.Name;
+                    oItem["FileSize"] = string.Format("{0:0,0}", file.Length);
+
+                    rt.Add(oItem);
+
+                    //Multi Upload Progress Bar refresh action
+                    RefreshMultiDownloadItemCountAnimationValue();
+                }
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Clears the upload state, then marks every upload item UP_READY and sums its stream
+        /// length into sk.
+        /// </summary>
+        private void ItemStatusChecker(bool IsSelectedAll)
+        {
+            tn = true;
+            sr.Clear();
+            sj = null;
+            sl = 0.0;
+            sk = 0.0;
+            sy = 0;
+            int SelectedItemCount = 0;
+            tl = false;
+            // rw is refilled only when IsSelectedAll is true. Otherwise it stays empty after this
+            // clear.
+            rw.Clear();
+            for (int MultiDownloadItemListCount = 0; MultiDownloadItemListCount < rt.Count; MultiDownloadItemListCount++)
+            {
+                GARTEFENFileItem TempCheckItem = (GARTEFENFileItem)rt.GetItemAt(MultiDownloadItemListCount);
+
+                if (TempCheckItem.FileItemType != GARTEFENConstants.FILEITEM_TYPE_UPLOAD)
+                    continue;
+
+                SelectedItemCount++;
+                sk += TempCheckItem.UploadStream.Length;
+                TempCheckItem.FileUploadStatus = TeldaLin.GARTEFENClasses.GARTEFENConstants.FileUploadStatus.UP_READY;
+
+                if (IsSelectedAll)
+                    rw.Add(TempCheckItem.FileName);
+            }
+
+            // The "no file" error is raised only when there is no upload item and rv is also
+            // empty.
+            if ((SelectedItemCount == 0) && (rv.Count == 0))
+            {
+                Dispatcher.BeginInvoke(new Action(wn));
+
+                string sMessage = LocaleResource.MANAGER_ERR_NOFILE;
+                FireOnErrorEvent(LocaleResource.MANAGER_TITLE_NOSELECTION, sMessage, string.Empty);
+                return;
+            }
+
+            // When not everything is selected, no open packet is built and control passes to wg.
+            if (!IsSelectedAll)
+            {
+                wg();
+                return;
+            }
+
+            ar uploadOpening = new ar();
+            uploadOpening.xx = this;
+            OpenFileUploadPacket openUploadContentPacket = new OpenFileUploadPacket();
+            openUploadContentPacket.UploadTotalFileCount = SelectedItemCount;
+            openUploadContentPacket.UploadTotalFileSize = sk;
+            // The packet reports the upload item count and byte total gathered in the loop above.
+            uploadOpening.openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, TeldaLin.GARTEFENClasses.GARTEFENConfigUtil.acz<OpenFileUploadPacket>(openUploadContentPacket));
+            // The send goes through BeginInvoke, so it runs after this method returns, after we()
+            // has been called.
+            Dispatcher.BeginInvoke(new Action(uploadOpening.xy));
+            we();
+        }
+    }
+}

@@ -1,0 +1,489 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Windows;
+using System.Windows.Browser;
+using System.Windows.Controls;
+using TeldaLin.GARTEFENClasses;
+using TeldaLin.GARTEFENControls;
+
+namespace TeldaLin
+{
+    public partial class GARTEFENUploadManagerWindow : UserControl
+    {
+        /// <summary>
+        /// Callback for the multipart request. It writes the form fields, then one part per file,
+        /// then the closing boundary, and asks for the response only after the body is closed. Each
+        /// stop path closes the stream and aborts the request before queueing its own UI handler,
+        /// and returns without reading a response.
+        /// </summary>
+        private void OnPostRequestStream(IAsyncResult result)
+        {
+            try
+            {
+                PostUploadBox postUploadBox = (PostUploadBox)result.AsyncState;
+                HttpWebRequest goGoRequest = postUploadBox.GoGoRequest;
+                Stream stream = goGoRequest.EndGetRequestStream(result);
+                OpenFileUploadPacket openFileUploadPacket = new OpenFileUploadPacket();
+                int num = 0;
+                // Only items of the file type are counted, so the total sent in the open packet
+                // matches the rows that later get start, update and finish packets.
+                foreach (GARTEFENFileItem current in postUploadBox.FileItemCollection)
+                {
+                    if (current.FileItemType == b.bz.akw(11602))
+                    {
+                        num++;
+                    }
+                }
+                openFileUploadPacket.UploadTotalFileCount = num;
+                openFileUploadPacket.UploadTotalFileSize = this.sk;
+                PkgMessageBox openPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.acz<OpenFileUploadPacket>(openFileUploadPacket));
+                // This callback runs off the UI thread, so every grid update goes through the
+                // Dispatcher. Each packet is held in its own local so each queued delegate sends
+                // the packet built for it.
+                base.Dispatcher.BeginInvoke(delegate
+                {
+                    this.GARTEFENUploadDataGrid.SendMessage(openPacket.JSONString);
+                });
+                foreach (CustomFormItem current2 in postUploadBox.FormItemCollection)
+                {
+                    StringBuilder stringBuilder = new StringBuilder();
+                    stringBuilder.Append(this.sd);
+                    stringBuilder.Append(string.Format(b.bz.akw(11630), current2.FormKey));
+                    stringBuilder.Append(b.bz.akw(11718));
+                    stringBuilder.Append(b.bz.akw(11726));
+                    stringBuilder.Append(current2.FormValue);
+                    stringBuilder.Append(b.bz.akw(11734));
+                    byte[] bytes = this.sa.GetBytes(stringBuilder.ToString());
+                    // The stop flag is checked before each write. Once it is set, nothing more
+                    // goes into the body and the request is aborted rather than completed.
+                    if (!this.tl)
+                    {
+                        this.wh(stream, bytes, bytes.Length, false);
+                        continue;
+                    }
+                    stream.Close();
+                    goGoRequest.Abort();
+                    base.Dispatcher.BeginInvoke(new Action(this.wo));
+                    return;
+                }
+                // Row index among file-type items only. Skipped items do not advance it, so it
+                // lines up with the count sent in the open packet.
+                long num2 = 0L;
+                foreach (GARTEFENFileItem garteFenFileItem in postUploadBox.FileItemCollection)
+                {
+                    if (garteFenFileItem.FileItemType != b.bz.akw(11742))
+                    {
+                        continue;
+                    }
+                    StartUploadFilePacket startUploadFilePacket = new StartUploadFilePacket();
+                    startUploadFilePacket.SelectedItemIndex = num2;
+                    startUploadFilePacket.UploadCurFileName = garteFenFileItem.FileName;
+                    startUploadFilePacket.UploadCurFileSize = garteFenFileItem.FileSize;
+                    PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.acz<StartUploadFilePacket>(startUploadFilePacket));
+                    // The grid takes a one-based current index, while the packets carry the
+                    // zero-based one.
+                    long curTransferringIndex = num2 + 1L;
+                    base.Dispatcher.BeginInvoke(delegate
+                    {
+                        this.GARTEFENUploadDataGrid.CurTransferringIndex = curTransferringIndex;
+                        this.GARTEFENUploadDataGrid.SendMessage(startPacket.JSONString);
+                    });
+                    // The start tick is taken per file, so the reported speed and remaining time
+                    // refer to the current file only.
+                    int tickCount = Environment.TickCount;
+                    StringBuilder headerBuilder = new StringBuilder();
+                    headerBuilder.Append(this.sd);
+                    headerBuilder.Append(string.Format(b.bz.akw(11770), this.sb, garteFenFileItem.FileName));
+                    headerBuilder.Append(b.bz.akw(11890));
+                    headerBuilder.Append(b.bz.akw(11898));
+                    headerBuilder.Append(b.bz.akw(11978));
+                    headerBuilder.Append(b.bz.akw(11986));
+                    byte[] headerBytes = this.sa.GetBytes(headerBuilder.ToString());
+                    if (this.tl)
+                    {
+                        stream.Close();
+                        goGoRequest.Abort();
+                        base.Dispatcher.BeginInvoke(new Action(this.wp));
+                        return;
+                    }
+                    this.wh(stream, headerBytes, headerBytes.Length, false);
+                    FileStream uploadStream = garteFenFileItem.UploadStream;
+                    // Rewinds to the start so the whole file is sent even if the stream was read
+                    // before.
+                    uploadStream.Seek(0L, SeekOrigin.Begin);
+                    int read = 0;
+                    int transferred = 0;
+                    // The buffer is 64 KiB at most and shrinks for small files. A 10,000-byte file
+                    // gets a 10,000-byte buffer. An empty file gets a zero-length buffer, Read
+                    // returns 0, and only the part header and trailer are written.
+                    byte[] array = new byte[(long)((ulong)Math.Min(65536L, uploadStream.Length))];
+                    while ((read = uploadStream.Read(array, 0, array.Length)) != 0)
+                    {
+                        if (this.tl)
+                        {
+                            stream.Close();
+                            goGoRequest.Abort();
+                            base.Dispatcher.BeginInvoke(new Action(this.wq));
+                            return;
+                        }
+                        this.wh(stream, array, read, false);
+                        transferred += read;
+                        UpdateUploadFilePacket updateUploadFilePacket = new UpdateUploadFilePacket();
+                        updateUploadFilePacket.SelectedItemIndex = num2;
+                        updateUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
+                        updateUploadFilePacket.TransfedUploadCurFileSize = transferred;
+                        updateUploadFilePacket.TransfedUploadTotalFileSize = this.sl + transferred;
+                        // Percentage of all selected bytes sent so far, counting earlier files
+                        // (sl) plus this one. With nothing selected (sk is 0) and nothing sent,
+                        // 0/0 gives NaN, which is shown as 0.
+                        double transfedUploadTotalFileRate = (this.sl + transferred) * 100.0 / this.sk;
+                        if (double.IsNaN(transfedUploadTotalFileRate))
+                        {
+                            transfedUploadTotalFileRate = 0.0;
+                        }
+                        updateUploadFilePacket.TransfedUploadTotalFileRate = transfedUploadTotalFileRate;
+                        double elapsed = (double)(Environment.TickCount - tickCount);
+                        // On the first chunk, elapsed time can be 0 ms. Dividing by 1 instead
+                        // keeps the speed finite. For example, 65,536 bytes after 500 ms gives
+                        // 131,072 bytes per second.
+                        double divisor = (elapsed != 0.0) ? elapsed : 1.0;
+                        double speed = transferred * 1000.0 / divisor;
+                        if (double.IsInfinity(speed))
+                        {
+                            speed = 0.0;
+                        }
+                        updateUploadFilePacket.TransfedUploadCurFileSpeed = speed;
+                        // Remaining seconds are remaining bytes divided by the current speed. For
+                        // example, (1,000,000 − 65,536) / 131,072 is about 7.1 s. The total
+                        // estimate uses this file's speed for all the bytes still to go.
+                        updateUploadFilePacket.RemainTimeUploadCurFile = (garteFenFileItem.FileSize - transferred) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
+                        updateUploadFilePacket.RemainTimeUploadTotalFile = (this.sk - (this.sl + transferred)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
+                        PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.acz<UpdateUploadFilePacket>(updateUploadFilePacket));
+                        base.Dispatcher.BeginInvoke(delegate
+                        {
+                            this.GARTEFENUploadDataGrid.SendMessage(updatePacket.JSONString);
+                        });
+                    }
+                    // Ends this file's part before the next boundary or the closing boundary.
+                    byte[] bytes2 = this.sa.GetBytes(b.bz.akw(11994));
+                    if (this.tl)
+                    {
+                        stream.Close();
+                        goGoRequest.Abort();
+                        base.Dispatcher.BeginInvoke(new Action(this.wr));
+                        return;
+                    }
+                    this.wh(stream, bytes2, bytes2.Length, false);
+                    // sl adds the declared file size, not the bytes counted. The totals for the
+                    // next file start from it.
+                    this.sl += garteFenFileItem.FileSize;
+                    FinishUploadFilePacket finishUploadFilePacket = new FinishUploadFilePacket();
+                    finishUploadFilePacket.SelectedItemIndex = num2;
+                    finishUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
+                    PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.acz<FinishUploadFilePacket>(finishUploadFilePacket));
+                    base.Dispatcher.BeginInvoke(delegate
+                    {
+                        this.GARTEFENUploadDataGrid.SendMessage(finishPacket.JSONString);
+                    });
+                    // Advances only after a file's finish packet has been queued.
+                    num2 += 1L;
+                }
+                // The closing boundary is the only write with the final flag set.
+                byte[] bytes3 = this.sa.GetBytes(this.se);
+                if (!this.tl)
+                {
+                    this.wh(stream, bytes3, bytes3.Length, true);
+                }
+                else
+                {
+                    stream.Close();
+                    goGoRequest.Abort();
+                    base.Dispatcher.BeginInvoke(new Action(this.ws));
+                    return;
+                }
+                stream.Close();
+                // The response is requested only after the body stream is closed.
+                goGoRequest.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), goGoRequest);
+                // Boundary and header strings are cleared after a complete body, so they must be
+                // rebuilt before the next multipart upload.
+                this.sc = string.Empty;
+                this.sd = string.Empty;
+                this.se = string.Empty;
+            }
+            catch (Exception exception)
+            {
+                // Any failure in building or writing the body is reported on the UI thread. No
+                // response is requested in that case.
+                base.Dispatcher.BeginInvoke(delegate
+                {
+                    this.GARTEFENUploadDataGrid.ExceptionMessageWindow(exception);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Callback for the per-file request. The whole body is the raw file bytes with no
+        /// multipart framing. sy is the row index shared across these calls; it only advances after
+        /// a file finishes.
+        /// </summary>
+        private void OnPutRequestStream(IAsyncResult result)
+        {
+            try
+            {
+                PutUploadBox putUploadBox = (PutUploadBox)result.AsyncState;
+                HttpWebRequest goGoRequest = putUploadBox.GoGoRequest;
+                GARTEFENFileItem uploadItem = putUploadBox.UploadItem;
+                StartUploadFilePacket startUploadFilePacket = new StartUploadFilePacket();
+                startUploadFilePacket.SelectedItemIndex = this.sy;
+                startUploadFilePacket.UploadCurFileName = uploadItem.FileName;
+                startUploadFilePacket.UploadCurFileSize = uploadItem.FileSize;
+                PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.acz<StartUploadFilePacket>(startUploadFilePacket));
+                long curTransferringIndex = this.sy + 1L;
+                base.Dispatcher.BeginInvoke(delegate
+                {
+                    this.GARTEFENUploadDataGrid.CurTransferringIndex = curTransferringIndex;
+                    this.GARTEFENUploadDataGrid.SendMessage(startPacket.JSONString);
+                });
+                // Timing starts before the request stream is obtained, so the time spent opening
+                // the stream counts toward this file's speed.
+                int tickCount = Environment.TickCount;
+                using (Stream stream = goGoRequest.EndGetRequestStream(result))
+                {
+                    try
+                    {
+                        uploadItem.UploadStream.Seek(0L, SeekOrigin.Begin);
+                        int num = 0;
+                        int num2 = 0;
+                        // Same buffer rule as the multipart path: at most 64 KiB, and zero-length
+                        // for an empty file.
+                        byte[] array = new byte[(long)((ulong)Math.Min(65536L, uploadItem.UploadStream.Length))];
+                        while ((num = uploadItem.UploadStream.Read(array, 0, array.Length)) != 0)
+                        {
+                            if (!this.tl)
+                            {
+                                // The final flag goes only on the chunk that leaves the stream
+                                // positioned at the declared file size. If the stream length
+                                // differs from FileSize, no chunk gets it.
+                                if (uploadItem.UploadStream.Position != uploadItem.FileSize)
+                                {
+                                    this.wh(stream, array, num, false);
+                                }
+                                else
+                                {
+                                    this.wh(stream, array, num, true);
+                                }
+                            }
+                            else
+                            {
+                                stream.Close();
+                                goGoRequest.Abort();
+                                base.Dispatcher.BeginInvoke(new Action(this.wt));
+                                return;
+                            }
+                            num2 += num;
+                            UpdateUploadFilePacket updateUploadFilePacket = new UpdateUploadFilePacket();
+                            updateUploadFilePacket.SelectedItemIndex = this.sy;
+                            updateUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
+                            updateUploadFilePacket.TransfedUploadCurFileSize = num2;
+                            updateUploadFilePacket.TransfedUploadTotalFileSize = this.sl + num2;
+                            // Same percentage as the multipart path. 0/0 with no bytes selected
+                            // becomes 0.
+                            double transfedUploadTotalFileRate = (double)(100 * (this.sl + (double)num2)) / this.sk;
+                            if (double.IsNaN(transfedUploadTotalFileRate))
+                            {
+                                transfedUploadTotalFileRate = 0.0;
+                            }
+                            updateUploadFilePacket.TransfedUploadTotalFileRate = transfedUploadTotalFileRate;
+                            double num3 = (double)(Environment.TickCount - tickCount);
+                            double num4 = 0.0;
+                            num4 = num3;
+                            // A zero elapsed time is replaced by 1 ms so the first chunk yields a
+                            // finite speed.
+                            num4 = ((num3 != 0.0) ? num4 : 1.0);
+                            double num5 = (double)num2 * 1000.0 / num4;
+                            if (double.IsInfinity(num5))
+                            {
+                                num5 = 0.0;
+                            }
+                            updateUploadFilePacket.TransfedUploadCurFileSpeed = num5;
+                            updateUploadFilePacket.RemainTimeUploadCurFile = (uploadItem.FileSize - num2) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
+                            updateUploadFilePacket.RemainTimeUploadTotalFile = (this.sk - (this.sl + num2)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
+                            PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.acz<UpdateUploadFilePacket>(updateUploadFilePacket));
+                            base.Dispatcher.BeginInvoke(delegate
+                            {
+                                this.GARTEFENUploadDataGrid.SendMessage(updatePacket.JSONString);
+                            });
+                        }
+                        // sr gathers the reply text. For each file sent here, it records the name
+                        // and size before the server's reply is appended.
+                        this.sr.Append(b.bz.akw(12002));
+                        this.sr.Append(uploadItem.FileName);
+                        this.sr.Append(b.bz.akw(12010));
+                        this.sr.Append(uploadItem.FileSize.ToString());
+                        // The item is marked finished once its bytes are written, before the
+                        // server has answered.
+                        uploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
+                        this.sl += uploadItem.FileSize;
+                        FinishUploadFilePacket finishUploadFilePacket = new FinishUploadFilePacket();
+                        finishUploadFilePacket.SelectedItemIndex = this.sy;
+                        finishUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
+                        PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.acz<FinishUploadFilePacket>(finishUploadFilePacket));
+                        base.Dispatcher.BeginInvoke(delegate
+                        {
+                            this.GARTEFENUploadDataGrid.SendMessage(finishPacket.JSONString);
+                        });
+                        this.sy += 1L;
+                        num = 0;
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failure while writing is reported, and the method returns after
+                        // closing the stream. The request gets no response call and sy does not
+                        // advance.
+                        base.Dispatcher.BeginInvoke(delegate
+                        {
+                            this.GARTEFENUploadDataGrid.ExceptionMessageWindow(ex);
+                        });
+                        stream.Close();
+                        return;
+                    }
+                    stream.Close();
+                }
+                // Runs only when the body loop completed without a stop or an error.
+                goGoRequest.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), goGoRequest);
+            }
+            catch (Exception exception)
+            {
+                base.Dispatcher.BeginInvoke(delegate
+                {
+                    this.GARTEFENUploadDataGrid.ExceptionMessageWindow(exception);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Handles replies from both upload paths. A 200 reply has its body appended to sr before
+        /// wu is queued. A 201 reply's body is not read. Any other status has its body appended and
+        /// is reported with the response.
+        /// </summary>
+        private void OnUploadResponse(IAsyncResult result)
+        {
+            try
+            {
+                HttpWebRequest httpWebRequest = (HttpWebRequest)result.AsyncState;
+                HttpWebResponse res = (HttpWebResponse)httpWebRequest.EndGetResponse(result);
+                if (res.StatusCode == HttpStatusCode.OK)
+                {
+                    using (Stream responseStream = ((WebResponse)res).GetResponseStream())
+                    {
+                        StreamReader streamReader = new StreamReader(responseStream);
+                        this.sr.Append(streamReader.ReadToEnd());
+                        base.Dispatcher.BeginInvoke(new Action(this.wu));
+                        streamReader.Close();
+                        responseStream.Close();
+                    }
+                }
+                else if (res.StatusCode == HttpStatusCode.Created)
+                {
+                    base.Dispatcher.BeginInvoke(new Action(this.wv));
+                }
+                else
+                {
+                    using (Stream responseStream2 = ((WebResponse)res).GetResponseStream())
+                    {
+                        StreamReader streamReader2 = new StreamReader(responseStream2);
+                        this.sr.Append(streamReader2.ReadToEnd());
+                        // The frame is captured here, on the callback thread, before the report is
+                        // queued to the UI thread.
+                        StackFrame stackFrame = new StackFrame();
+                        base.Dispatcher.BeginInvoke(delegate
+                        {
+                            this.GARTEFENUploadDataGrid.ExceptionMessageWindow(res, stackFrame);
+                        });
+                        streamReader2.Close();
+                        responseStream2.Close();
+                    }
+                }
+                ((WebResponse)res).Close();
+            }
+            catch (WebException webException)
+            {
+                // Error statuses arrive as a WebException. The error body goes through vf before
+                // it is appended to sr.
+                HttpWebResponse res2 = (HttpWebResponse)webException.Response;
+                using (Stream responseStream3 = ((WebResponse)res2).GetResponseStream())
+                {
+                    StreamReader streamReader3 = new StreamReader(responseStream3);
+                    string text = streamReader3.ReadToEnd();
+                    // The dispatched report uses the exception, not the body text.
+                    this.sr.Append(this.vf(text));
+                    base.Dispatcher.BeginInvoke(delegate
+                    {
+                        this.GARTEFENUploadDataGrid.ExceptionMessageWindow(webException);
+                    });
+                    streamReader3.Close();
+                    responseStream3.Close();
+                }
+                ((WebResponse)res2).Close();
+            }
+            catch (Exception exception7)
+            {
+                // Any other failure, including one while reading an error body, is only reported.
+                base.Dispatcher.BeginInvoke(delegate
+                {
+                    this.GARTEFENUploadDataGrid.ExceptionMessageWindow(exception7);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Callable from page script. The loop walks column indices down from Count to 1 and
+        /// changes only the column whose index equals nColumnIndex.
+        /// </summary>
+        [ScriptableMember(ScriptAlias = "SetVisibleDataGridColumnAt")]
+        public void SetVisibleDataGridColumnAt(int nColumnIndex, bool isVisible)
+        {
+            int num = this.GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Count;
+            while (num > 0)
+            {
+                if (num == nColumnIndex)
+                {
+                    if (isVisible)
+                    {
+                        this.GARTEFENUploadDataGrid.GartefenDataGrid.Columns[num].Visibility = Visibility.Visible;
+                    }
+                    else
+                    {
+                        this.GARTEFENUploadDataGrid.GartefenDataGrid.Columns[num].Visibility = Visibility.Collapsed;
+                    }
+                }
+                num--;
+            }
+        }
+
+        [ScriptableMember(ScriptAlias = "EventPostfixName")]
+        public string EventPostfixName
+        {
+            [MethodImplAttribute(MethodImplOptions.NoInlining)]
+            get
+            {
+                return this.tr;
+            }
+            [MethodImplAttribute(MethodImplOptions.NoInlining)]
+            set
+            {
+                // A blank or whitespace-only value is ignored and the previous name is kept.
+                // Surrounding spaces are trimmed before storing.
+                string str = value.Trim();
+                if (!string.IsNullOrEmpty(str))
+                {
+                    this.tr = str;
+                }
+            }
+        }
+    }
+}

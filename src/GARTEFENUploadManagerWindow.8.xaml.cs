@@ -1,0 +1,174 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.IO;
+using System.Net;
+using System.Windows.Browser;
+using TeldaLin.GARTEFENClasses;
+using System.Windows.Threading;
+using TeldaLin.Resources;
+
+namespace TeldaLin
+{
+    public partial class GARTEFENUploadManagerWindow : UserControl
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ResumeUpload()
+        {
+            // tn is cleared before uf runs, so uf always starts with it false.
+            tn = false;
+            uf();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ContinueUpload()
+        {
+            tn = false;
+            uf();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ApplyFileNamesAndFinish()
+        {
+            tn = false;
+            // ue applies sr before the success packet is sent, so the names are in place when the
+            // host learns the transfer finished.
+            ue(sr.ToString());
+
+            FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
+            FinishTotal.isResponseResult = true;
+            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.PACKET_TYPE_FINISHTOTALFILE, GARTEFENConfigUtil.acz<FinishTotalFilePacket>(FinishTotal));
+            rz.SendMessagePacket(openPacket);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ReleaseSaveByte()
+        {
+            // sj is cleared before we runs, so we never sees the previous buffer.
+            sj = null;
+            we();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void FinishAndApplyFileNames()
+        {
+            tn = false;
+
+            // The order here is the reverse of ApplyFileNamesAndFinish. The finish packet goes out
+            // before ue applies sr, so the receiver sees completion before the names are applied.
+            FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
+            FinishTotal.isResponseResult = true;
+            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.PACKET_TYPE_FINISHTOTALFILE, GARTEFENConfigUtil.acz<FinishTotalFilePacket>(FinishTotal));
+            rz.SendMessagePacket(openPacket);
+
+            ue(sr.ToString());
+        }
+
+        //-----------------------------------------------------------------------------
+        //  Name : PutQueue8()
+        //  Desc : [Async] File Transfer 완료 핸들러 
+        //-----------------------------------------------------------------------------
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void PutQueue8(IAsyncResult e)
+        {
+            HttpWebRequest oRequest = null;
+            HttpWebResponse oResponse = null;
+            GARTEFENClasses.PutUploadBox putBox = (GARTEFENClasses.PutUploadBox)e.AsyncState;
+            try
+            {
+                oRequest = putBox.GoGoRequest;
+                // This callback runs on a background thread, so every call that touches the UI or
+                // wf is sent to the dispatcher rather than made here.
+                oResponse = (HttpWebResponse)oRequest.EndGetResponse(e);
+                if (oResponse.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    if (sn)
+                    {
+                        // The counter restarts at 0 whenever an item is moved back to UP_LOADING,
+                        // so the next run of generated names starts from index 0.
+                        sx = 0;
+                        putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
+                        Dispatcher.BeginInvoke(delegate() { wf(b.bz.akw(40108), putBox.UploadItem); });
+                    }
+                    else
+                    {
+                        // sx is read and then incremented, so if sx is 2 this name gets index 2
+                        // and the next reply gets 3. su and sv fill the other two slots.
+                        putBox.UploadItem.FileName = string.Format(b.bz.akw(14676), su, sx++, sv);
+
+                        Dispatcher.BeginInvoke(delegate() { wf(b.bz.akw(40118), putBox.UploadItem); });
+                    }
+                }
+
+                // The response is closed and the request aborted only when EndGetResponse did not
+                // throw.
+                oResponse.Close();
+                oRequest.Abort();
+            }
+            catch (WebException ex)
+            {
+                HttpWebResponse Res = ex.Response as HttpWebResponse;
+                // A 404 reply arrives as a WebException, not a status code. It is handled like the
+                // sn branch: reset the counter, mark the item UP_LOADING and report with a
+                // different key.
+                if (Res != null && Res.StatusCode == System.Net.HttpStatusCode.NotFound)
+                {
+                    sx = 0;
+                    putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
+                    Dispatcher.BeginInvoke(delegate() { wf(b.bz.akw(40130), putBox.UploadItem); });
+                }
+
+                // The error response is closed only when one exists. A WebException with no HTTP
+                // response, such as a network failure, ends up here with nothing to close.
+                if (Res != null) Res.Close();
+            }
+            catch (Exception Ex)
+            {
+                // Any other failure is reported to the host. The whole transfer is then closed
+                // with isResponseResult false, so the host still gets a finish packet.
+                Dispatcher.BeginInvoke(delegate 
+                { 
+                    FireOnErrorEvent(b.bz.akw(40140), Ex.Message, Ex.StackTrace);
+                    FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
+                    FinishTotal.isResponseResult = false;
+                    GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.PACKET_TYPE_FINISHTOTALFILE, GARTEFENConfigUtil.acz<FinishTotalFilePacket>(FinishTotal));
+                    rz.SendMessagePacket(openPacket);
+                });
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnAuthErrorEvent()
+        {
+            FireOnErrorEvent(b.bz.akw(14702), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnCheckErrorEvent()
+        {
+            FireOnErrorEvent(b.bz.akw(14722), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnExpireErrorEvent()
+        {
+            FireOnErrorEvent(b.bz.akw(14742), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnExpireTimeOutErrorEvent()
+        {
+            // Only the timeout case uses the expiry message. The other auth errors differ only in
+            // their key and share the invalid-key text.
+            FireOnErrorEvent(b.bz.akw(14762), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_EXPIRE, string.Empty);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnHTTPResponseErrorEvent()
+        {
+            FireOnErrorEvent(b.bz.akw(14782), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+        }
+    }
+}
