@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using TeldaLin.Views;
 
 namespace TeldaLin.GARTEFENClasses
 {

@@ -398,5 +398,44 @@ namespace TeldaLin.GARTEFENClasses
         public const string UPLOAD_MANAGER_BUTTON_PANEL_RIGHT = "RIGHT";
         public const string UPLOAD_MANAGER_BUTTON_PANEL_BOTTOM = "BOTTOM";
         #endregion
+
+        #region Locale Culture Define
+        public class LCID
+        {
+            //Chinese (Taiwan), upper-case like the culture name it is compared with
+            public const string LCID_ZH_TW = "ZH-TW";
+        }
+        #endregion
+
+        #region GARTEFEN Download Manager Define
+        //Chinese culture name and its font, upper-case like the other culture names
+        public const string COULTURE_ZH_CN = "ZH-CN";
+        public const string LOCALIZED_CHINESE_FONT = "SimSun";
+
+        //Context menu item header, {0} is the localized caption
+        public const string CONTEXT_MENU_HEADER_FORMAT = "{0}";
+        //Size column text of a download item, {0} is the size in bytes (e.g. 1048576 gives "1,048,576")
+        public const string FILEOPTION_HUMANREADABLE_SHOW = "{0:#,0}";
+        //FileItemType of a listed file
+        public const string TYPEKEY_FILEITEMS = "FILE";
+        //Removed from a text, after its HTML tags, before it is split into lines at '\n'
+        public const string LINEBREAK_STRING_REGEX = "\r";
+        public const string TABSPACE_STRING_REGEX = "\t";
+        //Target window name of the Execute menu item (a new window)
+        public const string DEXTDOWNLOADMANAGERWINDOW_DOWNLOAD_WINDOW = "_blank";
+
+        //Error codes the download manager passes to OnError, naming where the error happened
+        public const string DEXTDOWNLOADMANAGERWINDOW_ONTRANSFERCOMPLETE_EVENT = "DownloadManager.OnTransferComplete";
+        public const string DEXTDOWNLOADMANAGERWINDOW_ONTRANSFERCANCEL_EVENT = "DownloadManager.OnTransferCancel";
+        public const string DEXTDOWNLOADMANAGERWINDOW_ONSTARTTRANSFERRINGITEM_EVENT = "DownloadManager.OnStartTransferringItem";
+        public const string DEXTDOWNLOADMANAGERWINDOW_ONENDTRANSFERRINGITEM_EVENT = "DownloadManager.OnEndTransferringItem";
+        public const string DEXTDOWNLOADMANAGERWINDOW_ERRORDESCRIPTION_TEXT = "DownloadManager.ItemDownloadButton";
+        public const string DEXTDOWNLOADMANAGERWINDOW_SAVEFILEDDIALOG_TITILE_TEXT = "DownloadManager.SaveFileDialog";
+        public const string DEXTDOWNLOADMANAGERWINDOW_SAVEFILE = "DownloadManager.SaveFile";
+        public const string DEXTDOWNLOADMANAGERWINDOW_INVALIDFILEITEMROW_INDEX_INFORMATION = "DownloadManager.ServerMessage";
+        public const string DEXTDOWNLOADMANAGERWINDOW_COOKIE_FAILED = "DownloadManager.Cookie";
+        public const string DEXTDOWNLOADMANAGERWINDOW_STOPSURPROCESSINGBYDEXTUPLOAD_INFORMATION = "DownloadManager.Download";
+        public const string DEXTDOWNLOADMANAGERWINDOW_TRANSFERRING_FAILED_INFORMATION = "DownloadManager.Transferring";
+        #endregion
     }
 }

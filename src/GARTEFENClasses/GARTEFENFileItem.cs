@@ -15,7 +15,7 @@ namespace TeldaLin.GARTEFENClasses
     public class GARTEFENFileItem : INotifyPropertyChanged
     {
 
-        private Dictionary<string,object> _dexttblwork;
+        private Dictionary<string,object> _dexttblwork = new Dictionary<string,object>();
         private long _key;
         private bool _isCheckedMulti;
         private string strFileName;
@@ -260,10 +260,6 @@ namespace TeldaLin.GARTEFENClasses
         }
 
 
-        /// <summary>
-        /// _dexttblwork is never assigned here. This indexer and the two members after it throw
-        /// until something sets it.
-        /// </summary>
         public ICollection<string> ColumnNames
         {
             get { return _dexttblwork.Keys; }
@@ -321,11 +317,11 @@ namespace TeldaLin.GARTEFENClasses
 
         #region reflection
         /// <summary>
-        /// Name/value carrier for the GARTEFENFileItemRow setter. Its fields have no setter or
-        /// constructor here, so instances always carry null.
+        /// Name/value carrier for the GARTEFENFileItemRow setter.
         /// </summary>
         public class PropertyValueChange
         {
+            public PropertyValueChange(string propertyName, object value) { _propertyName = propertyName; _value = value; }
             public object Value { get { return _value; } }
             public string PropertyName { get { return _propertyName; } }
             string _propertyName; object _value;

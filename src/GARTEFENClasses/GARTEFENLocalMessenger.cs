@@ -23,20 +23,25 @@ using System.Windows.Messaging;
 namespace TeldaLin.GARTEFENClasses
 {
     /// <summary>
-    /// Sends packets to other plugin instances on the page. MsgSender must be assigned before any
-    /// send.
+    /// Sends packets to other plugin instances on the page, and listens for theirs.
     /// </summary>
     public class GARTEFENLocalMessenger 
     {
         public LocalMessageSender MsgSender;
         public LocalMessageReceiver MsgReceiver;
+        public GARTEFENLocalMessenger(string receiverName, string senderName)
+        {
+            MsgSender = new LocalMessageSender(senderName);
+            MsgReceiver = new LocalMessageReceiver(receiverName);
+            MsgReceiver.Listen();
+        }
         public void SendMessagePacket(GARTEFENMessagePacket msgPacket)
         {
             string sMsgPacket;
             // The loop runs once. An empty or null serialized packet means nothing is sent.
             while (true)
             {
-                sMsgPacket = GARTEFENConfigUtil.PrepareToSendGARTEFENMessage<GARTEFENMessagePacket>(msgPacket);
+                sMsgPacket = GARTEFENConfigUtil.ObjectToString<GARTEFENMessagePacket>(msgPacket);
                 if (string.IsNullOrEmpty(sMsgPacket))
                 {
                     return;

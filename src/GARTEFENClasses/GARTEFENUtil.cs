@@ -162,6 +162,7 @@ namespace TeldaLin.GARTEFENClasses
     [ScriptableType]
     public class TransferCompleteEventArgs : EventArgs
     {
+        public TransferCompleteEventArgs(string szResult) { _szResult = szResult; }
         string _szResult = String.Empty;
         [ScriptableMember(ScriptAlias = "Result")]
         public string szResult
@@ -177,6 +178,7 @@ namespace TeldaLin.GARTEFENClasses
     [ScriptableType]
     public class TransferringItemEventArgs : EventArgs
     {
+        public TransferringItemEventArgs(long index) { _Index = index; }
         long _Index = 0;
         [ScriptableMember(ScriptAlias = "Index")]
         public long Index
@@ -193,6 +195,12 @@ namespace TeldaLin.GARTEFENClasses
     [ScriptableType]
     public class ErrorEventArgs : EventArgs
     {
+        public ErrorEventArgs(string szErrorCode, string szErrorMessage, string szErrorDetailMessage)
+        {
+            _szErrorCode = szErrorCode;
+            _szErrorMessage = szErrorMessage;
+            _szErrorDetailMessage = szErrorDetailMessage;
+        }
         string _szErrorCode = String.Empty;
         [ScriptableMember(ScriptAlias = "ErrorCode")]
         public string szErrorCode

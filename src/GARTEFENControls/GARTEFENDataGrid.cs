@@ -11,6 +11,29 @@ namespace TeldaLin.GARTEFENControls
 {
     public partial class GARTEFENDataGrid : UserControl
     {
+        public GARTEFENDataGrid()
+        {
+            InitializeComponent();
+        }
+
+        #region Part
+
+        internal System.Windows.Controls.DataGrid GartefenDataGrid;
+        private bool _contentLoaded;
+
+        [System.Diagnostics.DebuggerNonUserCode]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/TeldaLin;component/GARTEFENControls/GARTEFENDataGrid.xaml", System.UriKind.Relative));
+            this.GartefenDataGrid = ((System.Windows.Controls.DataGrid)(this.FindName("GartefenDataGrid")));
+        }
+        #endregion
+
         /// <summary>
         /// Builds a read-only text column whose cell text is looked up by field name through the
         /// converter, so the column binds to the row's item rather than to a CLR property.

@@ -147,6 +147,33 @@ namespace TeldaLin.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to An error occurred in the OnReadyTransfer event..
+        /// </summary>
+        public static string ERROR_CODE_001 {
+            get {
+                return ResourceManager.GetString("ERROR_CODE_001", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An error occurred in the OnCloseWindow event..
+        /// </summary>
+        public static string ERROR_CODE_002 {
+            get {
+                return ResourceManager.GetString("ERROR_CODE_002", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An error occurred while setting the monitor properties..
+        /// </summary>
+        public static string ERROR_CODE_003 {
+            get {
+                return ResourceManager.GetString("ERROR_CODE_003", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to _Add Files....
         /// </summary>
         public static string MANAGER_BTN_ADD {
@@ -459,6 +486,15 @@ namespace TeldaLin.Resources {
         public static string MONITOR_TXT_CURRENT_FILE {
             get {
                 return ResourceManager.GetString("MONITOR_TXT_CURRENT_FILE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} KB / {1} KB / {2}%.
+        /// </summary>
+        public static string MONITOR_TXT_DOWNLOAD_INFORMSG {
+            get {
+                return ResourceManager.GetString("MONITOR_TXT_DOWNLOAD_INFORMSG", resourceCulture);
             }
         }
         

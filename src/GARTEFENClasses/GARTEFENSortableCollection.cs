@@ -1,0 +1,15 @@
+using System.Collections.ObjectModel;
+
+namespace TeldaLin.GARTEFENClasses
+{
+    /// <summary>
+    /// The list of file rows that a window shows in its data grid and hands to its monitor.
+    /// </summary>
+    public class GARTEFENSortableCollection : ObservableCollection<GARTEFENFileItem>
+    {
+        public GARTEFENFileItem GetItemAt(int index)
+        {
+            return this[index];
+        }
+    }
+}

@@ -1,0 +1,164 @@
+// Stand-in for Silverlight's System.Windows.Media (brushes, colours, fonts, image sources) and
+// VisualTreeHelper, which walks the stand-in's element tree. Nothing is drawn.
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Controls;
+
+namespace System.Windows.Media
+{
+    public enum Stretch { None, Fill, Uniform, UniformToFill }
+
+    public struct Color
+    {
+        public byte A { get; set; }
+        public byte R { get; set; }
+        public byte G { get; set; }
+        public byte B { get; set; }
+        public static Color FromArgb(byte a, byte r, byte g, byte b) { return new Color { A = a, R = r, G = g, B = b }; }
+        public override string ToString() { return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B); }
+    }
+
+    public sealed class Colors
+    {
+        public static Color Black { get { return Color.FromArgb(255, 0, 0, 0); } }
+        public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
+        public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
+        public static Color DarkGray { get { return Color.FromArgb(255, 169, 169, 169); } }
+        public static Color LightGray { get { return Color.FromArgb(255, 211, 211, 211); } }
+        public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
+        public static Color Green { get { return Color.FromArgb(255, 0, 128, 0); } }
+        public static Color Blue { get { return Color.FromArgb(255, 0, 0, 255); } }
+        public static Color Yellow { get { return Color.FromArgb(255, 255, 255, 0); } }
+        public static Color Orange { get { return Color.FromArgb(255, 255, 165, 0); } }
+        public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
+    }
+
+    public class Brush : DependencyObject
+    {
+        public double Opacity { get; set; } = 1;
+    }
+
+    public sealed class SolidColorBrush : Brush
+    {
+        public SolidColorBrush() { }
+        public SolidColorBrush(Color color) { Color = color; }
+        public Color Color { get; set; }
+    }
+
+    public class FontFamily
+    {
+        public FontFamily(string familyName) { Source = familyName; }
+        public string Source { get; private set; }
+        public override string ToString() { return Source; }
+        public override bool Equals(object o) { var f = o as FontFamily; return f != null && f.Source == Source; }
+        public override int GetHashCode() { return Source == null ? 0 : Source.GetHashCode(); }
+    }
+
+    public class ImageSource : DependencyObject { }
+
+    public static class VisualTreeHelper
+    {
+        internal static IEnumerable<DependencyObject> Children(DependencyObject reference)
+        {
+            var fe = reference as FrameworkElement;
+            return fe == null ? new DependencyObject[0] : fe.LogicalChildren;
+        }
+
+        public static int GetChildrenCount(DependencyObject reference)
+        {
+            return new List<DependencyObject>(Children(reference)).Count;
+        }
+
+        public static DependencyObject GetChild(DependencyObject reference, int childIndex)
+        {
+            return new List<DependencyObject>(Children(reference))[childIndex];
+        }
+
+        public static DependencyObject GetParent(DependencyObject reference)
+        {
+            var fe = reference as FrameworkElement;
+            return fe == null ? null : fe.Parent;
+        }
+
+        /// <summary>No layout: every element of the subtree counts as under the point.</summary>
+        public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
+        {
+            var all = new List<UIElement>();
+            Collect(subtree, all);
+            all.Reverse();
+            return all;
+        }
+
+        static void Collect(DependencyObject d, List<UIElement> into)
+        {
+            var u = d as UIElement;
+            if (u != null) into.Add(u);
+            foreach (DependencyObject c in Children(d)) Collect(c, into);
+        }
+    }
+}
+
+namespace System.Windows
+{
+    public struct FontWeight
+    {
+        internal int Weight;
+        public override string ToString() { return Weight == 700 ? "Bold" : "Normal"; }
+    }
+
+    public static class FontWeights
+    {
+        public static FontWeight Normal { get { return new FontWeight { Weight = 400 }; } }
+        public static FontWeight Bold { get { return new FontWeight { Weight = 700 }; } }
+        public static FontWeight SemiBold { get { return new FontWeight { Weight = 600 }; } }
+    }
+
+    public struct FontStyle
+    {
+        internal int Style;
+    }
+
+    public static class FontStyles
+    {
+        public static FontStyle Normal { get { return new FontStyle(); } }
+        public static FontStyle Italic { get { return new FontStyle { Style = 2 }; } }
+    }
+}
+
+namespace System.Windows.Media.Imaging
+{
+    public abstract class BitmapSource : ImageSource
+    {
+        public int PixelWidth { get; protected set; }
+        public int PixelHeight { get; protected set; }
+        /// <summary>Keeps the bytes it is given; nothing decodes them.</summary>
+        public void SetSource(Stream streamSource)
+        {
+            var m = new MemoryStream();
+            if (streamSource.CanSeek) streamSource.Position = 0;
+            streamSource.CopyTo(m);
+            Bytes = m.ToArray();
+        }
+        internal byte[] Bytes;
+    }
+
+    public sealed class BitmapImage : BitmapSource
+    {
+        public BitmapImage() { }
+        public BitmapImage(Uri uriSource) { UriSource = uriSource; }
+        public Uri UriSource { get; set; }
+        public BitmapCreateOptions CreateOptions { get; set; }
+        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
+        public event EventHandler<RoutedEventArgs> ImageOpened;
+    }
+
+    [Flags] public enum BitmapCreateOptions { None = 0, DelayCreation = 2, IgnoreImageCache = 8, BackgroundCreation = 16 }
+
+    public sealed class WriteableBitmap : BitmapSource
+    {
+        public WriteableBitmap(int pixelWidth, int pixelHeight) { PixelWidth = pixelWidth; PixelHeight = pixelHeight; Pixels = new int[pixelWidth * pixelHeight]; }
+        public WriteableBitmap(BitmapSource source) : this(source.PixelWidth, source.PixelHeight) { }
+        public int[] Pixels { get; private set; }
+        public void Invalidate() { }
+    }
+}
