@@ -18,6 +18,18 @@ namespace TeldaLin
         public static GARTEFENConfigUtil ConfigUtil;
 
         /// <summary>
+        /// The runtime creates the application and then raises Startup.
+        /// </summary>
+        public App()
+        {
+            this.Startup += this.Application_Startup;
+            this.Exit += this.Application_Exit;
+            this.UnhandledException += this.Application_UnhandledException;
+
+            InitializeComponent();
+        }
+
+        /// <summary>
         /// Initializes the component.
         /// </summary>
         [System.Diagnostics.DebuggerNonUserCode()]

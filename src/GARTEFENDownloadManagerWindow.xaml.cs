@@ -249,6 +249,28 @@ namespace TeldaLin
 
 		#region Life Cycle
 
+			public GARTEFENDownloadManagerWindow(bool bMultiDownloadMode)
+			{
+				InitializeComponent();
+
+				m_bMultiDownloadMode = bMultiDownloadMode;
+
+				m_FileCollection = new GARTEFENSortableCollection();
+				m_DownloadHTTPHeaders = new Dictionary<string, string>();
+				m_RespondingCheckTimer = new DispatcherTimer();
+				m_dtSingleItemsCount = new GARTEFENDoubleValue();
+				m_dtSelectedItemsCount = new GARTEFENDoubleValue();
+				m_dtTotalItemsCount = new GARTEFENDoubleValue();
+				m_dtSingleItemsSize = new GARTEFENDoubleValue();
+				m_dtSelectedItemsSize = new GARTEFENDoubleValue();
+				m_dtTotalItemsSize = new GARTEFENDoubleValue();
+
+				HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_DOWNLOADMANAGER, this);
+				HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_DOWNLOADMANAGER_COLLECTION, m_FileCollection);
+
+				this.Loaded += new RoutedEventHandler(GARTEFENDownloadManagerWindow_Loaded);
+			}
+
 			private void GARTEFENDownloadManagerWindow_Loaded(object sender, RoutedEventArgs e)
 			{
 				Loaded_LocalizationFont();
@@ -271,9 +293,9 @@ namespace TeldaLin
 			{
 				string szCultureName = Thread.CurrentThread.CurrentCulture.Name.ToUpper();
 
-				if ( szCultureName.Equals(GARTEFENConstants.COULTURE_KO_KR) )
+				if ( szCultureName.Equals(GARTEFENConstants.CURRENT_CULTURE_KOR) )
 				{
-					this.FontFamily = new FontFamily(GARTEFENConstants.LOCALIZED_KOREAN_FONT);
+					this.FontFamily = new FontFamily(GARTEFENConstants.FONTFAMILY_KOR);
 					return;
 				}
 
@@ -283,13 +305,13 @@ namespace TeldaLin
 					return;
 				}
 
-				if ( szCultureName.Equals(GARTEFENConstants.COULTURE_JA_JP) )
+				if ( szCultureName.Equals(GARTEFENConstants.CURRENT_CULTURE_JPN) )
 				{
-					this.FontFamily = new FontFamily(GARTEFENConstants.LOCALIZED_JAPANESE_FONT);
+					this.FontFamily = new FontFamily(GARTEFENConstants.FONTFAMILY_JPN);
 					return;
 				}
 
-				this.FontFamily = new FontFamily(GARTEFENConstants.LOCALIZED_GENERAL_FONT);
+				this.FontFamily = new FontFamily(GARTEFENConstants.FONTFAMILY_ENG);
 			}
 
 			private void Loaded_Initializer()
@@ -358,8 +380,8 @@ namespace TeldaLin
 					if ( Application.Current.Host.Content.ActualHeight == 0 && Application.Current.Host.Content.ActualWidth == 0 )
 					{
 						HtmlElement pluginElement = HtmlPage.Document.GetElementById(HtmlPage.Plugin.Id);
-						dCHeight = (double)pluginElement.GetProperty(GARTEFENConstants.PLUGIN_HEIGHT_PROPERTY);
-						dCWidth = (double)pluginElement.GetProperty(GARTEFENConstants.PLUGIN_WIDTH_PROPERTY);
+						dCHeight = (double)pluginElement.GetProperty(GARTEFENConstants.HTMLTAG_PROPERTY_OFFSETHEIGHT);
+						dCWidth = (double)pluginElement.GetProperty(GARTEFENConstants.HTMLTAG_PROPERTY_OFFSETWIDTH);
 					}
 					else
 					{
@@ -414,7 +436,7 @@ namespace TeldaLin
 				}
 				catch(Exception ex)
 				{
-					FireOnErrorEvent(GARTEFENConstants.LOCAL_MESSENGER_FAILED_CONNECTION, ex.Message, ex.StackTrace);
+					FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_LOCAL_MESSENGER_EXCEPTION, ex.Message, ex.StackTrace);
 				}
 			}
 
@@ -428,13 +450,13 @@ namespace TeldaLin
 				if ( string.IsNullOrEmpty(e.Message) )
 					return;
 
-				GARTEFENMessagePacket messageReceived = GARTEFENConfigUtil.StringToObjectInfo<GARTEFENMessagePacket>(e.Message);
+				GARTEFENMessagePacket messageReceived = GARTEFENConfigUtil.StringToObject<GARTEFENMessagePacket>(e.Message);
 
 				switch ( messageReceived.MsgType )
 				{
 					case MESSAGE_TYPE.MONITOR_LOAD_COMPLETE :
 						{
-							GARTEFENConfigUtil.StringToObjectInfo<CompleteLoadMonitorPacket>(messageReceived.MsgData);
+							GARTEFENConfigUtil.StringToObject<CompleteLoadMonitorPacket>(messageReceived.MsgData);
 
 							ControlCenter_ItemProvider();
 
@@ -559,7 +581,7 @@ namespace TeldaLin
 
 			private void Loaded_GARTEFENDownloadDataGrid()
 			{
-				this.GARTEFENDownloadDataGrid.GartefenDataGrid.RowStyle = Application.Current.Resources[GARTEFENConstants.ROW_DATAGRID_STYLE] as Style;
+				this.GARTEFENDownloadDataGrid.GartefenDataGrid.RowStyle = Application.Current.Resources[GARTEFENConstants.TELDALIN_RESOURCES_MANAGER_DGROW_STYLE] as Style;
 				this.GARTEFENDownloadDataGrid.GartefenDataGrid.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
 				this.GARTEFENDownloadDataGrid.GartefenDataGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
 				this.GARTEFENDownloadDataGrid.GartefenDataGrid.AutoGenerateColumns = false;
@@ -571,8 +593,8 @@ namespace TeldaLin
 				if ( m_bMultiDownloadMode == true )
 				{
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateCheckBoxColumn(22));
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.FILENAME_MEMBERNAME, GARTEFENConstants.FILENAME_MEMBERNAME, true, 75, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.FILESIZESTRING_MEMBERNAME, GARTEFENConstants.FILESIZESTRING_MEMBERNAME, true, 25, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, true, 75, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, true, 25, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
 
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(GARTEFENDownloadDataGrid_LoadingRow);
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.SizeChanged += new SizeChangedEventHandler(GARTEFENDownloadDataGrid_SizeChanged);
@@ -587,8 +609,8 @@ namespace TeldaLin
 				}
 				else
 				{
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.FILENAME_MEMBERNAME, GARTEFENConstants.FILENAME_MEMBERNAME, true, 60, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.FILESIZESTRING_MEMBERNAME, GARTEFENConstants.FILESIZESTRING_MEMBERNAME, true, 20, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, true, 60, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, true, 20, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateButtonColumn(20));
 
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(GARTEFENDownloadDataGrid_LoadingRow);
@@ -645,7 +667,7 @@ namespace TeldaLin
 			/// </summary>
 			private void GARTEFENDownloadDataGrid_LayoutUpdated(object sender, EventArgs e)
 			{
-				m_scrollBarVertical = GARTEFENConfigUtil.GetScrollBarReference(GARTEFENDownloadDataGrid.GartefenDataGrid, GARTEFENConstants.VERTICAL_SCROLLBAR_NAME);
+				m_scrollBarVertical = GARTEFENConfigUtil.FindScrollBarInVisualTree(GARTEFENDownloadDataGrid.GartefenDataGrid, GARTEFENConstants.DATAGRID_INNER_SCROLLBAR_ID);
 
 				if ( null != m_scrollBarVertical )
 				{
@@ -838,10 +860,10 @@ namespace TeldaLin
 					imgCancel.Width = 14;
 					imgMultiCancel.Width = 14;
 
-					imgDownload.Source = new BitmapImage(new Uri(GARTEFENConstants.CONTEXT_MENU_ICON_DOWNLOAD, UriKind.Relative));
-					imgExcute.Source = new BitmapImage(new Uri(GARTEFENConstants.CONTEXT_MENU_ICON_EXCUTE, UriKind.Relative));
-					imgCancel.Source = new BitmapImage(new Uri(GARTEFENConstants.CONTEXT_MENU_ICON_CANCEL, UriKind.Relative));
-					imgMultiCancel.Source = new BitmapImage(new Uri(GARTEFENConstants.CONTEXT_MENU_ICON_MULTICANCEL, UriKind.Relative));
+					imgDownload.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_SELECTBUTTON_NORMAL, UriKind.Relative));
+					imgExcute.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_EXECUTEBUTTON_NORMAL, UriKind.Relative));
+					imgCancel.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_CANCELBUTTON_NORMAL, UriKind.Relative));
+					imgMultiCancel.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_MULTICANCELBUTTON_NORMAL, UriKind.Relative));
 
 					miDownloadOption.Icon = imgDownload;
 					miExcuteOption.Icon = imgExcute;
@@ -863,7 +885,7 @@ namespace TeldaLin
 					m_listContextMenu.FontSize = 11;
 					m_listContextMenu.VerticalContentAlignment = VerticalAlignment.Center;
 
-					if ( GARTEFENConstants.DEFAULT_ENGLISH_CULTURE_NAME.Equals(Thread.CurrentThread.CurrentCulture.Name.ToUpper()) )
+					if ( GARTEFENConstants.CURRENT_CULTURE_ENG.Equals(Thread.CurrentThread.CurrentCulture.Name.ToUpper()) )
 					{
 						m_listContextMenu.Width = 125;
 					}
@@ -894,8 +916,8 @@ namespace TeldaLin
 					imgDownload.Width = 14;
 					imgExcute.Width = 14;
 
-					imgDownload.Source = new BitmapImage(new Uri(GARTEFENConstants.CONTEXT_MENU_ICON_DOWNLOAD, UriKind.Relative));
-					imgExcute.Source = new BitmapImage(new Uri(GARTEFENConstants.CONTEXT_MENU_ICON_EXCUTE, UriKind.Relative));
+					imgDownload.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_SELECTBUTTON_NORMAL, UriKind.Relative));
+					imgExcute.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_EXECUTEBUTTON_NORMAL, UriKind.Relative));
 
 					miDownloadOption.Icon = imgDownload;
 					miExcuteOption.Icon = imgExcute;
@@ -1117,7 +1139,7 @@ namespace TeldaLin
 					else
 						info.IsSingleDownloadMonitorType = true;
 
-					return GARTEFENConfigUtil.ObjectToStringInfo<GARTEFENPropertiesPacket>(info);
+					return GARTEFENConfigUtil.ObjectToString<GARTEFENPropertiesPacket>(info);
 				}
 			}
 
@@ -1148,8 +1170,8 @@ namespace TeldaLin
 				nextItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 				nextItem.IsCheckedMultiDownloadItem = false;
 				nextItem.ToolTipFileName = theFileName;
-				nextItem[GARTEFENConstants.FILENAME_MEMBERNAME] = theFileName;
-				nextItem[GARTEFENConstants.FILESIZESTRING_MEMBERNAME] = string.Format(GARTEFENConstants.FILEOPTION_HUMANREADABLE_SHOW, theFileSize);
+				nextItem[GARTEFENConstants.DATAGRID_COLUMN_FILENAME] = theFileName;
+				nextItem[GARTEFENConstants.DATAGRID_COLUMN_FILESIZE] = string.Format(GARTEFENConstants.FILEOPTION_HUMANREADABLE_SHOW, theFileSize);
 				m_FileCollection.Add(nextItem);
 				ControlCenter_CalculateItemForOnLoadingMode();
 			}
@@ -1248,9 +1270,9 @@ namespace TeldaLin
 					((MenuItem)m_listContextMenu.Items[0]).IsEnabled = m_bEnableTransferButton;
 
 					if ( m_bEnableTransferButton )
-						VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_CONTEXT_MENU_ITEM_NORMAL_STATE, true);
+						VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
 					else
-						VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_CONTEXT_MENU_ITEM_DISABLED_STATE, true);
+						VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_DISABLED, true);
 				}
 			}
 
@@ -1304,15 +1326,15 @@ namespace TeldaLin
 						if ( m_bEnableTransferButton )
 						{
 							btnMultiDownload.IsEnabled = bEnabled;
-							btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.GetGARTEFENBrush(GARTEFENConstants.COLOR_FONT_COMPONENTS);
+							btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 							((MenuItem)m_listContextMenu.Items[0]).IsEnabled = bEnabled;
-							VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_CONTEXT_MENU_ITEM_NORMAL_STATE, true);
+							VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
 						}
 					}
 					else
 					{
 						btnMultiDownload.IsEnabled = bEnabled;
-						btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.GetGARTEFENBrush(GARTEFENConstants.COLOR_FONT_COMPONENTS_DISABLED);
+						btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 					}
 
 					// This walks the items from Count down to 1 and changes only realized rows. A
@@ -1354,12 +1376,12 @@ namespace TeldaLin
 								if ( bEnabled )
 								{
 									bridgeButton.IsEnabled = bEnabled;
-									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.GetGARTEFENBrush(GARTEFENConstants.COLOR_FONT_COMPONENTS);
+									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 								}
 								else
 								{
 									bridgeButton.IsEnabled = bEnabled;
-									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.GetGARTEFENBrush(GARTEFENConstants.COLOR_FONT_COMPONENTS_DISABLED);
+									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 								}
 							}
 						}
@@ -1459,7 +1481,7 @@ namespace TeldaLin
 				{
 					szSourceString = szSourceString.Trim();
 
-					string szTargetString = GARTEFENConfigUtil.RemoveHTMLTags(szSourceString);
+					string szTargetString = GARTEFENConfigUtil.RemoveTags(szSourceString);
 					szTargetString = szTargetString.Replace(GARTEFENConstants.LINEBREAK_STRING_REGEX, string.Empty).Replace(GARTEFENConstants.TABSPACE_STRING_REGEX, string.Empty);
 
 					string[] szSourceStringArray = szTargetString.Split(new char[]{'\n'});
@@ -1502,7 +1524,7 @@ namespace TeldaLin
 			{
 				if ( m_LocalMessenger == null )
 				{
-					FireOnErrorEvent(GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_COMMUNICATION_FAILED, LocaleResource.MANAGER_ERR_COMMUNICATION, string.Empty);
+					FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_LOCAL_MESSENGER_EXCEPTION, LocaleResource.MANAGER_ERR_COMMUNICATION, string.Empty);
 					return;
 				}
 
@@ -1558,7 +1580,7 @@ namespace TeldaLin
 					else
 						addPacket.TransferedSize = fileItem.TransferedSize;
 
-					GARTEFENMessagePacket sendPacket = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.ADD_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToStringInfo<AddDownloadGridItemPacket>(addPacket));
+					GARTEFENMessagePacket sendPacket = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.ADD_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<AddDownloadGridItemPacket>(addPacket));
 					this.Dispatcher.BeginInvoke(() => m_LocalMessenger.SendMessagePacket(sendPacket));
 				}
 
@@ -1600,7 +1622,7 @@ namespace TeldaLin
 				if ( nSelectedCount == 0 )
 				{
 					this.Dispatcher.BeginInvoke(new Action(NotifyResponseResultToMessageSender));
-					FireOnErrorEvent(GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_KEY_INFORMATIONNOTFOUNF, LocaleResource.MANAGER_ERR_NOFILE, string.Empty);
+					FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_NOFILE, LocaleResource.MANAGER_ERR_NOFILE, string.Empty);
 					return;
 				}
 
@@ -1608,7 +1630,7 @@ namespace TeldaLin
 				openPacket.DownloadTotalFileCount = nSelectedCount;
 				openPacket.DownloadTotalFileSize = m_dTotalFileSize;
 
-				GARTEFENMessagePacket openMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToStringInfo<OpenFileDownloadPacket>(openPacket));
+				GARTEFENMessagePacket openMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<OpenFileDownloadPacket>(openPacket));
 				this.Dispatcher.BeginInvoke(() => m_LocalMessenger.SendMessagePacket(openMessage));
 
 				FileDownloadStarter(0);
@@ -1638,7 +1660,7 @@ namespace TeldaLin
 						// since the browser stack does not allow them. Read buffering is off, so
 						// the response stream can be read in chunks as data arrives.
 						HttpWebRequest goGoRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(targetFileItem.DownloadURL));
-						goGoRequest.Method = GARTEFENConstants.DOWNLOAD_REQUEST_METHOD;
+						goGoRequest.Method = GARTEFENConstants.HTTP_METHOD_GET;
 
 						goGoRequest.AllowReadStreamBuffering = false;
 						goGoRequest.AllowWriteStreamBuffering = false;
@@ -1671,7 +1693,7 @@ namespace TeldaLin
 						// The Range offset is the current length of the save stream. For a paused
 						// item that is the number of bytes already written, which lets the server
 						// resume from there.
-						goGoRequest.Headers[HttpRequestHeader.Range] = string.Format(GARTEFENConstants.DOWNLOAD_CONTINUE_POSITION_FIELD, targetFileItem.DownloadStream.Length);
+						goGoRequest.Headers[HttpRequestHeader.Range] = string.Format(GARTEFENConstants.REQUEST_DOWNLOAD_HTTP_HEADER_RESUME, targetFileItem.DownloadStream.Length);
 
 						// Headers supplied by the page are applied last, so they override anything
 						// set above under the same name.
@@ -1695,7 +1717,7 @@ namespace TeldaLin
 
 								this.Dispatcher.BeginInvoke(() =>
 								{
-									FireOnErrorEvent(GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_POSSIBLE_EXPIRATION_INFORMATION, ex.Message, ex.StackTrace);
+									FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_SERVER, ex.Message, ex.StackTrace);
 									NotifyResponseResultToMessageSender();
 								});
 
@@ -1714,7 +1736,7 @@ namespace TeldaLin
 						startPacket.DownloadCurFileSize = targetFileItem.FileSize;
 						startPacket.FileDownloadStatus = targetFileItem.FileDownloadStatus;
 
-						GARTEFENMessagePacket startMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.START_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToStringInfo<StartDownloadFilePacket>(startPacket));
+						GARTEFENMessagePacket startMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.START_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartDownloadFilePacket>(startPacket));
 						long nCurTransferringIndex = m_llTransferringIndex + 1;
 
 						this.Dispatcher.BeginInvoke(() =>
@@ -1746,7 +1768,7 @@ namespace TeldaLin
 						updatePacket.RemainTimeDownloadCurFile = 0;
 						updatePacket.RemainTimeDownloadTotalFile = (m_dTotalFileSize - m_dDownloadFileSize) / updatePacket.TransfedDownloadCurFileSpeed;
 
-						GARTEFENMessagePacket updateMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToStringInfo<UpdateDownloadFilePacket>(updatePacket));
+						GARTEFENMessagePacket updateMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateDownloadFilePacket>(updatePacket));
 						this.Dispatcher.BeginInvoke(() => m_LocalMessenger.SendMessagePacket(updateMessage));
 
 						FinishDownloadFilePacket finishPacket = new FinishDownloadFilePacket();
@@ -1755,7 +1777,7 @@ namespace TeldaLin
 						finishPacket.SelectedItemIndex = m_llTransferringIndex++;
 						finishPacket.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_FINISH;
 
-						GARTEFENMessagePacket finishMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToStringInfo<FinishDownloadFilePacket>(finishPacket));
+						GARTEFENMessagePacket finishMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishDownloadFilePacket>(finishPacket));
 						this.Dispatcher.BeginInvoke(() =>
 						{
 							m_LocalMessenger.SendMessagePacket(finishMessage);
@@ -1805,7 +1827,7 @@ namespace TeldaLin
 						startPacket.DownloadCurFileSize = targetFile.FileSize;
 						startPacket.FileDownloadStatus = targetFile.FileDownloadStatus;
 
-						GARTEFENMessagePacket startMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.START_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToStringInfo<StartDownloadFilePacket>(startPacket));
+						GARTEFENMessagePacket startMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.START_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartDownloadFilePacket>(startPacket));
 						long nCurTransferringIndex = m_llTransferringIndex + 1;
 
 						this.Dispatcher.BeginInvoke(() =>
@@ -1904,7 +1926,7 @@ namespace TeldaLin
 									updateDataPacket.RemainTimeDownloadCurFile = (targetFile.FileSize - downloadedSize) / updateDataPacket.TransfedDownloadCurFileSpeed;
 									updateDataPacket.RemainTimeDownloadTotalFile = (m_dTotalFileSize - (m_dDownloadFileSize + downloadedSize)) / updateDataPacket.TransfedDownloadCurFileSpeed;
 
-									GARTEFENMessagePacket updateMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToStringInfo<UpdateDownloadFilePacket>(updateDataPacket));
+									GARTEFENMessagePacket updateMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateDownloadFilePacket>(updateDataPacket));
 
 									// TransferedSize is a bound item property, so it is set on the
 									// UI thread. The packet is captured per iteration, so each
@@ -1926,7 +1948,7 @@ namespace TeldaLin
 								finishPacket.SelectedItemIndex = m_llTransferringIndex;
 								finishPacket.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_FINISH;
 
-								GARTEFENMessagePacket finishMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToStringInfo<FinishDownloadFilePacket>(finishPacket));
+								GARTEFENMessagePacket finishMessage = m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishDownloadFilePacket>(finishPacket));
 
 								this.Dispatcher.BeginInvoke(() =>
 								{
@@ -1962,7 +1984,7 @@ namespace TeldaLin
 
 							this.Dispatcher.BeginInvoke(() =>
 							{
-								FireOnErrorEvent(GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_POSSIBLE_EXPIRATION_INFORMATION, ex.Message, ex.StackTrace);
+								FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_SERVER, ex.Message, ex.StackTrace);
 								NotifyResponseResultToMessageSender();
 							});
 
@@ -2038,14 +2060,14 @@ namespace TeldaLin
 			{
 				FinishTotalFilePacket finishPacket = new FinishTotalFilePacket();
 				finishPacket.isResponseResult = false;
-				m_LocalMessenger.SendMessagePacket(m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.RESPONSE_FINISH_TOTALFILE, GARTEFENConfigUtil.ObjectToStringInfo<FinishTotalFilePacket>(finishPacket)));
+				m_LocalMessenger.SendMessagePacket(m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(finishPacket)));
 			}
 
 			private void NotifyResponseResultToMessageSenderAsTrue()
 			{
 				FinishTotalFilePacket finishPacket = new FinishTotalFilePacket();
 				finishPacket.isResponseResult = true;
-				m_LocalMessenger.SendMessagePacket(m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.RESPONSE_FINISH_TOTALFILE, GARTEFENConfigUtil.ObjectToStringInfo<FinishTotalFilePacket>(finishPacket)));
+				m_LocalMessenger.SendMessagePacket(m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(finishPacket)));
 
 				// The run is over, so a new START message is accepted again.
 				m_bManagerStart = false;
@@ -2057,6 +2079,54 @@ namespace TeldaLin
 			{
 				m_bManagerStart = false;
 				FireTransferCancelEvent();
+			}
+
+		#endregion
+
+		#region Part
+
+			private bool _contentLoaded;
+
+			internal Border DownloadManagerRootLine;
+			internal Grid DownloadManagerRoot;
+			internal Border CenterPanel;
+			internal Border DataGridPanel;
+			internal GARTEFENDataGrid GARTEFENDownloadDataGrid;
+			internal Grid StatusBarPanel;
+			internal StackPanel SingleDownloadStatus;
+			internal TextBlock txtSingleStatusFileCount;
+			internal TextBlock txtSingleStatusTotalSize;
+			internal StackPanel MultiDownloadStatus;
+			internal TextBlock txtMultiStatusSelectedCount;
+			internal TextBlock txtMultiStatusSelectedSize;
+			internal TextBlock txtMultiStatusTotalCount;
+			internal TextBlock txtMultiStatusTotalSize;
+			internal Button btnMultiDownload;
+
+			[System.Diagnostics.DebuggerNonUserCode]
+			public void InitializeComponent()
+			{
+				if ( _contentLoaded )
+				{
+					return;
+				}
+				_contentLoaded = true;
+				System.Windows.Application.LoadComponent(this, new System.Uri("/TeldaLin;component/GARTEFENDownloadManagerWindow.xaml", System.UriKind.Relative));
+				this.DownloadManagerRootLine = ((System.Windows.Controls.Border)(this.FindName("DownloadManagerRootLine")));
+				this.DownloadManagerRoot = ((System.Windows.Controls.Grid)(this.FindName("DownloadManagerRoot")));
+				this.CenterPanel = ((System.Windows.Controls.Border)(this.FindName("CenterPanel")));
+				this.DataGridPanel = ((System.Windows.Controls.Border)(this.FindName("DataGridPanel")));
+				this.GARTEFENDownloadDataGrid = ((TeldaLin.GARTEFENControls.GARTEFENDataGrid)(this.FindName("GARTEFENDownloadDataGrid")));
+				this.StatusBarPanel = ((System.Windows.Controls.Grid)(this.FindName("StatusBarPanel")));
+				this.SingleDownloadStatus = ((System.Windows.Controls.StackPanel)(this.FindName("SingleDownloadStatus")));
+				this.txtSingleStatusFileCount = ((System.Windows.Controls.TextBlock)(this.FindName("txtSingleStatusFileCount")));
+				this.txtSingleStatusTotalSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtSingleStatusTotalSize")));
+				this.MultiDownloadStatus = ((System.Windows.Controls.StackPanel)(this.FindName("MultiDownloadStatus")));
+				this.txtMultiStatusSelectedCount = ((System.Windows.Controls.TextBlock)(this.FindName("txtMultiStatusSelectedCount")));
+				this.txtMultiStatusSelectedSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtMultiStatusSelectedSize")));
+				this.txtMultiStatusTotalCount = ((System.Windows.Controls.TextBlock)(this.FindName("txtMultiStatusTotalCount")));
+				this.txtMultiStatusTotalSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtMultiStatusTotalSize")));
+				this.btnMultiDownload = ((System.Windows.Controls.Button)(this.FindName("btnMultiDownload")));
 			}
 
 		#endregion

@@ -8,7 +8,7 @@ using System.Windows.Browser;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using TeldaLin.GARTEFENClasses;
-using TeldaLin.GARTEFENThreads;
+using EncryptedStrings = TeldaLin.GARTEFENClasses.EncodedStrings;
 using TeldaLin.Resources;
 
 namespace TeldaLin {
@@ -189,14 +189,14 @@ namespace TeldaLin {
                 packet.RecvLocalMessengerID = App.ConfigUtil.FirstLocalMessageID;
                 packet.SendLocalMessengerID = App.ConfigUtil.SecondLocalMessageID;
                 packet.IsSingleDownloadMonitorType = false;
-                return GARTEFENConfigUtil.Serialize<GARTEFENPropertiesPacket>(packet);
+                return GARTEFENConfigUtil.ObjectToString<GARTEFENPropertiesPacket>(packet);
             }
         }
 
         [ScriptableMember(ScriptAlias = "EnablePutMode")]
         public bool EnablePutMode {
             set {
-                sm = value;
+                pendingUploadInfo = value;
             }
         }
 
@@ -266,7 +266,7 @@ namespace TeldaLin {
 
             // The status totals are refreshed only after both the row and its form item are in
             // place.
-            RefreshStatusInformation();
+            RefreshMultiDownloadItemCountAnimationValue();
         }
 
         [ScriptableMember(ScriptAlias = "VisibleBorderLine")]
@@ -289,22 +289,22 @@ namespace TeldaLin {
         [ScriptableMember(ScriptAlias = "VisibleButtonPanel")]
         public bool VisibleButtonPanel {
             get {
-                return ta;
+                return isButtonMode;
             }
             set {
-                ta = value;
-                UpdatePanelVisibility();
+                isButtonMode = value;
+                OnSizeChanged();
             }
         }
 
         [ScriptableMember(ScriptAlias = "VisibleStatusBar")]
         public bool VisibleStatusBar {
             get {
-                return sz;
+                return showStatusBar;
             }
             set {
-                sz = value;
-                UpdatePanelVisibility();
+                showStatusBar = value;
+                OnSizeChanged();
             }
         }
 
@@ -315,7 +315,7 @@ namespace TeldaLin {
             }
             set {
                 td = value;
-                SetAddFileButtonEnabled(td);
+                SetCanAppreand(td);
             }
         }
 
@@ -326,7 +326,7 @@ namespace TeldaLin {
             }
             set {
                 te = value;
-                SetRemoveFileButtonEnabled(te);
+                SetCanRemove(te);
             }
         }
 
@@ -337,7 +337,7 @@ namespace TeldaLin {
             }
             set {
                 tf = value;
-                SetTransferButtonEnabled(tf);
+                SetCanUpload(tf);
             }
         }
 
@@ -364,7 +364,7 @@ namespace TeldaLin {
             }
             set {
                 th = value;
-                SetDataGridBackgroundColor(th);
+                ManageWindowBgColor(th);
             }
         }
 
@@ -375,7 +375,7 @@ namespace TeldaLin {
             }
             set {
                 ti = value;
-                SetDataGridTextColor(ti);
+                ManageWindowTextColor(ti);
             }
         }
 

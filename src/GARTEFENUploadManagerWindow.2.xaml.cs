@@ -13,14 +13,13 @@ using System.Windows.Messaging;
 
 namespace TeldaLin
 {
-    [ScriptableType]
     public partial class GARTEFENUploadManagerWindow : UserControl
     {
-        private void SetMenu(bool enabled)
+        private void SetButtonsEnabled(bool enabled)
         {
             // Drag-and-drop is only switched when file drop is enabled, so disabling the menu
             // never turns on dropping that the options turned off.
-            if (IsFileDrop)
+            if (tm)
             {
                 this.UploadManagerRoot.AllowDrop = enabled;
             }
@@ -31,33 +30,33 @@ namespace TeldaLin
             // of options.
             if (enabled)
             {
-                if (isAppendButton)
+                if (td)
                 {
                     this.btnRightFileAppend.IsEnabled = enabled;
                     this.btnBottomFileAppend.IsEnabled = enabled;
-                    this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.R_BTN_FOREGROUND_BLUE_COLOR);
-                    this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.B_BTN_FOREGROUND_BLUE_COLOR);
-                    ((MenuItem)this.uploadcontextmenu.Items[0]).IsEnabled = enabled;
+                    this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_BLUE_COLOR);
+                    this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_BLUE_COLOR);
+                    ((MenuItem)this.tk.Items[0]).IsEnabled = enabled;
                     // The over state is applied so the enabled item redraws in its active look.
-                    VisualStateManager.GoToState((MenuItem)this.uploadcontextmenu.Items[0], GARTEFENUploadManagerResources.OVER_STATE, true);
+                    VisualStateManager.GoToState((MenuItem)this.tk.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
-                if (isDeleteButton)
+                if (te)
                 {
                     this.btnRightFileDelete.IsEnabled = enabled;
                     this.btnBottomFileDelete.IsEnabled = enabled;
-                    this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.R_BTN_FOREGROUND_RED_COLOR);
-                    this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.B_BTN_FOREGROUND_RED_COLOR);
-                    ((MenuItem)this.uploadcontextmenu.Items[1]).IsEnabled = enabled;
-                    VisualStateManager.GoToState((MenuItem)this.uploadcontextmenu.Items[1], GARTEFENUploadManagerResources.OVER_STATE, true);
+                    this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_RED_COLOR);
+                    this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_RED_COLOR);
+                    ((MenuItem)this.tk.Items[1]).IsEnabled = enabled;
+                    VisualStateManager.GoToState((MenuItem)this.tk.Items[1], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
-                if (isUploadButton)
+                if (tf)
                 {
                     this.btnRightFileUpload.IsEnabled = enabled;
                     this.btnBottomFileUpload.IsEnabled = enabled;
-                    this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.R_BTN_FOREGROUND_NORMAL_COLOR);
-                    this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.B_BTN_FOREGROUND_NORMAL_COLOR);
-                    ((MenuItem)this.uploadcontextmenu.Items[3]).IsEnabled = enabled;
-                    VisualStateManager.GoToState((MenuItem)this.uploadcontextmenu.Items[3], GARTEFENUploadManagerResources.OVER_STATE, true);
+                    this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                    this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                    ((MenuItem)this.tk.Items[3]).IsEnabled = enabled;
+                    VisualStateManager.GoToState((MenuItem)this.tk.Items[3], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
             }
             else
@@ -71,21 +70,21 @@ namespace TeldaLin
                 this.btnBottomFileDelete.IsEnabled = false;
                 this.btnBottomFileUpload.IsEnabled = false;
 
-                this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.R_BTN_FOREGROUND_GRAY_COLOR);
-                this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.R_BTN_FOREGROUND_GRAY_COLOR);
-                this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.R_BTN_FOREGROUND_GRAY_COLOR);
-                this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.B_BTN_FOREGROUND_GRAY_COLOR);
-                this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.B_BTN_FOREGROUND_GRAY_COLOR);
-                this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.CreateBrushFromHexColorString(GARTEFENUploadManagerResources.B_BTN_FOREGROUND_GRAY_COLOR);
+                this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
 
             // The context menu is only attached or detached when the auto menu option is on;
             // otherwise whatever menu the grid has stays as it is.
-            if (IsAutoMenu)
+            if (tc)
             {
                 if (enabled)
                 {
-                    GARTEFENUploadDataGrid.GartefenDataGrid.SetValue(ContextMenuService.ContextMenuProperty, uploadcontextmenu);
+                    GARTEFENUploadDataGrid.GartefenDataGrid.SetValue(ContextMenuService.ContextMenuProperty, tk);
                 }
                 else
                 {
@@ -98,98 +97,64 @@ namespace TeldaLin
         /// Resets every option to its default and clears the file list; it must run before option
         /// values from the host page are applied, or it overwrites them.
         /// </summary>
-        private void InitiallizeParameters()
+        private void InitializeParameters()
         {
-            this.totalFileSize = 0;
+            this.sk = 0;
             showStatusBar = true;
             isMultiSelect = true;
-            isAutoMenu = true;
-            isAppendButton = true;
-            isDeleteButton = true;
-            isUploadButton = true;
+            tc = true;
+            td = true;
+            te = true;
+            tf = true;
             isExcludeBMPfile = false;
             isButtonLock = false;
-            isAutoHideFileCtrl = false;
-            isFileDrop = true;
+            tp = false;
+            tm = true;
             isButtonMode = true;
-            this.uploadModeSpeed = 512L;
+            this.sg = 512L;
             // Both size limits default to the same byte count for total and per file.
-            this.max_total_size_byte = 2145386496d;
-            this.max_file_size_byte = 2145386496d;
-            this.encoding = Encoding.GetEncoding(GARTEFENUploadManagerResources.DEFAULT_TEXT_ENC);
-            this.isFormatListFlag = true;
+            this.si = 2145386496d;
+            this.sh = 2145386496d;
+            this.sa = Encoding.GetEncoding(GARTEFENConstants.CharSet);
+            this.sq = true;
             // Clearing the list here pairs with the zero total size set above, so the status
             // counters start consistent.
-            ListFile.Clear();
-            this.txtStatusTotalNumber.DataContext = statusTotalNumber;
-            this.txtStatusTotalBytes.DataContext = statusTotalBytes;
+            rt.Clear();
+            this.txtStatusTotalNumber.DataContext = ts;
+            this.txtStatusTotalBytes.DataContext = tt;
             // The monitor check fires every half second once the timer is started.
-            timerUpload.Interval = TimeSpan.FromSeconds(0.5);
+            tu.Interval = TimeSpan.FromSeconds(0.5);
         }
         /// <summary>
         /// Right and bottom buttons share handlers, so both button bars act identically. Calling
         /// this more than once subscribes each handler again and runs it twice per click or tick.
         /// </summary>
-        private void UploadMedia_InitiallizeControl()
+        private void InitializeControls()
         {
-            this.btnRightFileUpload.Click += new RoutedEventHandler(btnRightFileUpload_Click);
-            this.btnRightFileAppend.Click += new RoutedEventHandler(btnInputSelect_Click);
-            this.btnRightFileDelete.Click += new RoutedEventHandler(btnRightFileDelete_Click);
-            this.btnBottomFileUpload.Click += new RoutedEventHandler(btnRightFileUpload_Click);
-            this.btnBottomFileAppend.Click += new RoutedEventHandler(btnInputSelect_Click);
-            this.btnBottomFileDelete.Click += new RoutedEventHandler(btnRightFileDelete_Click);
+            this.btnRightFileUpload.Click += new RoutedEventHandler(btnFileUpload_Click);
+            this.btnRightFileAppend.Click += new RoutedEventHandler(btnFileAppend_Click);
+            this.btnRightFileDelete.Click += new RoutedEventHandler(btnFileDelete_Click);
+            this.btnBottomFileUpload.Click += new RoutedEventHandler(btnFileUpload_Click);
+            this.btnBottomFileAppend.Click += new RoutedEventHandler(btnFileAppend_Click);
+            this.btnBottomFileDelete.Click += new RoutedEventHandler(btnFileDelete_Click);
 
             this.UploadManagerRoot.Drop += new DragEventHandler(UploadManagerRoot_Drop);
-            timerUpload.Tick +=new EventHandler(OnTimerIntervalMonitor);
+            tu.Tick +=new EventHandler(OnTimerIntervalMonitor);
         }
 
         private void OnTimerIntervalMonitor(object sender, EventArgs e)
         {
             // The status packet carries an empty body; it is built once per tick, before the
             // dispatch, and reused by the send.
-            byte[] checkPacket = GetMessageManager.CreateMessagePacket(MESSAGE_TYPE.CHECK_MONITOR_STATUS, String.Empty);
-            // The send is started from the UI dispatcher, so the check that _socket is still set
-            // happens on the same thread that can clear it.
-            Dispatcher.BeginInvoke(() =>
-            {
-                if (!String.IsNullOrEmpty(GARTEFENUploadManagerResources.MONITOR_NODE_NAME) && _socket != null)
-                {
-                    _socket.BeginSend(checkPacket, 0, checkPacket.Length, SocketFlags.None, (ar) =>
-                    {
-                        try
-                        {
-                            // The completion callback runs off the UI thread; only a positive byte
-                            // count releases the send semaphore, so a zero-byte send leaves
-                            // waiters blocked.
-                            _bytesSent = _socket.EndSend(ar);
-                            if (_bytesSent > 0)
-                            {
-                                _sendMessageSync.Release();
-                            }
-                        }
-                        catch (Exception ex)
-                        {
-                            // Only socket and disposed-object failures drop the socket; once it is
-                            // null, later ticks skip sending until it is set again. Other
-                            // exceptions are ignored.
-                            if (ex is SocketException || ex is ObjectDisposedException)
-                            {
-                                UIMessageHelper.PrintErrorMessage(GetErrorMessage(ex), false);
-                                // Clearing the socket here stops every later tick from sending on
-                                // a dead connection.
-                                _socket = null;
-                            }
-                        }
-                    }, null);
-                }
-            });
+            GARTEFENMessagePacket checkPacket = rz.CreateMessagePacket(MESSAGE_TYPE.CHECK_MONITOR_STATUS, String.Empty);
+            Dispatcher.BeginInvoke(() => rz.SendMessagePacket(checkPacket));
         }
 
         /// <summary>
         /// Sizes the panels to the host area; must run after the options are set, since the button
         /// mode, status bar, auto-hide and bar position all choose the branch.
         /// </summary>
-        private void SetControlSize()
+        private void OnSizeChanged()
         {
             try
             {
@@ -202,8 +167,8 @@ namespace TeldaLin
                 if (Application.Current.Host.Content.ActualHeight == 0 && Application.Current.Host.Content.ActualWidth == 0)
                 {
                     HtmlElement parameters = HtmlPage.Document.GetElementById(HtmlPage.Plugin.Id);
-                    actualHeight = (double)((ScriptObject)parameters).GetProperty(GARTEFENUploadManagerResources.ACTUAL_HEIGHT);
-                    actualWidth = (double)((ScriptObject)parameters).GetProperty(GARTEFENUploadManagerResources.ACTUAL_WIDTH);
+                    actualHeight = (double)((ScriptObject)parameters).GetProperty(GARTEFENConstants.HTMLTAG_PROPERTY_OFFSETHEIGHT);
+                    actualWidth = (double)((ScriptObject)parameters).GetProperty(GARTEFENConstants.HTMLTAG_PROPERTY_OFFSETWIDTH);
                 }
                 else
                 {
@@ -213,7 +178,7 @@ namespace TeldaLin
 
                 // The auto-hide option here shows the left panel; when it is off the left panel is
                 // collapsed.
-                if (isAutoHideFileCtrl)
+                if (tp)
                 {
                     this.LeftPanel.Visibility = Visibility.Visible;
                     // Width reserves 22 for chrome, the left panel, and 91 for the right button
@@ -225,7 +190,7 @@ namespace TeldaLin
 
                     // A vertical bar puts buttons in the right column, so the main panel takes the
                     // full height across both rows.
-                    if (this.ButtonBarPosition.Equals(GARTEFENUploadManagerResources.VERTICAL_BUTTON_BAR))
+                    if (this.tq.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT))
                     {
                         this.HorizontalButtonBarPanel.Visibility = Visibility.Collapsed;
                         this.MainControlPanel.Height = actualHeight - 22;
@@ -339,7 +304,7 @@ namespace TeldaLin
                     Grid.SetColumnSpan(this.CenterPanel, 2);
                     Grid.SetColumn(this.RightPanel, 2);
 
-                    if (this.ButtonBarPosition.Equals(GARTEFENUploadManagerResources.VERTICAL_BUTTON_BAR))
+                    if (this.tq.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT))
                     {
                         this.HorizontalButtonBarPanel.Visibility = Visibility.Collapsed;
                         this.MainControlPanel.Height = actualHeight - 22;

@@ -88,20 +88,20 @@ namespace TeldaLin
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void AssignCustomFilename()
+		private void BeginEditUploadDataGrid()
 		{
 			this.tl = true;
 			this.tn = false;
 			// Custom names are applied by position only when there is exactly one name per file
 			// item. Otherwise every item keeps its own name.
-			if ( this.sm && this.rt.Count == this.rw.Count )
+			if ( this.pendingUploadInfo && this.rt.Count == this.rw.Count )
 			{
 				for ( int index = 0; index < this.rt.Count; index++ ) {
 					GARTEFENFileItem fileItem = (GARTEFENFileItem)this.rt.GetItemAt(index);
 					fileItem.FileName = this.rw[index];
 				}
 			}
-			this.EnableControls(true);
+			this.SetButtonsEnabled(true);
 		}
 
 		[ScriptableMember(ScriptAlias="ImagePreviewWidth")]
@@ -122,32 +122,32 @@ namespace TeldaLin
 					// With the buttons on the right, 111 pixels are reserved next to the preview.
 					// A host 600 pixels wide therefore accepts previews narrower than 489. In the
 					// other layouts only 20 pixels are reserved, giving a limit of 580.
-					if ( this.tq.Equals("RIGHT") && this.ta ) {
+					if ( this.tq.Equals("RIGHT") && this.isButtonMode ) {
 						if ( value > 0.0 && value < actualWidth -  111.0 ) {
 							this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(value, GridUnitType.Pixel);
 							this.EmptySpace.Width = value;
-							this.to = value;
+							this.leftPanelWidth = value;
 							this.OnSizeChanged();
 						}
 						else {
 							// An out-of-range width clears the preview and restores the last
-							// accepted width, kept in this.to.
+							// accepted width, kept in this.leftPanelWidth.
 							this.ResetPreviewImage();
-							this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(this.to, GridUnitType.Pixel);
-							this.EmptySpace.Width = this.to;
+							this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(this.leftPanelWidth, GridUnitType.Pixel);
+							this.EmptySpace.Width = this.leftPanelWidth;
 							this.OnSizeChanged();
 						}
 					}
 					else if ( value > 0.0 && value < actualWidth - 20.0 ) {
 						this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(value, GridUnitType.Pixel);
 						this.EmptySpace.Width = value;
-						this.to = value;
+						this.leftPanelWidth = value;
 						this.OnSizeChanged();
 					}
 					else {
 						this.ResetPreviewImage();
-						this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(this.to, GridUnitType.Pixel);
-						this.EmptySpace.Width = this.to;
+						this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(this.leftPanelWidth, GridUnitType.Pixel);
+						this.EmptySpace.Width = this.leftPanelWidth;
 						this.OnSizeChanged();
 					}
 				}
@@ -176,7 +176,7 @@ namespace TeldaLin
 			// the same rules as the UI.
 			if ((this.btnBottomFileDelete.IsEnabled) && (this.btnRightFileDelete.IsEnabled))
 			{
-				this.RemoveSelectedFileItem();
+				this.WhileFileRemove();
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace TeldaLin
 							formItem.FormKey = "";
 					}
 					this.rt.Remove(fileItem);
-					this.ReAssignFileGridNumber();
+					this.RefreshMultiDownloadItemCountAnimationValue();
                     icount--;
 				}
 			}
@@ -213,14 +213,14 @@ namespace TeldaLin
 			this.btnBottomFileDelete.Click -= new RoutedEventHandler(this.btnFileDelete_Click);
 			this.btnBottomFileUpload.Click -= new RoutedEventHandler(this.btnFileUpload_Click);
 			this.btnRightFileUpload.Click -= new RoutedEventHandler(this.btnFileUpload_Click);
-			this.GARTEFENUploadDataGrid.GartefenDataGrid.SizeChanged -= new SizeChangedEventHandler(this.OnSestChanged);
-			this.GARTEFENUploadDataGrid.GartefenDataGrid.LayoutUpdated -= new EventHandler(this.OnLayoutUpdated);
+			this.GARTEFENUploadDataGrid.GartefenDataGrid.SizeChanged -= new SizeChangedEventHandler(this.OnEvent_SizeChanged);
+			this.GARTEFENUploadDataGrid.GartefenDataGrid.LayoutUpdated -= new EventHandler(this.OnEvent_LayoutUpdated);
 			this.GARTEFENUploadDataGrid.GartefenDataGrid.RemoveHandler(System.Windows.Controls.Control.KeyDownEvent, new KeyEventHandler(this.GARTEFENUploadDataGrid_KeyDown));
 			this.GARTEFENUploadDataGrid.GartefenDataGrid.RemoveHandler(System.Windows.Controls.Control.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.GARTEFENUploadDataGrid_MouseLeftButtonDown));
-			this.GARTEFENUploadDataGrid.GartefenDataGrid.LoadingRow -= new EventHandler<DataGridRowEventArgs>(this.GARTEFENUploadManager_LoadingRow);
+			this.GARTEFENUploadDataGrid.GartefenDataGrid.LoadingRow -= new EventHandler<DataGridRowEventArgs>(this.GartefenDataGrid_LoadingRow);
 			this.GARTEFENUploadDataGrid.GartefenDataGrid.MouseRightButtonDown -= new MouseButtonEventHandler(this.GARTEFENUploadDataGrid_MouseRightButtonDown);
 			this.UploadManagerRoot.AllowDrop = false;
-			this.UploadManagerRoot.Drop -= new DragEventHandler(this.UpLoadMgrDrop);
+			this.UploadManagerRoot.Drop -= new DragEventHandler(this.UploadManagerRoot_Drop);
 			ContextMenuService.SetContextMenu((DependencyObject)this.GARTEFENUploadDataGrid.GartefenDataGrid, null);
 			int colleciontCount = this.rt.Count;
 			// The walk runs backwards so RemoveAt(i) never invalidates a later index. Each upload
@@ -247,11 +247,11 @@ namespace TeldaLin
 			this.rv = null;
 			this.rx.Clear();
 			this.rx = null;
-			this.tu.Tick -= new EventHandler(this.UpdateUploadFileProgress);
-			this.rz.MsgSender.SendCompleted -= new EventHandler<System.Windows.Messaging.SendCompletedEventArgs>(this.MsgSender_SendCompleted);
-			this.rz.MsgReceiver.MessageReceived -= new EventHandler<System.Windows.Messaging.MessageReceivedEventArgs>(this.MsgReceiver_MsgReceived);
+			this.tu.Tick -= new EventHandler(this.OnTimerIntervalMonitor);
+			this.rz.MsgSender.SendCompleted -= new EventHandler<System.Windows.Messaging.SendCompletedEventArgs>(this.OnSendCompleted);
+			this.rz.MsgReceiver.MessageReceived -= new EventHandler<System.Windows.Messaging.MessageReceivedEventArgs>(this.StartUploadDataGridList);
 			this.rz = null;
-			System.Windows.Application.Current.Host.Content.Resized -= new EventHandler(this.GARTEFENUploadManager_Resized);
+			System.Windows.Application.Current.Host.Content.Resized -= new EventHandler(this.Content_Resized);
 			this.rw.Clear();
 			this.ry.Clear();
 			this.sr = null;
@@ -272,7 +272,7 @@ namespace TeldaLin
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void UploadNextFile()
+		private void we()
 		{
 			int iCount = 0;
 			// Only the first FILE item in READY state is sent per call, and the method returns
@@ -280,7 +280,7 @@ namespace TeldaLin
 			// dispatcher rather than run inline.
 			foreach ( GARTEFENFileItem fileItem in this.rt ) {
 				iCount++;
-				if ( fileItem.FileItemType == "FILE" && fileItem.FileUploadStatus == FILE_UPLOAD_STATUS.READY ) {
+				if ( fileItem.FileItemType == "FILE" && fileItem.FileUploadStatus == GARTEFENConstants.FileUploadStatus.UP_READY ) {
 					string szFileName = fileItem.FileName;
 					if ( szFileName.IndexOf(".") > 0 || szFileName.LastIndexOf(".") < szFileName.Length ) {
 						this.su = Path.GetFileNameWithoutExtension(szFileName);
@@ -290,16 +290,16 @@ namespace TeldaLin
 						this.su = szFileName;
 						this.sv = string.Empty;
 					}
-					this.SendFileRequest("PUT", fileItem);
+					this.wf("PUT", fileItem);
 					return;
 				}
 			}
 			if ( iCount == this.rt.Count )
-				base.Dispatcher.BeginInvoke(new Action(this.FinishUpload));
+				base.Dispatcher.BeginInvoke(new Action(this.FinishAndApplyFileNames));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SendFileRequest(string szMethod, GARTEFENFileItem fileItem)
+		private void wf(string szMethod, GARTEFENFileItem fileItem)
 		{
 			try {
 				Uri requestUri;
@@ -350,7 +350,7 @@ namespace TeldaLin
 						this.FireOnErrorEvent("TeldaLin.SendFileRequest", ex.Message, ex.StackTrace);
 						FinishTotalFilePacket cookiePacket = new FinishTotalFilePacket();
 						cookiePacket.isResponseResult = false;
-						this.rz.SendMessagePacket(this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_TOTAL_FILE, GARTEFENConfigUtil.Serialize<FinishTotalFilePacket>(cookiePacket)));
+						this.rz.SendMessagePacket(this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(cookiePacket)));
 					}
 				}
 
@@ -367,9 +367,9 @@ namespace TeldaLin
 				// GET goes straight to the response. PUT first obtains the request stream so the
 				// file body can be written.
 				if ( szMethod.Equals("GET") )
-					request.BeginGetResponse(new AsyncCallback(this.GetResponseCallback), uploadBox);
+					request.BeginGetResponse(new AsyncCallback(this.PutQueue8), uploadBox);
 				else
-					request.BeginGetRequestStream(new AsyncCallback(this.GetRequestStreamCallback), uploadBox);
+					request.BeginGetRequestStream(new AsyncCallback(this.OnPutRequestStream), uploadBox);
 			}
 			catch ( Exception e ) {
 				// Any failure while building the request ends the batch with a failed
@@ -377,7 +377,7 @@ namespace TeldaLin
 				this.FireOnErrorEvent("TeldaLin.SendFileRequest", e.Message, e.StackTrace);
 				FinishTotalFilePacket finishPacket = new FinishTotalFilePacket();
 				finishPacket.isResponseResult = false;
-				this.rz.SendMessagePacket(this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_TOTAL_FILE, GARTEFENConfigUtil.Serialize<FinishTotalFilePacket>(finishPacket)));
+				this.rz.SendMessagePacket(this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(finishPacket)));
 			}
 		}
 	}

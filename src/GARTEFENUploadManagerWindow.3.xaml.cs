@@ -20,7 +20,7 @@ namespace TeldaLin
     public partial class GARTEFENUploadManagerWindow : UserControl
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InitializeMessenger()
+        private void InitializeLocalMessenger()
         {
             // A failure while building the messenger is reported through the error event and
             // leaves rz unset, which CheckWMCompleted reports as a communication error.
@@ -43,17 +43,17 @@ namespace TeldaLin
             if (string.IsNullOrEmpty(e.Message))
                 return;
 
-            GARTEFENMessagePacket packet = GARTEFENConfigUtil.DeserializeObject<GARTEFENMessagePacket>(e.Message);
+            GARTEFENMessagePacket packet = GARTEFENConfigUtil.StringToObject<GARTEFENMessagePacket>(e.Message);
 
             switch (packet.MsgType)
             {
                 case MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM:
                     // The item packet is read, but its result is not kept.
-                    GARTEFENConfigUtil.DeserializeObject<AddUploadGridItemPacket>(packet.MsgData);
+                    GARTEFENConfigUtil.StringToObject<AddUploadGridItemPacket>(packet.MsgData);
                     break;
 
                 case MESSAGE_TYPE.MONITOR_LOAD_COMPLETE:
-                    GARTEFENConfigUtil.DeserializeObject<CompleteLoadMonitorPacket>(packet.MsgData);
+                    GARTEFENConfigUtil.StringToObject<CompleteLoadMonitorPacket>(packet.MsgData);
                     // The monitor is filled again before tu starts.
                     CheckWMCompleted();
                     tu.Start();
@@ -67,9 +67,9 @@ namespace TeldaLin
                     // The upload is requested only after the local key check passes; otherwise the
                     // error is shown through the dispatcher on the UI thread.
                     if (LocalCheckAuthKey(App.ConfigUtil.AuthKey))
-                        RequestUpload("START_UPLOAD", App.ConfigUtil.AuthKey);
+                        ServerSendAuthKey("START_UPLOAD", App.ConfigUtil.AuthKey);
                     else
-                        Dispatcher.BeginInvoke(new Action(ShowAuthKeyError));
+                        Dispatcher.BeginInvoke(new Action(OnAuthErrorEvent));
                     break;
 
                 case MESSAGE_TYPE.CANCEL_UPLOAD_TOTALFILE:
@@ -78,9 +78,9 @@ namespace TeldaLin
                     tn = false;
                     tl = true;
 
-                    // Names are written back only when sm is set and rw holds exactly one entry
+                    // Names are written back only when pendingUploadInfo is set and rw holds exactly one entry
                     // per row, since entries are matched to rows by index.
-                    if (!sm || rt.Count != rw.Count)
+                    if (!pendingUploadInfo || rt.Count != rw.Count)
                         break;
 
                     for (int index = 0; index < rt.Count; index++)
@@ -104,7 +104,7 @@ namespace TeldaLin
             // The monitor list is cleared first, and the item sends are queued after it, so the
             // monitor does not end up with the old items next to the new ones.
             var clearPacket = rz.CreateMessagePacket(MESSAGE_TYPE.CLEAR_LIST_ITEM, string.Empty);
-            Dispatcher.BeginInvoke(() => rz.MsgSender.SendAsync(clearPacket));
+            Dispatcher.BeginInvoke(() => rz.SendMessagePacket(clearPacket));
 
             foreach (GARTEFENFileItem fileItem in rt)
             {
@@ -120,12 +120,12 @@ namespace TeldaLin
                 itemPacket.TransferedSize = fileItem.TransferedSize;
                 itemPacket.FileUploadStatus = fileItem.FileUploadStatus;
 
-                var sendPacket = rz.CreateMessagePacket(MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.SerializeObject<AddUploadGridItemPacket>(itemPacket));
-                Dispatcher.BeginInvoke(() => rz.MsgSender.SendAsync(sendPacket));
+                var sendPacket = rz.CreateMessagePacket(MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<AddUploadGridItemPacket>(itemPacket));
+                Dispatcher.BeginInvoke(() => rz.SendMessagePacket(sendPacket));
             }
 
             // Queued after all sends, so this runs once every send has been queued.
-            Dispatcher.BeginInvoke(new Action(CompleteMonitorSync));
+            Dispatcher.BeginInvoke(new Action(SendCompleteLoadTotalFile));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -139,11 +139,11 @@ namespace TeldaLin
             tl = true;
             tn = false;
             tu.Stop();
-            HandleSendFailure();
+            BeginEditUploadDataGrid();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InitUploadManagerWindowDataGrid()
+        private void InitializeDataGrid()
         {
             GARTEFENUploadDataGrid.GartefenDataGrid.RowStyle = Application.Current.Resources["DataGridRowStyle"] as Style;
             GARTEFENUploadDataGrid.GartefenDataGrid.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
@@ -161,10 +161,10 @@ namespace TeldaLin
             GARTEFENUploadDataGrid.GartefenDataGrid.LayoutUpdated += new EventHandler(OnEvent_LayoutUpdated);
             // Registered with handledEventsToo set to true, so these handlers still run when the
             // grid has already handled the click or key.
-            GARTEFENUploadDataGrid.GartefenDataGrid.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(GartefenDataGrid_AnyMouseLeftButtonDown), true);
-            GARTEFENUploadDataGrid.GartefenDataGrid.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(GartefenDataGrid_KeyDown), true);
+            GARTEFENUploadDataGrid.GartefenDataGrid.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(GARTEFENUploadDataGrid_MouseLeftButtonDown), true);
+            GARTEFENUploadDataGrid.GartefenDataGrid.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(GARTEFENUploadDataGrid_KeyDown), true);
             GARTEFENUploadDataGrid.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(GartefenDataGrid_LoadingRow);
-            GARTEFENUploadDataGrid.GartefenDataGrid.MouseRightButtonDown += new MouseButtonEventHandler(GartefenDataGrid_MouseRightButtonDown);
+            GARTEFENUploadDataGrid.GartefenDataGrid.MouseRightButtonDown += new MouseButtonEventHandler(GARTEFENUploadDataGrid_MouseRightButtonDown);
             GARTEFENUploadDataGrid.GartefenDataGrid.ItemsSource = rt;
         }
 
@@ -197,7 +197,7 @@ namespace TeldaLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnEvent_LayoutUpdated(object sender, EventArgs e)
         {
-            tj = GARTEFENConfigUtil.FindScrollBar(GARTEFENUploadDataGrid.GartefenDataGrid, "VerticalScrollbar");
+            tj = GARTEFENConfigUtil.FindScrollBarInVisualTree(GARTEFENUploadDataGrid.GartefenDataGrid, "VerticalScrollbar");
             if (tj == null)
                 return;
 

@@ -24,7 +24,7 @@ namespace TeldaLin
         /// <summary>
         /// Signature for marshalling a parameterless call onto the UI thread.
         /// </summary>
-        private delegate void UIInvoker();
+        private delegate void GARTEFENDel();
 
         /// <summary>
         /// Set once the auth exchange reaches any outcome. HttpAuthTimeOut reads it to decide
@@ -121,7 +121,7 @@ namespace TeldaLin
                                             isTimeOut = true;
 
                                             // The upload is skipped once the window has shut down.
-                                            if (!isWindowShutDown)
+                                            if (!tn)
                                             {
                                                 Dispatcher.BeginInvoke(delegate
                                                 {
@@ -138,8 +138,8 @@ namespace TeldaLin
                                             // in their message.
                                             Dispatcher.BeginInvoke(delegate
                                             {
-                                                FireOnErrorEvent(GARTEFENConstants.ERR_AUTH, LocaleResource.MANAGER_ERR_AUTH_INVALIDDOMAIN, string.Empty);
-                                                localMessenger.SendMessagePacket(localMessenger.CreateMessagePacket(MESSAGE_TYPE.ALL_COMPLETED, GARTEFENConfigUtil.SerializeJSON<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
+                                                FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_AUTH, LocaleResource.MANAGER_ERR_AUTH_INVALIDDOMAIN, string.Empty);
+                                                rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
                                             });
                                         }
                                         else if (RespContent.Equals("5002"))
@@ -148,8 +148,8 @@ namespace TeldaLin
 
                                             Dispatcher.BeginInvoke(delegate
                                             {
-                                                FireOnErrorEvent(GARTEFENConstants.ERR_AUTH, LocaleResource.MANAGER_ERR_AUTH_EXPIRE, string.Empty);
-                                                localMessenger.SendMessagePacket(localMessenger.CreateMessagePacket(MESSAGE_TYPE.ALL_COMPLETED, GARTEFENConfigUtil.SerializeJSON<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
+                                                FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_AUTH, LocaleResource.MANAGER_ERR_AUTH_EXPIRE, string.Empty);
+                                                rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
                                             });
 
                                         }
@@ -157,7 +157,7 @@ namespace TeldaLin
                                         {
                                             isTimeOut = true;
 
-                                            if (!isWindowShutDown)
+                                            if (!tn)
                                             {
                                                 Dispatcher.BeginInvoke(delegate
                                                 {
@@ -178,7 +178,7 @@ namespace TeldaLin
                                     isTimeOut = true;
 
 
-                                    if (!isWindowShutDown)
+                                    if (!tn)
                                     {
                                         Dispatcher.BeginInvoke(delegate
                                         {
@@ -198,7 +198,7 @@ namespace TeldaLin
                                 // and the upload goes ahead.
                                 isTimeOut = true;
 
-                                if (!isWindowShutDown)
+                                if (!tn)
                                 {
 
                                     Dispatcher.BeginInvoke(delegate
@@ -232,7 +232,7 @@ namespace TeldaLin
                         // request is aborted.
                         isTimeOut = true;
 
-                        if (!isWindowShutDown)
+                        if (!tn)
                         {
                             Dispatcher.BeginInvoke(delegate
                             {
@@ -258,8 +258,8 @@ namespace TeldaLin
                 // ends the run.
                 Dispatcher.BeginInvoke(delegate
                 {
-                    FireOnErrorEvent(GARTEFENConstants.ERR_AUTH, Ex.Message, Ex.StackTrace);
-                    localMessenger.SendMessagePacket(localMessenger.CreateMessagePacket(MESSAGE_TYPE.ALL_COMPLETED, GARTEFENConfigUtil.SerializeJSON<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
+                    FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_AUTH, Ex.Message, Ex.StackTrace);
+                    rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
                 });
             }
         }
@@ -285,7 +285,7 @@ namespace TeldaLin
                 Req.Abort();
                 Req = null;
 
-                if (!isWindowShutDown)
+                if (!tn)
                 {
                     RunUploadMethod(pendingUploadInfo);
                 }

@@ -27,7 +27,7 @@ namespace TeldaLin
         /// Records which row was right-clicked by storing its bound item in the Tag of tk, so the
         /// context menu can read the item it applies to.
         /// </summary>
-        private void GARTEFENUploadDataGrid_RightClick(object sender, MouseButtonEventArgs e)
+        private void GARTEFENUploadDataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             // GetPosition(null) gives the point relative to the plugin root, which is the
             // coordinate space FindElementsInHostCoordinates expects. The hit test returns every
@@ -55,7 +55,7 @@ namespace TeldaLin
         /// Shows a thumbnail preview of the row under the pointer when the left button is released.
         /// Clicks outside any row leave the current preview unchanged.
         /// </summary>
-        private void GARTEFENUploadDataGrid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void GARTEFENUploadDataGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (!tp)
             {
@@ -263,7 +263,7 @@ namespace TeldaLin
         /// Updates the preview when the selection is moved with the Up or Down arrow key, using the
         /// same per-format rules as a click.
         /// </summary>
-        private void GARTEFENUploadDataGrid_KeyUp(object sender, KeyEventArgs e)
+        private void GARTEFENUploadDataGrid_KeyDown(object sender, KeyEventArgs e)
         {
             if (!tp)
             {
@@ -475,6 +475,14 @@ namespace TeldaLin
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// Clears the thumbnail preview.
+        /// </summary>
+        private void ResetPreviewImage()
+        {
+            imgThumbnailImage.Source = null;
         }
 
         #endregion

@@ -26,7 +26,7 @@ namespace TeldaLin
         /// <summary>
         /// Method for Button Event handler - GARTEFENUploadMulitFile(OpenFile)
         /// </summary>
-        private void GARTEFENSelectOpenFile()
+        private void WhileFileAppend()
         {
             //Upload Data adding
             if (!td)
@@ -67,7 +67,7 @@ namespace TeldaLin
 
                         //新增更新列表
                         GARTEFENFileItem oItem = new GARTEFENFileItem();
-                        oItem.FileItemType = GARTEFENConstants.FILEITEM_TYPE_UPLOAD;
+                        oItem.FileItemType = GARTEFENConstants.TYPEKEY_FILEITEMS;
                         // The post-increment gives this item the current sw and moves sw on, so
                         // each added item gets a different Key.
                         oItem.Key = sw++;
@@ -212,7 +212,7 @@ namespace TeldaLin
                 // UploadStream rather than FileSize.
                 foreach (GARTEFENFileItem oTempItem in rt)
                 {
-                    if (oTempItem.FileItemType == GARTEFENConstants.FILEITEM_TYPE_UPLOAD)
+                    if (oTempItem.FileItemType == GARTEFENConstants.TYPEKEY_FILEITEMS)
                         TotalUploadFileSize += oTempItem.UploadStream.Length;
                 }
 
@@ -237,12 +237,23 @@ namespace TeldaLin
             return IsAddableItem;
         }
 
+        private class ar
+        {
+            public GARTEFENUploadManagerWindow xx;
+            public GARTEFENMessagePacket openPacket;
+
+            public void xy()
+            {
+                xx.rz.SendMessagePacket(openPacket);
+            }
+        }
+
         /// <summary>
         /// Drop
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void MultiDownloadControl_FileDropped(object sender, System.Windows.DragEventArgs e)
+        private void UploadManagerRoot_Drop(object sender, System.Windows.DragEventArgs e)
         {
             if (!td)
                 return;
@@ -263,7 +274,7 @@ namespace TeldaLin
                         return;
 
                     TeldaLin.GARTEFENClasses.GARTEFENFileItem oItem = new TeldaLin.GARTEFENClasses.GARTEFENFileItem();
-                    oItem.FileItemType = GARTEFENConstants.FILEITEM_TYPE_UPLOAD;
+                    oItem.FileItemType = GARTEFENConstants.TYPEKEY_FILEITEMS;
                     oItem.Key = sw++;
                     oItem.UploadedID = string.Empty;
                     oItem.DownloadURL = string.Empty;
@@ -292,7 +303,7 @@ namespace TeldaLin
         /// Clears the upload state, then marks every upload item UP_READY and sums its stream
         /// length into sk.
         /// </summary>
-        private void ItemStatusChecker(bool IsSelectedAll)
+        private void RunUploadMethod(bool IsSelectedAll)
         {
             tn = true;
             sr.Clear();
@@ -309,7 +320,7 @@ namespace TeldaLin
             {
                 GARTEFENFileItem TempCheckItem = (GARTEFENFileItem)rt.GetItemAt(MultiDownloadItemListCount);
 
-                if (TempCheckItem.FileItemType != GARTEFENConstants.FILEITEM_TYPE_UPLOAD)
+                if (TempCheckItem.FileItemType != GARTEFENConstants.TYPEKEY_FILEITEMS)
                     continue;
 
                 SelectedItemCount++;
@@ -324,17 +335,17 @@ namespace TeldaLin
             // empty.
             if ((SelectedItemCount == 0) && (rv.Count == 0))
             {
-                Dispatcher.BeginInvoke(new Action(wn));
+                Dispatcher.BeginInvoke(new Action(AccessPrivateGe));
 
                 string sMessage = LocaleResource.MANAGER_ERR_NOFILE;
                 FireOnErrorEvent(LocaleResource.MANAGER_TITLE_NOSELECTION, sMessage, string.Empty);
                 return;
             }
 
-            // When not everything is selected, no open packet is built and control passes to wg.
+            // When not everything is selected, no open packet is built and control passes to PostGARTEFENUpload.
             if (!IsSelectedAll)
             {
-                wg();
+                PostGARTEFENUpload();
                 return;
             }
 
@@ -344,7 +355,7 @@ namespace TeldaLin
             openUploadContentPacket.UploadTotalFileCount = SelectedItemCount;
             openUploadContentPacket.UploadTotalFileSize = sk;
             // The packet reports the upload item count and byte total gathered in the loop above.
-            uploadOpening.openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, TeldaLin.GARTEFENClasses.GARTEFENConfigUtil.acz<OpenFileUploadPacket>(openUploadContentPacket));
+            uploadOpening.openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, TeldaLin.GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<OpenFileUploadPacket>(openUploadContentPacket));
             // The send goes through BeginInvoke, so it runs after this method returns, after we()
             // has been called.
             Dispatcher.BeginInvoke(new Action(uploadOpening.xy));

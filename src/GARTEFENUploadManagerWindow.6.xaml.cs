@@ -9,6 +9,7 @@ using System.Windows.Browser;
 using System.Windows.Controls;
 using TeldaLin.GARTEFENClasses;
 using TeldaLin.GARTEFENControls;
+using PkgMessageBox = TeldaLin.GARTEFENClasses.GARTEFENMessagePacket;
 
 namespace TeldaLin
 {
@@ -33,30 +34,30 @@ namespace TeldaLin
                 // matches the rows that later get start, update and finish packets.
                 foreach (GARTEFENFileItem current in postUploadBox.FileItemCollection)
                 {
-                    if (current.FileItemType == b.bz.akw(11602))
+                    if (current.FileItemType == EncodedStrings.Get(11602))
                     {
                         num++;
                     }
                 }
                 openFileUploadPacket.UploadTotalFileCount = num;
                 openFileUploadPacket.UploadTotalFileSize = this.sk;
-                PkgMessageBox openPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.acz<OpenFileUploadPacket>(openFileUploadPacket));
+                PkgMessageBox openPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<OpenFileUploadPacket>(openFileUploadPacket));
                 // This callback runs off the UI thread, so every grid update goes through the
                 // Dispatcher. Each packet is held in its own local so each queued delegate sends
                 // the packet built for it.
                 base.Dispatcher.BeginInvoke(delegate
                 {
-                    this.GARTEFENUploadDataGrid.SendMessage(openPacket.JSONString);
+                    this.rz.SendMessagePacket(openPacket);
                 });
                 foreach (CustomFormItem current2 in postUploadBox.FormItemCollection)
                 {
                     StringBuilder stringBuilder = new StringBuilder();
                     stringBuilder.Append(this.sd);
-                    stringBuilder.Append(string.Format(b.bz.akw(11630), current2.FormKey));
-                    stringBuilder.Append(b.bz.akw(11718));
-                    stringBuilder.Append(b.bz.akw(11726));
+                    stringBuilder.Append(string.Format(EncodedStrings.Get(11630), current2.FormKey));
+                    stringBuilder.Append(EncodedStrings.Get(11718));
+                    stringBuilder.Append(EncodedStrings.Get(11726));
                     stringBuilder.Append(current2.FormValue);
-                    stringBuilder.Append(b.bz.akw(11734));
+                    stringBuilder.Append(EncodedStrings.Get(11734));
                     byte[] bytes = this.sa.GetBytes(stringBuilder.ToString());
                     // The stop flag is checked before each write. Once it is set, nothing more
                     // goes into the body and the request is aborted rather than completed.
@@ -67,7 +68,7 @@ namespace TeldaLin
                     }
                     stream.Close();
                     goGoRequest.Abort();
-                    base.Dispatcher.BeginInvoke(new Action(this.wo));
+                    base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateUDO));
                     return;
                 }
                 // Row index among file-type items only. Skipped items do not advance it, so it
@@ -75,7 +76,7 @@ namespace TeldaLin
                 long num2 = 0L;
                 foreach (GARTEFENFileItem garteFenFileItem in postUploadBox.FileItemCollection)
                 {
-                    if (garteFenFileItem.FileItemType != b.bz.akw(11742))
+                    if (garteFenFileItem.FileItemType != EncodedStrings.Get(11742))
                     {
                         continue;
                     }
@@ -83,31 +84,31 @@ namespace TeldaLin
                     startUploadFilePacket.SelectedItemIndex = num2;
                     startUploadFilePacket.UploadCurFileName = garteFenFileItem.FileName;
                     startUploadFilePacket.UploadCurFileSize = garteFenFileItem.FileSize;
-                    PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.acz<StartUploadFilePacket>(startUploadFilePacket));
+                    PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartUploadFilePacket>(startUploadFilePacket));
                     // The grid takes a one-based current index, while the packets carry the
                     // zero-based one.
                     long curTransferringIndex = num2 + 1L;
                     base.Dispatcher.BeginInvoke(delegate
                     {
-                        this.GARTEFENUploadDataGrid.CurTransferringIndex = curTransferringIndex;
-                        this.GARTEFENUploadDataGrid.SendMessage(startPacket.JSONString);
+                        this.FireOnStartTransferringItemEvent(curTransferringIndex);
+                        this.rz.SendMessagePacket(startPacket);
                     });
                     // The start tick is taken per file, so the reported speed and remaining time
                     // refer to the current file only.
                     int tickCount = Environment.TickCount;
                     StringBuilder headerBuilder = new StringBuilder();
                     headerBuilder.Append(this.sd);
-                    headerBuilder.Append(string.Format(b.bz.akw(11770), this.sb, garteFenFileItem.FileName));
-                    headerBuilder.Append(b.bz.akw(11890));
-                    headerBuilder.Append(b.bz.akw(11898));
-                    headerBuilder.Append(b.bz.akw(11978));
-                    headerBuilder.Append(b.bz.akw(11986));
+                    headerBuilder.Append(string.Format(EncodedStrings.Get(11770), this.sb, garteFenFileItem.FileName));
+                    headerBuilder.Append(EncodedStrings.Get(11890));
+                    headerBuilder.Append(EncodedStrings.Get(11898));
+                    headerBuilder.Append(EncodedStrings.Get(11978));
+                    headerBuilder.Append(EncodedStrings.Get(11986));
                     byte[] headerBytes = this.sa.GetBytes(headerBuilder.ToString());
                     if (this.tl)
                     {
                         stream.Close();
                         goGoRequest.Abort();
-                        base.Dispatcher.BeginInvoke(new Action(this.wp));
+                        base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateGr));
                         return;
                     }
                     this.wh(stream, headerBytes, headerBytes.Length, false);
@@ -127,7 +128,7 @@ namespace TeldaLin
                         {
                             stream.Close();
                             goGoRequest.Abort();
-                            base.Dispatcher.BeginInvoke(new Action(this.wq));
+                            base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateVye));
                             return;
                         }
                         this.wh(stream, array, read, false);
@@ -162,19 +163,19 @@ namespace TeldaLin
                         // estimate uses this file's speed for all the bytes still to go.
                         updateUploadFilePacket.RemainTimeUploadCurFile = (garteFenFileItem.FileSize - transferred) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
                         updateUploadFilePacket.RemainTimeUploadTotalFile = (this.sk - (this.sl + transferred)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
-                        PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.acz<UpdateUploadFilePacket>(updateUploadFilePacket));
+                        PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateUploadFilePacket>(updateUploadFilePacket));
                         base.Dispatcher.BeginInvoke(delegate
                         {
-                            this.GARTEFENUploadDataGrid.SendMessage(updatePacket.JSONString);
+                            this.rz.SendMessagePacket(updatePacket);
                         });
                     }
                     // Ends this file's part before the next boundary or the closing boundary.
-                    byte[] bytes2 = this.sa.GetBytes(b.bz.akw(11994));
+                    byte[] bytes2 = this.sa.GetBytes(EncodedStrings.Get(11994));
                     if (this.tl)
                     {
                         stream.Close();
                         goGoRequest.Abort();
-                        base.Dispatcher.BeginInvoke(new Action(this.wr));
+                        base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateEdit));
                         return;
                     }
                     this.wh(stream, bytes2, bytes2.Length, false);
@@ -184,10 +185,10 @@ namespace TeldaLin
                     FinishUploadFilePacket finishUploadFilePacket = new FinishUploadFilePacket();
                     finishUploadFilePacket.SelectedItemIndex = num2;
                     finishUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
-                    PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.acz<FinishUploadFilePacket>(finishUploadFilePacket));
+                    PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
                     base.Dispatcher.BeginInvoke(delegate
                     {
-                        this.GARTEFENUploadDataGrid.SendMessage(finishPacket.JSONString);
+                        this.rz.SendMessagePacket(finishPacket);
                     });
                     // Advances only after a file's finish packet has been queued.
                     num2 += 1L;
@@ -202,7 +203,7 @@ namespace TeldaLin
                 {
                     stream.Close();
                     goGoRequest.Abort();
-                    base.Dispatcher.BeginInvoke(new Action(this.ws));
+                    base.Dispatcher.BeginInvoke(new Action(this.ResumeUpload));
                     return;
                 }
                 stream.Close();
@@ -220,7 +221,7 @@ namespace TeldaLin
                 // response is requested in that case.
                 base.Dispatcher.BeginInvoke(delegate
                 {
-                    this.GARTEFENUploadDataGrid.ExceptionMessageWindow(exception);
+                    this.FireOnErrorEvent("TeldaLin.OnRequestStream", exception.Message, exception.StackTrace);
                 });
             }
         }
@@ -241,12 +242,12 @@ namespace TeldaLin
                 startUploadFilePacket.SelectedItemIndex = this.sy;
                 startUploadFilePacket.UploadCurFileName = uploadItem.FileName;
                 startUploadFilePacket.UploadCurFileSize = uploadItem.FileSize;
-                PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.acz<StartUploadFilePacket>(startUploadFilePacket));
+                PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartUploadFilePacket>(startUploadFilePacket));
                 long curTransferringIndex = this.sy + 1L;
                 base.Dispatcher.BeginInvoke(delegate
                 {
-                    this.GARTEFENUploadDataGrid.CurTransferringIndex = curTransferringIndex;
-                    this.GARTEFENUploadDataGrid.SendMessage(startPacket.JSONString);
+                    this.FireOnStartTransferringItemEvent(curTransferringIndex);
+                    this.rz.SendMessagePacket(startPacket);
                 });
                 // Timing starts before the request stream is obtained, so the time spent opening
                 // the stream counts toward this file's speed.
@@ -281,7 +282,7 @@ namespace TeldaLin
                             {
                                 stream.Close();
                                 goGoRequest.Abort();
-                                base.Dispatcher.BeginInvoke(new Action(this.wt));
+                                base.Dispatcher.BeginInvoke(new Action(this.ContinueUpload));
                                 return;
                             }
                             num2 += num;
@@ -312,17 +313,17 @@ namespace TeldaLin
                             updateUploadFilePacket.TransfedUploadCurFileSpeed = num5;
                             updateUploadFilePacket.RemainTimeUploadCurFile = (uploadItem.FileSize - num2) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
                             updateUploadFilePacket.RemainTimeUploadTotalFile = (this.sk - (this.sl + num2)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
-                            PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.acz<UpdateUploadFilePacket>(updateUploadFilePacket));
+                            PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateUploadFilePacket>(updateUploadFilePacket));
                             base.Dispatcher.BeginInvoke(delegate
                             {
-                                this.GARTEFENUploadDataGrid.SendMessage(updatePacket.JSONString);
+                                this.rz.SendMessagePacket(updatePacket);
                             });
                         }
                         // sr gathers the reply text. For each file sent here, it records the name
                         // and size before the server's reply is appended.
-                        this.sr.Append(b.bz.akw(12002));
+                        this.sr.Append(EncodedStrings.Get(12002));
                         this.sr.Append(uploadItem.FileName);
-                        this.sr.Append(b.bz.akw(12010));
+                        this.sr.Append(EncodedStrings.Get(12010));
                         this.sr.Append(uploadItem.FileSize.ToString());
                         // The item is marked finished once its bytes are written, before the
                         // server has answered.
@@ -331,10 +332,10 @@ namespace TeldaLin
                         FinishUploadFilePacket finishUploadFilePacket = new FinishUploadFilePacket();
                         finishUploadFilePacket.SelectedItemIndex = this.sy;
                         finishUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
-                        PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.acz<FinishUploadFilePacket>(finishUploadFilePacket));
+                        PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
                         base.Dispatcher.BeginInvoke(delegate
                         {
-                            this.GARTEFENUploadDataGrid.SendMessage(finishPacket.JSONString);
+                            this.rz.SendMessagePacket(finishPacket);
                         });
                         this.sy += 1L;
                         num = 0;
@@ -346,7 +347,7 @@ namespace TeldaLin
                         // advance.
                         base.Dispatcher.BeginInvoke(delegate
                         {
-                            this.GARTEFENUploadDataGrid.ExceptionMessageWindow(ex);
+                            this.FireOnErrorEvent("TeldaLin.OnPutRequestStream", ex.Message, ex.StackTrace);
                         });
                         stream.Close();
                         return;
@@ -360,14 +361,14 @@ namespace TeldaLin
             {
                 base.Dispatcher.BeginInvoke(delegate
                 {
-                    this.GARTEFENUploadDataGrid.ExceptionMessageWindow(exception);
+                    this.FireOnErrorEvent("TeldaLin.OnRequestStream", exception.Message, exception.StackTrace);
                 });
             }
         }
 
         /// <summary>
         /// Handles replies from both upload paths. A 200 reply has its body appended to sr before
-        /// wu is queued. A 201 reply's body is not read. Any other status has its body appended and
+        /// ApplyFileNamesAndFinish is queued. A 201 reply's body is not read. Any other status has its body appended and
         /// is reported with the response.
         /// </summary>
         private void OnUploadResponse(IAsyncResult result)
@@ -382,14 +383,14 @@ namespace TeldaLin
                     {
                         StreamReader streamReader = new StreamReader(responseStream);
                         this.sr.Append(streamReader.ReadToEnd());
-                        base.Dispatcher.BeginInvoke(new Action(this.wu));
+                        base.Dispatcher.BeginInvoke(new Action(this.ApplyFileNamesAndFinish));
                         streamReader.Close();
                         responseStream.Close();
                     }
                 }
                 else if (res.StatusCode == HttpStatusCode.Created)
                 {
-                    base.Dispatcher.BeginInvoke(new Action(this.wv));
+                    base.Dispatcher.BeginInvoke(new Action(this.ReleaseSaveByte));
                 }
                 else
                 {
@@ -402,7 +403,7 @@ namespace TeldaLin
                         StackFrame stackFrame = new StackFrame();
                         base.Dispatcher.BeginInvoke(delegate
                         {
-                            this.GARTEFENUploadDataGrid.ExceptionMessageWindow(res, stackFrame);
+                            this.FireOnErrorEvent("TeldaLin.OnUploadResponse", res.StatusDescription, stackFrame.ToString());
                         });
                         streamReader2.Close();
                         responseStream2.Close();
@@ -412,7 +413,7 @@ namespace TeldaLin
             }
             catch (WebException webException)
             {
-                // Error statuses arrive as a WebException. The error body goes through vf before
+                // Error statuses arrive as a WebException. The error body goes through RemoveTags before
                 // it is appended to sr.
                 HttpWebResponse res2 = (HttpWebResponse)webException.Response;
                 using (Stream responseStream3 = ((WebResponse)res2).GetResponseStream())
@@ -420,10 +421,10 @@ namespace TeldaLin
                     StreamReader streamReader3 = new StreamReader(responseStream3);
                     string text = streamReader3.ReadToEnd();
                     // The dispatched report uses the exception, not the body text.
-                    this.sr.Append(this.vf(text));
+                    this.sr.Append(GARTEFENConfigUtil.RemoveTags(text));
                     base.Dispatcher.BeginInvoke(delegate
                     {
-                        this.GARTEFENUploadDataGrid.ExceptionMessageWindow(webException);
+                        this.FireOnErrorEvent("TeldaLin.OnUploadResponse", webException.Message, webException.StackTrace);
                     });
                     streamReader3.Close();
                     responseStream3.Close();
@@ -435,7 +436,7 @@ namespace TeldaLin
                 // Any other failure, including one while reading an error body, is only reported.
                 base.Dispatcher.BeginInvoke(delegate
                 {
-                    this.GARTEFENUploadDataGrid.ExceptionMessageWindow(exception7);
+                    this.FireOnErrorEvent("TeldaLin.OnUploadResponse", exception7.Message, exception7.StackTrace);
                 });
             }
         }
@@ -471,7 +472,7 @@ namespace TeldaLin
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
             get
             {
-                return this.tr;
+                return this.szPageURLWithouQueryString;
             }
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
             set
@@ -481,7 +482,7 @@ namespace TeldaLin
                 string str = value.Trim();
                 if (!string.IsNullOrEmpty(str))
                 {
-                    this.tr = str;
+                    this.szPageURLWithouQueryString = str;
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace TeldaLin
 
         private void PostGARTEFENUpload()
         {
-            List<TeldaLin.GARTEFENClasses.CustomFormItem> tmpcollection = GetCloneFormItemCollection();
+            List<TeldaLin.GARTEFENClasses.CustomFormItem> tmpcollection = GetTriggerElements();
 
             foreach (TeldaLin.GARTEFENClasses.CustomFormItem tmpiformitem in this.rv)
             {
@@ -67,7 +67,7 @@ namespace TeldaLin
                 foreach (TeldaLin.GARTEFENClasses.GARTEFENFileItem fileitem in this.rt)
                 {
                     StringBuilder header = new StringBuilder();
-                    if (fileitem.FileItemType != "File")
+                    if (fileitem.FileItemType != "FILE")
                     {
                         continue;
                     }
@@ -130,12 +130,12 @@ namespace TeldaLin
                 pubox.FileItemCollection = this.rt;
                 pubox.FormItemCollection = tmpcollection;
 
-                webRequest.BeginGetRequestStream(new AsyncCallback(ReqestFileStreamCallback), pubox);
+                webRequest.BeginGetRequestStream(new AsyncCallback(OnPostRequestStream), pubox);
             }
             catch (Exception er)
             {
                 this.FireOnErrorEvent("GOGOUploadStart", er.Message, er.StackTrace);
-                this.rz.SendMessagePacket(this.rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+                this.rz.SendMessagePacket(this.rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                     new GARTEFENClasses.FinishTotalFilePacket(){
                         isResponseResult = false
                     }
@@ -144,7 +144,7 @@ namespace TeldaLin
             }
         }
 
-        private void AppendBinaryData(Stream reqstream, byte[] writebuffer, int writebufferlen, bool bwrite)
+        private void wh(Stream reqstream, byte[] writebuffer, int writebufferlen, bool bwrite)
         {
             try
             {
@@ -216,7 +216,7 @@ namespace TeldaLin
                 {
 
                     FireOnErrorEvent("UploadFileProgressChanged", ex.Message, ex.StackTrace);
-                    rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+                    rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                         new GARTEFENClasses.FinishTotalFilePacket(){
                             isResponseResult= false
                         }
@@ -273,7 +273,7 @@ namespace TeldaLin
                     string strDecodingStringFromBase64 = string.Empty;
                     try
                     {
-                        strDecodingStringFromBase64 = GARTEFENClasses.GARTEFENConfigUtil.Decrypt(encstr);       
+                        strDecodingStringFromBase64 = GARTEFENClasses.GARTEFENConfigUtil.GARTEFENDecrypt_AES(encstr);       
                     }
                     catch (Exception ex)
                     {
@@ -435,7 +435,7 @@ namespace TeldaLin
             {
                 if (!tn)
                 {
-                    this.enableController(sm);
+                    this.RunUploadMethod(pendingUploadInfo);
                 }
                 return;
             }
@@ -445,7 +445,7 @@ namespace TeldaLin
             {
                 if (!tn)
                 {
-                    this.enableController(sm);
+                    this.RunUploadMethod(pendingUploadInfo);
                 }
                 return;
             }
@@ -476,7 +476,7 @@ namespace TeldaLin
 
                         if (!tn)
                         {
-                            enableController(false);
+                            RunUploadMethod(false);
                         }
 
                         {
@@ -520,7 +520,7 @@ namespace TeldaLin
                         {
                             FireOnErrorEvent("TimerFunc", ex.Message, ex.StackTrace);
 
-                            rz.BeginSendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+                            rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                                 new GARTEFENClasses.FinishTotalFilePacket() { isResponseResult = false }
                               )
                              )
@@ -555,7 +555,7 @@ namespace TeldaLin
                         GARTEFENClasses.PostAuthBox httpwquestbox = (GARTEFENClasses.PostAuthBox)ar.AsyncState;
                         httpwquestbox.GoGoRequest.EndGetResponse(ar);
 
-                        this.Dispatcher.BeginInvoke(ResponseAuthKeyToServer);
+                        this.Dispatcher.BeginInvoke(OnHTTPResponseErrorEvent);
                     }
                     catch (Exception ex)
                     {
@@ -563,7 +563,7 @@ namespace TeldaLin
                         {
                             FireOnErrorEvent("BeginGetRequestStream", ex.Message, ex.StackTrace);
 
-                            rz.BeginSendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+                            rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                                 new GARTEFENClasses.FinishTotalFilePacket() { isResponseResult = false }
                               )
                              )
@@ -583,7 +583,7 @@ namespace TeldaLin
                 {
                     FireOnErrorEvent("WebRequestCreator.Create", ex.Message, ex.StackTrace);
 
-                    rz.BeginSendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+                    rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                             new GARTEFENClasses.FinishTotalFilePacket() { isResponseResult = false }
                            ))
                     );
@@ -634,7 +634,7 @@ namespace TeldaLin
 
         private void SendTotalFinished()
         {
-            this.rz.SendMessagePacket(this.rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+            this.rz.SendMessagePacket(this.rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                     new GARTEFENClasses.FinishTotalFilePacket()
                     {
                         isResponseResult= false
@@ -664,7 +664,7 @@ namespace TeldaLin
         private void AccessPrivateGe()
         {
             tn = false;
-            this.rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.SEND_FINISHED, GARTEFENClasses.GARTEFENConfigUtil.SerializeJSON<GARTEFENClasses.FinishTotalFilePacket>(
+            this.rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                     new GARTEFENClasses.FinishTotalFilePacket(){
                         isResponseResult = false
                     }

@@ -17,29 +17,29 @@ namespace TeldaLin
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ResumeUpload()
         {
-            // tn is cleared before uf runs, so uf always starts with it false.
+            // tn is cleared before BeginEditUploadDataGrid runs, so it always starts with it false.
             tn = false;
-            uf();
+            BeginEditUploadDataGrid();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ContinueUpload()
         {
             tn = false;
-            uf();
+            BeginEditUploadDataGrid();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ApplyFileNamesAndFinish()
         {
             tn = false;
-            // ue applies sr before the success packet is sent, so the names are in place when the
+            // FireOnTransferCompleteEvent applies sr before the success packet is sent, so the names are in place when the
             // host learns the transfer finished.
-            ue(sr.ToString());
+            FireOnTransferCompleteEvent(sr.ToString());
 
             FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
             FinishTotal.isResponseResult = true;
-            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.PACKET_TYPE_FINISHTOTALFILE, GARTEFENConfigUtil.acz<FinishTotalFilePacket>(FinishTotal));
+            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
             rz.SendMessagePacket(openPacket);
         }
 
@@ -57,13 +57,13 @@ namespace TeldaLin
             tn = false;
 
             // The order here is the reverse of ApplyFileNamesAndFinish. The finish packet goes out
-            // before ue applies sr, so the receiver sees completion before the names are applied.
+            // before FireOnTransferCompleteEvent applies sr, so the receiver sees completion before the names are applied.
             FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
             FinishTotal.isResponseResult = true;
-            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.PACKET_TYPE_FINISHTOTALFILE, GARTEFENConfigUtil.acz<FinishTotalFilePacket>(FinishTotal));
+            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
             rz.SendMessagePacket(openPacket);
 
-            ue(sr.ToString());
+            FireOnTransferCompleteEvent(sr.ToString());
         }
 
         //-----------------------------------------------------------------------------
@@ -90,15 +90,15 @@ namespace TeldaLin
                         // so the next run of generated names starts from index 0.
                         sx = 0;
                         putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
-                        Dispatcher.BeginInvoke(delegate() { wf(b.bz.akw(40108), putBox.UploadItem); });
+                        Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40108), putBox.UploadItem); });
                     }
                     else
                     {
                         // sx is read and then incremented, so if sx is 2 this name gets index 2
                         // and the next reply gets 3. su and sv fill the other two slots.
-                        putBox.UploadItem.FileName = string.Format(b.bz.akw(14676), su, sx++, sv);
+                        putBox.UploadItem.FileName = string.Format(EncodedStrings.Get(14676), su, sx++, sv);
 
-                        Dispatcher.BeginInvoke(delegate() { wf(b.bz.akw(40118), putBox.UploadItem); });
+                        Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40118), putBox.UploadItem); });
                     }
                 }
 
@@ -117,7 +117,7 @@ namespace TeldaLin
                 {
                     sx = 0;
                     putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
-                    Dispatcher.BeginInvoke(delegate() { wf(b.bz.akw(40130), putBox.UploadItem); });
+                    Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40130), putBox.UploadItem); });
                 }
 
                 // The error response is closed only when one exists. A WebException with no HTTP
@@ -130,10 +130,10 @@ namespace TeldaLin
                 // with isResponseResult false, so the host still gets a finish packet.
                 Dispatcher.BeginInvoke(delegate 
                 { 
-                    FireOnErrorEvent(b.bz.akw(40140), Ex.Message, Ex.StackTrace);
+                    FireOnErrorEvent(EncodedStrings.Get(40140), Ex.Message, Ex.StackTrace);
                     FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
                     FinishTotal.isResponseResult = false;
-                    GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.PACKET_TYPE_FINISHTOTALFILE, GARTEFENConfigUtil.acz<FinishTotalFilePacket>(FinishTotal));
+                    GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
                     rz.SendMessagePacket(openPacket);
                 });
             }
@@ -142,19 +142,19 @@ namespace TeldaLin
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnAuthErrorEvent()
         {
-            FireOnErrorEvent(b.bz.akw(14702), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+            FireOnErrorEvent(EncodedStrings.Get(14702), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnCheckErrorEvent()
         {
-            FireOnErrorEvent(b.bz.akw(14722), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+            FireOnErrorEvent(EncodedStrings.Get(14722), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnExpireErrorEvent()
         {
-            FireOnErrorEvent(b.bz.akw(14742), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+            FireOnErrorEvent(EncodedStrings.Get(14742), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -162,13 +162,13 @@ namespace TeldaLin
         {
             // Only the timeout case uses the expiry message. The other auth errors differ only in
             // their key and share the invalid-key text.
-            FireOnErrorEvent(b.bz.akw(14762), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_EXPIRE, string.Empty);
+            FireOnErrorEvent(EncodedStrings.Get(14762), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_EXPIRE, string.Empty);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnHTTPResponseErrorEvent()
         {
-            FireOnErrorEvent(b.bz.akw(14782), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
+            FireOnErrorEvent(EncodedStrings.Get(14782), TeldaLin.Resources.LocaleResource.MANAGER_ERR_AUTH_INVALIDAUTHKEY, string.Empty);
         }
     }
 }

@@ -19,32 +19,31 @@ namespace TeldaLin
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using System.Windows.Media.Imaging;
-    using global::GARTEFENUpload.Utils;
     using global::TeldaLin.GARTEFENClasses;
     using global::TeldaLin.GARTEFENControls;
     using global::TeldaLin.Resources;
 
     public partial class GARTEFENUploadManagerWindow : UserControl
     {
-        private void initRightClickContextMenu()
+        private void InitializeContextMenu()
         {
             MenuItem mnuAdd = new MenuItem();
             MenuItem mnuDelete = new MenuItem();
             MenuItem mnuTransfer = new MenuItem();
             Separator separator = new Separator();
             String header = LocaleResource.MANAGER_BTN_ADD;
-            mnuAdd.Header = string.Format(LocaleResource.Manager_Title_Prefix, header.Trim()); ;
-            mnuDelete.Header = string.Format(LocaleResource.Manager_Title_Prefix, LocaleResource.MANAGER_BTN_REMOVE);
-            mnuTransfer.Header = string.Format(LocaleResource.Manager_Title_Prefix, LocaleResource.MANAGER_BTN_TRANSFER);
+            mnuAdd.Header = string.Format(GARTEFENConstants.CONTEXT_MENU_HEADER_FORMAT, header.Trim()); ;
+            mnuDelete.Header = string.Format(GARTEFENConstants.CONTEXT_MENU_HEADER_FORMAT, LocaleResource.MANAGER_BTN_REMOVE);
+            mnuTransfer.Header = string.Format(GARTEFENConstants.CONTEXT_MENU_HEADER_FORMAT, LocaleResource.MANAGER_BTN_TRANSFER);
             Image imgAdd = new Image();
             Image imgDel = new Image();
             Image imgTransfer = new Image();
             imgAdd.Width = 14;
             imgDel.Width = 14;
             imgTransfer.Width = 14;
-            imgAdd.Source = new BitmapImage(new Uri(LocaleResource.IconPlusImage, UriKind.Relative));
-            imgDel.Source = new BitmapImage(new Uri(LocaleResource.IconMinusImage, UriKind.Relative));
-            imgTransfer.Source = new BitmapImage(new Uri(LocaleResource.MANAGER_TRANSFER_IMAGE, UriKind.Relative));
+            imgAdd.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_ADDBUTTON_NORMAL, UriKind.Relative));
+            imgDel.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_DELETEBUTTON_DISABLED, UriKind.Relative));
+            imgTransfer.Source = new BitmapImage(new Uri(GARTEFENConstants.IMAGE_PATH_EXECUTEBUTTON_NORMAL, UriKind.Relative));
             mnuAdd.Icon = imgAdd;
             mnuDelete.Icon = imgDel;
             mnuTransfer.Icon = imgTransfer;
@@ -146,7 +145,22 @@ namespace TeldaLin
 
         }
 
-        private void CalDialogWindowHeight()
+        /// <summary>
+        /// Carries a failure of GetHtmlRawText to the UI thread, where it is reported through the
+        /// window's error event.
+        /// </summary>
+        private class GARTEFENCustomEventArgs
+        {
+            public Exception Ex;
+            public GARTEFENUploadManagerWindow Mwin;
+
+            public void UploadFailedMethod()
+            {
+                Mwin.FireOnErrorEvent("GetHtmlRawText", Ex.Message, Ex.StackTrace);
+            }
+        }
+
+        private void CalculateScreenSize()
         {
             double currentWindowHeight;
 
@@ -166,13 +180,13 @@ namespace TeldaLin
 
             // The long dialog type reserves 53 pixels and the other type 22. For a 600 pixel host,
             // to becomes 547 or 578.
-            if (tq.Equals(ThirdPartySwitchLib.LONG_DIALOG_TYPE))
+            if (tq.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_BOTTOM))
             {
-                to = currentWindowHeight - 53;
+                leftPanelWidth = currentWindowHeight - 53;
             }
             else
             {
-                to = currentWindowHeight - 22;
+                leftPanelWidth = currentWindowHeight - 22;
             }
 
 
@@ -376,12 +390,12 @@ namespace TeldaLin
         #endregion
 
         #region RemoveEvent
-        private void AppendFile_OnClick(object sender, RoutedEventArgs e)
+        private void btnFileAppend_Click(object sender, RoutedEventArgs e)
         {
             WhileFileAppend();
         }
 
-        private void RemoveFile(object sender, RoutedEventArgs e)
+        private void btnFileDelete_Click(object sender, RoutedEventArgs e)
         {
             WhileFileRemove();
         }
@@ -411,7 +425,7 @@ namespace TeldaLin
 
                 rt.Remove(dxwd);
                 // The shown form list is rebuilt after each single removal, not once at the end.
-                ResetShowFormCollection();
+                RefreshMultiDownloadItemCountAnimationValue();
                 len = len - 1;
 
             }
@@ -442,13 +456,13 @@ namespace TeldaLin
 
             if (result)
             {
-                btnRightFileDelete.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonEnableColor);
-                btnBottomFileDelete.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonEnableColor);
+                btnRightFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnBottomFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
             }
             else
             {
-                btnRightFileDelete.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonDisableColor);
-                btnBottomFileDelete.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonDisableColor);
+                btnRightFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnBottomFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
 
 
@@ -463,16 +477,16 @@ namespace TeldaLin
             {
                 btnRightFileUpload.IsEnabled = true;
                 ((MenuItem)tk.Items[3]).IsEnabled = true;
-                btnRightFileUpload.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonEnableColor);
-                btnBottomFileUpload.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonEnableColor);
+                btnRightFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnBottomFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 VisualStateManager.GoToState((MenuItem)tk.Items[3], "EnableUpload", true);
             }
             else
             {
                 btnRightFileUpload.IsEnabled = false;
                 ((MenuItem)tk.Items[3]).IsEnabled = false;
-                btnRightFileUpload.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonDisableColor);
-                btnBottomFileUpload.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonDisableColor);
+                btnRightFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnBottomFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 VisualStateManager.GoToState((MenuItem)tk.Items[3], "DisableUpload", true);
             }
 
@@ -488,16 +502,16 @@ namespace TeldaLin
             {
                 ((MenuItem)tk.Items[0]).IsEnabled = true;
                 VisualStateManager.GoToState((MenuItem)tk.Items[0], "EnableAdd", true);
-                btnRightFileAppend.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonEnableColor);
-                btnBottomFileAppend.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonEnableColor);
+                btnRightFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnBottomFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 
             }
             else
             {
                 ((MenuItem)tk.Items[0]).IsEnabled = false;
                 VisualStateManager.GoToState((MenuItem)tk.Items[0], "DisableAdd", true);
-                btnRightFileAppend.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonDisableColor);
-                btnBottomFileAppend.Foreground = GARTEFENConfigUtil.parseColorFromString(LocaleResource.ButtonDisableColor);
+                btnRightFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnBottomFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 
             }
 
@@ -513,16 +527,16 @@ namespace TeldaLin
         #region DataGridControl
         private void ManageWindowBgColor(string color)
         {
-            GARTEFENUploadDataGrid.GartefenDataGrid.Background = GARTEFENConfigUtil.parseColorFromString(color);
+            GARTEFENUploadDataGrid.GartefenDataGrid.Background = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(color);
         }
 
         private void ManageWindowTextColor(string color)
         {
-            GARTEFENUploadDataGrid.GartefenDataGrid.Foreground = GARTEFENConfigUtil.parseColorFromString(color);
+            GARTEFENUploadDataGrid.GartefenDataGrid.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(color);
         }
 
 
-        private void FileTransfer(object sender, RoutedEventArgs e)
+        private void btnFileUpload_Click(object sender, RoutedEventArgs e)
         {
             WhileFileTransfer();
         }
@@ -532,7 +546,7 @@ namespace TeldaLin
         /// </summary>
         private void WhileFileTransfer()
         {
-            uploadRequest();
+            FireOnClickTransferButtonEvent();
         }
 
 

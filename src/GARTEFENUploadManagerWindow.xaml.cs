@@ -31,14 +31,14 @@ namespace TeldaLin
     public partial class GARTEFENUploadManagerWindow : UserControl
     {
         // Innerly managed varibales
-        GARTEFENSortableCollection gartefenDataUploadItem;
-        List<string> _allCustomFormItemNames;
-        List<CustomFormItem> customFormItems;
+        GARTEFENSortableCollection rt = new GARTEFENSortableCollection();
+        List<string> ru = new List<string>();
+        List<CustomFormItem> rv = new List<CustomFormItem>();
         List<string> lstIncludeExtension;
-        List<string> lstExcludeExtension;
-        Dictionary<string, string> dicContentTypeName;
-        GARTEFENLocalMessenger gartefenLocalMessenger;
-        Encoding systemDefaultEncoding;
+        List<string> rx = new List<string>();
+        Dictionary<string, string> ry = new Dictionary<string, string>();
+        GARTEFENLocalMessenger rz;
+        Encoding sa;
 
         string datagridItemTransferCompleteBackgroundColor;
         string datagridItemTransferTransferErrorBackgroundColor;
@@ -63,9 +63,9 @@ namespace TeldaLin
         private bool _isQueueActive = false;
         private bool _isCurrentTotalFilessChecked = false;
 
-        private StringBuilder currentIncludeExtension;
-        private StringBuilder currentExcludeExtension;
-        private StringBuilder theExceptionList;
+        private StringBuilder ss = new StringBuilder();
+        private StringBuilder st = new StringBuilder();
+        private StringBuilder sr = new StringBuilder();
         private string queryCurrentManager;
 
         private bool isBringThumbnailImage = false;
@@ -78,26 +78,26 @@ namespace TeldaLin
         private bool isFromQueueActive = false;
 
         // Display the scroll bar of the dialog window
-        private bool is_show_vertical_scrollbar = false;
+        private bool tg = false;
         private bool is_show_horizontal_scrollbar = false;
 
         // Indicates whether to cancel the transfer
-        private bool _isCanceled = false;
+        private bool tl = false;
 
-        private bool isThumbnailVisible = false;
+        private bool tp = false;
         private bool isMultiSelect = false;
 
         // Host Infomation
-        private string hostInformationBackColor = string.Empty;
-        private string hostInformationForeColor = string.Empty;
+        private string th = string.Empty;
+        private string ti = string.Empty;
 
-        ScrollBar _scrollBarElement;
-        ContextMenu rightMouseClickMenu;
+        ScrollBar tj;
+        ContextMenu tk;
 
         // Transfer state
         private bool _isTransferBegun = false;
         private bool _isTransferComplete = false;
-        private bool _isTransferringFileItem = false;
+        private bool tn = false;
         private bool _isStartQueueing = false;
 
         // Width of the left thumbnail panel
@@ -113,6 +113,43 @@ namespace TeldaLin
 
         private string queueFilterString;
         private bool bottomButtonDisplay;
+
+        private List<string> rw = new List<string>();
+        private string sb;
+        private string sc;
+        private string sd;
+        private string se;
+        private string sf;
+        private long sg;
+        private double sh;
+        private double si;
+        private byte[] sj;
+        private double sk;
+        private double sl;
+        private bool pendingUploadInfo;
+        private bool sn;
+        private bool so;
+        private bool sp;
+        private bool sq;
+        private string su;
+        private string sv;
+        private long sw;
+        private int sx;
+        private long sy;
+        private bool showStatusBar;
+        private bool isButtonMode;
+        private bool tb;
+        private bool tc;
+        private bool td;
+        private bool te;
+        private bool tf;
+        private bool tm;
+        private string tq = GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT;
+        private GARTEFENDoubleValue ts = new GARTEFENDoubleValue();
+        private GARTEFENDoubleValue tt = new GARTEFENDoubleValue();
+        private bool isExcludeBMPfile;
+        private bool isButtonLock;
+        private bool ub;
 
         internal Border UploadManagerRootLine;
         internal Grid UploadManagerRoot;
@@ -139,7 +176,7 @@ namespace TeldaLin
 
         #region 이벤트, 이벤트 핸들러
 
-        DispatcherTimer timerImageResizeConstant;
+        DispatcherTimer tu = new DispatcherTimer();
 
         [ScriptableMember(ScriptAlias = "OnError")]
         public event EventHandler<GARTEFENClasses.ErrorEventArgs> OnError;
@@ -236,10 +273,10 @@ namespace TeldaLin
 
                     // The cancel-complete message is sent only on the page-script path, never when
                     // a managed OnTransferCancel subscriber exists.
-                    var cancelPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE, string.Empty);
+                    var cancelPacket = rz.CreateMessagePacket(MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE, string.Empty);
                     // Queued through the Dispatcher so the message goes out after the page
                     // callback has returned and the current UI work has finished.
-                    Dispatcher.BeginInvoke(() => gartefenLocalMessenger.SendMessage(cancelPacket));
+                    Dispatcher.BeginInvoke(() => rz.SendMessagePacket(cancelPacket));
                 }
             }
             catch (Exception ex)
@@ -338,6 +375,15 @@ namespace TeldaLin
             }
         }
 
+        public GARTEFENUploadManagerWindow(string szSessionKey)
+        {
+            InitializeComponent();
+
+            HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMANAGER, this);
+
+            this.Loaded += new RoutedEventHandler(UserControl_Loaded);
+        }
+
         /// <summary>
         /// The order matters: parameters are read before controls and the grid are built from them,
         /// and the messenger is created before any event can need it.
@@ -407,7 +453,7 @@ namespace TeldaLin
                 CalculateScreenSize();
                 MainControlPanel.ColumnDefinitions[0].Width = new GridLength(leftPanelWidth, GridUnitType.Pixel);
                 EmptySpace.Width = leftPanelWidth;
-                RefreshLayout();
+                OnSizeChanged();
             }
             catch (Exception ex)
             {

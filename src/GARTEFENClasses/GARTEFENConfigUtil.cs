@@ -27,6 +27,17 @@ namespace TeldaLin.GARTEFENClasses
 
         private string _GARTEFENCurrentMode;
 
+        /// <summary>
+        /// Names the two local messengers of this plug-in: a manager listens under the first and
+        /// hands both to its monitor through Properties.
+        /// </summary>
+        public GARTEFENConfigUtil()
+        {
+            string szRandom = RandomValue;
+            _FirstLocalMessageID = "TeldaLinFirst" + szRandom;
+            _SecondLocalMessageID = "TeldaLinSecond" + szRandom;
+        }
+
         public string AuthKey
         {
             get { return _AuthKey; }
@@ -320,6 +331,21 @@ namespace TeldaLin.GARTEFENClasses
                 }
             }
             return new string(array, 0, arrayIndex);
+        }
+
+        /// <summary>
+        /// Reads the text at url (relative to the page or absolute), waiting for the whole reply.
+        /// </summary>
+        internal static string getTextWithSynchronousWebClient(string url)
+        {
+            System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.Browser.WebRequestCreator.ClientHttp.Create(new Uri(HtmlPage.Document.DocumentUri, url));
+            IAsyncResult result = request.BeginGetResponse(null, null);
+            result.AsyncWaitHandle.WaitOne();
+            using (System.Net.WebResponse response = request.EndGetResponse(result))
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 }

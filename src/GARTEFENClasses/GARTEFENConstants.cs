@@ -437,5 +437,10 @@ namespace TeldaLin.GARTEFENClasses
         public const string DEXTDOWNLOADMANAGERWINDOW_STOPSURPROCESSINGBYDEXTUPLOAD_INFORMATION = "DownloadManager.Download";
         public const string DEXTDOWNLOADMANAGERWINDOW_TRANSFERRING_FAILED_INFORMATION = "DownloadManager.Transferring";
         #endregion
+        //Foreground of the add (blue) and remove (red) buttons, right bar (R_) and bottom bar (B_), #AARRGGBB
+        public const string R_BTN_FOREGROUND_BLUE_COLOR = "#FF0000FF";
+        public const string B_BTN_FOREGROUND_BLUE_COLOR = "#FF0000FF";
+        public const string R_BTN_FOREGROUND_RED_COLOR = "#FFFF0000";
+        public const string B_BTN_FOREGROUND_RED_COLOR = "#FFFF0000";
     }
 }

@@ -33,6 +33,68 @@ namespace TeldaLin.GARTEFENMonitorType
         string txtStatusMessage;
         DispatcherTimer timerGetLocalMessenger;
 
+        /// <summary>isBackup true: upload monitor ("bar"), false: download monitor ("barmonitoronly").</summary>
+        public GARTEFENBarMonitorWindow(bool isBackupMonitor)
+        {
+            InitializeComponent();
+
+            isBackup = isBackupMonitor;
+            monitorListItems = new GARTEFENSortableCollection();
+            progressBarRate = new GARTEFENDoubleValue();
+            txtIndexInfo = new GARTEFENStringValue();
+            timerGetLocalMessenger = new DispatcherTimer();
+
+            if (isBackup)
+            {
+                HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMONITOR, this);
+            }
+            else
+            {
+                HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_DOWNLOADMONITOR, this);
+            }
+
+            this.Loaded += new RoutedEventHandler(MonitorWindow_Loaded);
+        }
+
+        #region Part
+        private bool _contentLoaded;
+        internal Border BarMonitorRootLine;
+        internal StackPanel BarMonitorRoot;
+        internal Grid BarMonitorHeadPanel;
+        internal StackPanel BarMonitorHeadTitlePanel;
+        internal TextBlock txtMonitorHeadTitle;
+        internal Border BarMonitorHeadCloseBorder;
+        internal GARTEFENImageButton btnMonitorHeadClose;
+        internal Grid BarMonitorBodyPanel;
+        internal Border BarMonitorBodyBorder;
+        internal Grid BarMonitorBodyProgressGrid;
+        internal ProgressBar prgProgressBar;
+        internal TextBlock txtProgressBar;
+
+        [System.Diagnostics.DebuggerNonUserCode]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/TeldaLin;component/GARTEFENMonitorType/GARTEFENBarMonitorWindow.xaml", System.UriKind.Relative));
+            this.BarMonitorRootLine = ((System.Windows.Controls.Border)(this.FindName("BarMonitorRootLine")));
+            this.BarMonitorRoot = ((System.Windows.Controls.StackPanel)(this.FindName("BarMonitorRoot")));
+            this.BarMonitorHeadPanel = ((System.Windows.Controls.Grid)(this.FindName("BarMonitorHeadPanel")));
+            this.BarMonitorHeadTitlePanel = ((System.Windows.Controls.StackPanel)(this.FindName("BarMonitorHeadTitlePanel")));
+            this.txtMonitorHeadTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtMonitorHeadTitle")));
+            this.BarMonitorHeadCloseBorder = ((System.Windows.Controls.Border)(this.FindName("BarMonitorHeadCloseBorder")));
+            this.btnMonitorHeadClose = ((TeldaLin.GARTEFENClasses.GARTEFENImageButton)(this.FindName("btnMonitorHeadClose")));
+            this.BarMonitorBodyPanel = ((System.Windows.Controls.Grid)(this.FindName("BarMonitorBodyPanel")));
+            this.BarMonitorBodyBorder = ((System.Windows.Controls.Border)(this.FindName("BarMonitorBodyBorder")));
+            this.BarMonitorBodyProgressGrid = ((System.Windows.Controls.Grid)(this.FindName("BarMonitorBodyProgressGrid")));
+            this.prgProgressBar = ((System.Windows.Controls.ProgressBar)(this.FindName("prgProgressBar")));
+            this.txtProgressBar = ((System.Windows.Controls.TextBlock)(this.FindName("txtProgressBar")));
+        }
+        #endregion
+
         #region ONREADYTRANSFER
         [ScriptableMember(ScriptAlias = "OnReadyTransfer")]
         public event EventHandler OnReadyTransfer;
@@ -163,7 +225,7 @@ namespace TeldaLin.GARTEFENMonitorType
             // The culture name is upper-cased before the comparison, so the constants it is
             // checked against must be upper-case too. Any culture that matches none of them gets
             // the Verdana/Arial fallback.
-            if (string.Equals(System.Threading.Thread.CurrentThread.CurrentCulture.Name.ToUpper(), GARTEFENConstants.LCID.LCID_KO_KR))
+            if (string.Equals(System.Threading.Thread.CurrentThread.CurrentCulture.Name.ToUpper(), GARTEFENConstants.CURRENT_CULTURE_KOR))
             {
                 this.FontFamily = new FontFamily("맑은 고딕, 돋움");
             }
@@ -171,7 +233,7 @@ namespace TeldaLin.GARTEFENMonitorType
             {
                 this.FontFamily = new FontFamily("MingLiu-ExtB, MingLiu-ExtB");
             }
-            else if (string.Equals(System.Threading.Thread.CurrentThread.CurrentCulture.Name.ToUpper(), GARTEFENConstants.LCID.LCID_JA_JP))
+            else if (string.Equals(System.Threading.Thread.CurrentThread.CurrentCulture.Name.ToUpper(), GARTEFENConstants.CURRENT_CULTURE_JPN))
             {
                 this.FontFamily = new FontFamily("Meiryo,メイリオ, MS UI Gothic");
             }
@@ -446,7 +508,7 @@ namespace TeldaLin.GARTEFENMonitorType
             {
                 // The setter is the only way to create the messenger. The value is deserialized as
                 // a GARTEFENPropertiesPacket, and setting it again creates a new messenger.
-                SetProperties(GARTEFENConfigUtil.DeserializeTo<GARTEFENPropertiesPacket>(value));
+                SetProperties(GARTEFENConfigUtil.StringToObject<GARTEFENPropertiesPacket>(value));
             }
         }
 
@@ -467,7 +529,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 // Tells the transfer control that the monitor is loaded and asks for the full file
                 // list. COMPLETE_LOAD_TOTALFILE later raises OnReadyTransfer.
                 completePacket.isRequestCompleteLoadTotalFilePacket = true;
-                sendPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.MONITOR_LOAD_COMPLETE, GARTEFENConfigUtil.ToSerializeObject<CompleteLoadMonitorPacket>(completePacket));
+                sendPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.MONITOR_LOAD_COMPLETE, GARTEFENConfigUtil.ObjectToString<CompleteLoadMonitorPacket>(completePacket));
                 Dispatcher.BeginInvoke(delegate() { localMessenger.SendMessagePacket(sendPacket); });
             }
             catch (Exception ex)
@@ -487,14 +549,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 return;
             }
 
-            GARTEFENMessagePacket recvPacket = GARTEFENConfigUtil.DeserializeTo<GARTEFENMessagePacket>(e.Message);
+            GARTEFENMessagePacket recvPacket = GARTEFENConfigUtil.StringToObject<GARTEFENMessagePacket>(e.Message);
 
             switch (recvPacket.MsgType)
             {
                 #region Multi
                 case MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM:
                 {
-                    AddUploadGridItemPacket addUploadItemPacket = GARTEFENConfigUtil.DeserializeTo<AddUploadGridItemPacket>(recvPacket.MsgData);
+                    AddUploadGridItemPacket addUploadItemPacket = GARTEFENConfigUtil.StringToObject<AddUploadGridItemPacket>(recvPacket.MsgData);
 
                     GARTEFENFileItem fileItem = new GARTEFENFileItem();
                     fileItem.FileItemType = addUploadItemPacket.FileItemType;
@@ -516,7 +578,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.ADD_DOWNLOAD_LIST_ITEM:
                 {                    
-                    AddDownloadGridItemPacket addDownloadItemPacket = GARTEFENConfigUtil.DeserializeTo<AddDownloadGridItemPacket>(recvPacket.MsgData);
+                    AddDownloadGridItemPacket addDownloadItemPacket = GARTEFENConfigUtil.StringToObject<AddDownloadGridItemPacket>(recvPacket.MsgData);
 
                     GARTEFENFileItem fileItem = new GARTEFENFileItem();
                     fileItem.FileItemType = addDownloadItemPacket.FileItemType;
@@ -544,12 +606,12 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.START_UPLOAD_FILE:
                 {
-                    StartUploadFilePacket startUploadPacket = GARTEFENConfigUtil.DeserializeTo<StartUploadFilePacket>(recvPacket.MsgData);
+                    StartUploadFilePacket startUploadPacket = GARTEFENConfigUtil.StringToObject<StartUploadFilePacket>(recvPacket.MsgData);
                 }
                 break;
                 case MESSAGE_TYPE.START_DOWNLOAD_FILE:
                 {
-                    StartDownloadFilePacket startDownloadPacket = GARTEFENConfigUtil.DeserializeTo<StartDownloadFilePacket>(recvPacket.MsgData);
+                    StartDownloadFilePacket startDownloadPacket = GARTEFENConfigUtil.StringToObject<StartDownloadFilePacket>(recvPacket.MsgData);
                 }
                 break;
                 case MESSAGE_TYPE.UPDATE_UPLOAD_FILE:
@@ -558,7 +620,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM:
                 {
-                    UpdateUploadFilePacket updateUploadPacket = GARTEFENConfigUtil.DeserializeTo<UpdateUploadFilePacket>(recvPacket.MsgData);
+                    UpdateUploadFilePacket updateUploadPacket = GARTEFENConfigUtil.StringToObject<UpdateUploadFilePacket>(recvPacket.MsgData);
                     // The packet index refers to a position in monitorListItems. The item lists on
                     // both sides must stay in the same order, and the index must be in range, or
                     // GetItemAt fails.
@@ -575,7 +637,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
                 {
-                    UpdateDownloadFilePacket updateDownloadPacket = GARTEFENConfigUtil.DeserializeTo<UpdateDownloadFilePacket>(recvPacket.MsgData);
+                    UpdateDownloadFilePacket updateDownloadPacket = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(recvPacket.MsgData);
                     GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(updateDownloadPacket.SelectedItemIndex));
                     fileItem.TransferedSize = updateDownloadPacket.TransfedDownloadCurFileSize;
                     fileItem.FileDownloadStatus = updateDownloadPacket.FileDownloadStatus;
@@ -588,14 +650,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
                 {
-                    FinishUploadFilePacket finishUploadPacket = GARTEFENConfigUtil.DeserializeTo<FinishUploadFilePacket>(recvPacket.MsgData);
+                    FinishUploadFilePacket finishUploadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(recvPacket.MsgData);
                     GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(finishUploadPacket.SelectedItemIndex));
                     fileItem.FileUploadStatus = finishUploadPacket.FileUploadStatus;
                 }
                 break;
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:
                 {
-                    FinishDownloadFilePacket finishDownloadPacket = GARTEFENConfigUtil.DeserializeTo<FinishDownloadFilePacket>(recvPacket.MsgData);
+                    FinishDownloadFilePacket finishDownloadPacket = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(recvPacket.MsgData);
                     GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(finishDownloadPacket.SelectedItemIndex));
 
                     fileItem.FileDownloadStatus = finishDownloadPacket.FileDownloadStatus;
@@ -603,7 +665,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM:
                 {
-                    OpenFileUploadPacket openUploadItemPacket = GARTEFENConfigUtil.DeserializeTo<OpenFileUploadPacket>(recvPacket.MsgData);
+                    OpenFileUploadPacket openUploadItemPacket = GARTEFENConfigUtil.StringToObject<OpenFileUploadPacket>(recvPacket.MsgData);
 
                     // This replaces, rather than adds to, any earlier total before the progress is
                     // recomputed.
@@ -615,7 +677,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
                 {
-                    OpenFileDownloadPacket openDownloadItemPacket = GARTEFENConfigUtil.DeserializeTo<OpenFileDownloadPacket>(recvPacket.MsgData);
+                    OpenFileDownloadPacket openDownloadItemPacket = GARTEFENConfigUtil.StringToObject<OpenFileDownloadPacket>(recvPacket.MsgData);
 
                     nTotalFileSize = openDownloadItemPacket.DownloadTotalFileSize;
 
@@ -629,7 +691,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE:
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE:
                 {
-                    FinishTotalFilePacket finishTotalFilePacket = GARTEFENConfigUtil.DeserializeTo<FinishTotalFilePacket>(recvPacket.MsgData);
+                    FinishTotalFilePacket finishTotalFilePacket = GARTEFENConfigUtil.StringToObject<FinishTotalFilePacket>(recvPacket.MsgData);
 
                     // A failed total result rewinds the progress to the state computed from the
                     // list before closing.
@@ -660,7 +722,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 break;
                 case MESSAGE_TYPE.DELETE_LIST_ITEM:
                 {
-                    DeleteUploadGridItemPacket deleteUploadItemPacket = GARTEFENConfigUtil.DeserializeTo<DeleteUploadGridItemPacket>(recvPacket.MsgData);
+                    DeleteUploadGridItemPacket deleteUploadItemPacket = GARTEFENConfigUtil.StringToObject<DeleteUploadGridItemPacket>(recvPacket.MsgData);
                     // The deleted index uses the same positions as the sender's list, so removing
                     // an item shifts the indexes of all later items.
                     monitorListItems.RemoveAt(deleteUploadItemPacket.SelectedItemIndex);

@@ -23,7 +23,7 @@ namespace TeldaLin.GARTEFENMonitorType
             {
                 // Setting this property creates the messenger and starts the handshake. Until it
                 // is set, Transfer and Cancel cannot send anything.
-                OnInit(GARTEFENConfigUtil.ConvertStringToObject<GARTEFENPropertiesPacket>(value));
+                OnInit(GARTEFENConfigUtil.StringToObject<GARTEFENPropertiesPacket>(value));
             }
         }
 
@@ -76,7 +76,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 GARTEFENMessagePacket newMsgPacket = _localMessenger.CreateMessagePacket(
                                                  MESSAGE_TYPE.MONITOR_LOAD_COMPLETE,
-                                                 GARTEFENConfigUtil.ConvertObjectToString<CompleteLoadMonitorPacket>(packet));
+                                                 GARTEFENConfigUtil.ObjectToString<CompleteLoadMonitorPacket>(packet));
 
                 // The first message tells the companion the monitor is loaded. The companion is
                 // expected to answer with the list items and then COMPLETE_LOAD_TOTALFILE.
@@ -114,7 +114,7 @@ namespace TeldaLin.GARTEFENMonitorType
             _isCloseMode = false;
             _isTransferring = true;
             btnTransfer.IsEnabled = false;
-            btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
+            btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CANCEL;
         }
 

@@ -24,12 +24,12 @@ namespace TeldaLin.GARTEFENMonitorType
             setting = IsolatedStorageSettings.ApplicationSettings;
             // If no value has been saved yet, the CheckBox keeps the state set in markup or by
             // script.
-            if (!setting.Contains(GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE))
+            if (!setting.Contains(GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID))
             {
                 return;
             }
 
-            value = setting[GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE].ToString();
+            value = setting[GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID].ToString();
             bParse = false;
             if (bool.TryParse(value, out bParse))
             {
@@ -50,16 +50,16 @@ namespace TeldaLin.GARTEFENMonitorType
             _isAutoClose = false;
 
             IsolatedStorageSettings setting = IsolatedStorageSettings.ApplicationSettings;
-            if (!setting.Contains(GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE))               //Key가 없을 경우
+            if (!setting.Contains(GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID))               //Key가 없을 경우
             {
                 // A placeholder key is added first so that the indexer assignment below always
                 // finds the key.
-                setting.Add(GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE, string.Empty);
+                setting.Add(GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID, string.Empty);
             }
 
             try
             {
-                setting[GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE] = false.ToString();
+                setting[GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID] = false.ToString();
             }
             catch (KeyNotFoundException)
             {
@@ -74,14 +74,14 @@ namespace TeldaLin.GARTEFENMonitorType
             _isAutoClose = true;
 
             IsolatedStorageSettings setting = IsolatedStorageSettings.ApplicationSettings;
-            if (!setting.Contains(GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE))               //Key가 없을 경우
+            if (!setting.Contains(GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID))               //Key가 없을 경우
             {
-                setting.Add(GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE, string.Empty);
+                setting.Add(GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID, string.Empty);
             }
 
             try
             {
-                setting[GARTEFENConstants.OPTION_AUTOCLOSEWINDOW.GARTEFEN_ISAUTOCLOSE] = true.ToString();
+                setting[GARTEFENConstants.TELDALIN_ISOLATED_STORAGE_ID] = true.ToString();
             }
             catch (KeyNotFoundException)
             {
@@ -96,7 +96,7 @@ namespace TeldaLin.GARTEFENMonitorType
             int padding;
             // Non-default cultures move 5 percentage points of width from the status column to the
             // name column. The total weight stays 100 (55, 25, 20 becomes 60, 25, 15).
-            if (!GARTEFENConstants.DEFAULT_CULTURE_TAG.Equals(Thread.CurrentThread.CurrentCulture.Name.ToUpper()))
+            if (!GARTEFENConstants.CURRENT_CULTURE_ENG.Equals(Thread.CurrentThread.CurrentCulture.Name.ToUpper()))
             {
                 padding = 5;
             }
@@ -105,7 +105,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 padding = 0;
             }
 
-            GARTEFENDataGridPanel.GartefenDataGrid.RowStyle = Application.Current.Resources[GARTEFENConstants.RESOURCE_URI_DATAGRID_ROWSTYLE] as Style;
+            GARTEFENDataGridPanel.GartefenDataGrid.RowStyle = Application.Current.Resources[GARTEFENConstants.TELDALIN_RESOURCES_MONITOR_DGROW_STYLE] as Style;
             GARTEFENDataGridPanel.GartefenDataGrid.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
             GARTEFENDataGridPanel.GartefenDataGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             GARTEFENDataGridPanel.GartefenDataGrid.AutoGenerateColumns = false;
@@ -114,9 +114,9 @@ namespace TeldaLin.GARTEFENMonitorType
             GARTEFENDataGridPanel.GartefenDataGrid.Columns.Clear();
             GARTEFENDataGridPanel.GartefenDataGrid.FontFamily = this.FontFamily;
 
-            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_NAME, GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_NAME, false, 55 + padding, HorizontalAlignment.Left, HorizontalAlignment.Left, FontFamily.ToString(), false));    //파일명
+            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, false, 55 + padding, HorizontalAlignment.Left, HorizontalAlignment.Left, FontFamily.ToString(), false));    //파일명
             GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateProgressBarColumn(LocaleResource.DATAGRID_HDR_SIZE, 25, FontFamily.ToString()));
-            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_STATUS, GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS, GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS, false, 20 - padding, HorizontalAlignment.Center, HorizontalAlignment.Center, FontFamily.ToString(), false));       //상태
+            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_STATUS, GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE, GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE, false, 20 - padding, HorizontalAlignment.Center, HorizontalAlignment.Center, FontFamily.ToString(), false));       //상태
 
             GARTEFENDataGridPanel.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(DGColumnToolTip_Handler);
             GARTEFENDataGridPanel.GartefenDataGrid.SizeChanged += new SizeChangedEventHandler(HeaderColumn_Handler);
@@ -167,7 +167,7 @@ namespace TeldaLin.GARTEFENMonitorType
             if (_isEnableTransferButton)
             {
                 btnTransfer.IsEnabled = true;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_BLACK);
+                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
             }
 
             btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;

@@ -30,8 +30,8 @@ namespace TeldaLin.GARTEFENMonitorType
         private ScrollBar _verticalScrollBar;
         /// <summary>
         /// Chooses upload or download for every request sent, for the header title, for the tooltip
-        /// source and for how progress is reset. Nothing shown here sets it, so it stays false
-        /// unless changed elsewhere.
+        /// source and for how progress is reset. The constructor sets it from App's flag (true for
+        /// "basic", false for "basicmonitoronly").
         /// </summary>
         private bool _isUploadMode = false;         //업로드 모니터 여부
         /// <summary>
@@ -92,6 +92,116 @@ namespace TeldaLin.GARTEFENMonitorType
         private GARTEFENDoubleValue _txt_remainingTime_value;
         private GARTEFENDoubleValue _txt_total_value;
         private GARTEFENDoubleValue _prg_progress_value;
+        #endregion
+
+        public GARTEFENBasicMointorWindow(bool isUploadMode)
+        {
+            InitializeComponent();
+
+            _isUploadMode = isUploadMode;
+
+            _collection = new GARTEFENSortableCollection();
+            dt = new DispatcherTimer();
+            _txt_curFileNumber_value = new GARTEFENDoubleValue();
+            _txt_totalFileCount_value = new GARTEFENDoubleValue();
+            _txt_curFileSpeed_value = new GARTEFENDoubleValue();
+            _txt_transferredCurFile_value = new GARTEFENDoubleValue();
+            _txt_totalFileSize_value = new GARTEFENDoubleValue();
+            _txt_remainingTime_value = new GARTEFENDoubleValue();
+            _txt_total_value = new GARTEFENDoubleValue();
+            _prg_progress_value = new GARTEFENDoubleValue();
+
+            if (_isUploadMode)
+            {
+                HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMONITOR, this);
+            }
+            else
+            {
+                HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_DOWNLOADMONITOR, this);
+            }
+
+            this.Loaded += new RoutedEventHandler(Control_Loaded);
+        }
+
+        #region Part
+        private bool _contentLoaded;
+        internal Border BasicMonitorRootLine;
+        internal StackPanel BasicMonitorRoot;
+        internal Grid BasicMonitorHeadPanel;
+        internal StackPanel BasicMonitorHeadTitlePanel;
+        internal TextBlock txtMonitorHeadTitle;
+        internal Border BasicMonitorHeadCloseBorder;
+        internal GARTEFENImageButton btnMonitorHeadClose;
+        internal Grid BasicMonitorBodyPanel;
+        internal Grid BasicMonitorBodyGrid;
+        internal TextBlock txtCurrentFileTitle;
+        internal TextBlock txtCurrentFileIndex;
+        internal TextBlock txtTotalFileCount;
+        internal TextBlock txtTransferSpeedTitle;
+        internal TextBlock txtTransferSpeedValue;
+        internal TextBlock txtTransferredTitle;
+        internal TextBlock txtTransferredFileSize;
+        internal TextBlock txtTotalFileSize;
+        internal TextBlock txtRemainingTimeTitle;
+        internal TextBlock txtRemainingTimeValue;
+        internal TextBlock txtTotalTransfer;
+        internal ProgressBar prgProgressBar;
+        internal TextBlock txtProgressBar;
+        internal Border MonitorDataGridPanel;
+        internal GARTEFENDataGrid GARTEFENDataGridPanel;
+        internal Grid BasicMonitorButtonPanel;
+        internal StackPanel panelFileCtrl1;
+        internal CheckBox chkAutoCloseWindow;
+        internal StackPanel panelFileCtrl2;
+        internal GARTEFENBasicButton btnTransfer;
+        internal GARTEFENBasicButton btnCancelCloseMode;
+        internal Grid BasicMonitorTailPanel;
+        internal StackPanel NoticePanel;
+        internal TextBlock txtNotice;
+
+        [System.Diagnostics.DebuggerNonUserCode]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/TeldaLin;component/GARTEFENMonitorType/GARTEFENBasicMointorWindow.xaml", System.UriKind.Relative));
+            this.BasicMonitorRootLine = ((System.Windows.Controls.Border)(this.FindName("BasicMonitorRootLine")));
+            this.BasicMonitorRoot = ((System.Windows.Controls.StackPanel)(this.FindName("BasicMonitorRoot")));
+            this.BasicMonitorHeadPanel = ((System.Windows.Controls.Grid)(this.FindName("BasicMonitorHeadPanel")));
+            this.BasicMonitorHeadTitlePanel = ((System.Windows.Controls.StackPanel)(this.FindName("BasicMonitorHeadTitlePanel")));
+            this.txtMonitorHeadTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtMonitorHeadTitle")));
+            this.BasicMonitorHeadCloseBorder = ((System.Windows.Controls.Border)(this.FindName("BasicMonitorHeadCloseBorder")));
+            this.btnMonitorHeadClose = ((TeldaLin.GARTEFENClasses.GARTEFENImageButton)(this.FindName("btnMonitorHeadClose")));
+            this.BasicMonitorBodyPanel = ((System.Windows.Controls.Grid)(this.FindName("BasicMonitorBodyPanel")));
+            this.BasicMonitorBodyGrid = ((System.Windows.Controls.Grid)(this.FindName("BasicMonitorBodyGrid")));
+            this.txtCurrentFileTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtCurrentFileTitle")));
+            this.txtCurrentFileIndex = ((System.Windows.Controls.TextBlock)(this.FindName("txtCurrentFileIndex")));
+            this.txtTotalFileCount = ((System.Windows.Controls.TextBlock)(this.FindName("txtTotalFileCount")));
+            this.txtTransferSpeedTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferSpeedTitle")));
+            this.txtTransferSpeedValue = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferSpeedValue")));
+            this.txtTransferredTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferredTitle")));
+            this.txtTransferredFileSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferredFileSize")));
+            this.txtTotalFileSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtTotalFileSize")));
+            this.txtRemainingTimeTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtRemainingTimeTitle")));
+            this.txtRemainingTimeValue = ((System.Windows.Controls.TextBlock)(this.FindName("txtRemainingTimeValue")));
+            this.txtTotalTransfer = ((System.Windows.Controls.TextBlock)(this.FindName("txtTotalTransfer")));
+            this.prgProgressBar = ((System.Windows.Controls.ProgressBar)(this.FindName("prgProgressBar")));
+            this.txtProgressBar = ((System.Windows.Controls.TextBlock)(this.FindName("txtProgressBar")));
+            this.MonitorDataGridPanel = ((System.Windows.Controls.Border)(this.FindName("MonitorDataGridPanel")));
+            this.GARTEFENDataGridPanel = ((TeldaLin.GARTEFENControls.GARTEFENDataGrid)(this.FindName("GARTEFENDataGridPanel")));
+            this.BasicMonitorButtonPanel = ((System.Windows.Controls.Grid)(this.FindName("BasicMonitorButtonPanel")));
+            this.panelFileCtrl1 = ((System.Windows.Controls.StackPanel)(this.FindName("panelFileCtrl1")));
+            this.chkAutoCloseWindow = ((System.Windows.Controls.CheckBox)(this.FindName("chkAutoCloseWindow")));
+            this.panelFileCtrl2 = ((System.Windows.Controls.StackPanel)(this.FindName("panelFileCtrl2")));
+            this.btnTransfer = ((TeldaLin.GARTEFENClasses.GARTEFENBasicButton)(this.FindName("btnTransfer")));
+            this.btnCancelCloseMode = ((TeldaLin.GARTEFENClasses.GARTEFENBasicButton)(this.FindName("btnCancelCloseMode")));
+            this.BasicMonitorTailPanel = ((System.Windows.Controls.Grid)(this.FindName("BasicMonitorTailPanel")));
+            this.NoticePanel = ((System.Windows.Controls.StackPanel)(this.FindName("NoticePanel")));
+            this.txtNotice = ((System.Windows.Controls.TextBlock)(this.FindName("txtNotice")));
+        }
         #endregion
 
         /// <summary>
@@ -177,7 +287,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     return;
                 }
 
-                string eventName = string.Format("{0}{1}", GARTEFENConstants.INTERNAL_EVENT_NAME_ON_READY_TRANSFER, EventPostfixName);
+                string eventName = string.Format("{0}{1}", GARTEFENApi.EVENT_MONITOR_READYTRANSFER, EventPostfixName);
 
                 // If the page has no property with this name, scriptObj is null and the event is
                 // dropped without any error.
@@ -191,7 +301,7 @@ namespace TeldaLin.GARTEFENMonitorType
             {
                 // A failure while raising the event is passed on as an OnError event with this
                 // error code; it is not thrown to the caller.
-                FireOnErrorEvent(GARTEFENConstants.ERROR_CODE_FIRE_ON_READY_TRANSFER, e.Message, e.StackTrace);
+                FireOnErrorEvent(LocaleResource.ERROR_CODE_001, e.Message, e.StackTrace);
             }
         }
 
@@ -205,7 +315,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     return;
                 }
 
-                string eventName = string.Format("{0}{1}", GARTEFENConstants.INTERNAL_EVENT_NAME_ON_CLOSE_WINDOW, EventPostfixName);
+                string eventName = string.Format("{0}{1}", GARTEFENApi.EVENT_MONITOR_CLOSEWINDOW, EventPostfixName);
                 ScriptObject scriptObj = (ScriptObject)HtmlPage.Window.GetProperty(eventName);
                 if (scriptObj != null)
                 {
@@ -214,7 +324,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
             catch (System.Exception ex)
             {
-                FireOnErrorEvent(GARTEFENConstants.ERROR_CODE_FIRE_ON_CANCEL, ex.Message, ex.StackTrace);
+                FireOnErrorEvent(LocaleResource.ERROR_CODE_002, ex.Message, ex.StackTrace);
             }
         }
 
@@ -232,7 +342,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     return;
                 }
 
-                string eventName = string.Format("{0}{1}", GARTEFENConstants.INTERNAL_EVENT_NAME_ON_ERROR, EventPostfixName);
+                string eventName = string.Format("{0}{1}", GARTEFENApi.EVENT_MONITOR_ERROR, EventPostfixName);
                 ScriptObject scriptObj = (ScriptObject)HtmlPage.Window.GetProperty(eventName);
                 if (scriptObj != null)
                 {
@@ -301,19 +411,19 @@ namespace TeldaLin.GARTEFENMonitorType
             //Declared Font
             if (Thread.CurrentThread.CurrentCulture.Name.ToUpper().Equals("JA-JP"))                              //Japanese
             {
-                this.FontFamily = new FontFamily(GARTEFENConstants.FONT_FAMILLY_NAME_M_JP);
+                this.FontFamily = new FontFamily(GARTEFENConstants.FONTFAMILY_JPN);
             }
             else if (Thread.CurrentThread.CurrentCulture.Name.ToUpper().Equals("ZH-CN"))                        //Chinese
             {
-                this.FontFamily = new FontFamily(GARTEFENConstants.FONT_FAMILLY_NAME_M_CHINA);
+                this.FontFamily = new FontFamily(GARTEFENConstants.LOCALIZED_CHINESE_FONT);
             }
             else if (Thread.CurrentThread.CurrentCulture.Name.ToUpper().Equals("EN-US"))                        //English       
             {
-                this.FontFamily = new FontFamily(GARTEFENConstants.FONT_FAMILLY_NAME_M_US);
+                this.FontFamily = new FontFamily(GARTEFENConstants.FONTFAMILY_ENG);
             }
             else                                                                                                //Etc
             {
-                this.FontFamily = new FontFamily(GARTEFENConstants.FONT_FAMILLY_NAME_M_KR);
+                this.FontFamily = new FontFamily(GARTEFENConstants.FONTFAMILY_KOR);
             }
         }
 
@@ -404,13 +514,13 @@ namespace TeldaLin.GARTEFENMonitorType
                 return;
             }
 
-            packet = GARTEFENConfigUtil.ConvertStringToObject<GARTEFENMessagePacket>(e.Message);     //수신한 패킷을 파싱
+            packet = GARTEFENConfigUtil.StringToObject<GARTEFENMessagePacket>(e.Message);     //수신한 패킷을 파싱
 
             switch (packet.MsgType)
             {
                 /* 이벤트 발생 부분 */
                 case MESSAGE_TYPE.START_UPLOAD_FILE:        //전송 시작을 알림.
-                    temp_StartUploadPacket = GARTEFENConfigUtil.ConvertStringToObject<StartUploadFilePacket>(packet.MsgData);
+                    temp_StartUploadPacket = GARTEFENConfigUtil.StringToObject<StartUploadFilePacket>(packet.MsgData);
                     // SelectedItemIndex is used as a position in _collection. The sender and this
                     // list must agree on item order, and an index outside the list throws.
                     temp_StartTransfer_Item = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_StartUploadPacket.SelectedItemIndex));
@@ -419,18 +529,18 @@ namespace TeldaLin.GARTEFENMonitorType
                     GARTEFENDataGridPanel.GartefenDataGrid.SelectedItem = temp_StartTransfer_Item;
                     GARTEFENDataGridPanel.GartefenDataGrid.CurrentColumn = GARTEFENDataGridPanel.GartefenDataGrid.Columns[0];
                     GARTEFENDataGridPanel.GartefenDataGrid.ScrollIntoView(GARTEFENDataGridPanel.GartefenDataGrid.SelectedItem, GARTEFENDataGridPanel.GartefenDataGrid.Columns[0]);
-                    temp_StartTransfer_Item[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_TRANSFER; //전송 시작
+                    temp_StartTransfer_Item[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_TRANSFER; //전송 시작
                     break;
 
                 case MESSAGE_TYPE.START_DOWNLOAD_FILE:          //전송 시작을 알림.
-                    temp_StartDownload = GARTEFENConfigUtil.ConvertStringToObject<StartDownloadFilePacket>(packet.MsgData);
+                    temp_StartDownload = GARTEFENConfigUtil.StringToObject<StartDownloadFilePacket>(packet.MsgData);
                     temp_StartDownload_Item = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_StartDownload.SelectedItemIndex));
 
                     GARTEFENDataGridPanel.GartefenDataGrid.Focus();                          //Add CurRowStyle
                     GARTEFENDataGridPanel.GartefenDataGrid.SelectedItem = temp_StartDownload_Item;
                     GARTEFENDataGridPanel.GartefenDataGrid.CurrentColumn = GARTEFENDataGridPanel.GartefenDataGrid.Columns[0];
                     GARTEFENDataGridPanel.GartefenDataGrid.ScrollIntoView(GARTEFENDataGridPanel.GartefenDataGrid.SelectedItem, GARTEFENDataGridPanel.GartefenDataGrid.Columns[0]); //항목으로 스크롤함
-                    temp_StartDownload_Item[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_TRANSFER; //전송 시작
+                    temp_StartDownload_Item[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_TRANSFER; //전송 시작
 
                     if (temp_StartDownload.FileDownloadStatus != GARTEFENConstants.FileDownloadStatus.DOWN_FINISH)
                     {
@@ -442,7 +552,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
 
                 case MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM:  //진행상황 정보
-                    temp_UpdateUploadPacket = GARTEFENConfigUtil.ConvertStringToObject<UpdateUploadFilePacket>(packet.MsgData);
+                    temp_UpdateUploadPacket = GARTEFENConfigUtil.StringToObject<UpdateUploadFilePacket>(packet.MsgData);
                     temp_UpdateUpload_Item = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_UpdateUploadPacket.SelectedItemIndex));
 
                     temp_UpdateUpload_Item.FileUploadStatus = temp_UpdateUploadPacket.FileUploadStatus;
@@ -463,7 +573,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
 
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:  //진행상황 정보
-                    temp_UpdateDownload = GARTEFENConfigUtil.ConvertStringToObject<UpdateDownloadFilePacket>(packet.MsgData);
+                    temp_UpdateDownload = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(packet.MsgData);
                     temp_UpdateFileitem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_UpdateDownload.SelectedItemIndex));
 
                     temp_UpdateFileitem.FileDownloadStatus = temp_UpdateDownload.FileDownloadStatus;
@@ -479,18 +589,18 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
 
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:       //파일 전송 종료를 알림. (하나의 파일업로드가 완료될 때 마다.)
-                    temp_FinishUpfloadPacket = GARTEFENConfigUtil.ConvertStringToObject<FinishUploadFilePacket>(packet.MsgData);
+                    temp_FinishUpfloadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(packet.MsgData);
                     temp_FinishUploadItem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_FinishUpfloadPacket.SelectedItemIndex));
                     temp_FinishUploadItem.FileUploadStatus = temp_FinishUpfloadPacket.FileUploadStatus;
-                    temp_FinishUploadItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_COMPLETE;
+                    temp_FinishUploadItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_COMPLETE;
 
                     break;
 
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:    //파일 전송 종료를 알림. (하나의 파일다운로드가 완료될 때 마다.)
-                    temp_FinishDownload = GARTEFENConfigUtil.ConvertStringToObject<FinishDownloadFilePacket>(packet.MsgData);
+                    temp_FinishDownload = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(packet.MsgData);
                     temp_FinishDownloadItem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_FinishDownload.SelectedItemIndex));
                     temp_FinishDownloadItem.FileDownloadStatus = temp_FinishDownload.FileDownloadStatus;
-                    temp_FinishDownloadItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_COMPLETE;
+                    temp_FinishDownloadItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_COMPLETE;
 
                     break;
 
@@ -498,7 +608,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE:    //파일 전송 종료를 알림.
                     // isResponseResult false means the transfer was stopped rather than completed,
                     // so progress is reset and the window is not auto-closed.
-                    FinishTotalFilePacket temp_FinShtotalPacket = GARTEFENConfigUtil.ConvertStringToObject<FinishTotalFilePacket>(packet.MsgData);
+                    FinishTotalFilePacket temp_FinShtotalPacket = GARTEFENConfigUtil.StringToObject<FinishTotalFilePacket>(packet.MsgData);
                     if (!temp_FinShtotalPacket.isResponseResult)
                     {
                         //사용자 중지일 경우 진행상태 초기화
@@ -521,7 +631,7 @@ namespace TeldaLin.GARTEFENMonitorType
                                 if (_isEnableTransferButton)
                                 {
                                     btnTransfer.IsEnabled = false;
-                                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
+                                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                                 }
                                 btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;
 
@@ -548,7 +658,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
 
                 case MESSAGE_TYPE.DELETE_LIST_ITEM:
-                    temp_DeleteItemUploadGrid = GARTEFENConfigUtil.ConvertStringToObject<DeleteUploadGridItemPacket>(packet.MsgData);
+                    temp_DeleteItemUploadGrid = GARTEFENConfigUtil.StringToObject<DeleteUploadGridItemPacket>(packet.MsgData);
                     // The removal index must follow the same order as the indexes used by the
                     // other messages. Removing an item shifts the positions of every item after
                     // it.
@@ -578,7 +688,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM:     //업로드 리스트 등록
 
-                    temp_AddItemPacket = GARTEFENConfigUtil.ConvertStringToObject<AddUploadGridItemPacket>(packet.MsgData);
+                    temp_AddItemPacket = GARTEFENConfigUtil.StringToObject<AddUploadGridItemPacket>(packet.MsgData);
                     temp_SenderFileItem = new GARTEFENFileItem();
 
                     temp_SenderFileItem.FileItemType = temp_AddItemPacket.FileItemType;
@@ -594,8 +704,8 @@ namespace TeldaLin.GARTEFENMonitorType
                     temp_SenderFileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
                     temp_SenderFileItem.IsCheckedMultiDownloadItem = false;
                     temp_SenderFileItem.ToolTipFileName = string.Empty;
-                    temp_SenderFileItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_NAME] = temp_AddItemPacket.FileName;
-                    temp_SenderFileItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_READY;  //준비완료
+                    temp_SenderFileItem[GARTEFENConstants.DATAGRID_COLUMN_FILENAME] = temp_AddItemPacket.FileName;
+                    temp_SenderFileItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_READY;  //준비완료
 
                     _collection.Add(temp_SenderFileItem);
 
@@ -607,7 +717,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
 
                 case MESSAGE_TYPE.ADD_DOWNLOAD_LIST_ITEM:             //다운로드 리스트 등록
-                    temp_transferItemPacket = GARTEFENConfigUtil.ConvertStringToObject<AddDownloadGridItemPacket>(packet.MsgData);
+                    temp_transferItemPacket = GARTEFENConfigUtil.StringToObject<AddDownloadGridItemPacket>(packet.MsgData);
                     temp_ReceiverFileItem = new GARTEFENFileItem();
 
                     temp_ReceiverFileItem.FileItemType = temp_transferItemPacket.FileItemType;
@@ -623,18 +733,18 @@ namespace TeldaLin.GARTEFENMonitorType
                     temp_ReceiverFileItem.FileDownloadStatus = temp_transferItemPacket.FileDownloadStatus;
                     temp_ReceiverFileItem.IsCheckedMultiDownloadItem = false;
                     temp_ReceiverFileItem.ToolTipFileName = temp_transferItemPacket.szToolTipFileName;
-                    temp_ReceiverFileItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_NAME] = temp_transferItemPacket.FileName;
+                    temp_ReceiverFileItem[GARTEFENConstants.DATAGRID_COLUMN_FILENAME] = temp_transferItemPacket.FileName;
                     // A download that is already finished counts toward the current-file number
                     // and shows as complete right away, so a resumed download list shows its
                     // earlier progress.
                     if (temp_transferItemPacket.FileDownloadStatus == GARTEFENConstants.FileDownloadStatus.DOWN_FINISH)  //DOWN_FINISH
                     {
                         _txt_curFileNumber_value.Value += 1;
-                        temp_ReceiverFileItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_COMPLETE;    //완료
+                        temp_ReceiverFileItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_COMPLETE;    //완료
                     }
                     else
                     {
-                        temp_ReceiverFileItem[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_READY;          //준비
+                        temp_ReceiverFileItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_READY;          //준비
                     }
 
                     _txt_transferredCurFile_value.Value = temp_transferItemPacket.TransfedDownloadTotalFileSize;
@@ -656,7 +766,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM:
 
-                    temp_OpenPacketUploadGrid = GARTEFENConfigUtil.ConvertStringToObject<OpenFileUploadPacket>(packet.MsgData);
+                    temp_OpenPacketUploadGrid = GARTEFENConfigUtil.StringToObject<OpenFileUploadPacket>(packet.MsgData);
                     _txt_totalFileCount_value.Value = temp_OpenPacketUploadGrid.UploadTotalFileCount;
                     _txt_totalFileSize_value.Value = temp_OpenPacketUploadGrid.UploadTotalFileSize;
 
@@ -668,7 +778,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
 
-                    temp_OpenPacketDownloadGrid = GARTEFENConfigUtil.ConvertStringToObject<OpenFileDownloadPacket>(packet.MsgData);
+                    temp_OpenPacketDownloadGrid = GARTEFENConfigUtil.StringToObject<OpenFileDownloadPacket>(packet.MsgData);
                     _txt_totalFileCount_value.Value = temp_OpenPacketDownloadGrid.DownloadTotalFileCount;
                     _txt_totalFileSize_value.Value = temp_OpenPacketDownloadGrid.DownloadTotalFileSize;
 
@@ -714,15 +824,15 @@ namespace TeldaLin.GARTEFENMonitorType
             {
                 btnTransfer.IsEnabled = isEnabled;
                 btnCancelCloseMode.IsEnabled = isEnabled;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_BLACK);
-                btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_BLACK);
+                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
             }
             else
             {
                 btnTransfer.IsEnabled = isEnabled;
                 btnCancelCloseMode.IsEnabled = isEnabled;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
-                btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
+                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
         }
 
@@ -734,7 +844,7 @@ namespace TeldaLin.GARTEFENMonitorType
             if (_isEnableTransferButton)
             {
                 btnTransfer.IsEnabled = false;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
+                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
 
             btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;
@@ -759,7 +869,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 foreach (GARTEFENFileItem item in _collection)
                 {
                     item.TransferedSize = 0;
-                    item[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_READY;
+                    item[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_READY;
                 }
             }
             else
@@ -778,7 +888,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     else
                     {
                         item.TransferedSize = 0;
-                        item[GARTEFENConstants.DATAGRID_COLUMN_BINDING_NAME_STATUS] = LocaleResource.DATAGRID_STS_READY;
+                        item[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_READY;
                     }
 
                     // The totals are recomputed inside the loop, so they end up correct after the
@@ -838,7 +948,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 return;
             }
 
-            _verticalScrollBar = GARTEFENConfigUtil.FindScrollBar(GARTEFENDataGridPanel.GartefenDataGrid, GARTEFENConstants.DATAGRID_VERTICAL_SCROLLBAR);
+            _verticalScrollBar = GARTEFENConfigUtil.FindScrollBarInVisualTree(GARTEFENDataGridPanel.GartefenDataGrid, GARTEFENConstants.DATAGRID_INNER_SCROLLBAR_ID);
             if (_verticalScrollBar == null)
             {
                 return;
@@ -1023,12 +1133,12 @@ namespace TeldaLin.GARTEFENMonitorType
                 if (_isEnableTransferButton)
                 {
                     btnTransfer.IsEnabled = _isEnableTransferButton;
-                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_BLACK);
+                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 }
                 else
                 {
                     btnTransfer.IsEnabled = _isEnableTransferButton;
-                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
+                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 }
             }
 
@@ -1069,12 +1179,12 @@ namespace TeldaLin.GARTEFENMonitorType
                 if (_isEnableCloseButton)
                 {
                     btnCancelCloseMode.IsEnabled = _isEnableCloseButton;
-                    btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_BLACK);
+                    btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 }
                 else
                 {
                     btnCancelCloseMode.IsEnabled = _isEnableCloseButton;
-                    btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertColorObjectToObject(GARTEFENConstants.FONT_COLOR_GRAY);
+                    btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 }
             }
 
@@ -1199,7 +1309,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 // The default culture uses per-mode column widths and a wider transfer button.
                 // Every other culture shares one layout.
-                if (GARTEFENConstants.DEFAULT_CULTURE_TAG.Equals(Thread.CurrentThread.CurrentCulture.Name.ToUpper()))
+                if (GARTEFENConstants.CURRENT_CULTURE_ENG.Equals(Thread.CurrentThread.CurrentCulture.Name.ToUpper()))
                 {
                     if (_isUploadMode)
                     {

@@ -47,6 +47,106 @@ namespace TeldaLin.GARTEFENMonitorType
         private GARTEFENDoubleValue f_remainingTime;
         private GARTEFENStringValue f_InforMessage;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public GARTEFENSimpleMonitorWindow(bool isUploadMonitorType)
+        {
+            InitializeComponent();
+
+            // true: upload monitor ("simple"), false: download monitor ("simplemonitoronly").
+            bl_IsUploadMonitorType = isUploadMonitorType;
+            gc_ExecuteList_FileContents = new GARTEFENSortableCollection();
+            goBalancer = new DispatcherTimer();
+            f_CurrentName = new GARTEFENStringValue();
+            f_CurrentfileCount = new GARTEFENDoubleValue();
+            f_TotalFileCount = new GARTEFENDoubleValue();
+            f_transferSpeed = new GARTEFENDoubleValue();
+            f_transferedLength = new GARTEFENDoubleValue();
+            f_totalLength = new GARTEFENDoubleValue();
+            f_TransferTotalFileRate = new GARTEFENDoubleValue();
+            f_remainingTime = new GARTEFENDoubleValue();
+            f_InforMessage = new GARTEFENStringValue();
+
+            if (bl_IsUploadMonitorType)
+            {
+                HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMONITOR, this);
+            }
+            else
+            {
+                HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_DOWNLOADMONITOR, this);
+            }
+
+            Loaded += new RoutedEventHandler(InitialLayout);
+        }
+
+        #region Part
+        private bool _contentLoaded;
+        internal Border SimpleMonitorRootLine;
+        internal StackPanel SimpleMonitorRoot;
+        internal Grid SimpleMonitorHeadPanel;
+        internal StackPanel SimplerMonitorHeadTitlePanel;
+        internal TextBlock txtMonitorHeadTitle;
+        internal Border SimpleMonitorHeadCloseBorder;
+        internal GARTEFENImageButton btnMonitorHeadClose;
+        internal Grid SimpleMonitorBodyPanel;
+        internal Border SimpleMonitorBodyInnerBorder;
+        internal Grid SimpleMonitorBodyGrid;
+        internal TextBlock txtCurrentFileTitle;
+        internal TextBlock txtCurrentFileValue;
+        internal TextBlock txtIndexOpenBrachet;
+        internal TextBlock txtCurrentFileIndex;
+        internal TextBlock txtIndexSlash;
+        internal TextBlock txtTotalFileCount;
+        internal TextBlock txtIndexCloseBrachet;
+        internal TextBlock txtTransferSpeedTitle;
+        internal TextBlock txtTransferSpeedValue;
+        internal TextBlock txtTransferredTitle;
+        internal TextBlock txtTransferredFileSize;
+        internal TextBlock txtTotalFileSize;
+        internal TextBlock txtRemainingTimeTitle;
+        internal TextBlock txtRemainingTimeValue;
+        internal Grid SimpleMonitorBodyProgressGrid;
+        internal ProgressBar prgProgressBar;
+        internal TextBlock txtProgressBar;
+
+        [System.Diagnostics.DebuggerNonUserCode]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/TeldaLin;component/GARTEFENMonitorType/GARTEFENSimpleMonitorWindow.xaml", System.UriKind.Relative));
+            this.SimpleMonitorRootLine = ((System.Windows.Controls.Border)(this.FindName("SimpleMonitorRootLine")));
+            this.SimpleMonitorRoot = ((System.Windows.Controls.StackPanel)(this.FindName("SimpleMonitorRoot")));
+            this.SimpleMonitorHeadPanel = ((System.Windows.Controls.Grid)(this.FindName("SimpleMonitorHeadPanel")));
+            this.SimplerMonitorHeadTitlePanel = ((System.Windows.Controls.StackPanel)(this.FindName("SimplerMonitorHeadTitlePanel")));
+            this.txtMonitorHeadTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtMonitorHeadTitle")));
+            this.SimpleMonitorHeadCloseBorder = ((System.Windows.Controls.Border)(this.FindName("SimpleMonitorHeadCloseBorder")));
+            this.btnMonitorHeadClose = ((TeldaLin.GARTEFENClasses.GARTEFENImageButton)(this.FindName("btnMonitorHeadClose")));
+            this.SimpleMonitorBodyPanel = ((System.Windows.Controls.Grid)(this.FindName("SimpleMonitorBodyPanel")));
+            this.SimpleMonitorBodyInnerBorder = ((System.Windows.Controls.Border)(this.FindName("SimpleMonitorBodyInnerBorder")));
+            this.SimpleMonitorBodyGrid = ((System.Windows.Controls.Grid)(this.FindName("SimpleMonitorBodyGrid")));
+            this.txtCurrentFileTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtCurrentFileTitle")));
+            this.txtCurrentFileValue = ((System.Windows.Controls.TextBlock)(this.FindName("txtCurrentFileValue")));
+            this.txtIndexOpenBrachet = ((System.Windows.Controls.TextBlock)(this.FindName("txtIndexOpenBrachet")));
+            this.txtCurrentFileIndex = ((System.Windows.Controls.TextBlock)(this.FindName("txtCurrentFileIndex")));
+            this.txtIndexSlash = ((System.Windows.Controls.TextBlock)(this.FindName("txtIndexSlash")));
+            this.txtTotalFileCount = ((System.Windows.Controls.TextBlock)(this.FindName("txtTotalFileCount")));
+            this.txtIndexCloseBrachet = ((System.Windows.Controls.TextBlock)(this.FindName("txtIndexCloseBrachet")));
+            this.txtTransferSpeedTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferSpeedTitle")));
+            this.txtTransferSpeedValue = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferSpeedValue")));
+            this.txtTransferredTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferredTitle")));
+            this.txtTransferredFileSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtTransferredFileSize")));
+            this.txtTotalFileSize = ((System.Windows.Controls.TextBlock)(this.FindName("txtTotalFileSize")));
+            this.txtRemainingTimeTitle = ((System.Windows.Controls.TextBlock)(this.FindName("txtRemainingTimeTitle")));
+            this.txtRemainingTimeValue = ((System.Windows.Controls.TextBlock)(this.FindName("txtRemainingTimeValue")));
+            this.SimpleMonitorBodyProgressGrid = ((System.Windows.Controls.Grid)(this.FindName("SimpleMonitorBodyProgressGrid")));
+            this.prgProgressBar = ((System.Windows.Controls.ProgressBar)(this.FindName("prgProgressBar")));
+            this.txtProgressBar = ((System.Windows.Controls.TextBlock)(this.FindName("txtProgressBar")));
+        }
+        #endregion
+
         [ScriptableMember(ScriptAlias = "OnReadyTransfer")]
         public event EventHandler OnReadyTransfer;
 
@@ -72,7 +172,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
             catch (Exception ex)
             {
-                FireOnErrorEvent(TAG_ERROR.ERROR_GENERIC, ex.Message, ex.StackTrace);
+                FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_SYSTEM_EXCEPTION, ex.Message, ex.StackTrace);
             }
         }
 
@@ -100,7 +200,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
             catch (Exception ex)
             {
-                FireOnErrorEvent(TAG_ERROR.ERROR_GENERIC, ex.Message, ex.StackTrace);
+                FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_SYSTEM_EXCEPTION, ex.Message, ex.StackTrace);
             }
         }
 
@@ -317,7 +417,7 @@ namespace TeldaLin.GARTEFENMonitorType
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                MonitorProperties(GARTEFENConfigUtil.DeserializePacket<GARTEFENPropertiesPacket>(value));
+                MonitorProperties(GARTEFENConfigUtil.StringToObject<GARTEFENPropertiesPacket>(value));
             }
         }
 
@@ -335,7 +435,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 var stLoadPacket = new CompleteLoadMonitorPacket();
                 stLoadPacket.isRequestCompleteLoadTotalFilePacket = true;
-                var sendPacket = obj_Messanger.CreateMessagePacket(MESSAGE_TYPE.MONITOR_LOAD_COMPLETE, GARTEFENConfigUtil.SerializePacket<CompleteLoadMonitorPacket>(stLoadPacket));
+                var sendPacket = obj_Messanger.CreateMessagePacket(MESSAGE_TYPE.MONITOR_LOAD_COMPLETE, GARTEFENConfigUtil.ObjectToString<CompleteLoadMonitorPacket>(stLoadPacket));
                 // The load-complete request is queued on the dispatcher, so it is sent after the
                 // handlers above are attached and this setter has returned.
                 this.Dispatcher.BeginInvoke(() => this.obj_Messanger.SendMessagePacket(sendPacket));
@@ -353,7 +453,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
             catch (Exception ex)
             {
-                FireOnErrorEvent(TAG_ERROR.ERROR_GENERIC, ex.Message, ex.StackTrace);
+                FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_SYSTEM_EXCEPTION, ex.Message, ex.StackTrace);
             }
         }
 
@@ -405,12 +505,12 @@ namespace TeldaLin.GARTEFENMonitorType
             if (string.IsNullOrEmpty(e.Message))
                 return;
 
-            var stPacket = GARTEFENConfigUtil.DeserializePacket<GARTEFENMessagePacket>(e.Message);
+            var stPacket = GARTEFENConfigUtil.StringToObject<GARTEFENMessagePacket>(e.Message);
             switch (stPacket.MsgType)
             {
                 case MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM:
                 {
-                    var stAddPacket = GARTEFENConfigUtil.DeserializePacket<AddUploadGridItemPacket>(stPacket.MsgData);
+                    var stAddPacket = GARTEFENConfigUtil.StringToObject<AddUploadGridItemPacket>(stPacket.MsgData);
                     var item = new GARTEFENFileItem();
                     item.FileItemType = stAddPacket.FileItemType;
                     item.Key = stAddPacket.Key;
@@ -436,7 +536,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.ADD_DOWNLOAD_LIST_ITEM:
                 {
-                    var stAddPacket = GARTEFENConfigUtil.DeserializePacket<AddDownloadGridItemPacket>(stPacket.MsgData);
+                    var stAddPacket = GARTEFENConfigUtil.StringToObject<AddDownloadGridItemPacket>(stPacket.MsgData);
                     var item = new GARTEFENFileItem();
                     item.FileItemType = stAddPacket.FileItemType;
                     item.Key = stAddPacket.Key;
@@ -475,7 +575,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.DELETE_LIST_ITEM:
                 {
-                    var stDeletePacket = GARTEFENConfigUtil.DeserializePacket<DeleteUploadGridItemPacket>(stPacket.MsgData);
+                    var stDeletePacket = GARTEFENConfigUtil.StringToObject<DeleteUploadGridItemPacket>(stPacket.MsgData);
                     gc_ExecuteList_FileContents.RemoveAt(stDeletePacket.SelectedItemIndex);
                     break;
                 }
@@ -484,7 +584,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
                 case MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM:
                 {
-                    var stOpenPacket = GARTEFENConfigUtil.DeserializePacket<OpenFileUploadPacket>(stPacket.MsgData);
+                    var stOpenPacket = GARTEFENConfigUtil.StringToObject<OpenFileUploadPacket>(stPacket.MsgData);
                     // The open message replaces the counts and sizes built up from the add
                     // messages with the sender's totals. The reset that follows then clears the
                     // progress.
@@ -496,7 +596,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
                 {
-                    var stOpenPacket = GARTEFENConfigUtil.DeserializePacket<OpenFileDownloadPacket>(stPacket.MsgData);
+                    var stOpenPacket = GARTEFENConfigUtil.StringToObject<OpenFileDownloadPacket>(stPacket.MsgData);
                     f_TotalFileCount.Value = stOpenPacket.DownloadTotalFileCount;
                     f_totalLength.Value = stOpenPacket.DownloadTotalFileSize;
                     ResetTransferInformation();
@@ -505,14 +605,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.START_UPLOAD_FILE:
                 {
-                    var stStartPacket = GARTEFENConfigUtil.DeserializePacket<StartUploadFilePacket>(stPacket.MsgData);
+                    var stStartPacket = GARTEFENConfigUtil.StringToObject<StartUploadFilePacket>(stPacket.MsgData);
                     f_CurrentfileCount.Value += 1;
                     f_CurrentName.Value = stStartPacket.UploadCurFileName;
                     break;
                 }
                 case MESSAGE_TYPE.START_DOWNLOAD_FILE:
                 {
-                    var stStartPacket = GARTEFENConfigUtil.DeserializePacket<StartDownloadFilePacket>(stPacket.MsgData);
+                    var stStartPacket = GARTEFENConfigUtil.StringToObject<StartDownloadFilePacket>(stPacket.MsgData);
                     // Files finished before the transfer began were already counted when added, so
                     // they do not raise the current index a second time.
                     if (stStartPacket.FileDownloadStatus != GARTEFENConstants.FileDownloadStatus.DOWN_FINISH)
@@ -522,7 +622,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM:
                 {
-                    var stUpdatePacket = GARTEFENConfigUtil.DeserializePacket<UpdateUploadFilePacket>(stPacket.MsgData);
+                    var stUpdatePacket = GARTEFENConfigUtil.StringToObject<UpdateUploadFilePacket>(stPacket.MsgData);
                     var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
                     item.FileUploadStatus = stUpdatePacket.FileUploadStatus;
                     item.TransferedSize = stUpdatePacket.TransfedUploadCurFileSize;
@@ -542,7 +642,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
                 {
-                    var stUpdatePacket = GARTEFENConfigUtil.DeserializePacket<UpdateDownloadFilePacket>(stPacket.MsgData);
+                    var stUpdatePacket = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(stPacket.MsgData);
                     var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
                     item.FileDownloadStatus = stUpdatePacket.FileDownloadStatus;
                     item.TransferedSize = stUpdatePacket.TransfedDownloadCurFileSize;
@@ -558,14 +658,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
                 {
-                    var stFinishPacket = GARTEFENConfigUtil.DeserializePacket<FinishUploadFilePacket>(stPacket.MsgData);
+                    var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(stPacket.MsgData);
                     var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
                     item.FileUploadStatus = stFinishPacket.FileUploadStatus;
                     break;
                 }
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:
                 {
-                    var stFinishPacket = GARTEFENConfigUtil.DeserializePacket<FinishDownloadFilePacket>(stPacket.MsgData);
+                    var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(stPacket.MsgData);
                     var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
                     item.FileDownloadStatus = stFinishPacket.FileDownloadStatus;
                     break;
@@ -578,7 +678,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE:
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE:
                 {
-                    var stFinishPacket = GARTEFENConfigUtil.DeserializePacket<FinishTotalFilePacket>(stPacket.MsgData);
+                    var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishTotalFilePacket>(stPacket.MsgData);
                     // A failed total result clears the progress before the final values are shown.
                     if (!stFinishPacket.isResponseResult)
                         ResetTransferInformation();

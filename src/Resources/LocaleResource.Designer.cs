@@ -237,6 +237,15 @@ namespace TeldaLin.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Exception.
+        /// </summary>
+        public static string MANAGER_CAP_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MANAGER_CAP_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Authentication information has been expired..
         /// </summary>
         public static string MANAGER_ERR_AUTH_EXPIRE {
@@ -359,6 +368,42 @@ namespace TeldaLin.Resources {
         public static string MANAGER_ERR_SETMAXTOTALSIZE {
             get {
                 return ResourceManager.GetString("MANAGER_ERR_SETMAXTOTALSIZE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Limit exceeded.
+        /// </summary>
+        public static string MANAGER_TITLE_EXCEEDED {
+            get {
+                return ResourceManager.GetString("MANAGER_TITLE_EXCEEDED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to File type not allowed.
+        /// </summary>
+        public static string MANAGER_TITLE_IMITATION {
+            get {
+                return ResourceManager.GetString("MANAGER_TITLE_IMITATION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No file selected.
+        /// </summary>
+        public static string MANAGER_TITLE_NOSELECTION {
+            get {
+                return ResourceManager.GetString("MANAGER_TITLE_NOSELECTION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not allowed.
+        /// </summary>
+        public static string MANAGER_TITLE_PROHIBITED {
+            get {
+                return ResourceManager.GetString("MANAGER_TITLE_PROHIBITED", resourceCulture);
             }
         }
         

@@ -86,7 +86,7 @@ namespace System.Windows.Browser
             args = args ?? new object[0];
             foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (ScriptName(method) == member && method.GetParameters().Length == args.Length)
+                if (ScriptName(method, target) == member && method.GetParameters().Length == args.Length)
                 {
                     ParameterInfo[] parameters = method.GetParameters();
                     object[] converted = new object[args.Length];
@@ -125,16 +125,17 @@ namespace System.Windows.Browser
         static PropertyInfo FindProperty(object target, string objectName, string member)
         {
             foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-                if (ScriptName(property) == member)
+                if (ScriptName(property, target) == member)
                     return property;
             throw new InvalidOperationException("No scriptable property " + objectName + "." + member + ".");
         }
 
-        static string ScriptName(MemberInfo member)
+        /// <summary>A member is scriptable when it is marked, or when the object's type is [ScriptableType].</summary>
+        static string ScriptName(MemberInfo member, object target)
         {
             ScriptableMemberAttribute attribute = (ScriptableMemberAttribute)Attribute.GetCustomAttribute(member, typeof(ScriptableMemberAttribute));
             if (attribute == null)
-                return null;
+                return Attribute.IsDefined(target.GetType(), typeof(ScriptableTypeAttribute)) ? member.Name : null;
             return string.IsNullOrEmpty(attribute.ScriptAlias) ? member.Name : attribute.ScriptAlias;
         }
 
