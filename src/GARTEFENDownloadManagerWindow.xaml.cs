@@ -593,8 +593,8 @@ namespace TeldaLin
 				if ( m_bMultiDownloadMode == true )
 				{
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateCheckBoxColumn(22));
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, true, 75, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, true, 25, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, true, 75, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, true, 25, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
 
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(GARTEFENDownloadDataGrid_LoadingRow);
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.SizeChanged += new SizeChangedEventHandler(GARTEFENDownloadDataGrid_SizeChanged);
@@ -609,8 +609,8 @@ namespace TeldaLin
 				}
 				else
 				{
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, true, 60, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
-					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, true, 20, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, true, 60, HorizontalAlignment.Left, HorizontalAlignment.Left, this.FontFamily.ToString(), true));
+					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, GARTEFENConstants.DATAGRID_COLUMN_FILESIZE, GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, true, 20, HorizontalAlignment.Right, HorizontalAlignment.Right, this.FontFamily.ToString(), true));
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateButtonColumn(20));
 
 					this.GARTEFENDownloadDataGrid.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(GARTEFENDownloadDataGrid_LoadingRow);

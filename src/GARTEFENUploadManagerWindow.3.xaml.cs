@@ -154,8 +154,8 @@ namespace TeldaLin
             GARTEFENUploadDataGrid.GartefenDataGrid.FontFamily = FontFamily;
 
             // Widths of 75 and 25 split the grid three to one between name and size.
-            GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, "FileName", "FileName", true, 75d, HorizontalAlignment.Left, HorizontalAlignment.Left, FontFamily.ToString(), true));
-            GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, "FileSize", "FileSize", true, 25d, HorizontalAlignment.Right, HorizontalAlignment.Right, FontFamily.ToString(), true));
+            GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, "FileName", GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, true, 75d, HorizontalAlignment.Left, HorizontalAlignment.Left, FontFamily.ToString(), true));
+            GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_SIZE, "FileSize", GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, true, 25d, HorizontalAlignment.Right, HorizontalAlignment.Right, FontFamily.ToString(), true));
 
             GARTEFENUploadDataGrid.GartefenDataGrid.SizeChanged += new SizeChangedEventHandler(OnEvent_SizeChanged);
             GARTEFENUploadDataGrid.GartefenDataGrid.LayoutUpdated += new EventHandler(OnEvent_LayoutUpdated);

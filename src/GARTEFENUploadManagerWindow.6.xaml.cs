@@ -188,6 +188,7 @@ namespace TeldaLin
                     PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
                     base.Dispatcher.BeginInvoke(delegate
                     {
+                        this.FireOnEndTransferringItemEvent(curTransferringIndex);
                         this.rz.SendMessagePacket(finishPacket);
                     });
                     // Advances only after a file's finish packet has been queued.
@@ -335,6 +336,7 @@ namespace TeldaLin
                         PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
                         base.Dispatcher.BeginInvoke(delegate
                         {
+                            this.FireOnEndTransferringItemEvent(curTransferringIndex);
                             this.rz.SendMessagePacket(finishPacket);
                         });
                         this.sy += 1L;
@@ -442,14 +444,14 @@ namespace TeldaLin
         }
 
         /// <summary>
-        /// Callable from page script. The loop walks column indices down from Count to 1 and
+        /// Callable from page script. The loop walks column indices down from Count - 1 to 0 and
         /// changes only the column whose index equals nColumnIndex.
         /// </summary>
         [ScriptableMember(ScriptAlias = "SetVisibleDataGridColumnAt")]
         public void SetVisibleDataGridColumnAt(int nColumnIndex, bool isVisible)
         {
-            int num = this.GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Count;
-            while (num > 0)
+            int num = this.GARTEFENUploadDataGrid.GartefenDataGrid.Columns.Count - 1;
+            while (num >= 0)
             {
                 if (num == nColumnIndex)
                 {

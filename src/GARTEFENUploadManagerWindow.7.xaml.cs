@@ -679,6 +679,7 @@ namespace TeldaLin
         {
             tn = false;
             BeginEditUploadDataGrid();
+            FireOnTransferCancelEvent();
         }
         #endregion
 
@@ -688,6 +689,7 @@ namespace TeldaLin
         {
             tn = false;
             BeginEditUploadDataGrid();
+            FireOnTransferCancelEvent();
         }
         #endregion
 
@@ -698,6 +700,7 @@ namespace TeldaLin
         {
             tn = false;
             BeginEditUploadDataGrid();
+            FireOnTransferCancelEvent();
         }
         #endregion
 
@@ -707,6 +710,7 @@ namespace TeldaLin
         {
             tn = false;
             BeginEditUploadDataGrid();
+            FireOnTransferCancelEvent();
         }
         #endregion
     }

@@ -20,6 +20,7 @@ namespace TeldaLin
             // tn is cleared before BeginEditUploadDataGrid runs, so it always starts with it false.
             tn = false;
             BeginEditUploadDataGrid();
+            FireOnTransferCancelEvent();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -27,6 +28,7 @@ namespace TeldaLin
         {
             tn = false;
             BeginEditUploadDataGrid();
+            FireOnTransferCancelEvent();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -380,6 +380,7 @@ namespace TeldaLin
             InitializeComponent();
 
             HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMANAGER, this);
+            HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMANAGER_COLLECTION, rt);
 
             this.Loaded += new RoutedEventHandler(UserControl_Loaded);
         }

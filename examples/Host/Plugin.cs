@@ -58,7 +58,7 @@ namespace TeldaLin.Host
         public object GetProperty(string objectName, string member) { return Pumped(Call("System.Windows.Browser.PageHost", "GetProperty", objectName, member)); }
         public void SetProperty(string objectName, string member, object value) { Pumped(Call("System.Windows.Browser.PageHost", "SetProperty", objectName, member, value)); }
 
-        /// <summary>A user's act through PluginHost (Click, RightClick, PressKey, ClickRow, DropFiles, ClickMenuItem, Resize, Exit).</summary>
+        /// <summary>A user's act through PluginHost (Click, RightClick, PressKey, ClickRow, ClickCell, RightClickRow, DropFiles, ClickMenuItem, Resize, Exit).</summary>
         public void Act(string act, params object[] args) { Call("System.Windows.PluginHost", act, args); }
 
         /// <summary>What the user answers in the file dialogs: the files picked (null: cancel), where to save (null: cancel).</summary>

@@ -7,7 +7,8 @@
 //   UploadMonitor.Properties = UploadManager.Properties     a property set from a literal or another property
 // and a user's acts:
 //   pick FILE...  /  saveto PATH              answers of the next open / save dialogs (none: cancel)
-//   click ID NAME / rightclick ID NAME / key ID NAME KEY / row ID GRID INDEX
+//   click ID NAME / rightclick ID NAME / key ID NAME KEY / row ID GRID INDEX / cell ID GRID INDEX COLUMN
+//   rightrow ID GRID INDEX
 //   menu ID NAME HEADER / drop ID NAME FILE... / resize ID WIDTH HEIGHT / wait SECONDS / exit ID
 // Every call the plug-in makes to a page function is printed as "page ID: Name(args)".
 using System;
@@ -71,6 +72,8 @@ namespace TeldaLin.Host
                 case "rightclick": ById(w[1]).Act("RightClick", w[2]); return;
                 case "key": ById(w[1]).Act("PressKey", w[2], w[3]); return;
                 case "row": ById(w[1]).Act("ClickRow", w[2], int.Parse(w[3])); return;
+                case "cell": ById(w[1]).Act("ClickCell", w[2], int.Parse(w[3]), int.Parse(w[4])); return;
+                case "rightrow": ById(w[1]).Act("RightClickRow", w[2], int.Parse(w[3])); return;
                 case "menu": ById(w[1]).Act("ClickMenuItem", w[2], string.Join(" ", w.Skip(3))); return;
                 case "drop": ById(w[1]).Act("DropFiles", w[2], w.Skip(3).ToList()); return;
                 case "resize": ById(w[1]).Act("Resize", double.Parse(w[2], CultureInfo.InvariantCulture), double.Parse(w[3], CultureInfo.InvariantCulture)); return;

@@ -232,6 +232,10 @@ namespace TeldaLin.GARTEFENClasses
     /// </summary>
     public class GARTEFENCheckBoxStackPanel : StackPanel
     {
+        public GARTEFENCheckBoxStackPanel()
+        {
+            this.Loaded += new RoutedEventHandler(GARTEFENCheckBoxStackPanel_Loaded);
+        }
         public void GARTEFENCheckBoxStackPanel_Loaded(object sender, RoutedEventArgs e)
         {
             for (int i = 0; i < this.Children.Count; i++)
@@ -299,6 +303,10 @@ namespace TeldaLin.GARTEFENClasses
     /// </summary>
     public class GARTEFENButtonStackPanel : StackPanel
     {
+        public GARTEFENButtonStackPanel()
+        {
+            this.Loaded += new RoutedEventHandler(GARTEFENButtonStackPanel_Loaded);
+        }
         public void GARTEFENButtonStackPanel_Loaded(object sender, RoutedEventArgs e)
         {
             for (int i = 0; i < this.Children.Count; i++)

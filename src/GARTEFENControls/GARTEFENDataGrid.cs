@@ -149,8 +149,8 @@ namespace TeldaLin.GARTEFENControls
             template.Append("<ColumnDefinition Width=\"*\"/>");
             template.Append("</Grid.ColumnDefinitions>");
             // Doubled braces survive string.Format as a literal binding, so this yields
-            // Value="{Binding Progress}" with progress on a 0..100 scale.
-            template.Append(string.Format("<ProgressBar x:Name=\"ProgressBar\" BorderThickness=\"1\" Value=\"{{Binding {0}}}\" Maximum=\"100\" Grid.Column=\"0\"/>", "Progress"));
+            // Value="{Binding Percentage}" with the item's percentage on a 0..100 scale.
+            template.Append(string.Format("<ProgressBar x:Name=\"ProgressBar\" BorderThickness=\"1\" Value=\"{{Binding {0}}}\" Maximum=\"100\" Grid.Column=\"0\"/>", "Percentage"));
             template.Append("</Grid>");
             template.Append("</DataTemplate>");
 
@@ -207,7 +207,7 @@ namespace TeldaLin.GARTEFENControls
             DataGridTemplateColumn gridColumn = new DataGridTemplateColumn();
             gridColumn.CanUserSort = false;
             gridColumn.MinWidth = minWidth;
-            gridColumn.CellTemplate = (DataTemplate)XamlReader.Load("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"><CheckBox HorizontalAlignment=\"Center\" VerticalAlignment=\"Center\"/></DataTemplate>");
+            gridColumn.CellTemplate = (DataTemplate)XamlReader.Load("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:gartefen=\"clr-namespace:TeldaLin.GARTEFENClasses;assembly=TeldaLin\"><gartefen:GARTEFENCheckBoxStackPanel HorizontalAlignment=\"Center\"><CheckBox HorizontalAlignment=\"Center\" VerticalAlignment=\"Center\"/></gartefen:GARTEFENCheckBoxStackPanel></DataTemplate>");
             return gridColumn;
         }
         public static DataGridTemplateColumn CreateButtonColumn(double minWidth)
@@ -224,9 +224,9 @@ namespace TeldaLin.GARTEFENControls
             gridColumn.CanUserSort = false;
             gridColumn.MinWidth = minWidth;
             gridColumn.HeaderStyle = columnHeaderStyle;
-            // The button has no content or handler here. Its look comes entirely from
-            // GARTEFENButtonStyle.
-            gridColumn.CellTemplate = (DataTemplate)XamlReader.Load("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"><Button HorizontalAlignment=\"Center\" VerticalAlignment=\"Center\" Style=\"{StaticResource GARTEFENButtonStyle}\" Grid.Column=\"0\"/></DataTemplate>");
+            // The button has no content. Its click goes out through the panel's
+            // ClickButtonCallBack, and its look comes entirely from GARTEFENButtonStyle.
+            gridColumn.CellTemplate = (DataTemplate)XamlReader.Load("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:gartefen=\"clr-namespace:TeldaLin.GARTEFENClasses;assembly=TeldaLin\"><gartefen:GARTEFENButtonStackPanel HorizontalAlignment=\"Center\"><Button HorizontalAlignment=\"Center\" VerticalAlignment=\"Center\" Style=\"{StaticResource GARTEFENButtonStyle}\" Grid.Column=\"0\"/></gartefen:GARTEFENButtonStackPanel></DataTemplate>");
             return gridColumn;
         }
         /// <summary>

@@ -114,9 +114,9 @@ namespace TeldaLin.GARTEFENMonitorType
             GARTEFENDataGridPanel.GartefenDataGrid.Columns.Clear();
             GARTEFENDataGridPanel.GartefenDataGrid.FontFamily = this.FontFamily;
 
-            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, false, 55 + padding, HorizontalAlignment.Left, HorizontalAlignment.Left, FontFamily.ToString(), false));    //파일명
+            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_NAME, GARTEFENConstants.DATAGRID_COLUMN_FILENAME, GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, false, 55 + padding, HorizontalAlignment.Left, HorizontalAlignment.Left, FontFamily.ToString(), false));    //파일명
             GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateProgressBarColumn(LocaleResource.DATAGRID_HDR_SIZE, 25, FontFamily.ToString()));
-            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_STATUS, GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE, GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE, false, 20 - padding, HorizontalAlignment.Center, HorizontalAlignment.Center, FontFamily.ToString(), false));       //상태
+            GARTEFENDataGridPanel.GartefenDataGrid.Columns.Add(GARTEFENDataGrid.CreateTextColumn(LocaleResource.DATAGRID_HDR_STATUS, GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE, GARTEFENConstants.DATAGRID_BINDING_ITEMTYPE, false, 20 - padding, HorizontalAlignment.Center, HorizontalAlignment.Center, FontFamily.ToString(), false));       //상태
 
             GARTEFENDataGridPanel.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(DGColumnToolTip_Handler);
             GARTEFENDataGridPanel.GartefenDataGrid.SizeChanged += new SizeChangedEventHandler(HeaderColumn_Handler);

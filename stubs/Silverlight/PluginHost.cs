@@ -41,6 +41,9 @@ namespace System.Windows
         public static void RightClick(string name) { ((UIElement)Find(name)).RaiseRightClick(); RunPending(); }
         public static void PressKey(string name, string key) { ((UIElement)Find(name)).RaiseKeyDown((Input.Key)Enum.Parse(typeof(Input.Key), key)); RunPending(); }
         public static void ClickRow(string gridName, int index) { ((Controls.DataGrid)Find(gridName)).ClickRow(index); RunPending(); }
+        /// <summary>Clicks the button or check box in a row's cell (the cell itself when it holds none).</summary>
+        public static void ClickCell(string gridName, int index, int column) { ((Controls.DataGrid)Find(gridName)).ClickCell(index, column); RunPending(); }
+        public static void RightClickRow(string gridName, int index) { ((Controls.DataGrid)Find(gridName)).RightClickRow(index); RunPending(); }
 
         public static void DropFiles(string name, IList<string> paths)
         {

@@ -206,6 +206,31 @@ namespace System.Windows.Controls
             row.RaiseLeftClick();
         }
 
+        /// <summary>A user's right click on the row of an item: the row hears it, then the grid it bubbles to.</summary>
+        internal void RightClickRow(int index)
+        {
+            rows[index].RaiseRightClick();
+            RaiseRightClick(rows[index]);
+        }
+
+        /// <summary>A user's click on the button or check box in a row's cell.</summary>
+        internal void ClickCell(int index, int column)
+        {
+            UIElement cell = rows[index].Cells[column];
+            (Clickable(cell) ?? cell).RaiseLeftClick();
+        }
+
+        static UIElement Clickable(DependencyObject d)
+        {
+            if (d is ButtonBase) return (UIElement)d;
+            foreach (DependencyObject c in Media.VisualTreeHelper.Children(d))
+            {
+                UIElement b = Clickable(c);
+                if (b != null) return b;
+            }
+            return null;
+        }
+
         internal override IEnumerable<DependencyObject> LogicalChildren
         {
             get

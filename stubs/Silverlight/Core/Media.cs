@@ -80,9 +80,19 @@ namespace System.Windows.Media
             return fe == null ? null : fe.Parent;
         }
 
-        /// <summary>No layout: every element of the subtree counts as under the point.</summary>
+        /// <summary>The element the user last clicked: the pointer is over it.</summary>
+        internal static UIElement Pointer;
+
+        /// <summary>No layout: under the point are the clicked element and its ancestors (topmost
+        /// first) when it is in the subtree, else every element of the subtree.</summary>
         public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
         {
+            var path = new List<UIElement>();
+            for (DependencyObject d = Pointer; d != null; d = GetParent(d))
+            {
+                if (d is UIElement) path.Add((UIElement)d);
+                if (d == subtree) return path;
+            }
             var all = new List<UIElement>();
             Collect(subtree, all);
             all.Reverse();

@@ -64,16 +64,21 @@ namespace System.Windows
 
         public GeneralTransform TransformToVisual(UIElement visual) { return new GeneralTransform(); }
 
+        /// <summary>Handlers added with AddHandler hear the event as it bubbles from this element up to the root.</summary>
         void RaiseRouted(RoutedEvent ev, object sender, EventArgs e)
         {
-            List<Delegate> list;
-            if (routed.TryGetValue(ev, out list))
-                foreach (Delegate d in list.ToArray()) d.DynamicInvoke(sender, e);
+            for (UIElement u = this; u != null; u = VisualTreeHelper.GetParent(u) as UIElement)
+            {
+                List<Delegate> list;
+                if (u.routed.TryGetValue(ev, out list))
+                    foreach (Delegate d in list.ToArray()) d.DynamicInvoke(u, e);
+            }
         }
 
         /// <summary>A user's left click (down then up) on this element, as the host makes it.</summary>
         internal virtual void RaiseLeftClick()
         {
+            VisualTreeHelper.Pointer = this;
             var down = new MouseButtonEventArgs { OriginalSource = this };
             if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, down);
             RaiseRouted(MouseLeftButtonDownEvent, this, down);
@@ -82,9 +87,11 @@ namespace System.Windows
             RaiseRouted(MouseLeftButtonUpEvent, this, up);
         }
 
-        internal void RaiseRightClick()
+        /// <summary>A user's right click on this element, or on source inside it (the event bubbling up to here).</summary>
+        internal void RaiseRightClick(UIElement source = null)
         {
-            var e = new MouseButtonEventArgs { OriginalSource = this };
+            VisualTreeHelper.Pointer = source ?? this;
+            var e = new MouseButtonEventArgs { OriginalSource = source ?? this };
             if (MouseRightButtonDown != null) MouseRightButtonDown(this, e);
             if (MouseRightButtonUp != null) MouseRightButtonUp(this, e);
         }

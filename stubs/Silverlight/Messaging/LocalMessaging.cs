@@ -34,6 +34,7 @@ namespace System.Windows.Messaging
     {
         readonly string receiverName;
         Func<string, string> deliver;
+        Application owner;
 
         public LocalMessageReceiver(string receiverName)
         {
@@ -54,6 +55,7 @@ namespace System.Windows.Messaging
         {
             if (deliver != null)
                 throw new InvalidOperationException("The receiver is already listening.");
+            owner = Application.Current;
             Func<string, string> handler = Receive;
             var receivers = ReceiverRegistry.Receivers;
             lock (receivers)
@@ -85,8 +87,16 @@ namespace System.Windows.Messaging
         {
             MessageReceivedEventArgs e = new MessageReceivedEventArgs(message, receiverName);
             EventHandler<MessageReceivedEventArgs> handler = MessageReceived;
-            if (handler != null)
-                handler(this, e);
+            // An error in the handler is the receiving plug-in's, as in the browser.
+            try
+            {
+                if (handler != null)
+                    handler(this, e);
+            }
+            catch (Exception ex)
+            {
+                if (owner == null || !owner.ReportUnhandled(ex)) throw;
+            }
             return e.Response;
         }
     }

@@ -1,0 +1,338 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
+using TeldaLin.Host;
+using TeldaLin.WebServer;
+using Xunit;
+
+namespace TeldaLin.Tests
+{
+    /// <summary>
+    /// The upload manager (mode=manager) as a page and a user drive it. Its page callbacks take their
+    /// names from hidden strings, so its errors and events are read from the window's own .NET events.
+    /// </summary>
+    public class UploadManagerTests
+    {
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        static object Window(Plugin p)
+        {
+            object app = p.Get("System.Windows.Application", "Current");
+            return app.GetType().GetProperty("RootVisual").GetValue(app);
+        }
+
+        static object Member(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
+                if (f != null) return f.GetValue(o);
+                PropertyInfo p = t.GetProperty(name, Any | BindingFlags.DeclaredOnly);
+                if (p != null) return p.GetValue(o);
+            }
+            throw new MissingMemberException(o.GetType().Name, name);
+        }
+
+        static object Find(object window, string name) { return window.GetType().GetMethod("FindName").Invoke(window, new object[] { name }); }
+
+        /// <summary>Records the values of each event of this name the window raises (OnError: code, message, detail).</summary>
+        static List<string[]> Events(object window, string name = "OnError")
+        {
+            var raised = new List<string[]>();
+            EventInfo ev = window.GetType().GetEvent(name);
+            Type args = ev.EventHandlerType.IsGenericType ? ev.EventHandlerType.GetGenericArguments()[0] : typeof(EventArgs);
+            MethodInfo m = typeof(Recorder).GetMethod("Add").MakeGenericMethod(args);
+            ev.AddEventHandler(window, Delegate.CreateDelegate(ev.EventHandlerType, new Recorder { List = raised }, m));
+            return raised;
+        }
+
+        class Recorder
+        {
+            public List<string[]> List;
+            public void Add<T>(object sender, T e)
+            {
+                List.Add(typeof(T).GetProperties().OrderBy(p => p.MetadataToken).Select(p => Convert.ToString(p.GetValue(e))).ToArray());
+            }
+        }
+
+        static string[] Names(object window)
+        {
+            return ((IEnumerable)Member(window, "rt")).Cast<object>().Select(i => (string)Member(i, "FileName")).ToArray();
+        }
+
+        static string Text(object window, string name) { return (string)Member(Find(window, name), "Text"); }
+
+        static string Shown(object window, string name) { return Member(Find(window, name), "Visibility").ToString(); }
+
+        static IList Columns(object window) { return (IList)Member(Member(Member(window, "GARTEFENUploadDataGrid"), "GartefenDataGrid"), "Columns"); }
+
+        [Theory]
+        [InlineData("btnRightFileAppend")]
+        [InlineData("btnBottomFileAppend")]
+        public void AddButtonListsThePickedFilesWithTheirTotals(string button)
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-add-" + button, "mode=manager,sessionkey=k");
+            object w = Window(up);
+            // A filter must end with '|': the separator AddFilter cuts is a hidden string (empty).
+            up.Invoke("UploadManager", "AddFilter", "Text (*.txt)|*.txt|");
+            up.Answer(new[] { Page.MakeFile("a.txt", 5), Page.MakeFile("b.txt", 1200) }, null);
+            up.Act("Click", button);
+
+            Assert.Equal(2, up.GetProperty("UploadFileList", "Count"));
+            Assert.Equal(new[] { "a.txt", "b.txt" }, Names(w));
+            Assert.Equal("2", Text(w, "txtStatusTotalNumber"));
+            Assert.Equal("1205", Text(w, "txtStatusTotalBytes"));
+            IList columns = Columns(w);
+            object second = ((IEnumerable)Member(w, "rt")).Cast<object>().Last();
+            MethodInfo cell = columns[0].GetType().GetMethod("GetCellContent", new[] { typeof(object) });
+            Assert.Equal("b.txt", Member(cell.Invoke(columns[0], new[] { second }), "Text"));
+            Assert.Equal("1,200", Member(cell.Invoke(columns[1], new[] { second }), "Text"));
+        }
+
+        [Theory]
+        [InlineData("AddFilter", "Text (*.txt)|*.txt|", 1, "File type not allowed")]
+        [InlineData("AddRFilter", "TXT", 0, "Not allowed")]
+        [InlineData("MaxFileCount", 1, 1, "Not allowed")]
+        [InlineData("MaxFileSize", 6, 1, "Limit exceeded")]
+        [InlineData("MaxTotalFileSize", 11, 1, "Limit exceeded")]
+        [InlineData("MaxTotalFileSize", 12, 2, null)]
+        public void DropChecksFiltersAndLimits(string member, object value, int listed, string errorCode)
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-drop-" + member + value, "mode=manager,sessionkey=k");
+            object w = Window(up);
+            List<string[]> errors = Events(w);
+            if (member.StartsWith("Add")) up.Invoke("UploadManager", member, value);
+            else up.SetProperty("UploadManager", member, value);
+            string other = member == "AddFilter" ? "b.bin" : "b.txt";
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { Page.MakeFile("a.txt", 5), Page.MakeFile(other, 7) });
+
+            Assert.Equal(listed, Names(w).Length);
+            Assert.Equal(errorCode, errors.Select(e => e[0]).SingleOrDefault());
+        }
+
+        [Theory]
+        [InlineData("MaxFileCount", 600, 512)]
+        [InlineData("MaxFileSize", -1, 2145386496)]
+        [InlineData("MaxTotalFileSize", 3e9, 2145386496)]
+        public void LimitOutOfRangeIsReportedAndCapped(string member, double value, double cap)
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-cap-" + member, "mode=manager,sessionkey=k");
+            List<string[]> errors = Events(Window(up));
+            up.SetProperty("UploadManager", member, value);
+            Assert.Equal(cap, Convert.ToDouble(up.GetProperty("UploadManager", member)));
+            // The error code is a hidden string (empty); the message is the locale's.
+            Assert.Equal(new[] { "" }, errors.Select(e => e[0]));
+            Assert.NotEmpty(errors[0][1]);
+        }
+
+        [Fact]
+        public void RemoveTakesTheClickedRowAndRemoveAllTheRest()
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-remove", "mode=manager,sessionkey=k");
+            object w = Window(up);
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { Page.MakeFile("a.txt", 1), Page.MakeFile("b.txt", 2), Page.MakeFile("c.txt", 3) });
+            up.Act("ClickRow", "GartefenDataGrid", 1);
+            up.Act("Click", "btnRightFileDelete");
+            Assert.Equal(new[] { "a.txt", "c.txt" }, Names(w));
+            Assert.Equal("4", Text(w, "txtStatusTotalBytes"));
+
+            up.Act("ClickRow", "GartefenDataGrid", 0);
+            up.Invoke("UploadManager", "RemoveSelectedFile");
+            Assert.Equal(new[] { "c.txt" }, Names(w));
+
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { Page.MakeFile("d.txt", 4) });
+            up.Invoke("UploadManager", "RemoveAllFile");
+            Assert.Empty(Names(w));
+            Assert.Equal("0", Text(w, "txtStatusTotalNumber"));
+        }
+
+        [Fact]
+        public void ContextMenuAddsAndRemovesUnlessTheButtonsAreOff()
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-menu", "mode=manager,sessionkey=k");
+            object w = Window(up);
+            up.Answer(new[] { Page.MakeFile("a.txt", 1) }, null);
+            up.Act("ClickMenuItem", "GartefenDataGrid", "_Add Files...");
+            Assert.Equal(new[] { "a.txt" }, Names(w));
+            up.Act("ClickRow", "GartefenDataGrid", 0);
+            up.Act("ClickMenuItem", "GartefenDataGrid", "Remove");
+            Assert.Empty(Names(w));
+
+            up.SetProperty("UploadManager", "EnableAddFileButton", false);
+            up.Act("ClickMenuItem", "GartefenDataGrid", "_Add Files...");
+            up.Act("Click", "btnRightFileAppend");
+            Assert.Empty(Names(w));
+        }
+
+        [Fact]
+        public void LookPropertiesLayTheWindowOut()
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-look", "mode=manager,sessionkey=k");
+            object w = Window(up);
+            up.SetProperty("UploadManager", "ButtonPanelPosition", "bottom");
+            up.SetProperty("UploadManager", "VisibleStatusBar", false);
+            up.SetProperty("UploadManager", "VisibleBorderLine", false);
+            Assert.Equal("Collapsed", Shown(w, "RightPanel"));
+            Assert.Equal("Visible", Shown(w, "HorizontalButtonBarPanel"));
+            Assert.Equal("Collapsed", Shown(w, "CenterStatusBarPanel"));
+            Assert.Equal(0.0, Member(Member(Find(w, "UploadManagerRootLine"), "BorderThickness"), "Left"));
+
+            up.SetProperty("UploadManager", "VisibleButtonPanel", false);
+            Assert.Equal("Collapsed", Shown(w, "HorizontalButtonBarPanel"));
+
+            IList columns = Columns(w);
+            up.Invoke("UploadManager", "SetVisibleDataGridColumnAt", 1, false);
+            Assert.Equal("Visible", Member(columns[0], "Visibility").ToString());
+            Assert.Equal("Collapsed", Member(columns[1], "Visibility").ToString());
+            up.Invoke("UploadManager", "SetVisibleDataGridColumnAt", 0, false);
+            Assert.Equal("Collapsed", Member(columns[0], "Visibility").ToString());
+        }
+
+        /// <summary>A 2x2 24-bit BMP.</summary>
+        static byte[] Bmp()
+        {
+            var b = new byte[70];
+            b[0] = (byte)'B'; b[1] = (byte)'M'; b[2] = 70; b[10] = 54; b[14] = 40; b[18] = 2; b[22] = 2; b[26] = 1; b[28] = 24;
+            for (int i = 54; i < 70; i++) b[i] = 0x80;
+            return b;
+        }
+
+        [Theory]
+        [InlineData("p.bmp", true, null)]
+        [InlineData("p.gif", false, "IMG_PREVIEW.png")]
+        [InlineData("p.txt", false, "IMG_PREVIEW_NOT_SUPPORTED.png")]
+        public void ClickedRowIsPreviewed(string name, bool validImage, string placeholder)
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-preview-" + name, "mode=manager,sessionkey=k");
+            object w = Window(up);
+            string path = Page.MakeFile(name, 70);
+            if (validImage) File.WriteAllBytes(path, Bmp());
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { path, Page.MakeFile("z.jpg", 71) });
+            up.Act("ClickRow", "GartefenDataGrid", 0);
+            Assert.Null(Member(Find(w, "imgThumbnailImage"), "Source"));
+
+            up.SetProperty("UploadManager", "VisibleImagePreview", true);
+            up.Act("ClickRow", "GartefenDataGrid", 0);
+            object source = Member(Find(w, "imgThumbnailImage"), "Source");
+            Assert.EndsWith(placeholder ?? "", Convert.ToString(Member(source, "UriSource")));
+            if (validImage) Assert.Equal(new byte[] { 0xFF, 0xD8 }, ((byte[])Member(source, "Bytes")).Take(2));
+        }
+
+        /// <summary>The upload itself begins behind the licence check: the method that runs after it.</summary>
+        static void RunUpload(object w)
+        {
+            w.GetType().GetMethod("RunUploadMethod", Any).Invoke(w, new[] { Member(w, "pendingUploadInfo") });
+        }
+
+        [Fact]
+        public void UploadWithNeitherFileNorFormItemReportsNoFile()
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-nofile", "mode=manager,sessionkey=k");
+            object w = Window(up);
+            List<string[]> errors = Events(w);
+            up.Invoke("UploadManager", "AddFormItem", "k", "1");
+            up.Invoke("UploadManager", "AddFormItem", "k", "2");
+            RunUpload(w); // the form items alone go by POST, to an UploadURL that is not set
+            up.Invoke("UploadManager", "RemoveFormItem", "k");
+            RunUpload(w);
+            Assert.Equal(new[] { "GOGOUploadStart", "No file selected" }, errors.Select(e => e[0]));
+        }
+
+        [Fact]
+        public void PutModeSendsEachFileWithHeadersEventsAndProgressToTheMonitor()
+        {
+            string dir = Path.GetDirectoryName(Page.MakeFile("x", 0));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "up")).FullName, "b.bin"), "old");
+            using (Server server = Server.Start(Path.Combine(dir, "up"), Path.Combine(dir, "files")))
+            {
+                var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow");
+                Plugin up = page.Start("up-put", "mode=manager,sessionkey=k");
+                Plugin mon = page.Start("mon-put", "mode=basic");
+                object w = Window(up);
+                List<string[]> errors = Events(w), starts = Events(w, "OnStartTransferringItem"), ends = Events(w, "OnEndTransferringItem"), done = Events(w, "OnTransferComplete");
+                up.SetProperty("UploadManager", "UploadURL", server.UploadUrl);
+                up.SetProperty("UploadManager", "EnablePutMode", true);
+                up.Invoke("UploadManager", "AddHttpHeader", "X-Test", "1");
+                string a = Page.MakeFile("a.txt", 5), b = Page.MakeFile("b.bin", 70000);
+                up.Act("DropFiles", "UploadManagerRoot", new List<string> { a, b });
+                mon.SetProperty("UploadMonitor", "Properties", up.GetProperty("UploadManager", "Properties"));
+                page.WaitFor(() => page.CallsTo("OnReadyTransfer").Count == 1);
+
+                RunUpload(w);
+                page.WaitFor(() => done.Count == 1);
+
+                Assert.Empty(errors);
+                Assert.Equal(new[] { "1", "2" }, starts.Select(e => e[0]));
+                Assert.Equal(new[] { "1", "2" }, ends.Select(e => e[0]));
+                Assert.Equal("a.txt5b.bin70000replaced b.bin\n", done[0][0]);
+                Assert.Equal(done[0][0], up.GetProperty("UploadManager", "ResponseData"));
+                Assert.Equal(File.ReadAllBytes(b), File.ReadAllBytes(Path.Combine(dir, "up", "b.bin")));
+                Assert.Equal(new[] { "PUT /upload/a.txt -> 201", "PUT /upload/b.bin -> 200" }, server.Log.Select(l => l.Substring(0, l.IndexOf(" cookie"))));
+                Assert.All(server.Log, l => Assert.EndsWith("X-Test=[1]", l));
+                object monitor = Window(mon);
+                Assert.All(((IEnumerable)Member(monitor, "_collection")).Cast<object>(), i => Assert.Equal(100, Member(i, "Percentage")));
+                Assert.Equal("100", Text(monitor, "txtProgressBar"));
+            }
+        }
+
+        [Fact]
+        public void MonitorCancelStopsTheUploadMidFile()
+        {
+            // A server that takes the connection but reads nothing until the cancel: the upload waits mid-file.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string big = null;
+            try
+            {
+                var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow");
+                Plugin up = page.Start("up-cancel", "mode=manager,sessionkey=k");
+                Plugin mon = page.Start("mon-cancel", "mode=basic");
+                object w = Window(up);
+                List<string[]> starts = Events(w, "OnStartTransferringItem"), ends = Events(w, "OnEndTransferringItem"), cancels = Events(w, "OnTransferCancel");
+                up.SetProperty("UploadManager", "UploadURL", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/upload");
+                up.SetProperty("UploadManager", "EnablePutMode", true);
+                int size = 32 << 20;
+                big = Page.MakeFile("big.bin", size);
+                up.Act("DropFiles", "UploadManagerRoot", new List<string> { big });
+                mon.SetProperty("UploadMonitor", "Properties", up.GetProperty("UploadManager", "Properties"));
+                page.WaitFor(() => page.CallsTo("OnReadyTransfer").Count == 1);
+
+                RunUpload(w);
+                Task<TcpClient> accept = listener.AcceptTcpClientAsync();
+                page.WaitFor(() => starts.Count == 1 && accept.IsCompleted);
+                mon.Act("Click", "btnCancelCloseMode");
+                long received = 0;
+                using (TcpClient client = accept.Result)
+                {
+                    Task drain = Task.Run(() =>
+                    {
+                        var buffer = new byte[65536];
+                        int n;
+                        try { while ((n = client.GetStream().Read(buffer, 0, buffer.Length)) > 0) received += n; }
+                        catch (IOException) { }
+                    });
+                    page.WaitFor(() => cancels.Count == 1);
+                    Assert.True(drain.Wait(10000));
+                }
+                Assert.Empty(ends);
+                Assert.InRange(received, 1, size - 1);
+                Assert.False((bool)Member(w, "tn"));
+            }
+            finally { listener.Stop(); if (big != null) File.Delete(big); }
+        }
+    }
+}
