@@ -6,22 +6,12 @@ namespace System.Windows
 {
     public static class PluginHost
     {
-        [ThreadStatic] static bool isUIThread;
-
-        /// <summary>True on the thread that pumps the UI queue.</summary>
-        public static bool IsUIThread { get { return isUIThread; } }
-
         /// <summary>The plug-in's size on the page; ActualWidth/ActualHeight of the root come from it.</summary>
         public static double Width = 600, Height = 400;
-
-        /// <summary>The address of the plug-in's .xap, and the page's initParams.</summary>
-        public static Uri Source = new Uri("http://localhost/ClientBin/TeldaLin.xap");
-        public static IDictionary<string, string> InitParams = new Dictionary<string, string>();
 
         /// <summary>Starts the plug-in: creates its Application, raises Startup, shows the root visual (Loaded).</summary>
         public static Application Start(System.Reflection.Assembly plugin, IDictionary<string, string> initParams)
         {
-            InitParams = initParams;
             Type appType = Array.Find(plugin.GetTypes(), t => t.IsSubclassOf(typeof(Application)));
             var app = (Application)Activator.CreateInstance(appType);
             System.Windows.Threading.Dispatcher.Queue.Add(() => app.RaiseStartup(initParams));
@@ -57,7 +47,6 @@ namespace System.Windows
         public static void ClickMenuItem(string name, string header)
         {
             var menu = Controls.ContextMenuService.GetContextMenu((DependencyObject)Find(name));
-            menu.Open();
             foreach (object o in menu.Items)
             {
                 var item = o as Controls.MenuItem;
@@ -81,7 +70,6 @@ namespace System.Windows
         /// <summary>Runs queued UI work, in order, on the calling thread until the queue is empty.</summary>
         public static int RunPending()
         {
-            isUIThread = true;
             int count = 0;
             Action a;
             while (System.Windows.Threading.Dispatcher.Queue.TryTake(out a))
@@ -95,7 +83,6 @@ namespace System.Windows
         /// <summary>Waits up to timeout for UI work and runs what comes; returns when idle.</summary>
         public static void RunFor(TimeSpan timeout)
         {
-            isUIThread = true;
             DateTime end = DateTime.UtcNow + timeout;
             Action a;
             while (System.Windows.Threading.Dispatcher.Queue.TryTake(out a, (int)Math.Max(0, (end - DateTime.UtcNow).TotalMilliseconds)))

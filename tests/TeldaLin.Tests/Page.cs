@@ -23,6 +23,8 @@ namespace TeldaLin.Tests
         public Page(params string[] functions)
         {
             Functions.AddRange(functions);
+            // A new page: the plug-ins of earlier pages are gone, and so are their message receivers.
+            AppDomain.CurrentDomain.SetData("Silverlight.LocalMessageReceivers", null);
         }
 
         public Plugin Start(string id, string initParams)

@@ -21,11 +21,6 @@ namespace System.Windows.Browser
             get { return document; }
         }
 
-        public static bool IsEnabled
-        {
-            get { return true; }
-        }
-
         /// <summary>The plug-in's &lt;object&gt; element on the page.</summary>
         public static HtmlElement Plugin
         {

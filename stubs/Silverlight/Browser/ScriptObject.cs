@@ -18,20 +18,6 @@ namespace System.Windows.Browser
             return null;
         }
 
-        public virtual void SetProperty(string name, object value)
-        {
-            throw new InvalidOperationException("The script object has no settable property " + name + ".");
-        }
-
-        /// <summary>Calls the method that the property name of this object holds.</summary>
-        public virtual object Invoke(string name, params object[] args)
-        {
-            ScriptObject method = GetProperty(name) as ScriptObject;
-            if (method == null)
-                throw new InvalidOperationException("Failed to Invoke: " + name + ".");
-            return method.InvokeSelf(args);
-        }
-
         /// <summary>Calls the script object itself, when it is a function.</summary>
         public virtual object InvokeSelf(params object[] args)
         {
@@ -138,11 +124,6 @@ namespace System.Windows.Browser
             return null;
         }
 
-        public override void SetProperty(string name, object value)
-        {
-            Element.Properties[name] = value;
-        }
-
         /// <summary>Gives the element the page's focus (document.activeElement).</summary>
         public void Focus()
         {
@@ -229,11 +210,6 @@ namespace System.Windows.Browser
             if (PageHost.Functions.Contains(name))
                 return new ScriptFunction(name);
             return null;
-        }
-
-        public override void SetProperty(string name, object value)
-        {
-            PageHost.WindowProperties[name] = value;
         }
     }
 }

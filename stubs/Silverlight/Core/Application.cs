@@ -80,28 +80,15 @@ namespace System.Windows.Interop
 {
     public class SilverlightHost
     {
-        internal SilverlightHost() { Content = new Content(); Settings = new Settings(); }
+        internal SilverlightHost() { Content = new Content(); }
         public Content Content { get; private set; }
-        public Settings Settings { get; private set; }
-        public Uri Source { get { return PluginHost.Source; } }
-        public System.Collections.Generic.IDictionary<string, string> InitParams { get { return PluginHost.InitParams; } }
     }
 
     public class Content
     {
         public double ActualWidth { get { return PluginHost.Width; } }
         public double ActualHeight { get { return PluginHost.Height; } }
-        public bool IsFullScreen { get; set; }
         public event EventHandler Resized;
-        public event EventHandler FullScreenChanged;
         internal void RaiseResized() { if (Resized != null) Resized(this, EventArgs.Empty); }
-    }
-
-    public class Settings
-    {
-        public bool EnableFrameRateCounter { get; set; }
-        public bool EnableRedrawRegions { get; set; }
-        public int MaxFrameRate { get; set; } = 60;
-        public bool Windowless { get; set; }
     }
 }

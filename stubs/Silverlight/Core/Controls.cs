@@ -23,35 +23,14 @@ namespace System.Windows.Controls
 
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
-        public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
-        public Thickness Padding { get; set; }
         public double FontSize { get { return (double)GetValue(FontSizeProperty); } set { SetValue(FontSizeProperty, value); } }
         public FontFamily FontFamily { get { return (FontFamily)GetValue(FontFamilyProperty); } set { SetValue(FontFamilyProperty, value); } }
-        public FontWeight FontWeight { get; set; }
-        public FontStyle FontStyle { get; set; }
-        public HorizontalAlignment HorizontalContentAlignment { get { return (HorizontalAlignment)GetValue(HorizontalContentAlignmentProperty); } set { SetValue(HorizontalContentAlignmentProperty, value); } }
         public VerticalAlignment VerticalContentAlignment { get { return (VerticalAlignment)GetValue(VerticalContentAlignmentProperty); } set { SetValue(VerticalContentAlignmentProperty, value); } }
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
-        public bool IsTabStop { get; set; } = true;
-        public int TabIndex { get; set; }
-        public ControlTemplate Template { get; set; }
-
-        public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
         public bool Focus() { return true; }
-        public bool ApplyTemplate() { return false; }
-        public virtual void OnApplyTemplate() { }
-        protected DependencyObject GetTemplateChild(string childName) { return null; }
-
-        internal override void OnPropertyChanged(DependencyProperty dp, object oldValue, object newValue)
-        {
-            base.OnPropertyChanged(dp, oldValue, newValue);
-            if (dp == IsEnabledProperty && IsEnabledChanged != null) IsEnabledChanged(this, new DependencyPropertyChangedEventArgs(dp, oldValue, newValue));
-        }
     }
-
-    public class ControlTemplate : FrameworkTemplate { }
 
     /// <summary>No templates are drawn: a control keeps the name of the state it was last sent to.</summary>
     public class VisualStateManager : DependencyObject
@@ -70,7 +49,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), null);
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentControl), null);
         public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); Adopt(value); } }
-        public DataTemplate ContentTemplate { get { return (DataTemplate)GetValue(ContentTemplateProperty); } set { SetValue(ContentTemplateProperty, value); } }
         internal override IEnumerable<DependencyObject> LogicalChildren { get { if (Content is UIElement) yield return (UIElement)Content; } }
     }
 
@@ -93,7 +71,6 @@ namespace System.Windows.Controls
     {
         public Panel() { Children = new UIElementCollection(this); }
         public UIElementCollection Children { get; private set; }
-        public Brush Background { get; set; }
         internal override IEnumerable<DependencyObject> LogicalChildren { get { return Children; } }
     }
 
@@ -102,22 +79,14 @@ namespace System.Windows.Controls
         public Orientation Orientation { get; set; }
     }
 
-    public class Canvas : Panel { }
-
     public class RowDefinition : DependencyObject
     {
         public GridLength Height { get; set; } = new GridLength(1, GridUnitType.Star);
-        public double MinHeight { get; set; }
-        public double MaxHeight { get; set; } = double.PositiveInfinity;
-        public double ActualHeight { get { return Height.IsAbsolute ? Height.Value : 0; } }
     }
 
     public class ColumnDefinition : DependencyObject
     {
         public GridLength Width { get; set; } = new GridLength(1, GridUnitType.Star);
-        public double MinWidth { get; set; }
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
-        public double ActualWidth { get { return Width.IsAbsolute ? Width.Value : 0; } }
     }
 
     public class RowDefinitionCollection : Collection<RowDefinition> { }
@@ -133,12 +102,9 @@ namespace System.Windows.Controls
         public Grid() { RowDefinitions = new RowDefinitionCollection(); ColumnDefinitions = new ColumnDefinitionCollection(); }
         public RowDefinitionCollection RowDefinitions { get; private set; }
         public ColumnDefinitionCollection ColumnDefinitions { get; private set; }
-        public bool ShowGridLines { get; set; }
 
         public static void SetRow(FrameworkElement element, int value) { element.SetValue(RowProperty, value); }
-        public static int GetRow(FrameworkElement element) { return (int)element.GetValue(RowProperty); }
         public static void SetColumn(FrameworkElement element, int value) { element.SetValue(ColumnProperty, value); }
-        public static int GetColumn(FrameworkElement element) { return (int)element.GetValue(ColumnProperty); }
         public static void SetRowSpan(FrameworkElement element, int value) { element.SetValue(RowSpanProperty, value); }
         public static void SetColumnSpan(FrameworkElement element, int value) { element.SetValue(ColumnSpanProperty, value); }
     }
@@ -147,11 +113,8 @@ namespace System.Windows.Controls
     {
         UIElement child;
         public UIElement Child { get { return child; } set { child = value; Adopt(value); } }
-        public Brush Background { get; set; }
         public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
-        public CornerRadius CornerRadius { get; set; }
-        public Thickness Padding { get; set; }
         internal override IEnumerable<DependencyObject> LogicalChildren { get { if (child != null) yield return child; } }
     }
 
@@ -159,51 +122,29 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBlock), new PropertyMetadata(""));
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
-        public Brush Foreground { get; set; }
         public double FontSize { get; set; } = 11;
-        public FontFamily FontFamily { get; set; }
         public FontWeight FontWeight { get; set; }
-        public FontStyle FontStyle { get; set; }
         public TextWrapping TextWrapping { get; set; }
-        public TextTrimming TextTrimming { get; set; }
-        public TextAlignment TextAlignment { get; set; }
-        public Thickness Padding { get; set; }
     }
 
     public class Image : FrameworkElement
     {
         public ImageSource Source { get; set; }
         public Stretch Stretch { get; set; } = Stretch.Uniform;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
     }
 
     public class Button : ButtonBase { }
 
     public class CheckBox : ToggleButton { }
 
-    public class ProgressBar : RangeBase
-    {
-        public bool IsIndeterminate { get; set; }
-    }
+    public class ProgressBar : RangeBase { }
 
-    public class Slider : RangeBase
-    {
-        public Orientation Orientation { get; set; }
-    }
-
-    public class ScrollViewer : ContentControl
-    {
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
-        public double VerticalOffset { get; private set; }
-        public void ScrollToVerticalOffset(double offset) { VerticalOffset = offset; }
-    }
+    public class Slider : RangeBase { }
 
     public class ItemsControl : Control
     {
         public ItemsControl() { Items = new ItemCollection(this); }
         public ItemCollection Items { get; private set; }
-        public System.Collections.IEnumerable ItemsSource { get; set; }
         internal override IEnumerable<DependencyObject> LogicalChildren { get { foreach (object o in Items) if (o is DependencyObject) yield return (DependencyObject)o; } }
     }
 
@@ -214,16 +155,10 @@ namespace System.Windows.Controls
         protected override void InsertItem(int index, object item) { base.InsertItem(index, item); owner.Adopt(item); }
     }
 
-    public class ExceptionRoutedEventArgs : RoutedEventArgs
-    {
-        public Exception ErrorException { get; internal set; }
-    }
-
     public static class ToolTipService
     {
         public static readonly DependencyProperty ToolTipProperty = DependencyProperty.RegisterAttached("ToolTip", typeof(object), typeof(ToolTipService), null);
         public static void SetToolTip(DependencyObject element, object value) { element.SetValue(ToolTipProperty, value); }
-        public static object GetToolTip(DependencyObject element) { return element.GetValue(ToolTipProperty); }
     }
 }
 
@@ -232,9 +167,6 @@ namespace System.Windows.Controls.Primitives
     public class ButtonBase : ContentControl
     {
         public event RoutedEventHandler Click;
-        public ClickMode ClickMode { get; set; }
-        public bool IsPressed { get; protected set; }
-        public bool IsMouseOver { get; protected set; }
 
         protected virtual void OnClick()
         {
@@ -247,8 +179,6 @@ namespace System.Windows.Controls.Primitives
             if (IsEnabled) OnClick();
         }
     }
-
-    public enum ClickMode { Release, Press, Hover }
 
     public class ToggleButton : ButtonBase
     {
@@ -278,19 +208,9 @@ namespace System.Windows.Controls.Primitives
         public double Minimum { get; set; }
         public double Maximum { get; set; } = 1;
         public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-        public double SmallChange { get; set; }
-        public double LargeChange { get; set; }
     }
 
     public class ScrollBar : RangeBase
     {
-        public Orientation Orientation { get; set; }
-        public double ViewportSize { get; set; }
-        public event EventHandler<ScrollEventArgs> Scroll;
-    }
-
-    public class ScrollEventArgs : RoutedEventArgs
-    {
-        public double NewValue { get; internal set; }
     }
 }

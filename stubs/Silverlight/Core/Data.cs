@@ -1,14 +1,12 @@
 // Stand-in for Silverlight's data binding (System.Windows.Data): a binding reads a one-step path
-// (or the whole source) from its Source or the element's DataContext, passes it through the
-// converter, and follows INotifyPropertyChanged of that source.
+// (or the whole source) from the element's DataContext, passes it through the converter, and
+// follows INotifyPropertyChanged of that source.
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay = 1, OneTime = 2, TwoWay = 3 }
-
     public interface IValueConverter
     {
         object Convert(object value, Type targetType, object parameter, CultureInfo culture);
@@ -17,18 +15,10 @@ namespace System.Windows.Data
 
     public class Binding
     {
-        public Binding() { }
         public Binding(string path) { Path = new PropertyPath(path); }
         public PropertyPath Path { get; set; }
-        public object Source { get; set; }
-        public BindingMode Mode { get; set; } = BindingMode.OneWay;
         public IValueConverter Converter { get; set; }
         public object ConverterParameter { get; set; }
-        public CultureInfo ConverterCulture { get; set; }
-        public string StringFormat { get; set; }
-        public object FallbackValue { get; set; }
-        public bool NotifyOnValidationError { get; set; }
-        public bool ValidatesOnExceptions { get; set; }
     }
 
     public sealed class PropertyPath
@@ -49,10 +39,7 @@ namespace System.Windows.Data
             this.target = target; this.property = property; this.binding = binding;
         }
 
-        public object DataItem { get { return binding.Source ?? target.DataContext; } }
-        public Binding ParentBinding { get { return binding; } }
-
-        public void UpdateSource() { }
+        public object DataItem { get { return target.DataContext; } }
 
         internal static BindingExpression Apply(FrameworkElement target, DependencyProperty dp, Binding binding)
         {
@@ -89,12 +76,12 @@ namespace System.Windows.Data
                     watched = npc;
                     npc.PropertyChanged += (s, e) =>
                     {
-                        if (e.PropertyName == path && (binding.Source != null || target.DataContext == s)) Update();
+                        if (e.PropertyName == path && target.DataContext == s) Update();
                     };
                 }
             }
             if (binding.Converter != null)
-                value = binding.Converter.Convert(value, property.PropertyType, binding.ConverterParameter, binding.ConverterCulture ?? CultureInfo.CurrentCulture);
+                value = binding.Converter.Convert(value, property.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
             if (value != null && property.PropertyType == typeof(string) && !(value is string)) value = value.ToString();
             target.SetValue(property, value);
         }

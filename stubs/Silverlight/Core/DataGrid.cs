@@ -12,9 +12,6 @@ using System.Windows.Data;
 namespace System.Windows.Controls
 {
     public enum DataGridLengthUnitType { Auto, Pixel, SizeToCells, SizeToHeader, Star }
-    public enum DataGridSelectionMode { Extended, Single }
-    public enum DataGridHeadersVisibility { Column = 1, Row = 2, All = 3, None = 0 }
-    public enum DataGridGridLinesVisibility { None, Horizontal, Vertical, All }
 
     public struct DataGridLength
     {
@@ -33,15 +30,11 @@ namespace System.Windows.Controls
         public Style HeaderStyle { get; set; }
         public Style CellStyle { get; set; }
         public bool CanUserSort { get; set; } = true;
-        public bool CanUserResize { get; set; } = true;
-        public bool CanUserReorder { get; set; } = true;
         public bool IsReadOnly { get; set; }
         public string SortMemberPath { get; set; }
         public double MinWidth { get; set; }
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
         public DataGridLength Width { get; set; } = DataGridLength.Auto;
         public Visibility Visibility { get; set; }
-        public int DisplayIndex { get { return Owner == null ? -1 : Owner.Columns.IndexOf(this); } set { } }
         public double ActualWidth { get { return Width.IsAbsolute ? Width.Value : MinWidth; } }
 
         public FrameworkElement GetCellContent(object dataItem)
@@ -66,23 +59,11 @@ namespace System.Windows.Controls
 
     public class DataGridTextColumn : DataGridBoundColumn
     {
-        public Media.FontFamily FontFamily { get; set; }
-        public double FontSize { get; set; }
         internal override FrameworkElement MakeCell(object item)
         {
             var t = new TextBlock();
             if (Binding != null) t.SetBinding(TextBlock.TextProperty, Binding);
             return t;
-        }
-    }
-
-    public class DataGridCheckBoxColumn : DataGridBoundColumn
-    {
-        internal override FrameworkElement MakeCell(object item)
-        {
-            var c = new CheckBox();
-            if (Binding != null) c.SetBinding(ToggleButton.IsCheckedProperty, Binding);
-            return c;
         }
     }
 
@@ -99,13 +80,8 @@ namespace System.Windows.Controls
     public class DataGridRow : Control
     {
         internal readonly List<FrameworkElement> Cells = new List<FrameworkElement>();
-        internal int Index;
-        public int GetIndex() { return Index; }
-        public DataGridRowDetailsVisibilityMode DetailsVisibility { get; set; }
         internal override IEnumerable<DependencyObject> LogicalChildren { get { return Cells; } }
     }
-
-    public enum DataGridRowDetailsVisibilityMode { Collapsed, Visible, VisibleWhenSelected }
 
     public class DataGridCell : ContentControl { }
 
@@ -115,21 +91,12 @@ namespace System.Windows.Controls
         public DataGridRow Row { get; private set; }
     }
 
-    public class SelectionChangedEventArgs : RoutedEventArgs
-    {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
-        public IList AddedItems { get; private set; }
-        public IList RemovedItems { get; private set; }
-    }
-
-    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
-
     public class DataGrid : Control
     {
         IEnumerable itemsSource;
         readonly List<DataGridRow> rows = new List<DataGridRow>();
-        readonly ScrollBar vertical = new ScrollBar { Name = "VerticalScrollbar", Orientation = Orientation.Vertical };
-        readonly ScrollBar horizontal = new ScrollBar { Name = "HorizontalScrollbar", Orientation = Orientation.Horizontal };
+        readonly ScrollBar vertical = new ScrollBar { Name = "VerticalScrollbar" };
+        readonly ScrollBar horizontal = new ScrollBar { Name = "HorizontalScrollbar" };
         object selectedItem;
 
         public DataGrid()
@@ -145,26 +112,13 @@ namespace System.Windows.Controls
         public bool AutoGenerateColumns { get; set; } = true;
         public bool IsReadOnly { get; set; }
         public bool CanUserSortColumns { get; set; } = true;
-        public bool CanUserResizeColumns { get; set; } = true;
-        public bool CanUserReorderColumns { get; set; } = true;
-        public DataGridSelectionMode SelectionMode { get; set; }
-        public DataGridHeadersVisibility HeadersVisibility { get; set; }
-        public DataGridGridLinesVisibility GridLinesVisibility { get; set; }
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
         public Style RowStyle { get; set; }
-        public Style CellStyle { get; set; }
-        public Style ColumnHeaderStyle { get; set; }
-        public double RowHeight { get; set; }
-        public double ColumnHeaderHeight { get; set; }
-        public Media.Brush RowBackground { get; set; }
-        public Media.Brush AlternatingRowBackground { get; set; }
         public DataGridColumn CurrentColumn { get; set; }
         public IList SelectedItems { get; private set; }
 
         public event EventHandler<DataGridRowEventArgs> LoadingRow;
-        public event EventHandler<DataGridRowEventArgs> UnloadingRow;
-        public event SelectionChangedEventHandler SelectionChanged;
 
         public IEnumerable ItemsSource
         {
@@ -194,9 +148,6 @@ namespace System.Windows.Controls
         }
 
         public void ScrollIntoView(object item, DataGridColumn column) { }
-        public bool BeginEdit() { return !IsReadOnly; }
-        public bool CommitEdit() { return true; }
-        public bool CancelEdit() { return true; }
 
         /// <summary>A user's click on the row of an item: the grid selects it.</summary>
         internal void ClickRow(int index)
@@ -251,14 +202,9 @@ namespace System.Windows.Controls
         void SetSelection(object item)
         {
             if (Equals(item, selectedItem)) return;
-            var removed = new List<object>();
-            if (selectedItem != null) removed.Add(selectedItem);
-            var added = new List<object>();
-            if (item != null) added.Add(item);
             selectedItem = item;
             SelectedItems.Clear();
             if (item != null) SelectedItems.Add(item);
-            if (SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs(removed, added));
         }
 
         int IndexOf(object item)
@@ -285,13 +231,11 @@ namespace System.Windows.Controls
         /// <summary>One row a item, one cell a column, each cell's data context the item.</summary>
         void MakeRows()
         {
-            foreach (DataGridRow r in rows) if (UnloadingRow != null) UnloadingRow(this, new DataGridRowEventArgs(r));
             rows.Clear();
             if (itemsSource == null) return;
-            int i = 0;
             foreach (object item in itemsSource)
             {
-                var row = new DataGridRow { Index = i++ };
+                var row = new DataGridRow();
                 Adopt(row);
                 row.DataContext = item;
                 foreach (DataGridColumn c in Columns)
@@ -306,21 +250,8 @@ namespace System.Windows.Controls
         }
     }
 
-    /// <summary>The toolkit's context menu: it keeps its items and opens where the user right-clicks.</summary>
-    public class ContextMenu : ItemsControl
-    {
-        public bool IsOpen { get; set; }
-        public double HorizontalOffset { get; set; }
-        public double VerticalOffset { get; set; }
-        public event RoutedEventHandler Opened;
-        public event RoutedEventHandler Closed;
-
-        internal void Open()
-        {
-            IsOpen = true;
-            if (Opened != null) Opened(this, new RoutedEventArgs { OriginalSource = this });
-        }
-    }
+    /// <summary>The toolkit's context menu: it keeps its items.</summary>
+    public class ContextMenu : ItemsControl { }
 
     public class MenuItem : HeaderedItemsControl
     {

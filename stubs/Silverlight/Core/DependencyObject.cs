@@ -12,30 +12,24 @@ namespace System.Windows
     {
         public PropertyMetadata(object defaultValue) { DefaultValue = defaultValue; }
         public PropertyMetadata(PropertyChangedCallback propertyChangedCallback) { Callback = propertyChangedCallback; }
-        public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) { DefaultValue = defaultValue; Callback = propertyChangedCallback; }
         public object DefaultValue { get; private set; }
         internal PropertyChangedCallback Callback;
     }
 
     public class DependencyPropertyChangedEventArgs : EventArgs
     {
-        internal DependencyPropertyChangedEventArgs(DependencyProperty p, object oldValue, object newValue) { Property = p; OldValue = oldValue; NewValue = newValue; }
-        public object NewValue { get; private set; }
-        public object OldValue { get; private set; }
-        public DependencyProperty Property { get; private set; }
+        internal DependencyPropertyChangedEventArgs() { }
     }
 
     public class DependencyProperty
     {
         public static readonly object UnsetValue = new object();
-        internal string Name;
         internal Type PropertyType;
-        internal Type OwnerType;
         internal PropertyMetadata Metadata;
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            return new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType, Metadata = typeMetadata };
+            return new DependencyProperty { PropertyType = propertyType, Metadata = typeMetadata };
         }
 
         public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
@@ -60,8 +54,6 @@ namespace System.Windows
         public Dispatcher Dispatcher { get { return DispatcherInstance; } }
         internal static readonly Dispatcher DispatcherInstance = new Dispatcher();
 
-        public bool CheckAccess() { return true; }
-
         public object GetValue(DependencyProperty dp)
         {
             object v;
@@ -83,13 +75,8 @@ namespace System.Windows
             {
                 OnPropertyChanged(dp, old, value);
                 if (dp.Metadata != null && dp.Metadata.Callback != null)
-                    dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
+                    dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs());
             }
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            if (values.ContainsKey(dp)) { object old = values[dp]; values.Remove(dp); OnPropertyChanged(dp, old, GetValue(dp)); }
         }
 
         internal virtual void OnPropertyChanged(DependencyProperty dp, object oldValue, object newValue) { }

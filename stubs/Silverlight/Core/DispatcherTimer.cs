@@ -10,7 +10,6 @@ namespace System.Windows.Threading
         int pending;
 
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled { get { return timer != null; } set { if (value) Start(); else Stop(); } }
         public event EventHandler Tick;
 
         public void Start()

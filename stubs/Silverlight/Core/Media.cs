@@ -2,7 +2,6 @@
 // VisualTreeHelper, which walks the stand-in's element tree. Nothing is drawn.
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Controls;
 
 namespace System.Windows.Media
 {
@@ -22,25 +21,13 @@ namespace System.Windows.Media
     {
         public static Color Black { get { return Color.FromArgb(255, 0, 0, 0); } }
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
-        public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
-        public static Color DarkGray { get { return Color.FromArgb(255, 169, 169, 169); } }
-        public static Color LightGray { get { return Color.FromArgb(255, 211, 211, 211); } }
-        public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
-        public static Color Green { get { return Color.FromArgb(255, 0, 128, 0); } }
-        public static Color Blue { get { return Color.FromArgb(255, 0, 0, 255); } }
-        public static Color Yellow { get { return Color.FromArgb(255, 255, 255, 0); } }
-        public static Color Orange { get { return Color.FromArgb(255, 255, 165, 0); } }
         public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
     }
 
-    public class Brush : DependencyObject
-    {
-        public double Opacity { get; set; } = 1;
-    }
+    public class Brush : DependencyObject { }
 
     public sealed class SolidColorBrush : Brush
     {
-        public SolidColorBrush() { }
         public SolidColorBrush(Color color) { Color = color; }
         public Color Color { get; set; }
     }
@@ -118,20 +105,7 @@ namespace System.Windows
 
     public static class FontWeights
     {
-        public static FontWeight Normal { get { return new FontWeight { Weight = 400 }; } }
         public static FontWeight Bold { get { return new FontWeight { Weight = 700 }; } }
-        public static FontWeight SemiBold { get { return new FontWeight { Weight = 600 }; } }
-    }
-
-    public struct FontStyle
-    {
-        internal int Style;
-    }
-
-    public static class FontStyles
-    {
-        public static FontStyle Normal { get { return new FontStyle(); } }
-        public static FontStyle Italic { get { return new FontStyle { Style = 2 }; } }
     }
 }
 
@@ -157,18 +131,5 @@ namespace System.Windows.Media.Imaging
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
         public Uri UriSource { get; set; }
-        public BitmapCreateOptions CreateOptions { get; set; }
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-        public event EventHandler<RoutedEventArgs> ImageOpened;
-    }
-
-    [Flags] public enum BitmapCreateOptions { None = 0, DelayCreation = 2, IgnoreImageCache = 8, BackgroundCreation = 16 }
-
-    public sealed class WriteableBitmap : BitmapSource
-    {
-        public WriteableBitmap(int pixelWidth, int pixelHeight) { PixelWidth = pixelWidth; PixelHeight = pixelHeight; Pixels = new int[pixelWidth * pixelHeight]; }
-        public WriteableBitmap(BitmapSource source) : this(source.PixelWidth, source.PixelHeight) { }
-        public int[] Pixels { get; private set; }
-        public void Invalidate() { }
     }
 }

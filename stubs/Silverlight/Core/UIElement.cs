@@ -7,41 +7,22 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 
-
 namespace System.Windows
 {
     public class UIElement : DependencyObject
     {
-        public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent("MouseLeftButtonDown");
-        public static readonly RoutedEvent MouseLeftButtonUpEvent = new RoutedEvent("MouseLeftButtonUp");
-        public static readonly RoutedEvent KeyDownEvent = new RoutedEvent("KeyDown");
+        public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent();
+        public static readonly RoutedEvent KeyDownEvent = new RoutedEvent();
 
         readonly Dictionary<RoutedEvent, List<Delegate>> routed = new Dictionary<RoutedEvent, List<Delegate>>();
 
         public Visibility Visibility { get; set; }
-        public double Opacity { get; set; } = 1;
-        public bool IsHitTestVisible { get; set; } = true;
         public bool AllowDrop { get; set; }
         public bool UseLayoutRounding { get; set; } = true;
-        public Brush OpacityMask { get; set; }
-        public Transform RenderTransform { get; set; }
-        public Size DesiredSize { get { return new Size(); } }
 
-        public event MouseButtonEventHandler MouseLeftButtonDown;
         public event MouseButtonEventHandler MouseLeftButtonUp;
         public event MouseButtonEventHandler MouseRightButtonDown;
-        public event MouseButtonEventHandler MouseRightButtonUp;
-        public event MouseEventHandler MouseEnter;
-        public event MouseEventHandler MouseLeave;
-        public event MouseEventHandler MouseMove;
-        public event KeyEventHandler KeyDown;
-        public event KeyEventHandler KeyUp;
         public event DragEventHandler Drop;
-        public event DragEventHandler DragEnter;
-        public event DragEventHandler DragOver;
-        public event DragEventHandler DragLeave;
-        public event RoutedEventHandler GotFocus;
-        public event RoutedEventHandler LostFocus;
 
         public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo)
         {
@@ -53,16 +34,6 @@ namespace System.Windows
         {
             if (routed.ContainsKey(routedEvent)) routed[routedEvent].Remove(handler);
         }
-
-        public bool CaptureMouse() { return true; }
-        public void ReleaseMouseCapture() { }
-        public void UpdateLayout() { }
-        public void InvalidateArrange() { }
-        public void InvalidateMeasure() { }
-        public void Measure(Size availableSize) { }
-        public void Arrange(Rect finalRect) { }
-
-        public GeneralTransform TransformToVisual(UIElement visual) { return new GeneralTransform(); }
 
         /// <summary>Handlers added with AddHandler hear the event as it bubbles from this element up to the root.</summary>
         void RaiseRouted(RoutedEvent ev, object sender, EventArgs e)
@@ -80,11 +51,9 @@ namespace System.Windows
         {
             VisualTreeHelper.Pointer = this;
             var down = new MouseButtonEventArgs { OriginalSource = this };
-            if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, down);
             RaiseRouted(MouseLeftButtonDownEvent, this, down);
             var up = new MouseButtonEventArgs { OriginalSource = this };
             if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, up);
-            RaiseRouted(MouseLeftButtonUpEvent, this, up);
         }
 
         /// <summary>A user's right click on this element, or on source inside it (the event bubbling up to here).</summary>
@@ -93,21 +62,17 @@ namespace System.Windows
             VisualTreeHelper.Pointer = source ?? this;
             var e = new MouseButtonEventArgs { OriginalSource = source ?? this };
             if (MouseRightButtonDown != null) MouseRightButtonDown(this, e);
-            if (MouseRightButtonUp != null) MouseRightButtonUp(this, e);
         }
 
         internal void RaiseKeyDown(Key key)
         {
             var e = new KeyEventArgs(key) { OriginalSource = this };
-            if (KeyDown != null) KeyDown(this, e);
             RaiseRouted(KeyDownEvent, this, e);
-            if (KeyUp != null) KeyUp(this, e);
         }
 
         internal void RaiseDrop(IDataObject data)
         {
             var e = new DragEventArgs(data) { OriginalSource = this };
-            if (DragEnter != null) DragEnter(this, e);
             if (Drop != null) Drop(this, e);
         }
     }
@@ -125,20 +90,12 @@ namespace System.Windows
         internal bool IsLoaded;
         double lastWidth = double.NaN, lastHeight = double.NaN;
 
-        public FrameworkElement() { Resources = new ResourceDictionary(); }
-
         public string Name { get; set; }
         public object Tag { get; set; }
         public DependencyObject Parent { get; internal set; }
-        public ResourceDictionary Resources { get; set; }
         public Style Style { get; set; }
-        public Cursor Cursor { get; set; }
         public Thickness Margin { get; set; }
         public double MinWidth { get; set; }
-        public double MinHeight { get; set; }
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
-        public double MaxHeight { get; set; } = double.PositiveInfinity;
-        public FlowDirection FlowDirection { get; set; }
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
         public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
         public HorizontalAlignment HorizontalAlignment { get { return (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); } set { SetValue(HorizontalAlignmentProperty, value); } }
@@ -179,7 +136,6 @@ namespace System.Windows
         }
 
         public event RoutedEventHandler Loaded;
-        public event RoutedEventHandler Unloaded;
         public event SizeChangedEventHandler SizeChanged;
         public event EventHandler LayoutUpdated;
 
@@ -214,12 +170,6 @@ namespace System.Windows
             return BindingExpression.Apply(this, dp, binding);
         }
 
-        public BindingExpression GetBindingExpression(DependencyProperty dp)
-        {
-            foreach (var b in Bindings) if (b.Key == dp) return new BindingExpression(this, dp, b.Value);
-            return null;
-        }
-
         /// <summary>Children in the tree under this element (content, child, children, items).</summary>
         internal virtual IEnumerable<DependencyObject> LogicalChildren { get { yield break; } }
 
@@ -251,21 +201,14 @@ namespace System.Windows
             if (LayoutUpdated != null) LayoutUpdated(this, EventArgs.Empty);
         }
 
-        internal void RaiseUnloaded()
-        {
-            IsLoaded = false;
-            if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this });
-        }
-
         /// <summary>Raises SizeChanged over the tree where the actual size moved (on load and on resize).</summary>
         internal void RaiseSizeIfChanged()
         {
             double w = ActualWidth, h = ActualHeight;
             if (w != lastWidth || h != lastHeight)
             {
-                var e = new SizeChangedEventArgs(new Size(double.IsNaN(lastWidth) ? 0 : lastWidth, double.IsNaN(lastHeight) ? 0 : lastHeight), new Size(w, h));
                 lastWidth = w; lastHeight = h;
-                if (SizeChanged != null) SizeChanged(this, e);
+                if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs());
             }
             foreach (DependencyObject c in VisualTreeHelper.Children(this))
             {
@@ -287,15 +230,11 @@ namespace System.Windows
             get { object v; return TryGetValue(key, out v) ? v : null; }
             set { base[key] = value; }
         }
-
-        public bool Contains(object key) { return ContainsKey(key); }
     }
 
     public class Style
     {
-        public Style() { Setters = new SetterBaseCollection(); }
-        public Style(Type targetType) : this() { TargetType = targetType; }
-        public Type TargetType { get; set; }
+        public Style(Type targetType) { Setters = new SetterBaseCollection(); }
         public Style BasedOn { get; set; }
         public SetterBaseCollection Setters { get; private set; }
     }
@@ -306,10 +245,7 @@ namespace System.Windows
 
     public class Setter : SetterBase
     {
-        public Setter() { }
-        public Setter(DependencyProperty property, object value) { Property = property; Value = value; }
-        public DependencyProperty Property { get; set; }
-        public object Value { get; set; }
+        public Setter(DependencyProperty property, object value) { }
     }
 
     /// <summary>A template keeps its XAML and builds its content when asked.</summary>
@@ -324,14 +260,4 @@ namespace System.Windows
     }
 
     public class DataTemplate : FrameworkTemplate { }
-}
-
-namespace System.Windows.Media
-{
-    public class GeneralTransform
-    {
-        public Point Transform(Point point) { return point; }
-    }
-
-    public class Transform : GeneralTransform { }
 }

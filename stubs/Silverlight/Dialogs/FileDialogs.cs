@@ -29,11 +29,6 @@ namespace System.Windows.Controls
             return true;
         }
 
-        public FileInfo File
-        {
-            get { return files.Count > 0 ? files[0] : null; }
-        }
-
         public IEnumerable<FileInfo> Files
         {
             get { return files; }

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace ImageTools.IO.Bmp
 {
-    public class BmpDecoder : IImageDecoder
+    public class BmpDecoder
     {
         public void Decode(ExtendedImage image, Stream stream)
         {

@@ -1,6 +1,5 @@
-// Stand-in for the ImageTools library for Silverlight (ImageTools, ImageTools.IO): ExtendedImage
-// (an image as RGBA pixels) and the decoder/encoder interfaces that GifDecoder, BmpDecoder and
-// JpegEncoder implement.
+// Stand-in for the ImageTools library for Silverlight (ImageTools): ExtendedImage (an image as RGBA
+// pixels), which GifDecoder and BmpDecoder fill and JpegEncoder writes.
 using System;
 using System.IO;
 
@@ -41,20 +40,5 @@ namespace ImageTools
                 return buffer.ToArray();
             }
         }
-    }
-}
-
-namespace ImageTools.IO
-{
-    public interface IImageDecoder
-    {
-        /// <summary>Reads an image from the stream's current position into image.</summary>
-        void Decode(ExtendedImage image, Stream stream);
-    }
-
-    public interface IImageEncoder
-    {
-        /// <summary>Writes image to the stream.</summary>
-        void Encode(ExtendedImage image, Stream stream);
     }
 }

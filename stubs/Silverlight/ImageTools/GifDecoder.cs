@@ -6,7 +6,7 @@ using System.IO;
 
 namespace ImageTools.IO.Gif
 {
-    public class GifDecoder : IImageDecoder
+    public class GifDecoder
     {
         public void Decode(ExtendedImage image, Stream stream)
         {

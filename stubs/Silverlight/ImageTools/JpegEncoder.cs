@@ -6,7 +6,7 @@ using System.IO;
 
 namespace ImageTools.IO.Jpeg
 {
-    public class JpegEncoder : IImageEncoder
+    public class JpegEncoder
     {
         const int Quality = 75;
 

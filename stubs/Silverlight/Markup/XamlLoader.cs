@@ -121,7 +121,6 @@ namespace System.Windows.Markup
             if (dict != null)
             {
                 object k = key;
-                if (k == null && item is Style) k = ((Style)item).TargetType;
                 dict[k ?? item.GetType()] = item;
                 return;
             }
@@ -202,7 +201,6 @@ namespace System.Windows.Markup
                 ev.AddEventHandler(o, Delegate.CreateDelegate(ev.EventHandlerType, component, m));
                 return;
             }
-            if (o is Setter && name == "Property") { ((Setter)o).Property = null; return; }
             PropertyInfo p = Property(o.GetType(), name);
             if (p == null) throw new XamlParseException("no property " + name + " on " + o.GetType().Name);
             string v = value.Trim();
@@ -219,7 +217,7 @@ namespace System.Windows.Markup
                         fe.SetBinding((DependencyProperty)dpField.GetValue(null), new Binding(path));
                         return;
                     case "StaticResource":
-                        p.SetValue(o, FindResource(o, words[1]), null);
+                        p.SetValue(o, FindResource(words[1]), null);
                         return;
                     case "x:Null":
                         p.SetValue(o, null, null);
@@ -231,10 +229,8 @@ namespace System.Windows.Markup
             p.SetValue(o, XamlValues.Convert(value, p.PropertyType), null);
         }
 
-        static object FindResource(object o, string key)
+        static object FindResource(string key)
         {
-            for (var fe = o as FrameworkElement; fe != null; fe = fe.Parent as FrameworkElement)
-                if (fe.Resources != null && fe.Resources.Contains(key)) return fe.Resources[key];
             return Application.Current == null ? null : Application.Current.Resources[key];
         }
     }

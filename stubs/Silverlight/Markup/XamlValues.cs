@@ -28,7 +28,6 @@ namespace System.Windows.Markup
             if (u.IsEnum) return Enum.Parse(u, s, true);
             if (typeof(IConvertible).IsAssignableFrom(u)) return System.Convert.ChangeType(s, u, CultureInfo.InvariantCulture);
             if (u == typeof(Thickness)) { double[] n = Numbers(s); return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]); }
-            if (u == typeof(CornerRadius)) return new CornerRadius(Numbers(s)[0]);
             if (u == typeof(GridLength))
             {
                 if (s == "Auto") return GridLength.Auto;
@@ -40,12 +39,9 @@ namespace System.Windows.Markup
             if (typeof(Brush).IsAssignableFrom(u)) return new SolidColorBrush(ParseColor(s));
             if (u == typeof(FontFamily)) return new FontFamily(s);
             if (u == typeof(FontWeight)) return (FontWeight)typeof(FontWeights).GetProperty(s).GetValue(null, null);
-            if (u == typeof(FontStyle)) return (FontStyle)typeof(FontStyles).GetProperty(s).GetValue(null, null);
             if (u == typeof(Uri)) return new Uri(s, UriKind.RelativeOrAbsolute);
             if (typeof(ImageSource).IsAssignableFrom(u)) return new BitmapImage(new Uri(s, UriKind.RelativeOrAbsolute));
             if (u == typeof(TimeSpan)) return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
-            if (u == typeof(Duration)) return new Duration(TimeSpan.Parse(s, CultureInfo.InvariantCulture));
-            if (u == typeof(Point)) { double[] n = Numbers(s); return new Point(n[0], n[1]); }
             return value;
         }
 

@@ -2,7 +2,7 @@
 // browser): LocalMessageSender, LocalMessageReceiver and their event arguments and exceptions.
 // The host loads each plug-in in its own AssemblyLoadContext, so the receivers are kept
 // process-wide in AppDomain data, holding only framework types: receiver name -> a function that
-// hands a message to the receiver (on the UI thread) and returns its response.
+// hands a message to the receiver (on the UI thread).
 using System.Collections.Generic;
 using System.ComponentModel;
 
@@ -12,16 +12,16 @@ namespace System.Windows.Messaging
     {
         const string Key = "Silverlight.LocalMessageReceivers";
 
-        internal static Dictionary<string, Func<string, string>> Receivers
+        internal static Dictionary<string, Action<string>> Receivers
         {
             get
             {
                 lock (typeof(object))
                 {
-                    var receivers = AppDomain.CurrentDomain.GetData(Key) as Dictionary<string, Func<string, string>>;
+                    var receivers = AppDomain.CurrentDomain.GetData(Key) as Dictionary<string, Action<string>>;
                     if (receivers == null)
                     {
-                        receivers = new Dictionary<string, Func<string, string>>();
+                        receivers = new Dictionary<string, Action<string>>();
                         AppDomain.CurrentDomain.SetData(Key, receivers);
                     }
                     return receivers;
@@ -30,10 +30,10 @@ namespace System.Windows.Messaging
         }
     }
 
-    public sealed class LocalMessageReceiver : IDisposable
+    public sealed class LocalMessageReceiver
     {
         readonly string receiverName;
-        Func<string, string> deliver;
+        Action<string> deliver;
         Application owner;
 
         public LocalMessageReceiver(string receiverName)
@@ -43,20 +43,15 @@ namespace System.Windows.Messaging
             this.receiverName = receiverName;
         }
 
-        public string ReceiverName
-        {
-            get { return receiverName; }
-        }
-
         public event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
-        /// <summary>Starts receiving the messages sent to ReceiverName.</summary>
+        /// <summary>Starts receiving the messages sent to the receiver's name.</summary>
         public void Listen()
         {
             if (deliver != null)
                 throw new InvalidOperationException("The receiver is already listening.");
             owner = Application.Current;
-            Func<string, string> handler = Receive;
+            Action<string> handler = Receive;
             var receivers = ReceiverRegistry.Receivers;
             lock (receivers)
             {
@@ -67,25 +62,10 @@ namespace System.Windows.Messaging
             deliver = handler;
         }
 
-        /// <summary>Stops receiving and frees the receiver name.</summary>
-        public void Dispose()
+        // Runs on the UI thread: raises MessageReceived.
+        void Receive(string message)
         {
-            if (deliver == null)
-                return;
-            var receivers = ReceiverRegistry.Receivers;
-            lock (receivers)
-            {
-                Func<string, string> current;
-                if (receivers.TryGetValue(receiverName, out current) && current == deliver)
-                    receivers.Remove(receiverName);
-            }
-            deliver = null;
-        }
-
-        // Runs on the UI thread: raises MessageReceived and gives back the receiver's response.
-        string Receive(string message)
-        {
-            MessageReceivedEventArgs e = new MessageReceivedEventArgs(message, receiverName);
+            MessageReceivedEventArgs e = new MessageReceivedEventArgs(message);
             EventHandler<MessageReceivedEventArgs> handler = MessageReceived;
             // An error in the handler is the receiving plug-in's, as in the browser.
             try
@@ -97,7 +77,6 @@ namespace System.Windows.Messaging
             {
                 if (owner == null || !owner.ReportUnhandled(ex)) throw;
             }
-            return e.Response;
         }
     }
 
@@ -113,21 +92,11 @@ namespace System.Windows.Messaging
             this.receiverName = receiverName;
         }
 
-        public string ReceiverName
-        {
-            get { return receiverName; }
-        }
-
         public event EventHandler<SendCompletedEventArgs> SendCompleted;
 
+        /// <summary>Queues the message for the receiver of that name; SendCompleted reports that it
+        /// was delivered, or a SendFailedException when no receiver listens under that name.</summary>
         public void SendAsync(string message)
-        {
-            SendAsync(message, null);
-        }
-
-        /// <summary>Queues the message for the receiver named ReceiverName; SendCompleted reports the
-        /// receiver's response, or a SendFailedException when no receiver listens under that name.</summary>
-        public void SendAsync(string message, object userState)
         {
             if (message == null)
                 throw new ArgumentNullException("message");
@@ -136,23 +105,22 @@ namespace System.Windows.Messaging
             var dispatcher = Deployment.Current.Dispatcher;
             dispatcher.BeginInvoke(() =>
             {
-                Func<string, string> deliver;
+                Action<string> deliver;
                 var receivers = ReceiverRegistry.Receivers;
                 lock (receivers)
                 {
                     receivers.TryGetValue(receiverName, out deliver);
                 }
                 Exception error = null;
-                string response = null;
                 if (deliver == null)
                     error = new SendFailedException("No receiver listens under the name '" + receiverName + "'.");
                 else
-                    response = deliver(message);
+                    deliver(message);
                 dispatcher.BeginInvoke(() =>
                 {
                     EventHandler<SendCompletedEventArgs> handler = SendCompleted;
                     if (handler != null)
-                        handler(this, new SendCompletedEventArgs(error, message, receiverName, response, userState));
+                        handler(this, new SendCompletedEventArgs(error));
                 });
             });
         }
@@ -160,32 +128,20 @@ namespace System.Windows.Messaging
 
     public sealed class MessageReceivedEventArgs : EventArgs
     {
-        internal MessageReceivedEventArgs(string message, string receiverName)
+        internal MessageReceivedEventArgs(string message)
         {
             Message = message;
-            ReceiverName = receiverName;
         }
 
         public string Message { get; private set; }
-        public string ReceiverName { get; private set; }
-
-        /// <summary>The answer the receiver gives the sender (SendCompletedEventArgs.Response).</summary>
-        public string Response { get; set; }
     }
 
     public sealed class SendCompletedEventArgs : AsyncCompletedEventArgs
     {
-        internal SendCompletedEventArgs(Exception error, string message, string receiverName, string response, object userState)
-            : base(error, false, userState)
+        internal SendCompletedEventArgs(Exception error)
+            : base(error, false, null)
         {
-            Message = message;
-            ReceiverName = receiverName;
-            Response = response;
         }
-
-        public string Message { get; private set; }
-        public string ReceiverName { get; private set; }
-        public string Response { get; private set; }
     }
 
     public class SendFailedException : Exception

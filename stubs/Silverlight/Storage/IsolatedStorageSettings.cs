@@ -61,11 +61,6 @@ namespace System.IO.IsolatedStorage
             }
         }
 
-        public int Count
-        {
-            get { return values.Count; }
-        }
-
         public bool Contains(string key)
         {
             if (key == null)
@@ -79,28 +74,6 @@ namespace System.IO.IsolatedStorage
                 throw new ArgumentNullException("key");
             values.Add(key, value);
             Save();
-        }
-
-        public bool Remove(string key)
-        {
-            if (key == null)
-                throw new ArgumentNullException("key");
-            bool removed = values.Remove(key);
-            if (removed)
-                Save();
-            return removed;
-        }
-
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            object stored;
-            if (values.TryGetValue(key, out stored) && stored is T)
-            {
-                value = (T)stored;
-                return true;
-            }
-            value = default(T);
-            return false;
         }
 
         /// <summary>Writes the settings to their file.</summary>

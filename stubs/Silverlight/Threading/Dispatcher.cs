@@ -24,20 +24,10 @@ namespace System.Windows.Threading
             }
         }
 
-        public bool CheckAccess()
-        {
-            return PluginHost.IsUIThread;
-        }
-
         public DispatcherOperation BeginInvoke(Action a)
         {
             Queue.Add(Guard(a));
             return new DispatcherOperation();
-        }
-
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
-        {
-            return BeginInvoke(() => d.DynamicInvoke(args));
         }
 
         /// <summary>An exception that escapes the work goes to the plug-in's UnhandledException.</summary>
