@@ -1,44 +1,71 @@
-// Stand-in for the ImageTools library for Silverlight (ImageTools): ExtendedImage (an image as RGBA
-// pixels), which GifDecoder and BmpDecoder fill and JpegEncoder writes.
+// Stand-in for the ImageTools library for Silverlight (ImageTools): ExtendedImage, GifDecoder,
+// BmpDecoder and JpegEncoder with the members src/ calls. SkiaSharp does the decoding and encoding.
 using System;
 using System.IO;
+using SkiaSharp;
 
 namespace ImageTools
 {
     public class ExtendedImage
     {
-        /// <summary>The image's width in pixels.</summary>
-        public int PixelWidth { get; private set; }
+        internal SKBitmap Bitmap;
 
-        /// <summary>The image's height in pixels.</summary>
-        public int PixelHeight { get; private set; }
-
-        /// <summary>The pixels, row by row from the top, four bytes each: red, green, blue, alpha.</summary>
-        public byte[] Pixels { get; private set; }
-
-        public void SetPixels(int width, int height, byte[] pixels)
+        /// <summary>Decodes the rest of the stream, from its current position; throws unless it is an image of the format.</summary>
+        internal static void Decode(ExtendedImage image, Stream stream, SKEncodedImageFormat format)
         {
-            if (width <= 0 || height <= 0)
-                throw new ArgumentOutOfRangeException(width <= 0 ? "width" : "height");
-            if (pixels == null)
-                throw new ArgumentNullException("pixels");
-            if (pixels.Length != width * height * 4)
-                throw new ArgumentException("pixels must hold width * height * 4 bytes.", "pixels");
-            PixelWidth = width;
-            PixelHeight = height;
-            Pixels = pixels;
-        }
-
-        /// <summary>Reads the rest of a stream, from its current position.</summary>
-        internal static byte[] ReadToEnd(Stream stream)
-        {
-            if (stream == null)
-                throw new ArgumentNullException("stream");
-            using (MemoryStream buffer = new MemoryStream())
+            if (image == null)
+                throw new ArgumentNullException("image");
+            using (var data = new MemoryStream())
             {
-                stream.CopyTo(buffer);
-                return buffer.ToArray();
+                stream.CopyTo(data);
+                data.Position = 0;
+                using (SKCodec codec = SKCodec.Create(data))
+                {
+                    if (codec == null || codec.EncodedFormat != format)
+                        throw new InvalidDataException("Not a " + format + " image.");
+                    image.Bitmap = SKBitmap.Decode(codec);
+                }
             }
+            if (image.Bitmap == null)
+                throw new InvalidDataException("The " + format + " image cannot be read.");
+        }
+    }
+}
+
+namespace ImageTools.IO.Gif
+{
+    public class GifDecoder
+    {
+        public void Decode(ExtendedImage image, Stream stream)
+        {
+            ExtendedImage.Decode(image, stream, SKEncodedImageFormat.Gif);
+        }
+    }
+}
+
+namespace ImageTools.IO.Bmp
+{
+    public class BmpDecoder
+    {
+        public void Decode(ExtendedImage image, Stream stream)
+        {
+            ExtendedImage.Decode(image, stream, SKEncodedImageFormat.Bmp);
+        }
+    }
+}
+
+namespace ImageTools.IO.Jpeg
+{
+    public class JpegEncoder
+    {
+        public void Encode(ExtendedImage image, Stream stream)
+        {
+            if (image == null)
+                throw new ArgumentNullException("image");
+            if (image.Bitmap == null)
+                throw new ArgumentException("The image has no pixels.", "image");
+            using (SKData jpeg = image.Bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
+                jpeg.SaveTo(stream);
         }
     }
 }
