@@ -58,6 +58,18 @@ namespace TeldaLin.Host
         public object GetProperty(string objectName, string member) { return Pumped(Call("System.Windows.Browser.PageHost", "GetProperty", objectName, member)); }
         public void SetProperty(string objectName, string member, object value) { Pumped(Call("System.Windows.Browser.PageHost", "SetProperty", objectName, member, value)); }
 
+        /// <summary>The page attaches (or detaches) one of its functions to a registered object's scriptable event.</summary>
+        public void AttachEvent(string objectName, string member, string function) { Pumped(Call("System.Windows.Browser.PageHost", "AttachEvent", objectName, member, function)); }
+        public void DetachEvent(string objectName, string member, string function) { Pumped(Call("System.Windows.Browser.PageHost", "DetachEvent", objectName, member, function)); }
+
+        /// <summary>The name under which the plug-in registered this object; null when it did not.</summary>
+        public string NameOf(object o)
+        {
+            foreach (KeyValuePair<string, object> registered in (Dictionary<string, object>)Get("System.Windows.Browser.PageHost", "ScriptableObjects"))
+                if (registered.Value == o) return registered.Key;
+            return null;
+        }
+
         /// <summary>A user's act through PluginHost (Click, RightClick, PressKey, ClickRow, ClickCell, RightClickRow, DropFiles, ClickMenuItem, Resize, Exit).</summary>
         public void Act(string act, params object[] args) { Call("System.Windows.PluginHost", act, args); }
 

@@ -5,6 +5,9 @@
 //   function OnError OnTransferComplete      the page defines these functions
 //   UploadManager.AddFilter("*.txt")          a call to a registered object; its result is printed
 //   UploadMonitor.Properties = UploadManager.Properties     a property set from a literal or another property
+//   UploadManager.AddFormItem({"a":"1","b":"2"})            a page object passed to a method
+//   UploadManager.OnError = OnError           the page's function attached to a scriptable event, called with (sender, args)
+//   UploadManager.removeEventListener("OnError", OnError)   ... and detached (addEventListener attaches)
 // and a user's acts:
 //   pick FILE...  /  saveto PATH              answers of the next open / save dialogs (none: cancel)
 //   click ID NAME / rightclick ID NAME / key ID NAME KEY / row ID GRID INDEX / cell ID GRID INDEX COLUMN
@@ -16,6 +19,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace TeldaLin.Host
@@ -51,10 +55,21 @@ namespace TeldaLin.Host
             return null;
         }
 
+        /// <summary>A value as the page sees it: an object the plug-in registered by its name, another by its
+        /// readable properties, each under its ScriptAlias where it has one.</summary>
         static string Show(object o)
         {
             if (o == null || o is string || o.GetType().IsPrimitive) return o == null ? "null" : o is string ? "\"" + o + "\"" : Convert.ToString(o, CultureInfo.InvariantCulture);
-            return "{" + string.Join(", ", o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Select(p => p.Name + "=" + p.GetValue(o))) + "}";
+            string name = plugins.Select(p => p.NameOf(o)).FirstOrDefault(n => n != null);
+            if (name != null) return name;
+            var properties = o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0);
+            return "{" + string.Join(", ", properties.Select(p => ScriptName(p) + "=" + p.GetValue(o))) + "}";
+        }
+
+        static string ScriptName(PropertyInfo p)
+        {
+            object marked = p.GetCustomAttributes(true).FirstOrDefault(a => a.GetType().Name == "ScriptableMemberAttribute");
+            return (marked == null ? null : (string)marked.GetType().GetProperty("ScriptAlias").GetValue(marked)) ?? p.Name;
         }
 
         static Plugin ById(string id) { return plugins.First(p => p.Id == id); }
@@ -83,13 +98,23 @@ namespace TeldaLin.Host
             Match set = Regex.Match(line, @"^(\w+)\.(\w+)\s*=\s*(.+)$");
             if (set.Success)
             {
-                Owner(set.Groups[1].Value).SetProperty(set.Groups[1].Value, set.Groups[2].Value, Value(set.Groups[3].Value));
+                string target = set.Groups[1].Value;
+                if (functions.Contains(set.Groups[3].Value)) Owner(target).AttachEvent(target, set.Groups[2].Value, set.Groups[3].Value);
+                else Owner(target).SetProperty(target, set.Groups[2].Value, Value(set.Groups[3].Value));
+                return;
+            }
+            Match listener = Regex.Match(line, @"^(\w+)\.(add|remove)EventListener\(\s*[""'](\w+)[""']\s*,\s*(\w+)\s*\)$");
+            if (listener.Success)
+            {
+                Plugin owner = Owner(listener.Groups[1].Value);
+                if (listener.Groups[2].Value == "add") owner.AttachEvent(listener.Groups[1].Value, listener.Groups[3].Value, listener.Groups[4].Value);
+                else owner.DetachEvent(listener.Groups[1].Value, listener.Groups[3].Value, listener.Groups[4].Value);
                 return;
             }
             Match call = Regex.Match(line, @"^(\w+)\.(\w+)\((.*)\)$");
             if (call.Success)
             {
-                object[] args = Regex.Matches(call.Groups[3].Value, "\"[^\"]*\"|'[^']*'|[^,\\s][^,]*").Select(m => Value(m.Value.Trim())).ToArray();
+                object[] args = Regex.Matches(call.Groups[3].Value, "\\{[^}]*\\}|\"[^\"]*\"|'[^']*'|[^,\\s][^,]*").Select(m => Value(m.Value.Trim())).ToArray();
                 Console.WriteLine("=> " + Show(Owner(call.Groups[1].Value).Invoke(call.Groups[1].Value, call.Groups[2].Value, args)));
                 return;
             }
@@ -98,9 +123,10 @@ namespace TeldaLin.Host
             Console.WriteLine("=> " + Show(Value(line)));
         }
 
-        /// <summary>A literal ("text", 'text', number, true/false/null) or another object's property.</summary>
+        /// <summary>A literal ("text", 'text', number, true/false/null, {"name": literal, ...}) or another object's property.</summary>
         static object Value(string text)
         {
+            if (text.StartsWith("{")) return JsonDocument.Parse(text).RootElement.EnumerateObject().ToDictionary(p => p.Name, p => Value(p.Value.GetRawText()));
             if (text.Length > 1 && (text[0] == '"' || text[0] == '\'')) return text.Substring(1, text.Length - 2);
             if (text == "true" || text == "false") return text == "true";
             if (text == "null") return null;

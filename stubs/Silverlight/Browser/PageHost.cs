@@ -1,6 +1,7 @@
 // Not a Silverlight type: the page around the plug-in, as the host (examples/Host, the tests) plays
 // it. HtmlPage, HtmlDocument, HtmlWindow and HtmlElement read what is set here; the page script
-// calls the plug-in's scriptable objects through Invoke/GetProperty/SetProperty below.
+// calls the plug-in's scriptable objects through Invoke/GetProperty/SetProperty below, and attaches
+// its functions to their scriptable events through AttachEvent/DetachEvent.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -98,6 +99,50 @@ namespace System.Windows.Browser
             throw new InvalidOperationException("No scriptable method " + objectName + "." + member + " taking " + args.Length + " arguments.");
         }
 
+        /// <summary>Attaches the page's function to the scriptable event whose ScriptAlias (or name) is member:
+        /// raising the event calls the function with (sender, args), as the HTML Bridge does.</summary>
+        public static void AttachEvent(string objectName, string member, string function)
+        {
+            if (!Functions.Contains(function))
+                throw new InvalidOperationException("The page has no function " + function + ".");
+            object target = ScriptableObject(objectName);
+            EventInfo ev = FindEvent(target, objectName, member);
+            Type args = ev.EventHandlerType.GetMethod("Invoke").GetParameters()[1].ParameterType;
+            MethodInfo call = typeof(PageFunction).GetMethod("Call").MakeGenericMethod(args);
+            Delegate handler = Delegate.CreateDelegate(ev.EventHandlerType, new PageFunction { Name = function }, call);
+            ev.AddEventHandler(target, handler);
+            AttachedEvents[Tuple.Create(target, member, function)] = handler;
+        }
+
+        /// <summary>Detaches the page's function from the scriptable event.</summary>
+        public static void DetachEvent(string objectName, string member, string function)
+        {
+            object target = ScriptableObject(objectName);
+            var key = Tuple.Create(target, member, function);
+            Delegate handler;
+            if (AttachedEvents.TryGetValue(key, out handler))
+            {
+                FindEvent(target, objectName, member).RemoveEventHandler(target, handler);
+                AttachedEvents.Remove(key);
+            }
+        }
+
+        static readonly Dictionary<Tuple<object, string, string>, Delegate> AttachedEvents = new Dictionary<Tuple<object, string, string>, Delegate>();
+
+        sealed class PageFunction
+        {
+            public string Name;
+            public void Call<T>(object sender, T e) { CallPage(Name, new object[] { sender, e }); }
+        }
+
+        static EventInfo FindEvent(object target, string objectName, string member)
+        {
+            foreach (EventInfo ev in target.GetType().GetEvents(BindingFlags.Public | BindingFlags.Instance))
+                if (ScriptName(ev, target) == member)
+                    return ev;
+            throw new InvalidOperationException("No scriptable event " + objectName + "." + member + ".");
+        }
+
         /// <summary>Reads the scriptable property whose ScriptAlias (or name) is member.</summary>
         public static object GetProperty(string objectName, string member)
         {
@@ -145,6 +190,16 @@ namespace System.Windows.Browser
                 return value;
             if (type.IsEnum)
                 return Enum.Parse(type, value.ToString(), true);
+            // A page object (its properties by name) arrives as the dictionary the method takes.
+            var page = value as IDictionary<string, object>;
+            if (page != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                var dictionary = (Collections.IDictionary)Activator.CreateInstance(type);
+                Type valueType = type.GetGenericArguments()[1];
+                foreach (KeyValuePair<string, object> property in page)
+                    dictionary.Add(property.Key, ConvertArgument(property.Value, valueType));
+                return dictionary;
+            }
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 

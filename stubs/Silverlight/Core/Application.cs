@@ -1,6 +1,6 @@
 // Stand-in for Silverlight's System.Windows.Application, its Host and Content: the host creates the
-// application, raises Startup with the page's initParams, shows the root visual (Loaded), resizes
-// the plug-in (Resized), and raises Exit; an exception that escapes queued UI work goes to
+// application, raises Startup with the page's initParams, shows the root visual (Loaded, then
+// Resized), resizes the plug-in (Resized), and raises Exit; an exception that escapes queued UI work goes to
 // UnhandledException.
 using System.IO;
 using System.Reflection;
@@ -33,6 +33,8 @@ namespace System.Windows
                 rootVisual = value;
                 var fe = value as FrameworkElement;
                 if (fe != null) fe.QueueLoaded();
+                // The plug-in takes its size when it first shows: Resized, after Loaded.
+                Deployment.Current.Dispatcher.BeginInvoke(Host.Content.RaiseResized);
             }
         }
 

@@ -173,10 +173,10 @@ namespace System.Windows.Controls.Primitives
             if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
         }
 
+        /// <summary>ButtonBase handles the click's MouseLeftButtonUp (handlers attached with += never hear it) and raises Click.</summary>
         internal override void RaiseLeftClick()
         {
-            base.RaiseLeftClick();
-            if (IsEnabled) OnClick();
+            if (RaiseLeftButtonDown()) OnClick();
         }
     }
 

@@ -152,6 +152,7 @@ namespace System.Windows.Controls
         /// <summary>A user's click on the row of an item: the grid selects it.</summary>
         internal void ClickRow(int index)
         {
+            if (!TakesMouseInput) return;
             SetSelection(ItemAt(index));
             DataGridRow row = rows[index];
             row.RaiseLeftClick();

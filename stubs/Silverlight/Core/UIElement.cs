@@ -15,9 +15,16 @@ namespace System.Windows
         public static readonly RoutedEvent KeyDownEvent = new RoutedEvent();
 
         readonly Dictionary<RoutedEvent, List<Delegate>> routed = new Dictionary<RoutedEvent, List<Delegate>>();
+        bool? allowDrop;
 
         public Visibility Visibility { get; set; }
-        public bool AllowDrop { get; set; }
+
+        /// <summary>Whether drops are taken; an element that sets none has its parent's.</summary>
+        public bool AllowDrop
+        {
+            get { var p = VisualTreeHelper.GetParent(this) as UIElement; return allowDrop ?? (p != null && p.AllowDrop); }
+            set { allowDrop = value; }
+        }
         public bool UseLayoutRounding { get; set; } = true;
 
         public event MouseButtonEventHandler MouseLeftButtonUp;
@@ -46,19 +53,39 @@ namespace System.Windows
             }
         }
 
+        /// <summary>False on or inside a disabled control: it takes no mouse input.</summary>
+        internal bool TakesMouseInput
+        {
+            get
+            {
+                for (DependencyObject d = this; d != null; d = VisualTreeHelper.GetParent(d))
+                    if (d is Controls.Control && !((Controls.Control)d).IsEnabled) return false;
+                return true;
+            }
+        }
+
         /// <summary>A user's left click (down then up) on this element, as the host makes it.</summary>
         internal virtual void RaiseLeftClick()
         {
+            if (!RaiseLeftButtonDown()) return;
+            var up = new MouseButtonEventArgs { OriginalSource = this };
+            if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, up);
+        }
+
+        /// <summary>The press of a left click; false when the element takes no mouse input.</summary>
+        internal bool RaiseLeftButtonDown()
+        {
+            if (!TakesMouseInput) return false;
             VisualTreeHelper.Pointer = this;
             var down = new MouseButtonEventArgs { OriginalSource = this };
             RaiseRouted(MouseLeftButtonDownEvent, this, down);
-            var up = new MouseButtonEventArgs { OriginalSource = this };
-            if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, up);
+            return true;
         }
 
         /// <summary>A user's right click on this element, or on source inside it (the event bubbling up to here).</summary>
         internal void RaiseRightClick(UIElement source = null)
         {
+            if (!TakesMouseInput) return;
             VisualTreeHelper.Pointer = source ?? this;
             var e = new MouseButtonEventArgs { OriginalSource = source ?? this };
             if (MouseRightButtonDown != null) MouseRightButtonDown(this, e);
@@ -70,10 +97,13 @@ namespace System.Windows
             RaiseRouted(KeyDownEvent, this, e);
         }
 
+        /// <summary>A user's drop on this element: none where drops are not allowed; else it bubbles up to the root.</summary>
         internal void RaiseDrop(IDataObject data)
         {
+            if (!AllowDrop) return;
             var e = new DragEventArgs(data) { OriginalSource = this };
-            if (Drop != null) Drop(this, e);
+            for (UIElement u = this; u != null; u = VisualTreeHelper.GetParent(u) as UIElement)
+                if (u.Drop != null) u.Drop(u, e);
         }
     }
 

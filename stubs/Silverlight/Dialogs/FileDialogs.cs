@@ -8,8 +8,19 @@ namespace System.Windows.Controls
     public sealed class OpenFileDialog
     {
         List<FileInfo> files = new List<FileInfo>();
+        string filter = string.Empty;
 
-        public string Filter { get; set; }
+        /// <summary>Pairs of a description and its pattern, each after a '|'; empty shows all files.</summary>
+        public string Filter
+        {
+            get { return filter; }
+            set
+            {
+                if (!string.IsNullOrEmpty(value) && value.Split('|').Length % 2 != 0)
+                    throw new ArgumentException("The filter string is not valid: each description needs a '|' and a pattern.", "value");
+                filter = value ?? string.Empty;
+            }
+        }
         public int FilterIndex { get; set; }
         public bool Multiselect { get; set; }
 

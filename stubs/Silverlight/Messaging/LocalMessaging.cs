@@ -60,6 +60,9 @@ namespace System.Windows.Messaging
                 receivers.Add(receiverName, handler);
             }
             deliver = handler;
+            // A plug-in that exits stops listening.
+            if (owner != null)
+                owner.Exit += delegate { lock (receivers) receivers.Remove(receiverName); };
         }
 
         // Runs on the UI thread: raises MessageReceived.
