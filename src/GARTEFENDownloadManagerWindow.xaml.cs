@@ -2061,6 +2061,9 @@ namespace TeldaLin
 				FinishTotalFilePacket finishPacket = new FinishTotalFilePacket();
 				finishPacket.isResponseResult = false;
 				m_LocalMessenger.SendMessagePacket(m_LocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(finishPacket)));
+
+				// The run is over, so a new START message is accepted again.
+				m_bManagerStart = false;
 			}
 
 			private void NotifyResponseResultToMessageSenderAsTrue()

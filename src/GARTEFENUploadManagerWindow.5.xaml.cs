@@ -85,9 +85,9 @@ namespace TeldaLin
                         oItem.IsCheckedMultiDownloadItem = false;
                         oItem.ToolTipFileName = string.Empty;
                         oItem["FileName"] = oFile.Name;
-                        // The "0,0" format adds group separators, so 1234567 is shown as
-                        // "1,234,567".
-                        oItem["FileSize"] = string.Format("{0:0,0}", oFile.Length);
+                        // The "#,0" format adds group separators, so 1234567 is shown as
+                        // "1,234,567", and 5 as "5".
+                        oItem["FileSize"] = string.Format("{0:#,0}", oFile.Length);
 
                         // The item is added to rt before the totals are refreshed, so the counters
                         // include it.
@@ -288,7 +288,7 @@ namespace TeldaLin
                     oItem.IsCheckedMultiDownloadItem = false;
                     oItem.ToolTipFileName = string.Empty;
                     oItem["FileName"] = file.Name;
-                    oItem["FileSize"] = string.Format("{0:0,0}", file.Length);
+                    oItem["FileSize"] = string.Format("{0:#,0}", file.Length);
 
                     rt.Add(oItem);
 

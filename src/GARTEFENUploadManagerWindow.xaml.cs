@@ -270,14 +270,13 @@ namespace TeldaLin
                     {
                         callback.InvokeSelf();
                     }
-
-                    // The cancel-complete message is sent only on the page-script path, never when
-                    // a managed OnTransferCancel subscriber exists.
-                    var cancelPacket = rz.CreateMessagePacket(MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE, string.Empty);
-                    // Queued through the Dispatcher so the message goes out after the page
-                    // callback has returned and the current UI work has finished.
-                    Dispatcher.BeginInvoke(() => rz.SendMessagePacket(cancelPacket));
                 }
+
+                // The cancel-complete message goes to the monitor on both paths.
+                var cancelPacket = rz.CreateMessagePacket(MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE, string.Empty);
+                // Queued through the Dispatcher so the message goes out after the listener has
+                // returned and the current UI work has finished.
+                Dispatcher.BeginInvoke(() => rz.SendMessagePacket(cancelPacket));
             }
             catch (Exception ex)
             {

@@ -441,7 +441,7 @@ namespace TeldaLin.GARTEFENMonitorType
             this.chkAutoCloseWindow.Unchecked += new RoutedEventHandler(OnUnchecked);
 
             this.btnTransfer.Click += new RoutedEventHandler(btnTransfer_Click);
-            this.btnCancelCloseMode.MouseLeftButtonUp += new MouseButtonEventHandler(btnCancelCloseMode_MouseLeftButtonUp);
+            this.btnCancelCloseMode.Click += new RoutedEventHandler(btnCancelClose_Click);
 
             this.btnMonitorHeadClose.Click += new RoutedEventHandler(btnMonitorHeadClose_Click);
         }
@@ -1481,7 +1481,7 @@ namespace TeldaLin.GARTEFENMonitorType
             this.chkAutoCloseWindow.Unchecked -= new RoutedEventHandler(OnUnchecked);
 
             this.btnTransfer.Click -= new RoutedEventHandler(btnTransfer_Click);
-            this.btnCancelCloseMode.MouseLeftButtonUp -= new MouseButtonEventHandler(btnCancelCloseMode_MouseLeftButtonUp);
+            this.btnCancelCloseMode.Click -= new RoutedEventHandler(btnCancelClose_Click);
             this.btnMonitorHeadClose.Click -= new RoutedEventHandler(btnMonitorHeadClose_Click);
 
             dt.Tick -= dt_Tick;

@@ -113,6 +113,14 @@ namespace TeldaLin.Tests
         }
 
         [Fact]
+        public void ShownTheListFillsThePluginLessItsBorderAndStatusBar()
+        {
+            object w = Window(new Page(Events).Start("dm-layout", "mode=download"));
+            object center = Member(w, "CenterPanel");
+            Assert.Equal(new object[] { 592d, 392d, 370d }, new[] { Member(center, "Width"), Member(center, "Height"), Member(Member(w, "DataGridPanel"), "Height") });
+        }
+
+        [Fact]
         public void MenuCancelUnchecksTheRowAndCancelAllLeavesNothingToTransfer()
         {
             string dir = Folder();
@@ -139,6 +147,61 @@ namespace TeldaLin.Tests
             mon.Invoke("DownloadMonitor", "Transfer");
             page.WaitFor(() => page.Calls.Any(c => c.Plugin == "dm-menu" && c.Name == "OnError"));
             Assert.Equal("20000000", page.Calls.Single(c => c.Plugin == "dm-menu" && c.Name == "OnError").Args[0]);
+        }
+
+        [Fact]
+        public void ARetryAfterTheNoFileErrorDownloadsTheCheckedFile()
+        {
+            string dir = Folder();
+            string a = Page.MakeFile("a.bin", 4000);
+            File.Copy(a, Path.Combine(dir, "a.bin"));
+            using (Server server = Server.Start(Path.Combine(dir, "up"), dir))
+            {
+                // The simple monitor, whose Transfer is not held back after a finish.
+                var page = new Page(Events.Append("JF_OnReadyTransferEvent_").ToArray());
+                Plugin dm = page.Start("dm-retry", "mode=download");
+                Plugin mon = page.Start("mon-retry", "mode=simplemonitoronly");
+                dm.Invoke("DownloadManager", "AddFile", server.FilesUrl + "a.bin", 4000d);
+                mon.SetProperty("DownloadMonitor", "Properties", dm.GetProperty("DownloadManager", "Properties"));
+                page.WaitFor(() => page.CallsTo("JF_OnReadyTransferEvent_").Count == 1);
+                mon.Invoke("DownloadMonitor", "Transfer");
+                page.WaitFor(() => page.Calls.Any(c => c.Plugin == "dm-retry" && c.Name == "OnError"));
+
+                dm.Answer(null, Path.Combine(dir, "a.out"));
+                dm.Act("ClickCell", "GartefenDataGrid", 0, 0);
+                mon.Invoke("DownloadMonitor", "Transfer");
+                page.WaitFor(() => page.Calls.Any(c => c.Plugin == "dm-retry" && c.Name == "OnTransferComplete"));
+                Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Path.Combine(dir, "a.out")));
+            }
+        }
+
+        [Fact]
+        public void AfterItsMonitorExitsTheManagerTakesARunFromANewOne()
+        {
+            string dir = Folder();
+            File.Copy(Page.MakeFile("a.bin", 4000), Path.Combine(dir, "a.bin"));
+            using (Server server = Server.Start(Path.Combine(dir, "up"), dir))
+            {
+                var page = new Page(Events);
+                Plugin dm = page.Start("dm-exit", "mode=download");
+                dm.Invoke("DownloadManager", "AddFile", server.FilesUrl + "a.bin", 4000d);
+                dm.Answer(null, Path.Combine(dir, "a.out"));
+                dm.Act("ClickCell", "GartefenDataGrid", 0, 0);
+                Plugin first = page.Start("mon-first", "mode=basicmonitoronly");
+                first.SetProperty("DownloadMonitor", "Properties", dm.GetProperty("DownloadManager", "Properties"));
+                page.WaitFor(() => page.CallsTo("OnReadyTransfer").Count == 1);
+                first.Act("Exit");
+
+                // The manager's next poll finds nobody listening; a new monitor takes the receivers' names.
+                dm.Wait(TimeSpan.FromSeconds(1));
+                Plugin second = page.Start("mon-second", "mode=basicmonitoronly");
+                second.SetProperty("DownloadMonitor", "Properties", dm.GetProperty("DownloadManager", "Properties"));
+                page.WaitFor(() => page.CallsTo("OnReadyTransfer").Count == 2);
+                second.Invoke("DownloadMonitor", "Transfer");
+                page.WaitFor(() => page.Calls.Any(c => c.Plugin == "dm-exit" && c.Name == "OnTransferComplete"));
+                Assert.Equal(4000, new FileInfo(Path.Combine(dir, "a.out")).Length);
+                Assert.DoesNotContain(page.Calls, c => c.Name == "OnError");
+            }
         }
 
         /// <summary>

@@ -15,7 +15,8 @@ namespace TeldaLin.Tests
 {
     /// <summary>
     /// The upload manager (mode=manager) as a page and a user drive it. Its page callbacks take their
-    /// names from hidden strings, so its errors and events are read from the window's own .NET events.
+    /// names from hidden strings, so a page hears it through the functions it attaches to the window's
+    /// events; most tests read them from the window's own .NET events.
     /// </summary>
     public class UploadManagerTests
     {
@@ -94,6 +95,8 @@ namespace TeldaLin.Tests
             MethodInfo cell = columns[0].GetType().GetMethod("GetCellContent", new[] { typeof(object) });
             Assert.Equal("b.txt", Member(cell.Invoke(columns[0], new[] { second }), "Text"));
             Assert.Equal("1,200", Member(cell.Invoke(columns[1], new[] { second }), "Text"));
+            object first = ((IEnumerable)Member(w, "rt")).Cast<object>().First();
+            Assert.Equal("5", Member(cell.Invoke(columns[1], new[] { first }), "Text"));
         }
 
         [Theory]
@@ -116,6 +119,21 @@ namespace TeldaLin.Tests
 
             Assert.Equal(listed, Names(w).Length);
             Assert.Equal(errorCode, errors.Select(e => e[0]).SingleOrDefault());
+        }
+
+        [Fact]
+        public void EnableDragDropOffStopsDropsAndADropOnTheListReachesTheWindow()
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-dragdrop", "mode=manager,sessionkey=k");
+            object w = Window(up);
+            up.SetProperty("UploadManager", "EnableDragDrop", false);
+            up.Act("DropFiles", "GartefenDataGrid", new List<string> { Page.MakeFile("a.txt", 1) });
+            Assert.Empty(Names(w));
+
+            up.SetProperty("UploadManager", "EnableDragDrop", true);
+            up.Act("DropFiles", "GartefenDataGrid", new List<string> { Page.MakeFile("b.txt", 1) });
+            Assert.Equal(new[] { "b.txt" }, Names(w));
         }
 
         [Theory]
@@ -165,14 +183,17 @@ namespace TeldaLin.Tests
             up.Answer(new[] { Page.MakeFile("a.txt", 1) }, null);
             up.Act("ClickMenuItem", "GartefenDataGrid", "_Add Files...");
             Assert.Equal(new[] { "a.txt" }, Names(w));
+            // The dialog took the locale's filter, which allows every file: a dropped one too.
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { Page.MakeFile("b.txt", 1) });
+            Assert.Equal(new[] { "a.txt", "b.txt" }, Names(w));
             up.Act("ClickRow", "GartefenDataGrid", 0);
             up.Act("ClickMenuItem", "GartefenDataGrid", "Remove");
-            Assert.Empty(Names(w));
+            Assert.Equal(new[] { "b.txt" }, Names(w));
 
             up.SetProperty("UploadManager", "EnableAddFileButton", false);
             up.Act("ClickMenuItem", "GartefenDataGrid", "_Add Files...");
             up.Act("Click", "btnRightFileAppend");
-            Assert.Empty(Names(w));
+            Assert.Equal(new[] { "b.txt" }, Names(w));
         }
 
         [Fact]
@@ -181,6 +202,8 @@ namespace TeldaLin.Tests
             var page = new Page("OnError");
             Plugin up = page.Start("up-look", "mode=manager,sessionkey=k");
             object w = Window(up);
+            up.SetProperty("UploadManager", "DataGridBkColor", "Red");
+            Assert.Equal("#FFFF0000", Member(Member(Member(Member(w, "GARTEFENUploadDataGrid"), "GartefenDataGrid"), "Background"), "Color").ToString());
             up.SetProperty("UploadManager", "ButtonPanelPosition", "bottom");
             up.SetProperty("UploadManager", "VisibleStatusBar", false);
             up.SetProperty("UploadManager", "VisibleBorderLine", false);
@@ -245,11 +268,33 @@ namespace TeldaLin.Tests
             object w = Window(up);
             List<string[]> errors = Events(w);
             up.Invoke("UploadManager", "AddFormItem", "k", "1");
-            up.Invoke("UploadManager", "AddFormItem", "k", "2");
+            up.Invoke("UploadManager", "AddFormItem", new Dictionary<string, object> { { "k", "2" }, { "", "3" } });
             RunUpload(w); // the form items alone go by POST, to an UploadURL that is not set
             up.Invoke("UploadManager", "RemoveFormItem", "k");
             RunUpload(w);
             Assert.Equal(new[] { "GOGOUploadStart", "No file selected" }, errors.Select(e => e[0]));
+        }
+
+        [Fact]
+        public void ThePageHearsTheLicenceRefusalThroughTheFunctionItAttachedToOnError()
+        {
+            var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow");
+            Plugin up = page.Start("up-attach", "mode=manager,sessionkey=k");
+            Plugin mon = page.Start("mon-attach", "mode=basic");
+            Func<List<object[]>> heard = () => page.Calls.Where(c => c.Plugin == "up-attach" && c.Name == "OnError").Select(c => c.Args).ToList();
+            up.AttachEvent("UploadManager", "OnError", "OnError");
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { Page.MakeFile("a.txt", 5) });
+            mon.SetProperty("UploadMonitor", "Properties", up.GetProperty("UploadManager", "Properties"));
+            page.WaitFor(() => page.CallsTo("OnReadyTransfer").Count == 1);
+
+            mon.Invoke("UploadMonitor", "Transfer");
+            page.WaitFor(() => heard().Count == 1);
+            Assert.Same(Window(up), heard()[0][0]);
+            Assert.Equal("This is not a valid service authentication information.", Member(heard()[0][1], "szErrorMessage"));
+
+            up.DetachEvent("UploadManager", "OnError", "OnError");
+            up.SetProperty("UploadManager", "MaxFileCount", 600d);
+            Assert.Single(heard());
         }
 
         [Fact]
@@ -298,11 +343,12 @@ namespace TeldaLin.Tests
             string big = null;
             try
             {
-                var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow");
+                var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow", "OnTransferCancel");
                 Plugin up = page.Start("up-cancel", "mode=manager,sessionkey=k");
                 Plugin mon = page.Start("mon-cancel", "mode=basic");
                 object w = Window(up);
-                List<string[]> starts = Events(w, "OnStartTransferringItem"), ends = Events(w, "OnEndTransferringItem"), cancels = Events(w, "OnTransferCancel");
+                List<string[]> starts = Events(w, "OnStartTransferringItem"), ends = Events(w, "OnEndTransferringItem");
+                up.AttachEvent("UploadManager", "OnTransferCancel", "OnTransferCancel");
                 up.SetProperty("UploadManager", "UploadURL", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/upload");
                 up.SetProperty("UploadManager", "EnablePutMode", true);
                 int size = 32 << 20;
@@ -313,7 +359,9 @@ namespace TeldaLin.Tests
 
                 RunUpload(w);
                 Task<TcpClient> accept = listener.AcceptTcpClientAsync();
-                page.WaitFor(() => starts.Count == 1 && accept.IsCompleted);
+                object row = ((IEnumerable)Member(Window(mon), "_collection")).Cast<object>().Single();
+                Func<object> state = () => row.GetType().GetProperty("Item").GetValue(row, new object[] { "TransferMode" });
+                page.WaitFor(() => starts.Count == 1 && accept.IsCompleted && Equals(state(), "Transferring"));
                 mon.Act("Click", "btnCancelCloseMode");
                 long received = 0;
                 using (TcpClient client = accept.Result)
@@ -325,9 +373,11 @@ namespace TeldaLin.Tests
                         try { while ((n = client.GetStream().Read(buffer, 0, buffer.Length)) > 0) received += n; }
                         catch (IOException) { }
                     });
-                    page.WaitFor(() => cancels.Count == 1);
+                    page.WaitFor(() => page.CallsTo("OnTransferCancel").Count == 1);
                     Assert.True(drain.Wait(10000));
                 }
+                // The manager tells the monitor that the cancel is done: its row is ready again.
+                page.WaitFor(() => Equals(state(), "Ready"));
                 Assert.Empty(ends);
                 Assert.InRange(received, 1, size - 1);
                 Assert.False((bool)Member(w, "tn"));
