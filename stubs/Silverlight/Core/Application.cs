@@ -1,7 +1,7 @@
 // Stand-in for Silverlight's System.Windows.Application, its Host and Content: the host creates the
 // application, raises Startup with the page's initParams, shows the root visual (Loaded, then
-// Resized), resizes the plug-in (Resized), and raises Exit; an exception that escapes queued UI work goes to
-// UnhandledException.
+// Resized), resizes the plug-in (Resized), and raises Exit; an exception that escapes queued UI
+// work goes to UnhandledException.
 using System.IO;
 using System.Reflection;
 using System.Windows.Interop;
