@@ -3,7 +3,7 @@
 // Each argument starts one plug-in (its element id, then its initParams). Standard input is the
 // page's script, a line each:
 //   function OnError OnTransferComplete      the page defines these functions
-//   UploadManager.AddFilter("*.txt")          a call to a registered object; its result is printed
+//   UploadManager.AddFilter("Text (*.txt)|*.txt|")  a call to a registered object; its result is printed
 //   UploadMonitor.Properties = UploadManager.Properties     a property set from a literal or another property
 //   UploadManager.AddFormItem({"a":"1","b":"2"})            a page object passed to a method
 //   UploadManager.OnError = OnError           the page's function attached to a scriptable event, called with (sender, args)
