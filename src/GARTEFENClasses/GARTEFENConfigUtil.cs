@@ -109,7 +109,7 @@ namespace TeldaLin.GARTEFENClasses
                         return second.Value.CompareTo(first.Value);
                     });
 
-            return inputDictionary;
+            return list.ToDictionary(pair => pair.Key, pair => pair.Value);
 
         }
 
@@ -141,7 +141,7 @@ namespace TeldaLin.GARTEFENClasses
             else
             {
                 var rgb =
-                    Regex.Matches(colorType, @"(\d{1,2}|(0|1)\" + @"d{2}|2[0-4]\" + @"d|25[0-5])\" + @"s*,*");
+                    Regex.Matches(colorType, @"(25[0-5]|2[0-4]\" + @"d|(0|1)\" + @"d{2}|\d{1,2})\" + @"s*,*");
 
                 switch (rgb.Count)
                 {
@@ -161,21 +161,21 @@ namespace TeldaLin.GARTEFENClasses
                             }
                             break;
                         }
-                    case 2:
-                        {
-                            var rgbValue = colorType.Split(',');
-                            color = Color.FromArgb(255, Convert.ToByte((rgbValue[0]).ToString(), 16),
-                                                   Convert.ToByte((rgbValue[1]).ToString(), 16),
-                                                   Convert.ToByte((rgbValue[2]).ToString(), 16));
-                            break;
-                        }
                     case 3:
                         {
                             var rgbValue = colorType.Split(',');
-                            color = Color.FromArgb(Convert.ToByte((rgbValue[0]).ToString(), 16),
-                                                   Convert.ToByte((rgbValue[1]).ToString(), 16),
-                                                   Convert.ToByte((rgbValue[2]).ToString(), 16),
-                                                   Convert.ToByte((rgbValue[3]).ToString(), 16));
+                            color = Color.FromArgb(255, Convert.ToByte((rgbValue[0]).ToString()),
+                                                   Convert.ToByte((rgbValue[1]).ToString()),
+                                                   Convert.ToByte((rgbValue[2]).ToString()));
+                            break;
+                        }
+                    case 4:
+                        {
+                            var rgbValue = colorType.Split(',');
+                            color = Color.FromArgb(Convert.ToByte((rgbValue[0]).ToString()),
+                                                   Convert.ToByte((rgbValue[1]).ToString()),
+                                                   Convert.ToByte((rgbValue[2]).ToString()),
+                                                   Convert.ToByte((rgbValue[3]).ToString()));
                             break;
                         }
                 }

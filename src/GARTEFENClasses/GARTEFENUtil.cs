@@ -24,11 +24,9 @@ namespace TeldaLin.GARTEFENClasses
             if (value != null)
             {
                 double time = (double)value;
-                // The parts are not truncated, so each is rounded by the format. With 3725 seconds
-                // the hours part is 1.03 and prints "1", and the seconds part is 5. The "##"
-                // pattern prints nothing for an hour part under 0.5, so short times start with a
-                // bare colon.
-                ret = string.Format("{0:##}:{1:00}:{2:00}", (time / 3600),(time/60) % 60,time % 60);
+                // Each part is truncated to whole hours, minutes and seconds. The "##" pattern
+                // prints nothing for an hour part of 0, so short times start with a bare colon.
+                ret = string.Format("{0:##}:{1:00}:{2:00}", Math.Floor(time / 3600), Math.Floor(time / 60) % 60, Math.Floor(time % 60));
             }
 
             return ret;

@@ -39,10 +39,26 @@ namespace TeldaLin.Tests
         [InlineData("white", 255, 255, 255, 255)]
         [InlineData("no such colour", 255, 0, 0, 0)]
         [InlineData("", 255, 0, 0, 0)]
+        [InlineData("10,20", 255, 0, 0, 0)]
+        [InlineData("255,0,0", 255, 255, 0, 0)]
+        [InlineData("128, 16, 32, 48", 128, 16, 32, 48)]
         public void ColourTextBecomesABrush(string text, byte a, byte r, byte g, byte b)
         {
             Color c = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(text).Color;
             Assert.Equal(new[] { a, r, g, b }, new[] { c.A, c.R, c.G, c.B });
+        }
+
+        [Fact]
+        public void SortByValuePutsTheLargestValueFirst()
+        {
+            var sorted = GARTEFENConfigUtil.SortByValue(new Dictionary<string, string> { { "a", "1" }, { "b", "3" }, { "c", "2" } });
+            Assert.Equal(new[] { "b", "c", "a" }, sorted.Keys);
+        }
+
+        [Fact]
+        public void TimeLeftShowsWholeMinutesAndSeconds()
+        {
+            Assert.Equal(":59:59", new GARTEFENTimeConverter().Convert(3599.0, typeof(string), null, null));
         }
 
         [Fact]
