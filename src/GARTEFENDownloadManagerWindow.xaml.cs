@@ -241,7 +241,7 @@ namespace TeldaLin
 				}
 				catch(Exception ex)
 				{
-					FireOnErrorEvent(GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_ONTRANSFERCOMPLETE_EVENT, ex.Message, ex.StackTrace);
+					FireOnErrorEvent(GARTEFENConstants.DEXTDOWNLOADMANAGERWINDOW_ONCLICKTRANSFERBUTTON_EVENT, ex.Message, ex.StackTrace);
 				}
 			}
 
@@ -513,6 +513,7 @@ namespace TeldaLin
 			public void ManagerClose()
 			{
 				this.Loaded -= new RoutedEventHandler(GARTEFENDownloadManagerWindow_Loaded);
+				m_RespondingCheckTimer.Stop();
 				m_RespondingCheckTimer.Tick -= new EventHandler(m_RespondingCheckTimer_Tick);
 				m_LocalMessenger.MsgSender.SendCompleted -= new EventHandler<SendCompletedEventArgs>(m_LocalMessenger_MsgSender_SendCompleted);
 				m_LocalMessenger.MsgReceiver.MessageReceived -= new EventHandler<MessageReceivedEventArgs>(m_LocalMessenger_MsgReceiver_MessageReceived);
@@ -630,6 +631,8 @@ namespace TeldaLin
 
 			private void GARTEFENDownloadDataGrid_LoadingRow(object sender, DataGridRowEventArgs e)
 			{
+				// A recycled row is loaded again, so its handler is attached once only.
+				e.Row.MouseRightButtonDown -= new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 				e.Row.MouseRightButtonDown += new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 
 				TextBlock fileNameRow = null;
@@ -1788,8 +1791,10 @@ namespace TeldaLin
 						// run of finished or unchecked items therefore recurses once per item.
 						FileDownloadStarter(nTargetItemIndex + 1);
 					}
-					else if ( targetFileItem.FileDownloadStatus == GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY )
+					else
 					{
+						// Unchecked items, and an item that a failed run left loading, are not
+						// counted by the starter and are passed over.
 						FileDownloadStarter(nTargetItemIndex + 1);
 					}
 				}
@@ -1977,7 +1982,9 @@ namespace TeldaLin
 					{
 						HttpWebResponse errorResponse = (HttpWebResponse)ex.Response;
 
-						using ( System.IO.Stream serverResponseStream = errorResponse.GetResponseStream() )
+						// A request that failed without a response, as on a network failure, has
+						// nothing to read, and is still reported.
+						using ( System.IO.Stream serverResponseStream = ( errorResponse != null ) ? errorResponse.GetResponseStream() : System.IO.Stream.Null )
 						{
 							System.IO.StreamReader serverResponseStreamReader = new System.IO.StreamReader(serverResponseStream);
 							serverResponseStreamReader.ReadToEnd();
@@ -1992,7 +1999,8 @@ namespace TeldaLin
 							serverResponseStream.Close();
 						}
 
-						errorResponse.Close();
+						if ( errorResponse != null )
+							errorResponse.Close();
 					}
 					catch ( Exception ex )
 					{

@@ -429,6 +429,7 @@ namespace TeldaLin.GARTEFENClasses
         public const string DEXTDOWNLOADMANAGERWINDOW_ONTRANSFERCANCEL_EVENT = "DownloadManager.OnTransferCancel";
         public const string DEXTDOWNLOADMANAGERWINDOW_ONSTARTTRANSFERRINGITEM_EVENT = "DownloadManager.OnStartTransferringItem";
         public const string DEXTDOWNLOADMANAGERWINDOW_ONENDTRANSFERRINGITEM_EVENT = "DownloadManager.OnEndTransferringItem";
+        public const string DEXTDOWNLOADMANAGERWINDOW_ONCLICKTRANSFERBUTTON_EVENT = "DownloadManager.OnClickTransferButton";
         public const string DEXTDOWNLOADMANAGERWINDOW_ERRORDESCRIPTION_TEXT = "DownloadManager.ItemDownloadButton";
         public const string DEXTDOWNLOADMANAGERWINDOW_SAVEFILEDDIALOG_TITILE_TEXT = "DownloadManager.SaveFileDialog";
         public const string DEXTDOWNLOADMANAGERWINDOW_SAVEFILE = "DownloadManager.SaveFile";

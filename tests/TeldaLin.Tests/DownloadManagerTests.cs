@@ -175,6 +175,61 @@ namespace TeldaLin.Tests
             }
         }
 
+        /// <summary>
+        /// A request that gets no response (nobody listens at the address) is reported as a server error,
+        /// and the run is over: the next transfer tries again.
+        /// </summary>
+        [Fact]
+        public void ARefusedRequestIsReportedAndTheNextTransferTriesAgain()
+        {
+            var page = new Page(Events.Append("JF_OnReadyTransferEvent_").ToArray());
+            Plugin dm = page.Start("dm-refused", "mode=download");
+            Plugin mon = page.Start("mon-refused", "mode=simplemonitoronly");
+            dm.Invoke("DownloadManager", "AddFile", "http://127.0.0.1:9/a.bin", 4000d);
+            dm.Answer(null, Path.Combine(Folder(), "a.out"));
+            dm.Act("ClickCell", "GartefenDataGrid", 0, 0);
+            mon.SetProperty("DownloadMonitor", "Properties", dm.GetProperty("DownloadManager", "Properties"));
+            page.WaitFor(() => page.CallsTo("JF_OnReadyTransferEvent_").Count == 1);
+            foreach (int run in new[] { 1, 2 })
+            {
+                mon.Invoke("DownloadMonitor", "Transfer");
+                page.WaitFor(() => page.CallsTo("OnError").Count == run);
+            }
+            Assert.All(page.CallsTo("OnError"), c => Assert.Equal("50000200", c[0]));
+        }
+
+        /// <summary>A file whose connection breaks off halfway fails its run; the next run downloads the other checked file.</summary>
+        [Fact]
+        public void AfterAFileBreaksOffTheNextTransferDownloadsTheOthers()
+        {
+            string dir = Folder(), saved = Path.Combine(dir, "c.out");
+            byte[] data = File.ReadAllBytes(Page.MakeFile("c.bin", 200000));
+            File.Copy(Page.MakeFile("b.bin", 3000), Path.Combine(dir, "b.bin"));
+            using (var half = new HalfServer(data) { Drop = true })
+            using (Server server = Server.Start(Path.Combine(dir, "up"), dir))
+            {
+                var page = new Page(Events.Append("JF_OnReadyTransferEvent_").ToArray());
+                Plugin dm = page.Start("dm-broken", "mode=download");
+                Plugin mon = page.Start("mon-broken", "mode=simplemonitoronly");
+                dm.Invoke("DownloadManager", "AddFile", half.Url, (double)data.Length, "c.bin");
+                dm.Invoke("DownloadManager", "AddFile", server.FilesUrl + "b.bin", 3000d);
+                dm.Answer(null, saved);
+                dm.Act("ClickCell", "GartefenDataGrid", 0, 0);
+                dm.Answer(null, Path.Combine(dir, "b.out"));
+                dm.Act("ClickCell", "GartefenDataGrid", 1, 0);
+                mon.SetProperty("DownloadMonitor", "Properties", dm.GetProperty("DownloadManager", "Properties"));
+                page.WaitFor(() => page.CallsTo("JF_OnReadyTransferEvent_").Count == 1);
+
+                mon.Invoke("DownloadMonitor", "Transfer");
+                page.WaitFor(() => new FileInfo(saved).Length == data.Length / 2);
+                half.Go.Set();
+                page.WaitFor(() => page.CallsTo("OnError").Count == 1);
+                mon.Invoke("DownloadMonitor", "Transfer");
+                page.WaitFor(() => page.CallsTo("OnTransferComplete").Count == 1);
+                Assert.Equal(3000, new FileInfo(Path.Combine(dir, "b.out")).Length);
+            }
+        }
+
         [Fact]
         public void AfterItsMonitorExitsTheManagerTakesARunFromANewOne()
         {
@@ -242,13 +297,14 @@ namespace TeldaLin.Tests
             }
         }
 
-        /// <summary>Serves one file with Range; a request from its start stops halfway until Go is set.</summary>
+        /// <summary>Serves one file with Range; a request from its start stops halfway until Go is set (then breaks off, with Drop).</summary>
         sealed class HalfServer : IDisposable
         {
             readonly HttpListener listener = new HttpListener();
             public readonly ManualResetEventSlim Go = new ManualResetEventSlim();
             public readonly List<string> Ranges = new List<string>();
             public readonly string Url;
+            public bool Drop;
 
             public HalfServer(byte[] data)
             {
@@ -275,6 +331,7 @@ namespace TeldaLin.Tests
                             c.Response.OutputStream.Write(data, from, half - from);
                             c.Response.OutputStream.Flush();
                             Go.Wait(TimeSpan.FromSeconds(20));
+                            if (Drop) { c.Response.Abort(); continue; }
                             c.Response.OutputStream.Write(data, half, data.Length - half);
                             c.Response.Close();
                         }
