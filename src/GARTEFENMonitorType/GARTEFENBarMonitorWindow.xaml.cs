@@ -366,6 +366,8 @@ namespace TeldaLin.GARTEFENMonitorType
                 progressBarRate.Value = nTransfedTotalFileRate;
                 txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:N1}", nTransfedTotalFileSize), string.Format("{0:N1}", nTotalFileSize), (int)nTransfedTotalFileRate);
             }
+            // The pending status follows the reset, so no later copy brings back an earlier run's text.
+            txtStatusMessage = txtIndexInfo.Value;
         }
         #endregion EVENT및UITHEME
 
@@ -857,6 +859,7 @@ namespace TeldaLin.GARTEFENMonitorType
             Application.Current.Host.Content.Resized -= OnResized;
             btnMonitorHeadClose.Click -= new RoutedEventHandler(OnMonitorHeadClose);
             timerGetLocalMessenger.Tick -= new EventHandler(OnGetLocalMessenger);
+            timerGetLocalMessenger.Stop();
 
             for (int index = monitorListItems.Count - 1; index > 0; index--)
             {

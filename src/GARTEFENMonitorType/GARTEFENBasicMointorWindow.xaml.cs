@@ -274,9 +274,10 @@ namespace TeldaLin.GARTEFENMonitorType
         {
             try
             {
-                // Enables both buttons before the event is raised, so a handler that calls
-                // Transfer() or Cancel() right away finds the buttons enabled and is not ignored.
-                SetButtonEnabled(true);
+                // Enables the buttons that the page has not disabled before the event is raised, so
+                // a handler that calls Transfer() or Cancel() right away finds them enabled.
+                EnableTransferButton = _isEnableTransferButton;
+                EnableCloseButton = _isEnableCloseButton;
 
                 //WebBridgeFire => Index별 구분 이벤트 발생
                 if (OnReadyTransfer != null)
@@ -874,6 +875,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
             else
             {
+                _txt_curFileNumber_value.Value = 0;
                 _txt_curFileSpeed_value.Value = 0;
                 _txt_remainingTime_value.Value = 0;
 
@@ -883,6 +885,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 {
                     if (item.FileDownloadStatus == GARTEFENConstants.FileDownloadStatus.DOWN_FINISH)
                     {
+                        _txt_curFileNumber_value.Value += 1;
                         transferredSize += item.FileSize;
                     }
                     else
@@ -910,6 +913,13 @@ namespace TeldaLin.GARTEFENMonitorType
                     }
                 }
             }
+
+            // The backing fields follow the reset, so neither the timer nor a final copy shows the
+            // earlier run's values again.
+            totalFileSizeDownload = _txt_transferredCurFile_value.Value;
+            _currentTransferSpeed = 0;
+            _remainingTime = 0;
+            _barProgress = (int)_txt_total_value.Value;
         }
 
         private void DGColumnToolTip_Handler(object sender, DataGridRowEventArgs e)
@@ -1349,6 +1359,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 // from the content height. For example, 500 with every panel shown leaves 307 for
                 // the grid, and a showing button row adds 33 to the amount removed.
                 double contentHeight = Application.Current.Host.Content.ActualHeight;
+                Grid.SetRowSpan(MonitorDataGridPanel, 1);
 
                 if (_isVisibleTitlePanel)
                 {
@@ -1370,8 +1381,8 @@ namespace TeldaLin.GARTEFENMonitorType
                         {
                             BasicMonitorButtonPanel.Visibility = Visibility.Collapsed;
                             Grid.SetRow(MonitorDataGridPanel, 5);
-                            // When the button row is hidden, the grid spans it. Switching back
-                            // sets the row but not the span, so a span of 2 set earlier stays.
+                            // When the button row is hidden, the grid spans it; the span is set
+                            // back to 1 above whenever the panels are placed again.
                             Grid.SetRowSpan(MonitorDataGridPanel, 2);
                             dataGridHeight = contentHeight - 160;
                             buttonRowHeight = 0;
@@ -1485,6 +1496,7 @@ namespace TeldaLin.GARTEFENMonitorType
             this.btnMonitorHeadClose.Click -= new RoutedEventHandler(btnMonitorHeadClose_Click);
 
             dt.Tick -= dt_Tick;
+            dt.Stop();
 
             int count = _collection.Count;
 

@@ -704,8 +704,8 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.COMPLETE_CANCEL_DOWNLOADFILE:
                     ResetTransferInformation();
                     goBalancer.Stop();
-                    // The buffered md_ fields are not cleared by ResetTransferInformation, so this
-                    // shows the last values received before the cancel.
+                    // ResetTransferInformation has set the buffered fields to the reset values, so
+                    // this shows the reset.
                     f_transferedLength.Value = md_TransferedTotalSize;
                     f_transferSpeed.Value = md_TransferSpeed;
                     f_remainingTime.Value = md_RemainingTime;
@@ -728,7 +728,9 @@ namespace TeldaLin.GARTEFENMonitorType
         private void ResetTransferInformation()
         {
             // Uploads reset all progress to zero. Downloads keep files that are already finished
-            // as transferred.
+            // as transferred. The buffered fields follow, so no later copy shows the earlier run.
+            md_TransferedTotalSize = md_TransferSpeed = md_RemainingTime = 0;
+            ms_InforMessage = f_InforMessage.Value;
             if (bl_IsUploadMonitorType)
             {
                 f_CurrentfileCount.Value = 0;
@@ -755,6 +757,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
 
             f_transferedLength.Value = dbFinishedSize;
+            md_TransferedTotalSize = dbFinishedSize;
             // A zero total would make the division meaningless, so the rate is set to 0 instead.
             if (f_totalLength.Value == 0)
             {
@@ -782,6 +785,7 @@ namespace TeldaLin.GARTEFENMonitorType
             btnMonitorHeadClose.Click -= new RoutedEventHandler(btnMonitorHeadClose_Click);
             // 후보정 타이머 파기;
             goBalancer.Tick -= new EventHandler(Balancer_Tick);
+            goBalancer.Stop();
 
             var stFileListCount = gc_ExecuteList_FileContents.Count;
             // 마지막 Index 아이템 부터 지우기 시작.
