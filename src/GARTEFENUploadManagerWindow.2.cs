@@ -447,7 +447,8 @@ namespace TeldaLin {
 
         [ScriptableMember(ScriptAlias = "ClearFilter")]
         public void ClearFilter() {
-            // Only the flag is set here; the text already gathered in ss stays as it is.
+            // The gathered filters are dropped, and the flag has the next dialog rebuild the text.
+            ss.Clear();
             sq = true;
         }
     }

@@ -369,14 +369,14 @@ namespace TeldaLin
                         if (!showStatusBar)
                         {
                             this.CenterStatusBarPanel.Visibility = Visibility.Collapsed;
-                            this.CenterDataGridPanel.Height = actualHeight - 22 - 2;
+                            this.CenterDataGridPanel.Height = actualHeight - 22 - (isButtonMode ? 31 : 0) - 2;
                             Grid.SetRow(this.CenterDataGridPanel, 0);
                             Grid.SetRowSpan(this.CenterDataGridPanel, 2);
                         }
                         else
                         {
                             this.CenterStatusBarPanel.Visibility = Visibility.Visible;
-                            this.CenterDataGridPanel.Height = actualHeight - 22 - 21 - 2;
+                            this.CenterDataGridPanel.Height = actualHeight - 22 - 21 - (isButtonMode ? 31 : 0) - 2;
                             Grid.SetRow(this.CenterDataGridPanel, 0);
                             Grid.SetRow(this.CenterStatusBarPanel, 1);
                         }

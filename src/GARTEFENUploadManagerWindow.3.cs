@@ -336,13 +336,13 @@ namespace TeldaLin
 				request.CookieContainer = new CookieContainer();
 				string[] cookies = HtmlPage.Document.Cookies.Trim().Split(new char[] { ';' });
 				foreach ( string cookie in cookies ) {
-					// A cookie whose value itself contains '=' splits into more than two parts and
-					// is skipped.
+					// The value is all that follows the first '=', so a value that itself contains
+					// '=' is kept whole.
 					string[] pair = cookie.Trim().Split(new char[] { '=' });
-					if ( pair.Length != 2 )
+					if ( pair.Length < 2 )
 						continue;
 					try {
-						request.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(pair[0].Trim(), pair[1].Trim()));
+						request.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(pair[0].Trim(), cookie.Trim().Substring(pair[0].Length + 1).Trim()));
 					}
 					catch ( Exception ex ) {
 						// A cookie that cannot be added reports an error and sends a failed finish

@@ -171,6 +171,8 @@ namespace TeldaLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void GartefenDataGrid_LoadingRow(object sender, DataGridRowEventArgs e)
         {
+            // A recycled row is loaded again: its handler is taken off first, so it runs once per click.
+            e.Row.MouseRightButtonDown -= new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
             e.Row.MouseRightButtonDown += new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 
             // The tooltip shows the full name, which may be cut off in the narrow column.

@@ -197,7 +197,7 @@ namespace TeldaLin
                 }
 
                 //[CHECK 3] 개별 파일 업로드 사이즈 제한
-                if (sh < fileInformation.OpenRead().Length)
+                if (sh < fileInformation.Length)
                 {
                     IsAddableItem = false;
 
@@ -219,7 +219,7 @@ namespace TeldaLin
                 // The new file is added to the running total before the comparison. With si = 100
                 // MB and 70 MB already queued, a 40 MB file gives 110 MB and is refused, while a
                 // 30 MB file gives exactly 100 MB and passes.
-                if (si < TotalUploadFileSize + fileInformation.OpenRead().Length)
+                if (si < TotalUploadFileSize + fileInformation.Length)
                 {
                     IsAddableItem = false;
 

@@ -416,9 +416,9 @@ namespace TeldaLin
             catch (WebException webException)
             {
                 // Error statuses arrive as a WebException. The error body goes through RemoveTags before
-                // it is appended to sr.
+                // it is appended to sr. A failure with no reply (a timeout, a lost connection) has no body.
                 HttpWebResponse res2 = (HttpWebResponse)webException.Response;
-                using (Stream responseStream3 = ((WebResponse)res2).GetResponseStream())
+                using (Stream responseStream3 = res2 != null ? ((WebResponse)res2).GetResponseStream() : Stream.Null)
                 {
                     StreamReader streamReader3 = new StreamReader(responseStream3);
                     string text = streamReader3.ReadToEnd();
@@ -431,7 +431,7 @@ namespace TeldaLin
                     streamReader3.Close();
                     responseStream3.Close();
                 }
-                ((WebResponse)res2).Close();
+                if (res2 != null) ((WebResponse)res2).Close();
             }
             catch (Exception exception7)
             {

@@ -103,13 +103,13 @@ namespace TeldaLin
                 foreach (string strpairkey in cookies)
                 {
                     cks = strpairkey.Trim().Split('=');
-                    if (cks.Length == 2)
+                    if (cks.Length >= 2)
                     {
                         try
                         {
                             webRequest.CookieContainer.Add(
                                 new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri,
-                                    UriKind.Absolute), new Cookie(cks[0].Trim(), cks[1].Trim()));
+                                    UriKind.Absolute), new Cookie(cks[0].Trim(), strpairkey.Trim().Substring(cks[0].Length + 1).Trim()));
                         }
                         catch (Exception ex)
                         {

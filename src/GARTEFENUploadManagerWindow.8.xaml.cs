@@ -121,6 +121,18 @@ namespace TeldaLin
                     putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
                     Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40130), putBox.UploadItem); });
                 }
+                else
+                {
+                    // Any other error, with or without a reply, is reported and closes the transfer
+                    // as the catch below does.
+                    Dispatcher.BeginInvoke(delegate
+                    {
+                        FireOnErrorEvent(EncodedStrings.Get(40140), ex.Message, ex.StackTrace);
+                        FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
+                        FinishTotal.isResponseResult = false;
+                        rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal)));
+                    });
+                }
 
                 // The error response is closed only when one exists. A WebException with no HTTP
                 // response, such as a network failure, ends up here with nothing to close.

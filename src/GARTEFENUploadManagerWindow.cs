@@ -359,8 +359,8 @@ namespace TeldaLin
             if (TagName.Equals("SELECT"))
             {
                 var children = term.Children;
-                // One item is added for each selected option, but the key and value are read from
-                // the select element rather than from the option.
+                // One item is added for each selected option, with the select's name as key and
+                // the option's value.
                 foreach (HtmlElement item in children)
                 {
                     // Option tag names are compared in upper case only, matching how browsers
@@ -369,7 +369,7 @@ namespace TeldaLin
                     {
                         CustomFormItem selectContent = new CustomFormItem();
                         selectContent.FormKey = ((object)((ScriptObject)term).GetProperty("name")).ToString();
-                        selectContent.FormValue = ((object)((ScriptObject)term).GetProperty("value")).ToString();
+                        selectContent.FormValue = ((object)((ScriptObject)item).GetProperty("value")).ToString();
                         Collection.Add(selectContent);
                     }
                 }

@@ -122,6 +122,19 @@ namespace TeldaLin.Tests
         }
 
         [Fact]
+        public void ClearFilterDropsTheEarlierFilters()
+        {
+            var page = new Page("OnError");
+            Plugin up = page.Start("up-clearfilter", "mode=manager,sessionkey=k");
+            object w = Window(up);
+            up.Invoke("UploadManager", "AddFilter", "Data (*.bin)|*.bin|");
+            up.Invoke("UploadManager", "ClearFilter");
+            up.Invoke("UploadManager", "AddFilter", "Text (*.txt)|*.txt|");
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { Page.MakeFile("a.txt", 5), Page.MakeFile("b.bin", 7) });
+            Assert.Equal(new[] { "a.txt" }, Names(w));
+        }
+
+        [Fact]
         public void EnableDragDropOffStopsDropsAndADropOnTheListReachesTheWindow()
         {
             var page = new Page("OnError");
@@ -211,6 +224,8 @@ namespace TeldaLin.Tests
             Assert.Equal("Visible", Shown(w, "HorizontalButtonBarPanel"));
             Assert.Equal("Collapsed", Shown(w, "CenterStatusBarPanel"));
             Assert.Equal(0.0, Member(Member(Find(w, "UploadManagerRootLine"), "BorderThickness"), "Left"));
+            // The grid fits in the main panel, which leaves room for the button bar.
+            Assert.Equal((double)Member(Find(w, "MainControlPanel"), "Height") - 2, Member(Find(w, "CenterDataGridPanel"), "Height"));
 
             up.SetProperty("UploadManager", "VisibleButtonPanel", false);
             Assert.Equal("Collapsed", Shown(w, "HorizontalButtonBarPanel"));
@@ -258,6 +273,117 @@ namespace TeldaLin.Tests
         static void RunUpload(object w)
         {
             w.GetType().GetMethod("RunUploadMethod", Any).Invoke(w, new[] { Member(w, "pendingUploadInfo") });
+        }
+
+        /// <summary>Sets what the host gives the plug-in's page (PageHost's field).</summary>
+        static void SetPage(Plugin p, string field, object value)
+        {
+            Window(p).GetType().BaseType.Assembly.GetType("System.Windows.Browser.PageHost").GetField(field).SetValue(null, value);
+        }
+
+        /// <summary>Starts a manager with the UploadURL given and a basic monitor linked to it; returns the manager.</summary>
+        static Plugin Linked(Page page, string id, string url)
+        {
+            Plugin up = page.Start("up-" + id, "mode=manager,sessionkey=k");
+            Plugin mon = page.Start("mon-" + id, "mode=basic");
+            up.SetProperty("UploadManager", "UploadURL", url);
+            string file = Page.MakeFile("a.txt", 5);
+            File.WriteAllText(file, "hello");
+            up.Act("DropFiles", "UploadManagerRoot", new List<string> { file });
+            mon.SetProperty("UploadMonitor", "Properties", up.GetProperty("UploadManager", "Properties"));
+            page.WaitFor(() => page.CallsTo("OnReadyTransfer").Count == 1);
+            return up;
+        }
+
+        /// <summary>Takes one request on the listener and reads it to the text it ends with; then answers
+        /// (null: closes without an answer) and returns what it read.</summary>
+        static Task<string> TakeRequest(TcpListener listener, string end, string answer)
+        {
+            return Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    NetworkStream stream = client.GetStream();
+                    string read = "";
+                    var buffer = new byte[65536];
+                    int n;
+                    while (!read.EndsWith(end) && (n = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        read += System.Text.Encoding.Latin1.GetString(buffer, 0, n);
+                    if (answer != null) stream.Write(System.Text.Encoding.ASCII.GetBytes(answer));
+                    return read;
+                }
+            });
+        }
+
+        [Fact]
+        public void APostCarriesEachChosenOptionOfAListOnThePageAndThePageCookies()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow");
+                string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+                Plugin up = Linked(page, "select", url + "upload");
+                object w = Window(up);
+                SetPage(up, "DocumentUri", new Uri(url));
+                SetPage(up, "Cookies", "sid=YWJjZA==; lang=en");
+                Type element = w.GetType().BaseType.Assembly.GetType("System.Windows.Browser.PageElement");
+                Func<string, string, object> make = (tag, value) =>
+                {
+                    object e = Activator.CreateInstance(element, tag, null);
+                    foreach (var p in new Dictionary<string, object> { { "name", "pick" }, { "value", value }, { "selected", true } })
+                        element.GetMethod("With").Invoke(e, new[] { p.Key, p.Value });
+                    return e;
+                };
+                object select = make("select", "first");
+                element.GetMethod("Add").Invoke(select, new[] { make("option", "first") });
+                element.GetMethod("Add").Invoke(select, new[] { make("option", "second") });
+                ((IList)up.Get("System.Windows.Browser.PageHost", "Elements")).Add(select);
+                up.SetProperty("UploadManager", "EnableAutoIncludeFormItem", true);
+                Task<string> request = TakeRequest(listener, "--\r\n", "HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
+
+                RunUpload(w); // not in put mode: one multipart POST
+                Assert.True(request.Wait(20000));
+                Assert.Contains("\r\nfirst", request.Result);
+                Assert.Contains("\r\nsecond", request.Result);
+                Assert.Contains("sid=YWJjZA==", request.Result);
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Theory]
+        [InlineData("PUT")]
+        [InlineData("GET")]
+        public void ARequestThatGetsNoAnswerIsReported(string method)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var page = new Page("OnError", "OnReadyTransfer", "OnCloseWindow");
+                Plugin up = Linked(page, "noanswer-" + method, "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/upload");
+                object w = Window(up);
+                List<string[]> errors = Events(w);
+                up.SetProperty("UploadManager", "EnablePutMode", true);
+                Task<string> request = null;
+                if (method == "PUT")
+                {
+                    // The server reads the file and closes the connection without an answer.
+                    request = TakeRequest(listener, "hello", null);
+                    RunUpload(w);
+                }
+                else
+                {
+                    // The connection is refused. Nothing asks for a GET yet: the method that sends it,
+                    // with its own answer handler.
+                    listener.Stop();
+                    w.GetType().GetMethod("wf", Any).Invoke(w, new object[] { "GET", ((IEnumerable)Member(w, "rt")).Cast<object>().Single() });
+                }
+                page.WaitFor(() => errors.Count > 0);
+                if (request != null) Assert.StartsWith("PUT /upload/a.txt ", request.Result);
+            }
+            finally { listener.Stop(); }
         }
 
         [Fact]
@@ -312,6 +438,8 @@ namespace TeldaLin.Tests
                 up.SetProperty("UploadManager", "UploadURL", server.UploadUrl);
                 up.SetProperty("UploadManager", "EnablePutMode", true);
                 up.Invoke("UploadManager", "AddHttpHeader", "X-Test", "1");
+                SetPage(up, "DocumentUri", new Uri(server.BaseUrl));
+                SetPage(up, "Cookies", "sid=YWJjZA==; lang=en");
                 string a = Page.MakeFile("a.txt", 5), b = Page.MakeFile("b.bin", 70000);
                 up.Act("DropFiles", "UploadManagerRoot", new List<string> { a, b });
                 mon.SetProperty("UploadMonitor", "Properties", up.GetProperty("UploadManager", "Properties"));
@@ -328,6 +456,7 @@ namespace TeldaLin.Tests
                 Assert.Equal(File.ReadAllBytes(b), File.ReadAllBytes(Path.Combine(dir, "up", "b.bin")));
                 Assert.Equal(new[] { "PUT /upload/a.txt -> 201", "PUT /upload/b.bin -> 200" }, server.Log.Select(l => l.Substring(0, l.IndexOf(" cookie"))));
                 Assert.All(server.Log, l => Assert.EndsWith("X-Test=[1]", l));
+                Assert.All(server.Log, l => Assert.Contains("sid=YWJjZA==", l));
                 object monitor = Window(mon);
                 Assert.All(((IEnumerable)Member(monitor, "_collection")).Cast<object>(), i => Assert.Equal(100, Member(i, "Percentage")));
                 Assert.Equal("100", Text(monitor, "txtProgressBar"));
