@@ -1672,19 +1672,19 @@ namespace TeldaLin
 
 						// The page's cookies are copied by hand into a fresh container for the
 						// document URI, because the client stack does not share the browser's
-						// cookies. A pair with an extra '=' in its value splits into more than two
-						// parts and is skipped.
+						// cookies. The value is all that follows the first '=', so a value that
+						// itself contains '=' is kept whole.
 						string szCookieValues = HtmlPage.Document.Cookies.Trim();
 						string[] eachCookieValues = szCookieValues.Split(new char[]{';'});
 
 						foreach ( string copyCookieValues in eachCookieValues )
 						{
 							string[] splitCookieValues = copyCookieValues.Trim().Split(new char[]{'='});
-							if ( splitCookieValues.Length == 2 )
+							if ( splitCookieValues.Length >= 2 )
 							{
 								try
 								{
-									goGoRequest.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(splitCookieValues[0].Trim(), splitCookieValues[1].Trim()));
+									goGoRequest.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(splitCookieValues[0].Trim(), copyCookieValues.Trim().Substring(splitCookieValues[0].Length + 1).Trim()));
 								}
 								catch ( Exception ex )
 								{

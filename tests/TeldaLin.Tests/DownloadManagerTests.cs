@@ -67,6 +67,10 @@ namespace TeldaLin.Tests
                 Plugin dm = page.Start("dm-checked", "mode=download");
                 Plugin mon = page.Start("mon-checked", "mode=basicmonitoronly");
                 object w = Window(dm);
+                // The page's cookies go with each request; a value may hold '='.
+                Type pageHost = w.GetType().BaseType.Assembly.GetType("System.Windows.Browser.PageHost");
+                pageHost.GetField("DocumentUri").SetValue(null, new Uri(server.BaseUrl));
+                pageHost.GetField("Cookies").SetValue(null, "sid=YWJjZA==; lang=en");
                 dm.Invoke("DownloadManager", "AddFile", server.FilesUrl + "a.bin", 150000d, "first.bin");
                 dm.Invoke("DownloadManager", "AddFile", server.FilesUrl + "b.bin", 3000d);
                 dm.SetProperty("DownloadManager", "VisibleTransferButton", true);
@@ -94,7 +98,7 @@ namespace TeldaLin.Tests
                 Assert.Equal(new object[] { 1L, 2L }, page.CallsTo("OnStartTransferringItem").Select(c => c[0]));
                 Assert.Equal(new object[] { 1L, 2L }, page.CallsTo("OnEndTransferringItem").Select(c => c[0]));
                 Assert.DoesNotContain(page.Calls, c => c.Plugin == "dm-checked" && c.Name == "OnError");
-                Assert.All(server.Log, l => Assert.Contains("-> 206 cookie=[] range=[bytes=0-]", l));
+                Assert.All(server.Log, l => Assert.Contains("-> 206 cookie=[sid=YWJjZA==; lang=en] range=[bytes=0-]", l));
             }
         }
 
