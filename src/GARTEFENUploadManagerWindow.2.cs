@@ -16,21 +16,21 @@ namespace TeldaLin {
         [ScriptableMember(ScriptAlias = "UploadURL")]
         public string UploadURL {
             set {
-                sf = value;
+                uploadURL = value;
             }
         }
 
         [ScriptableMember(ScriptAlias = "ResponseData")]
         public string ResponseData {
             get {
-                return sr.ToString();
+                return responseData.ToString();
             }
         }
 
         [ScriptableMember(ScriptAlias = "EnableAutoIncludeFormItem")]
         public bool EnableAutoIncludeFormItem {
             set {
-                sp = value;
+                enableAutoIncludeFormItem = value;
             }
         }
 
@@ -50,7 +50,7 @@ namespace TeldaLin {
             for (int index = 0; index < formElements.Count; index++) {
                 HtmlElement formElement = (HtmlElement)formElements[index];
                 if (szTargetFormID.Equals(formElement.GetProperty(EncryptedStrings.Get(12030)).ToString())) {
-                    ru.Add(szTargetFormID);
+                    formIDList.Add(szTargetFormID);
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace TeldaLin {
             CustomFormItem formItem = new CustomFormItem();
             formItem.FormKey = Key;
             formItem.FormValue = Value;
-            rv.Add(formItem);
+            customFormItems.Add(formItem);
         }
 
         [ScriptableMember(ScriptAlias = "RemoveFormItem")]
@@ -75,10 +75,10 @@ namespace TeldaLin {
 
             // The list is walked from the end so RemoveAt does not shift items still to be
             // visited; every item with this key is removed, not only the first.
-            for (int index = rv.Count; index > 0; index--) {
-                CustomFormItem formItem = rv.ElementAt(index - 1);
+            for (int index = customFormItems.Count; index > 0; index--) {
+                CustomFormItem formItem = customFormItems.ElementAt(index - 1);
                 if (formItem.FormKey.Equals(Key)) {
-                    rv.RemoveAt(index - 1);
+                    customFormItems.RemoveAt(index - 1);
                 }
             }
         }
@@ -91,15 +91,15 @@ namespace TeldaLin {
 
             // A header name already present keeps its first value; a later call with the same name
             // is ignored rather than overwriting it.
-            if (!ry.ContainsKey(reqHeader)) {
-                ry.Add(reqHeader, reqHeaderValue);
+            if (!httpHeaders.ContainsKey(reqHeader)) {
+                httpHeaders.Add(reqHeader, reqHeaderValue);
             }
         }
 
         [ScriptableMember(ScriptAlias = "MaxFileCount")]
         public long MaxFileCount {
             get {
-                return sg;
+                return maxFileCount;
             }
             set {
                 // Values outside 0 to 512 raise an error event and store the 512 cap, not the
@@ -107,60 +107,60 @@ namespace TeldaLin {
                 if (0L > value || 512L < value) {
                     string errorMessage = LocaleResource.MANAGER_ERR_SETMAXCOUNT;
                     FireOnErrorEvent(EncryptedStrings.Get(12038), errorMessage, string.Empty);
-                    sg = 512L;
+                    maxFileCount = 512L;
                     return;
                 }
 
-                sg = value;
+                maxFileCount = value;
             }
         }
 
         [ScriptableMember(ScriptAlias = "MaxFileSize")]
         public double MaxFileSize {
             get {
-                return sh;
+                return maxSingleFileSize;
             }
             set {
                 // Only sizes from 0 up to 2145386496 bytes are kept as given; anything else, NaN
                 // included, fails this test, fires an error and falls back to the cap.
                 if (0d <= value && 2145386496d >= value) {
-                    sh = value;
+                    maxSingleFileSize = value;
                     return;
                 }
 
                 string errorMessage = LocaleResource.MANAGER_ERR_SETMAXSIZE;
                 FireOnErrorEvent(EncryptedStrings.Get(12058), errorMessage, string.Empty);
-                sh = 2145386496d;
+                maxSingleFileSize = 2145386496d;
             }
         }
 
         [ScriptableMember(ScriptAlias = "MaxTotalFileSize")]
         public double MaxTotalFileSize {
             get {
-                return si;
+                return maxTotalFileSize;
             }
             set {
                 // Same range and fallback as MaxFileSize, applied to the sum of all file sizes.
                 if (0d <= value && 2145386496d >= value) {
-                    si = value;
+                    maxTotalFileSize = value;
                     return;
                 }
 
                 string errorMessage = LocaleResource.MANAGER_ERR_SETMAXTOTALSIZE;
                 FireOnErrorEvent(EncryptedStrings.Get(12078), errorMessage, string.Empty);
-                si = 2145386496d;
+                maxTotalFileSize = 2145386496d;
             }
         }
 
         [ScriptableMember(ScriptAlias = "EnablePHPFILES")]
         public bool EnablePHPFILES {
             set {
-                so = value;
-                // so and sb are set together so the flag and the derived string never disagree.
-                if (so) {
-                    sb = EncryptedStrings.Get(12098);
+                isPHPFILES = value;
+                // isPHPFILES and uploadFileFieldName are set together so the flag and the derived string never disagree.
+                if (isPHPFILES) {
+                    uploadFileFieldName = EncryptedStrings.Get(12098);
                 } else {
-                    sb = EncryptedStrings.Get(12130);
+                    uploadFileFieldName = EncryptedStrings.Get(12130);
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace TeldaLin {
                     CustomFormItem formItem = new CustomFormItem();
                     formItem.FormKey = pair.Key;
                     formItem.FormValue = pair.Value;
-                    rv.Add(formItem);
+                    customFormItems.Add(formItem);
                 }
             }
         }
@@ -196,21 +196,21 @@ namespace TeldaLin {
         [ScriptableMember(ScriptAlias = "EnablePutMode")]
         public bool EnablePutMode {
             set {
-                pendingUploadInfo = value;
+                isPutMode = value;
             }
         }
 
         [ScriptableMember(ScriptAlias = "EnableOverwriteModeForPutUpload")]
         public bool EnableOverwriteModeForPutUpload {
             set {
-                sn = value;
+                isOverwriteModeForPutUpload = value;
             }
         }
 
         [ScriptableMember(ScriptAlias = "AddUploadedFile")]
         public void AddUploadedFile(string UploadedFileKey, string UploadedFileName, double UploadedFileSize) {
             // Uploaded files can only be listed while the add-file button is enabled.
-            if (!td) {
+            if (!canAddFile) {
                 return;
             }
 
@@ -227,7 +227,7 @@ namespace TeldaLin {
             bool isAlreadyAdded = false;
             // A key already in the list is ignored, so a repeated call neither adds a second row
             // nor a second form field.
-            foreach (GARTEFENFileItem existingItem in rt) {
+            foreach (GARTEFENFileItem existingItem in gartefenDataUploadItem) {
                 if (existingItem.UploadedID.Equals(UploadedFileKey)) {
                     isAlreadyAdded = true;
                 }
@@ -239,9 +239,9 @@ namespace TeldaLin {
 
             GARTEFENFileItem fileItem = new GARTEFENFileItem();
             fileItem.FileItemType = EncryptedStrings.Get(12158);
-            // sw is incremented after use, so each row gets a distinct key in the order rows are
+            // nextFileItemKey is incremented after use, so each row gets a distinct key in the order rows are
             // added.
-            fileItem.Key = sw++;
+            fileItem.Key = nextFileItemKey++;
             fileItem.UploadedID = UploadedFileKey;
             fileItem.DownloadURL = string.Empty;
             fileItem.FileName = UploadedFileName;
@@ -255,14 +255,14 @@ namespace TeldaLin {
             fileItem.ToolTipFileName = string.Empty;
             fileItem[EncryptedStrings.Get(12204)] = UploadedFileName;
             fileItem[EncryptedStrings.Get(12224)] = string.Format(EncryptedStrings.Get(12244), UploadedFileSize);
-            rt.Add(fileItem);
+            gartefenDataUploadItem.Add(fileItem);
 
             // A form item carrying the uploaded key goes along with the row, so the server is told
             // about files that are already stored.
             CustomFormItem formItem = new CustomFormItem();
             formItem.FormKey = EncryptedStrings.Get(12260);
             formItem.FormValue = UploadedFileKey;
-            rv.Add(formItem);
+            customFormItems.Add(formItem);
 
             // The status totals are refreshed only after both the row and its form item are in
             // place.
@@ -272,13 +272,13 @@ namespace TeldaLin {
         [ScriptableMember(ScriptAlias = "VisibleBorderLine")]
         public bool VisibleBorderLine {
             get {
-                return tb;
+                return isBorderLineVisible;
             }
             set {
-                tb = value;
+                isBorderLineVisible = value;
                 // The border is either one unit thick or none; no other width is applied from
                 // script.
-                if (tb) {
+                if (isBorderLineVisible) {
                     UploadManagerRootLine.BorderThickness = new Thickness(1d);
                 } else {
                     UploadManagerRootLine.BorderThickness = new Thickness(0d);
@@ -311,46 +311,46 @@ namespace TeldaLin {
         [ScriptableMember(ScriptAlias = "EnableAddFileButton")]
         public bool EnableAddFileButton {
             get {
-                return td;
+                return canAddFile;
             }
             set {
-                td = value;
-                SetCanAppreand(td);
+                canAddFile = value;
+                SetCanAppreand(canAddFile);
             }
         }
 
         [ScriptableMember(ScriptAlias = "EnableRemoveFileButton")]
         public bool EnableRemoveFileButton {
             get {
-                return te;
+                return canRemoveFile;
             }
             set {
-                te = value;
-                SetCanRemove(te);
+                canRemoveFile = value;
+                SetCanRemove(canRemoveFile);
             }
         }
 
         [ScriptableMember(ScriptAlias = "EnableTransferButton")]
         public bool EnableTransferButton {
             get {
-                return tf;
+                return canUpload;
             }
             set {
-                tf = value;
-                SetCanUpload(tf);
+                canUpload = value;
+                SetCanUpload(canUpload);
             }
         }
 
         [ScriptableMember(ScriptAlias = "VisibleContextMenu")]
         public bool VisibleContextMenu {
             get {
-                return tc;
+                return isContextMenuVisible;
             }
             set {
-                tc = value;
-                // Hiding the menu detaches it from the grid; showing it attaches tk again.
-                if (tc) {
-                    ContextMenuService.SetContextMenu(GARTEFENUploadDataGrid.GartefenDataGrid, tk);
+                isContextMenuVisible = value;
+                // Hiding the menu detaches it from the grid; showing it attaches rightMouseClickMenu again.
+                if (isContextMenuVisible) {
+                    ContextMenuService.SetContextMenu(GARTEFENUploadDataGrid.GartefenDataGrid, rightMouseClickMenu);
                 } else {
                     ContextMenuService.SetContextMenu(GARTEFENUploadDataGrid.GartefenDataGrid, null);
                 }
@@ -360,22 +360,22 @@ namespace TeldaLin {
         [ScriptableMember(ScriptAlias = "DataGridBkColor")]
         public string DataGridBkColor {
             get {
-                return th;
+                return hostInformationBackColor;
             }
             set {
-                th = value;
-                ManageWindowBgColor(th);
+                hostInformationBackColor = value;
+                ManageWindowBgColor(hostInformationBackColor);
             }
         }
 
         [ScriptableMember(ScriptAlias = "DataGridTextColor")]
         public string DataGridTextColor {
             get {
-                return ti;
+                return hostInformationForeColor;
             }
             set {
-                ti = value;
-                ManageWindowTextColor(ti);
+                hostInformationForeColor = value;
+                ManageWindowTextColor(hostInformationForeColor);
             }
         }
 
@@ -385,7 +385,7 @@ namespace TeldaLin {
                 // Only items of one type are summed, and by their upload stream length rather than
                 // the stored FileSize, so rows added through AddUploadedFile are left out.
                 double totalSize = 0d;
-                foreach (GARTEFENFileItem fileItem in rt) {
+                foreach (GARTEFENFileItem fileItem in gartefenDataUploadItem) {
                     if (fileItem.FileItemType == EncryptedStrings.Get(12306)) {
                         totalSize += fileItem.UploadStream.Length;
                     }
@@ -398,7 +398,7 @@ namespace TeldaLin {
         public double TotalFileCount {
             get {
                 double totalCount = 0d;
-                foreach (GARTEFENFileItem fileItem in rt) {
+                foreach (GARTEFENFileItem fileItem in gartefenDataUploadItem) {
                     // The count is returned as a double to match the script-facing size values.
                     if (fileItem.FileItemType == EncryptedStrings.Get(12334)) {
                         totalCount++;
@@ -410,7 +410,7 @@ namespace TeldaLin {
 
         [ScriptableMember(ScriptAlias = "AddFilter")]
         public void AddFilter(string szAddFilterItem) {
-            // The filter checks, the reset of sq and the appends run under one lock so two script
+            // The filter checks, the reset of resetFilterToDefault and the appends run under one lock so two script
             // calls cannot interleave separators into the shared filter string.
             lock (this) {
                 if (string.IsNullOrEmpty(szAddFilterItem)) {
@@ -418,9 +418,9 @@ namespace TeldaLin {
                 }
 
                 szAddFilterItem = szAddFilterItem.Trim();
-                // Adding any filter clears sq, the same flag ClearFilter sets, so a clear followed
+                // Adding any filter clears resetFilterToDefault, the same flag ClearFilter sets, so a clear followed
                 // by an add leaves the flag false.
-                sq = false;
+                resetFilterToDefault = false;
                 // A trailing separator is cut at the last '|', so a filter that arrives with a
                 // closing separator matches one stored without it.
                 if (szAddFilterItem.EndsWith(EncryptedStrings.Get(12362))) {
@@ -429,27 +429,27 @@ namespace TeldaLin {
 
                 // The duplicate check is a substring search over the whole filter string, so an
                 // item contained in an existing entry is skipped too, not only an exact repeat.
-                if (ss.ToString().Contains(szAddFilterItem)) {
+                if (currentIncludeExtension.ToString().Contains(szAddFilterItem)) {
                     return;
                 }
 
                 // The first filter goes in without a leading separator; every later one is joined
                 // after a separator.
-                if (string.IsNullOrEmpty(ss.ToString())) {
-                    ss.Append(szAddFilterItem);
+                if (string.IsNullOrEmpty(currentIncludeExtension.ToString())) {
+                    currentIncludeExtension.Append(szAddFilterItem);
                     return;
                 }
 
-                ss.Append(EncryptedStrings.Get(12368));
-                ss.Append(szAddFilterItem);
+                currentIncludeExtension.Append(EncryptedStrings.Get(12368));
+                currentIncludeExtension.Append(szAddFilterItem);
             }
         }
 
         [ScriptableMember(ScriptAlias = "ClearFilter")]
         public void ClearFilter() {
             // The gathered filters are dropped, and the flag has the next dialog rebuild the text.
-            ss.Clear();
-            sq = true;
+            currentIncludeExtension.Clear();
+            resetFilterToDefault = true;
         }
     }
 }

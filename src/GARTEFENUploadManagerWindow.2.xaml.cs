@@ -19,7 +19,7 @@ namespace TeldaLin
         {
             // Drag-and-drop is only switched when file drop is enabled, so disabling the menu
             // never turns on dropping that the options turned off.
-            if (tm)
+            if (canDropFile)
             {
                 this.UploadManagerRoot.AllowDrop = enabled;
             }
@@ -30,33 +30,33 @@ namespace TeldaLin
             // of options.
             if (enabled)
             {
-                if (td)
+                if (canAddFile)
                 {
                     this.btnRightFileAppend.IsEnabled = enabled;
                     this.btnBottomFileAppend.IsEnabled = enabled;
                     this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_BLUE_COLOR);
                     this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_BLUE_COLOR);
-                    ((MenuItem)this.tk.Items[0]).IsEnabled = enabled;
+                    ((MenuItem)this.rightMouseClickMenu.Items[0]).IsEnabled = enabled;
                     // The over state is applied so the enabled item redraws in its active look.
-                    VisualStateManager.GoToState((MenuItem)this.tk.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
+                    VisualStateManager.GoToState((MenuItem)this.rightMouseClickMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
-                if (te)
+                if (canRemoveFile)
                 {
                     this.btnRightFileDelete.IsEnabled = enabled;
                     this.btnBottomFileDelete.IsEnabled = enabled;
                     this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_RED_COLOR);
                     this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_RED_COLOR);
-                    ((MenuItem)this.tk.Items[1]).IsEnabled = enabled;
-                    VisualStateManager.GoToState((MenuItem)this.tk.Items[1], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
+                    ((MenuItem)this.rightMouseClickMenu.Items[1]).IsEnabled = enabled;
+                    VisualStateManager.GoToState((MenuItem)this.rightMouseClickMenu.Items[1], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
-                if (tf)
+                if (canUpload)
                 {
                     this.btnRightFileUpload.IsEnabled = enabled;
                     this.btnBottomFileUpload.IsEnabled = enabled;
                     this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                     this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
-                    ((MenuItem)this.tk.Items[3]).IsEnabled = enabled;
-                    VisualStateManager.GoToState((MenuItem)this.tk.Items[3], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
+                    ((MenuItem)this.rightMouseClickMenu.Items[3]).IsEnabled = enabled;
+                    VisualStateManager.GoToState((MenuItem)this.rightMouseClickMenu.Items[3], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
             }
             else
@@ -80,11 +80,11 @@ namespace TeldaLin
 
             // The context menu is only attached or detached when the auto menu option is on;
             // otherwise whatever menu the grid has stays as it is.
-            if (tc)
+            if (isContextMenuVisible)
             {
                 if (enabled)
                 {
-                    GARTEFENUploadDataGrid.GartefenDataGrid.SetValue(ContextMenuService.ContextMenuProperty, tk);
+                    GARTEFENUploadDataGrid.GartefenDataGrid.SetValue(ContextMenuService.ContextMenuProperty, rightMouseClickMenu);
                 }
                 else
                 {
@@ -99,31 +99,31 @@ namespace TeldaLin
         /// </summary>
         private void InitializeParameters()
         {
-            this.sk = 0;
+            this.uploadTotalFileSize = 0;
             showStatusBar = true;
             isMultiSelect = true;
-            tc = true;
-            td = true;
-            te = true;
-            tf = true;
+            isContextMenuVisible = true;
+            canAddFile = true;
+            canRemoveFile = true;
+            canUpload = true;
             isExcludeBMPfile = false;
             isButtonLock = false;
-            tp = false;
-            tm = true;
+            isThumbnailVisible = false;
+            canDropFile = true;
             isButtonMode = true;
-            this.sg = 512L;
+            this.maxFileCount = 512L;
             // Both size limits default to the same byte count for total and per file.
-            this.si = 2145386496d;
-            this.sh = 2145386496d;
-            this.sa = Encoding.GetEncoding(GARTEFENConstants.CharSet);
-            this.sq = true;
+            this.maxTotalFileSize = 2145386496d;
+            this.maxSingleFileSize = 2145386496d;
+            this.systemDefaultEncoding = Encoding.GetEncoding(GARTEFENConstants.CharSet);
+            this.resetFilterToDefault = true;
             // Clearing the list here pairs with the zero total size set above, so the status
             // counters start consistent.
-            rt.Clear();
-            this.txtStatusTotalNumber.DataContext = ts;
-            this.txtStatusTotalBytes.DataContext = tt;
+            gartefenDataUploadItem.Clear();
+            this.txtStatusTotalNumber.DataContext = totalFileCountValue;
+            this.txtStatusTotalBytes.DataContext = totalFileSizeValue;
             // The monitor check fires every half second once the timer is started.
-            tu.Interval = TimeSpan.FromSeconds(0.5);
+            timerImageResizeConstant.Interval = TimeSpan.FromSeconds(0.5);
         }
         /// <summary>
         /// Right and bottom buttons share handlers, so both button bars act identically. Calling
@@ -139,15 +139,15 @@ namespace TeldaLin
             this.btnBottomFileDelete.Click += new RoutedEventHandler(btnFileDelete_Click);
 
             this.UploadManagerRoot.Drop += new DragEventHandler(UploadManagerRoot_Drop);
-            tu.Tick +=new EventHandler(OnTimerIntervalMonitor);
+            timerImageResizeConstant.Tick +=new EventHandler(OnTimerIntervalMonitor);
         }
 
         private void OnTimerIntervalMonitor(object sender, EventArgs e)
         {
             // The status packet carries an empty body; it is built once per tick, before the
             // dispatch, and reused by the send.
-            GARTEFENMessagePacket checkPacket = rz.CreateMessagePacket(MESSAGE_TYPE.CHECK_MONITOR_STATUS, String.Empty);
-            Dispatcher.BeginInvoke(() => rz.SendMessagePacket(checkPacket));
+            GARTEFENMessagePacket checkPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.CHECK_MONITOR_STATUS, String.Empty);
+            Dispatcher.BeginInvoke(() => gartefenLocalMessenger.SendMessagePacket(checkPacket));
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace TeldaLin
 
                 // The auto-hide option here shows the left panel; when it is off the left panel is
                 // collapsed.
-                if (tp)
+                if (isThumbnailVisible)
                 {
                     this.LeftPanel.Visibility = Visibility.Visible;
                     // Width reserves 22 for chrome, the left panel, and 91 for the right button
@@ -190,7 +190,7 @@ namespace TeldaLin
 
                     // A vertical bar puts buttons in the right column, so the main panel takes the
                     // full height across both rows.
-                    if (this.tq.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT))
+                    if (this.buttonPanelPosition.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT))
                     {
                         this.HorizontalButtonBarPanel.Visibility = Visibility.Collapsed;
                         this.MainControlPanel.Height = actualHeight - 22;
@@ -304,7 +304,7 @@ namespace TeldaLin
                     Grid.SetColumnSpan(this.CenterPanel, 2);
                     Grid.SetColumn(this.RightPanel, 2);
 
-                    if (this.tq.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT))
+                    if (this.buttonPanelPosition.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT))
                     {
                         this.HorizontalButtonBarPanel.Visibility = Visibility.Collapsed;
                         this.MainControlPanel.Height = actualHeight - 22;

@@ -35,9 +35,9 @@ namespace TeldaLin
 					// Empty entries and names already in the list are skipped, so repeated calls
 					// never add duplicates.
 					if ((!string.IsNullOrEmpty(name)) && 
-						(!this.rx.Contains(name)))
+						(!this.lstExcludeExtension.Contains(name)))
 					{
-						this.rx.Add(name);
+						this.lstExcludeExtension.Add(name);
 					}
 				}
 			}
@@ -48,7 +48,7 @@ namespace TeldaLin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ClearRFilter()
 		{
-			this.rx.Clear();
+			this.lstExcludeExtension.Clear();
 		}
 
 		[ScriptableMember(ScriptAlias="VisibleImagePreview")]
@@ -56,11 +56,11 @@ namespace TeldaLin
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get {
-				return this.tp;
+				return this.isThumbnailVisible;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set {
-				this.tp = value;
+				this.isThumbnailVisible = value;
 				OnSizeChanged();
 				return;
 			}
@@ -71,16 +71,16 @@ namespace TeldaLin
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get {
-				return this.tq;
+				return this.buttonPanelPosition;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set {
 				string str = value.ToUpper();
 				// The match ignores case. Any value other than RIGHT or BOTTOM leaves the position
 				// and layout unchanged.
-				if ((str.Equals("RIGHT") || str.Equals("BOTTOM")))
+				if ((str.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT) || str.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_BOTTOM)))
 				{
-					this.tq = str;
+					this.buttonPanelPosition = str;
 					OnSizeChanged();
 				}
 				return;
@@ -90,15 +90,15 @@ namespace TeldaLin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BeginEditUploadDataGrid()
 		{
-			this.tl = true;
-			this.tn = false;
+			this._isCanceled = true;
+			this._isTransferringFileItem = false;
 			// Custom names are applied by position only when there is exactly one name per file
 			// item. Otherwise every item keeps its own name.
-			if ( this.pendingUploadInfo && this.rt.Count == this.rw.Count )
+			if ( this.isPutMode && this.gartefenDataUploadItem.Count == this.putUploadFileNames.Count )
 			{
-				for ( int index = 0; index < this.rt.Count; index++ ) {
-					GARTEFENFileItem fileItem = (GARTEFENFileItem)this.rt.GetItemAt(index);
-					fileItem.FileName = this.rw[index];
+				for ( int index = 0; index < this.gartefenDataUploadItem.Count; index++ ) {
+					GARTEFENFileItem fileItem = (GARTEFENFileItem)this.gartefenDataUploadItem.GetItemAt(index);
+					fileItem.FileName = this.putUploadFileNames[index];
 				}
 			}
 			this.SetButtonsEnabled(true);
@@ -122,7 +122,7 @@ namespace TeldaLin
 					// With the buttons on the right, 111 pixels are reserved next to the preview.
 					// A host 600 pixels wide therefore accepts previews narrower than 489. In the
 					// other layouts only 20 pixels are reserved, giving a limit of 580.
-					if ( this.tq.Equals("RIGHT") && this.isButtonMode ) {
+					if ( this.buttonPanelPosition.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT) && this.isButtonMode ) {
 						if ( value > 0.0 && value < actualWidth -  111.0 ) {
 							this.MainControlPanel.ColumnDefinitions[0].Width = new GridLength(value, GridUnitType.Pixel);
 							this.EmptySpace.Width = value;
@@ -161,9 +161,9 @@ namespace TeldaLin
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set {
-				// The drop setting is only applied when this.tm is set. Otherwise the call is
+				// The drop setting is only applied when this.canDropFile is set. Otherwise the call is
 				// ignored.
-				if ( this.tm )
+				if ( this.canDropFile )
 					this.UploadManagerRoot.AllowDrop = value;
 			}
 		}
@@ -185,18 +185,18 @@ namespace TeldaLin
 		public void RemoveAllFile()
 		{
 			if ( (this.btnBottomFileDelete.IsEnabled ) && ( this.btnRightFileDelete.IsEnabled ) ) {
-                int icount = this.rt.Count;
+                int icount = this.gartefenDataUploadItem.Count;
 				while(icount > 0) {
 					// Items are taken from the end, so removing one does not shift the indices
 					// still to visit. Form items whose value matches the file's UploadedID get
 					// their key blanked.
-					GARTEFENFileItem fileItem = ( GARTEFENFileItem)this.rt.GetItemAt(icount - 1 );
-					for ( int j = 0; j < this.rv.Count; j++ ) {
-						CustomFormItem formItem = (CustomFormItem)this.rv.ElementAt(j);
+					GARTEFENFileItem fileItem = ( GARTEFENFileItem)this.gartefenDataUploadItem.GetItemAt(icount - 1 );
+					for ( int j = 0; j < this.customFormItems.Count; j++ ) {
+						CustomFormItem formItem = (CustomFormItem)this.customFormItems.ElementAt(j);
 						if(fileItem.UploadedID.Equals(formItem.FormValue))
 							formItem.FormKey = "";
 					}
-					this.rt.Remove(fileItem);
+					this.gartefenDataUploadItem.Remove(fileItem);
 					this.RefreshMultiDownloadItemCountAnimationValue();
                     icount--;
 				}
@@ -222,12 +222,12 @@ namespace TeldaLin
 			this.UploadManagerRoot.AllowDrop = false;
 			this.UploadManagerRoot.Drop -= new DragEventHandler(this.UploadManagerRoot_Drop);
 			ContextMenuService.SetContextMenu((DependencyObject)this.GARTEFENUploadDataGrid.GartefenDataGrid, null);
-			int colleciontCount = this.rt.Count;
+			int colleciontCount = this.gartefenDataUploadItem.Count;
 			// The walk runs backwards so RemoveAt(i) never invalidates a later index. Each upload
 			// stream is closed before its item is dropped. A failing Close must not stop the
 			// teardown.
 			for ( int i = colleciontCount - 1; i >= 0; i -- ) {
-				GARTEFENFileItem item = ( GARTEFENFileItem)this.rt.GetItemAt(i);
+				GARTEFENFileItem item = ( GARTEFENFileItem)this.gartefenDataUploadItem.GetItemAt(i);
 				if ( item != null ) {
 					try {
 						item.UploadStream.Close();
@@ -236,32 +236,32 @@ namespace TeldaLin
 					catch {
 					}
 				}
-				this.rt.RemoveAt(i);
+				this.gartefenDataUploadItem.RemoveAt(i);
 			}
-			int iCount = this.rv.Count - 1;
+			int iCount = this.customFormItems.Count - 1;
 			while(iCount > 0) {
-				this.rv.RemoveAt(iCount);
+				this.customFormItems.RemoveAt(iCount);
 				iCount --;
 			}
-			this.rt = null;
-			this.rv = null;
-			this.rx.Clear();
-			this.rx = null;
-			this.tu.Tick -= new EventHandler(this.OnTimerIntervalMonitor);
-			this.rz.MsgSender.SendCompleted -= new EventHandler<System.Windows.Messaging.SendCompletedEventArgs>(this.OnSendCompleted);
-			this.rz.MsgReceiver.MessageReceived -= new EventHandler<System.Windows.Messaging.MessageReceivedEventArgs>(this.StartUploadDataGridList);
-			this.rz = null;
+			this.gartefenDataUploadItem = null;
+			this.customFormItems = null;
+			this.lstExcludeExtension.Clear();
+			this.lstExcludeExtension = null;
+			this.timerImageResizeConstant.Tick -= new EventHandler(this.OnTimerIntervalMonitor);
+			this.gartefenLocalMessenger.MsgSender.SendCompleted -= new EventHandler<System.Windows.Messaging.SendCompletedEventArgs>(this.OnSendCompleted);
+			this.gartefenLocalMessenger.MsgReceiver.MessageReceived -= new EventHandler<System.Windows.Messaging.MessageReceivedEventArgs>(this.StartUploadDataGridList);
+			this.gartefenLocalMessenger = null;
 			System.Windows.Application.Current.Host.Content.Resized -= new EventHandler(this.Content_Resized);
-			this.rw.Clear();
-			this.ry.Clear();
-			this.sr = null;
-			this.ss = null;
-			this.st = null;
-			this.tk = null;
-			this.sa = null;
-			this.tu = null;
-			this.rw = null;
-			this.ry = null;
+			this.putUploadFileNames.Clear();
+			this.httpHeaders.Clear();
+			this.responseData = null;
+			this.currentIncludeExtension = null;
+			this.currentExcludeExtension = null;
+			this.rightMouseClickMenu = null;
+			this.systemDefaultEncoding = null;
+			this.timerImageResizeConstant = null;
+			this.putUploadFileNames = null;
+			this.httpHeaders = null;
 			// The collect, wait-for-finalizers and collect sequence also releases objects that are
 			// only freed after their finalizers run.
 			lock ( this ) {
@@ -272,44 +272,44 @@ namespace TeldaLin
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void we()
+		private void PutNextReadyFile()
 		{
 			int iCount = 0;
 			// Only the first FILE item in READY state is sent per call, and the method returns
 			// right after starting it. When no such item exists, FinishUpload is queued on the
 			// dispatcher rather than run inline.
-			foreach ( GARTEFENFileItem fileItem in this.rt ) {
+			foreach ( GARTEFENFileItem fileItem in this.gartefenDataUploadItem ) {
 				iCount++;
-				if ( fileItem.FileItemType == "FILE" && fileItem.FileUploadStatus == GARTEFENConstants.FileUploadStatus.UP_READY ) {
+				if ( fileItem.FileItemType == GARTEFENConstants.TYPEKEY_FILEITEMS && fileItem.FileUploadStatus == GARTEFENConstants.FileUploadStatus.UP_READY ) {
 					string szFileName = fileItem.FileName;
 					if ( szFileName.IndexOf(".") > 0 || szFileName.LastIndexOf(".") < szFileName.Length ) {
-						this.su = Path.GetFileNameWithoutExtension(szFileName);
-						this.sv = Path.GetExtension(szFileName);
+						this.putFileBaseName = Path.GetFileNameWithoutExtension(szFileName);
+						this.putFileExtension = Path.GetExtension(szFileName);
 					}
 					else {
-						this.su = szFileName;
-						this.sv = string.Empty;
+						this.putFileBaseName = szFileName;
+						this.putFileExtension = string.Empty;
 					}
-					this.wf("PUT", fileItem);
+					this.SendFileRequest("PUT", fileItem);
 					return;
 				}
 			}
-			if ( iCount == this.rt.Count )
+			if ( iCount == this.gartefenDataUploadItem.Count )
 				base.Dispatcher.BeginInvoke(new Action(this.FinishAndApplyFileNames));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void wf(string szMethod, GARTEFENFileItem fileItem)
+		private void SendFileRequest(string szMethod, GARTEFENFileItem fileItem)
 		{
 			try {
 				Uri requestUri;
 				// UrlEncode turns spaces into '+', which a server reads literally in a path
 				// segment. They are rewritten as %20.
 				string szEncodedName = HttpUtility.UrlEncode(fileItem.FileName).Replace("+", "%20");
-				if ( this.sf.EndsWith("/") )
-					requestUri = new Uri(string.Format("{0}{1}", this.sf, szEncodedName));
+				if ( this.uploadURL.EndsWith("/") )
+					requestUri = new Uri(string.Format("{0}{1}", this.uploadURL, szEncodedName));
 				else
-					requestUri = new Uri(string.Format("{0}/{1}", this.sf, szEncodedName));
+					requestUri = new Uri(string.Format("{0}/{1}", this.uploadURL, szEncodedName));
 
 				// The client HTTP stack is used because the browser stack only allows GET and POST
 				// and restricts headers. That stack does not share the browser's cookies, which is
@@ -350,11 +350,11 @@ namespace TeldaLin
 						this.FireOnErrorEvent("TeldaLin.SendFileRequest", ex.Message, ex.StackTrace);
 						FinishTotalFilePacket cookiePacket = new FinishTotalFilePacket();
 						cookiePacket.isResponseResult = false;
-						this.rz.SendMessagePacket(this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(cookiePacket)));
+						this.gartefenLocalMessenger.SendMessagePacket(this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(cookiePacket)));
 					}
 				}
 
-				foreach ( KeyValuePair<string, string> header in this.ry ) {
+				foreach ( KeyValuePair<string, string> header in this.httpHeaders ) {
 					// Headers set by the page overwrite any header of the same name already on the
 					// request.
 					request.Headers[header.Key] = header.Value;
@@ -367,7 +367,7 @@ namespace TeldaLin
 				// GET goes straight to the response. PUT first obtains the request stream so the
 				// file body can be written.
 				if ( szMethod.Equals("GET") )
-					request.BeginGetResponse(new AsyncCallback(this.PutQueue8), uploadBox);
+					request.BeginGetResponse(new AsyncCallback(this.OnPutResponse), uploadBox);
 				else
 					request.BeginGetRequestStream(new AsyncCallback(this.OnPutRequestStream), uploadBox);
 			}
@@ -377,7 +377,7 @@ namespace TeldaLin
 				this.FireOnErrorEvent("TeldaLin.SendFileRequest", e.Message, e.StackTrace);
 				FinishTotalFilePacket finishPacket = new FinishTotalFilePacket();
 				finishPacket.isResponseResult = false;
-				this.rz.SendMessagePacket(this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(finishPacket)));
+				this.gartefenLocalMessenger.SendMessagePacket(this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(finishPacket)));
 			}
 		}
 	}

@@ -23,12 +23,12 @@ namespace TeldaLin
         private void InitializeLocalMessenger()
         {
             // A failure while building the messenger is reported through the error event and
-            // leaves rz unset, which CheckWMCompleted reports as a communication error.
+            // leaves gartefenLocalMessenger unset, which CheckWMCompleted reports as a communication error.
             try
             {
-                rz = new GARTEFENLocalMessenger(App.ConfigUtil.FirstLocalMessageID, App.ConfigUtil.SecondLocalMessageID);
-                rz.MsgSender.SendCompleted += new EventHandler<SendCompletedEventArgs>(OnSendCompleted);
-                rz.MsgReceiver.MessageReceived += new EventHandler<MessageReceivedEventArgs>(StartUploadDataGridList);
+                gartefenLocalMessenger = new GARTEFENLocalMessenger(App.ConfigUtil.FirstLocalMessageID, App.ConfigUtil.SecondLocalMessageID);
+                gartefenLocalMessenger.MsgSender.SendCompleted += new EventHandler<SendCompletedEventArgs>(OnSendCompleted);
+                gartefenLocalMessenger.MsgReceiver.MessageReceived += new EventHandler<MessageReceivedEventArgs>(StartUploadDataGridList);
             }
             catch (Exception ex)
             {
@@ -54,14 +54,14 @@ namespace TeldaLin
 
                 case MESSAGE_TYPE.MONITOR_LOAD_COMPLETE:
                     GARTEFENConfigUtil.StringToObject<CompleteLoadMonitorPacket>(packet.MsgData);
-                    // The monitor is filled again before tu starts.
+                    // The monitor is filled again before timerImageResizeConstant starts.
                     CheckWMCompleted();
-                    tu.Start();
+                    timerImageResizeConstant.Start();
                     break;
 
                 case MESSAGE_TYPE.START_UPLOAD_TOTALFILE:
-                    // While tn is set, a repeated start request is ignored.
-                    if (tn)
+                    // While _isTransferringFileItem is set, a repeated start request is ignored.
+                    if (_isTransferringFileItem)
                         break;
 
                     // The upload is requested only after the local key check passes; otherwise the
@@ -75,18 +75,18 @@ namespace TeldaLin
                 case MESSAGE_TYPE.CANCEL_UPLOAD_TOTALFILE:
                     // Cancelling clears the in-progress flag, so a later START_UPLOAD_TOTALFILE is
                     // no longer ignored.
-                    tn = false;
-                    tl = true;
+                    _isTransferringFileItem = false;
+                    _isCanceled = true;
 
-                    // Names are written back only when pendingUploadInfo is set and rw holds exactly one entry
+                    // Names are written back only when isPutMode is set and putUploadFileNames holds exactly one entry
                     // per row, since entries are matched to rows by index.
-                    if (!pendingUploadInfo || rt.Count != rw.Count)
+                    if (!isPutMode || gartefenDataUploadItem.Count != putUploadFileNames.Count)
                         break;
 
-                    for (int index = 0; index < rt.Count; index++)
+                    for (int index = 0; index < gartefenDataUploadItem.Count; index++)
                     {
-                        GARTEFENFileItem item = (GARTEFENFileItem)rt.GetItemAt(index);
-                        item.FileName = rw[index];
+                        GARTEFENFileItem item = (GARTEFENFileItem)gartefenDataUploadItem.GetItemAt(index);
+                        item.FileName = putUploadFileNames[index];
                     }
                     break;
             }
@@ -95,7 +95,7 @@ namespace TeldaLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CheckWMCompleted()
         {
-            if (rz == null)
+            if (gartefenLocalMessenger == null)
             {
                 FireOnErrorEvent("CheckWMCompleted", LocaleResource.MANAGER_ERR_COMMUNICATION, string.Empty);
                 return;
@@ -103,13 +103,13 @@ namespace TeldaLin
 
             // The monitor list is cleared first, and the item sends are queued after it, so the
             // monitor does not end up with the old items next to the new ones.
-            var clearPacket = rz.CreateMessagePacket(MESSAGE_TYPE.CLEAR_LIST_ITEM, string.Empty);
-            Dispatcher.BeginInvoke(() => rz.SendMessagePacket(clearPacket));
+            var clearPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.CLEAR_LIST_ITEM, string.Empty);
+            Dispatcher.BeginInvoke(() => gartefenLocalMessenger.SendMessagePacket(clearPacket));
 
-            foreach (GARTEFENFileItem fileItem in rt)
+            foreach (GARTEFENFileItem fileItem in gartefenDataUploadItem)
             {
                 // Only rows of type "FILE" are sent to the monitor.
-                if (fileItem.FileItemType != "FILE")
+                if (fileItem.FileItemType != GARTEFENConstants.TYPEKEY_FILEITEMS)
                     continue;
 
                 AddUploadGridItemPacket itemPacket = new AddUploadGridItemPacket();
@@ -120,8 +120,8 @@ namespace TeldaLin
                 itemPacket.TransferedSize = fileItem.TransferedSize;
                 itemPacket.FileUploadStatus = fileItem.FileUploadStatus;
 
-                var sendPacket = rz.CreateMessagePacket(MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<AddUploadGridItemPacket>(itemPacket));
-                Dispatcher.BeginInvoke(() => rz.SendMessagePacket(sendPacket));
+                var sendPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.ADD_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<AddUploadGridItemPacket>(itemPacket));
+                Dispatcher.BeginInvoke(() => gartefenLocalMessenger.SendMessagePacket(sendPacket));
             }
 
             // Queued after all sends, so this runs once every send has been queued.
@@ -131,14 +131,14 @@ namespace TeldaLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnSendCompleted(object sender, SendCompletedEventArgs e)
         {
-            // Any failed send stops the upload state and tu, because the monitor can no longer be
+            // Any failed send stops the upload state and timerImageResizeConstant, because the monitor can no longer be
             // trusted to be in sync.
             if (e.Error == null)
                 return;
 
-            tl = true;
-            tn = false;
-            tu.Stop();
+            _isCanceled = true;
+            _isTransferringFileItem = false;
+            timerImageResizeConstant.Stop();
             BeginEditUploadDataGrid();
         }
 
@@ -165,7 +165,7 @@ namespace TeldaLin
             GARTEFENUploadDataGrid.GartefenDataGrid.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(GARTEFENUploadDataGrid_KeyDown), true);
             GARTEFENUploadDataGrid.GartefenDataGrid.LoadingRow += new EventHandler<DataGridRowEventArgs>(GartefenDataGrid_LoadingRow);
             GARTEFENUploadDataGrid.GartefenDataGrid.MouseRightButtonDown += new MouseButtonEventHandler(GARTEFENUploadDataGrid_MouseRightButtonDown);
-            GARTEFENUploadDataGrid.GartefenDataGrid.ItemsSource = rt;
+            GARTEFENUploadDataGrid.GartefenDataGrid.ItemsSource = gartefenDataUploadItem;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -199,15 +199,15 @@ namespace TeldaLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnEvent_LayoutUpdated(object sender, EventArgs e)
         {
-            tj = GARTEFENConfigUtil.FindScrollBarInVisualTree(GARTEFENUploadDataGrid.GartefenDataGrid, "VerticalScrollbar");
-            if (tj == null)
+            _scrollBarElement = GARTEFENConfigUtil.FindScrollBarInVisualTree(GARTEFENUploadDataGrid.GartefenDataGrid, "VerticalScrollbar");
+            if (_scrollBarElement == null)
                 return;
 
-            if (tj.Visibility == Visibility.Visible)
+            if (_scrollBarElement.Visibility == Visibility.Visible)
             {
-                // tg records that the 17 px has already been taken off, so the repeated
+                // is_show_vertical_scrollbar records that the 17 px has already been taken off, so the repeated
                 // LayoutUpdated calls shrink the column only once per time the scrollbar appears.
-                if (tg)
+                if (is_show_vertical_scrollbar)
                     return;
 
                 DataGridColumn column = GARTEFENUploadDataGrid.GartefenDataGrid.Columns[0];
@@ -219,18 +219,18 @@ namespace TeldaLin
                     return;
 
                 column.Width = new DataGridLength(width - 17d);
-                tg = true;
+                is_show_vertical_scrollbar = true;
             }
             else
             {
                 // Gives the 17 px back only if it was taken, which keeps shrink and restore
                 // paired.
-                if (!tg)
+                if (!is_show_vertical_scrollbar)
                     return;
 
                 DataGridColumn column = GARTEFENUploadDataGrid.GartefenDataGrid.Columns[0];
                 column.Width = new DataGridLength(GARTEFENUploadDataGrid.GartefenDataGrid.Columns[0].ActualWidth + 17d);
-                tg = false;
+                is_show_vertical_scrollbar = false;
             }
         }
 

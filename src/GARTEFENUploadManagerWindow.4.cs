@@ -121,11 +121,11 @@ namespace TeldaLin
                                             isTimeOut = true;
 
                                             // The upload is skipped once the window has shut down.
-                                            if (!tn)
+                                            if (!_isTransferringFileItem)
                                             {
                                                 Dispatcher.BeginInvoke(delegate
                                                 {
-                                                    RunUploadMethod(pendingUploadInfo);
+                                                    RunUploadMethod(isPutMode);
                                                 });
                                             }
                                         }
@@ -139,7 +139,7 @@ namespace TeldaLin
                                             Dispatcher.BeginInvoke(delegate
                                             {
                                                 FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_AUTH, LocaleResource.MANAGER_ERR_AUTH_INVALIDDOMAIN, string.Empty);
-                                                rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
+                                                gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
                                             });
                                         }
                                         else if (RespContent.Equals("5002"))
@@ -149,7 +149,7 @@ namespace TeldaLin
                                             Dispatcher.BeginInvoke(delegate
                                             {
                                                 FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_AUTH, LocaleResource.MANAGER_ERR_AUTH_EXPIRE, string.Empty);
-                                                rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
+                                                gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
                                             });
 
                                         }
@@ -157,11 +157,11 @@ namespace TeldaLin
                                         {
                                             isTimeOut = true;
 
-                                            if (!tn)
+                                            if (!_isTransferringFileItem)
                                             {
                                                 Dispatcher.BeginInvoke(delegate
                                                 {
-                                                    RunUploadMethod(pendingUploadInfo);
+                                                    RunUploadMethod(isPutMode);
                                                 });
                                             }
 
@@ -178,11 +178,11 @@ namespace TeldaLin
                                     isTimeOut = true;
 
 
-                                    if (!tn)
+                                    if (!_isTransferringFileItem)
                                     {
                                         Dispatcher.BeginInvoke(delegate
                                         {
-                                            RunUploadMethod(pendingUploadInfo);
+                                            RunUploadMethod(isPutMode);
                                         });
                                     }
                                 }
@@ -198,12 +198,12 @@ namespace TeldaLin
                                 // and the upload goes ahead.
                                 isTimeOut = true;
 
-                                if (!tn)
+                                if (!_isTransferringFileItem)
                                 {
 
                                     Dispatcher.BeginInvoke(delegate
                                     {
-                                        RunUploadMethod(pendingUploadInfo);
+                                        RunUploadMethod(isPutMode);
                                     });
                                 }
                             }
@@ -232,11 +232,11 @@ namespace TeldaLin
                         // request is aborted.
                         isTimeOut = true;
 
-                        if (!tn)
+                        if (!_isTransferringFileItem)
                         {
                             Dispatcher.BeginInvoke(delegate
                             {
-                                RunUploadMethod(pendingUploadInfo);
+                                RunUploadMethod(isPutMode);
                             });
                         }
 
@@ -259,7 +259,7 @@ namespace TeldaLin
                 Dispatcher.BeginInvoke(delegate
                 {
                     FireOnErrorEvent(GARTEFENConstants.ERROR_NUM_REMOTE_AUTH, Ex.Message, Ex.StackTrace);
-                    rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
+                    gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(new FinishTotalFilePacket() { isResponseResult = false })));
                 });
             }
         }
@@ -285,9 +285,9 @@ namespace TeldaLin
                 Req.Abort();
                 Req = null;
 
-                if (!tn)
+                if (!_isTransferringFileItem)
                 {
-                    RunUploadMethod(pendingUploadInfo);
+                    RunUploadMethod(isPutMode);
                 }
 
 

@@ -24,7 +24,7 @@ namespace TeldaLin
         #region Private UI Methods
 
         /// <summary>
-        /// Records which row was right-clicked by storing its bound item in the Tag of tk, so the
+        /// Records which row was right-clicked by storing its bound item in the Tag of rightMouseClickMenu, so the
         /// context menu can read the item it applies to.
         /// </summary>
         private void GARTEFENUploadDataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
@@ -41,13 +41,13 @@ namespace TeldaLin
             var row = q.FirstOrDefault();
             if (row != null)
             {
-                this.tk.Tag = ((FrameworkElement)row).DataContext;
+                this.rightMouseClickMenu.Tag = ((FrameworkElement)row).DataContext;
             }
             else
             {
                 // Clears the tag when the click lands outside any row, so the menu does not act on
                 // the item from an earlier right-click.
-                this.tk.Tag = null;
+                this.rightMouseClickMenu.Tag = null;
             }
         }
 
@@ -57,7 +57,7 @@ namespace TeldaLin
         /// </summary>
         private void GARTEFENUploadDataGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (!tp)
+            if (!isThumbnailVisible)
             {
                 return;
             }
@@ -265,7 +265,7 @@ namespace TeldaLin
         /// </summary>
         private void GARTEFENUploadDataGrid_KeyDown(object sender, KeyEventArgs e)
         {
-            if (!tp)
+            if (!isThumbnailVisible)
             {
                 return;
             }
@@ -289,7 +289,7 @@ namespace TeldaLin
 
                             BitmapImage bitmapImg = new BitmapImage();
 
-                            GARTEFENFileItem item = (GARTEFENFileItem)rt.GetItemAt(index);
+                            GARTEFENFileItem item = (GARTEFENFileItem)gartefenDataUploadItem.GetItemAt(index);
 
                             // Rows whose file is uploading are skipped for the same reason as on
                             // click: rewinding would disturb the upload's read position.

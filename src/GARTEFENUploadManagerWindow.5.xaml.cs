@@ -11,16 +11,16 @@ namespace TeldaLin
     {
         #region Private Methods
         /// <summary>
-        /// Both counters cover every item in rt, whatever its FileItemType: tt gets the summed
-        /// FileSize and ts gets the item count.
+        /// Both counters cover every item in gartefenDataUploadItem, whatever its FileItemType: totalFileSizeValue gets the summed
+        /// FileSize and totalFileCountValue gets the item count.
         /// </summary>
         private void RefreshMultiDownloadItemCountAnimationValue()
         {
             double TotalFileSize = 0.0;
-            foreach (GARTEFENFileItem oItem in rt)
+            foreach (GARTEFENFileItem oItem in gartefenDataUploadItem)
                 TotalFileSize += oItem.FileSize;
-            tt.Value = TotalFileSize;
-            ts.Value = rt.Count;
+            totalFileSizeValue.Value = TotalFileSize;
+            totalFileCountValue.Value = gartefenDataUploadItem.Count;
         }
 
         /// <summary>
@@ -29,18 +29,18 @@ namespace TeldaLin
         private void WhileFileAppend()
         {
             //Upload Data adding
-            if (!td)
+            if (!canAddFile)
                 return;
 
             try
             {
-                // The filter string is rebuilt from the resource only while sq is set, so later
-                // dialogs reuse the text already in ss.
-                if (sq)
+                // The filter string is rebuilt from the resource only while resetFilterToDefault is set, so later
+                // dialogs reuse the text already in currentIncludeExtension.
+                if (resetFilterToDefault)
                 {
-                    sq = false;
-                    ss.Clear();
-                    ss.Append(LocaleResource.DEXTUPLOAD_FILEFILTER);
+                    resetFilterToDefault = false;
+                    currentIncludeExtension.Clear();
+                    currentIncludeExtension.Append(LocaleResource.DEXTUPLOAD_FILEFILTER);
                 }
 
                 #region Version 1 - File open
@@ -48,7 +48,7 @@ namespace TeldaLin
                 FileDialog.Multiselect = true;
 
                 //Specify File Filter
-                FileDialog.Filter = ss.ToString();
+                FileDialog.Filter = currentIncludeExtension.ToString();
                 
                 FileDialog.FilterIndex = 1;
 
@@ -68,9 +68,9 @@ namespace TeldaLin
                         //新增更新列表
                         GARTEFENFileItem oItem = new GARTEFENFileItem();
                         oItem.FileItemType = GARTEFENConstants.TYPEKEY_FILEITEMS;
-                        // The post-increment gives this item the current sw and moves sw on, so
+                        // The post-increment gives this item the current nextFileItemKey and moves nextFileItemKey on, so
                         // each added item gets a different Key.
-                        oItem.Key = sw++;
+                        oItem.Key = nextFileItemKey++;
                         oItem.UploadedID = string.Empty;
                         oItem.DownloadURL = string.Empty;
 
@@ -89,9 +89,9 @@ namespace TeldaLin
                         // "1,234,567", and 5 as "5".
                         oItem["FileSize"] = string.Format("{0:#,0}", oFile.Length);
 
-                        // The item is added to rt before the totals are refreshed, so the counters
+                        // The item is added to gartefenDataUploadItem before the totals are refreshed, so the counters
                         // include it.
-                        rt.Add(oItem);
+                        gartefenDataUploadItem.Add(oItem);
 
                         //Multi Upload Progress Bar refresh action
                         RefreshMultiDownloadItemCountAnimationValue();
@@ -101,7 +101,7 @@ namespace TeldaLin
             }
             catch (Exception ex)
             {
-                // Items added before the exception stay in rt.
+                // Items added before the exception stay in gartefenDataUploadItem.
                 FireOnErrorEvent("GARTEFENUploadManagerWindow.XAML.CS - GARTEFENSelectOpenFile()", ex.Message, ex.StackTrace);
             }
         }
@@ -122,11 +122,11 @@ namespace TeldaLin
                 string sTempExtension = Path.GetExtension(oFile.Name);
 
                 //Filtering Item with FileFilter
-                if (string.IsNullOrEmpty(ss.ToString()))
+                if (string.IsNullOrEmpty(currentIncludeExtension.ToString()))
                     IsAddableItem = true;
-                else if (ss.ToString().Contains("*.*"))
+                else if (currentIncludeExtension.ToString().Contains("*.*"))
                     IsAddableItem = true;
-                else if (ss.ToString().Contains("<unreadable>") || !ss.ToString().ToLower().Contains(sTempExtension.ToLower()))
+                else if (currentIncludeExtension.ToString().Contains("<unreadable>") || !currentIncludeExtension.ToString().ToLower().Contains(sTempExtension.ToLower()))
                 {
                     string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_FILEFILTER, sTempExtension);
                     FireOnErrorEvent(LocaleResource.MANAGER_TITLE_IMITATION, WarningMessage, string.Empty);
@@ -156,11 +156,11 @@ namespace TeldaLin
             try
             {
                 //[CHECK 1] 업로드 갯수
-                if (sg <= rt.Count)
+                if (maxFileCount <= gartefenDataUploadItem.Count)
                 {
                     IsAddableItem = false;
 
-                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXCOUNT, sg);
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXCOUNT, maxFileCount);
                     FireOnErrorEvent(LocaleResource.MANAGER_TITLE_PROHIBITED, WarningMessage, string.Empty);
                     return IsAddableItem;
                 }
@@ -172,7 +172,7 @@ namespace TeldaLin
                     try
                     {
                         // This takes the text after the last dot, lower-cased and without the dot,
-                        // so "a.b.EXE" gives "exe". Entries in rx must be lower case and have no
+                        // so "a.b.EXE" gives "exe". Entries in lstExcludeExtension must be lower case and have no
                         // dot, because Equals compares them exactly.
                         sTempExtension = fileInformation.Name.ToLower().Substring(fileInformation.Name.LastIndexOf(".") + 1, fileInformation.Name.Length - fileInformation.Name.LastIndexOf(".") - 1);
                     }
@@ -183,7 +183,7 @@ namespace TeldaLin
                         return IsAddableItem;
                     }
 
-                    foreach (string sTemp in rx)
+                    foreach (string sTemp in lstExcludeExtension)
                     {
                         if (sTempExtension.Equals(sTemp))
                         {
@@ -197,11 +197,11 @@ namespace TeldaLin
                 }
 
                 //[CHECK 3] 개별 파일 업로드 사이즈 제한
-                if (sh < fileInformation.Length)
+                if (maxSingleFileSize < fileInformation.Length)
                 {
                     IsAddableItem = false;
 
-                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXSIZE, sh, fileInformation.Name);
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXSIZE, maxSingleFileSize, fileInformation.Name);
                     FireOnErrorEvent(LocaleResource.MANAGER_TITLE_EXCEEDED, WarningMessage, string.Empty);
                     return IsAddableItem;
                 }
@@ -210,20 +210,20 @@ namespace TeldaLin
                 double TotalUploadFileSize = 0.0;
                 // Only upload items count towards the total, and the size is read from their open
                 // UploadStream rather than FileSize.
-                foreach (GARTEFENFileItem oTempItem in rt)
+                foreach (GARTEFENFileItem oTempItem in gartefenDataUploadItem)
                 {
                     if (oTempItem.FileItemType == GARTEFENConstants.TYPEKEY_FILEITEMS)
                         TotalUploadFileSize += oTempItem.UploadStream.Length;
                 }
 
-                // The new file is added to the running total before the comparison. With si = 100
+                // The new file is added to the running total before the comparison. With maxTotalFileSize = 100
                 // MB and 70 MB already queued, a 40 MB file gives 110 MB and is refused, while a
                 // 30 MB file gives exactly 100 MB and passes.
-                if (si < TotalUploadFileSize + fileInformation.Length)
+                if (maxTotalFileSize < TotalUploadFileSize + fileInformation.Length)
                 {
                     IsAddableItem = false;
 
-                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXTOTALSIZE, si);
+                    string WarningMessage = string.Format(LocaleResource.MANAGER_ERR_MAXTOTALSIZE, maxTotalFileSize);
                     FireOnErrorEvent(LocaleResource.MANAGER_TITLE_EXCEEDED, WarningMessage, string.Empty);
                     return IsAddableItem;
                 }
@@ -237,14 +237,14 @@ namespace TeldaLin
             return IsAddableItem;
         }
 
-        private class ar
+        private class OpenPacketSender
         {
-            public GARTEFENUploadManagerWindow xx;
+            public GARTEFENUploadManagerWindow Mwin;
             public GARTEFENMessagePacket openPacket;
 
-            public void xy()
+            public void SendOpenPacket()
             {
-                xx.rz.SendMessagePacket(openPacket);
+                Mwin.gartefenLocalMessenger.SendMessagePacket(openPacket);
             }
         }
 
@@ -255,7 +255,7 @@ namespace TeldaLin
         /// <param name="e"></param>
         private void UploadManagerRoot_Drop(object sender, System.Windows.DragEventArgs e)
         {
-            if (!td)
+            if (!canAddFile)
                 return;
 
             var data = e.Data;
@@ -275,7 +275,7 @@ namespace TeldaLin
 
                     TeldaLin.GARTEFENClasses.GARTEFENFileItem oItem = new TeldaLin.GARTEFENClasses.GARTEFENFileItem();
                     oItem.FileItemType = GARTEFENConstants.TYPEKEY_FILEITEMS;
-                    oItem.Key = sw++;
+                    oItem.Key = nextFileItemKey++;
                     oItem.UploadedID = string.Empty;
                     oItem.DownloadURL = string.Empty;
                     oItem.FileName = file.Name;
@@ -290,7 +290,7 @@ namespace TeldaLin
                     oItem["FileName"] = file.Name;
                     oItem["FileSize"] = string.Format("{0:#,0}", file.Length);
 
-                    rt.Add(oItem);
+                    gartefenDataUploadItem.Add(oItem);
 
                     //Multi Upload Progress Bar refresh action
                     RefreshMultiDownloadItemCountAnimationValue();
@@ -301,41 +301,41 @@ namespace TeldaLin
 
         /// <summary>
         /// Clears the upload state, then marks every upload item UP_READY and sums its stream
-        /// length into sk.
+        /// length into uploadTotalFileSize.
         /// </summary>
-        private void RunUploadMethod(bool IsSelectedAll)
+        private void RunUploadMethod(bool IsPutMode)
         {
-            tn = true;
-            sr.Clear();
-            sj = null;
-            sl = 0.0;
-            sk = 0.0;
-            sy = 0;
+            _isTransferringFileItem = true;
+            responseData.Clear();
+            pendingWriteBytes = null;
+            transferredTotalFileSize = 0.0;
+            uploadTotalFileSize = 0.0;
+            currentUploadIndex = 0;
             int SelectedItemCount = 0;
-            tl = false;
-            // rw is refilled only when IsSelectedAll is true. Otherwise it stays empty after this
+            _isCanceled = false;
+            // putUploadFileNames is refilled only when IsPutMode is true. Otherwise it stays empty after this
             // clear.
-            rw.Clear();
-            for (int MultiDownloadItemListCount = 0; MultiDownloadItemListCount < rt.Count; MultiDownloadItemListCount++)
+            putUploadFileNames.Clear();
+            for (int MultiDownloadItemListCount = 0; MultiDownloadItemListCount < gartefenDataUploadItem.Count; MultiDownloadItemListCount++)
             {
-                GARTEFENFileItem TempCheckItem = (GARTEFENFileItem)rt.GetItemAt(MultiDownloadItemListCount);
+                GARTEFENFileItem TempCheckItem = (GARTEFENFileItem)gartefenDataUploadItem.GetItemAt(MultiDownloadItemListCount);
 
                 if (TempCheckItem.FileItemType != GARTEFENConstants.TYPEKEY_FILEITEMS)
                     continue;
 
                 SelectedItemCount++;
-                sk += TempCheckItem.UploadStream.Length;
+                uploadTotalFileSize += TempCheckItem.UploadStream.Length;
                 TempCheckItem.FileUploadStatus = TeldaLin.GARTEFENClasses.GARTEFENConstants.FileUploadStatus.UP_READY;
 
-                if (IsSelectedAll)
-                    rw.Add(TempCheckItem.FileName);
+                if (IsPutMode)
+                    putUploadFileNames.Add(TempCheckItem.FileName);
             }
 
-            // The "no file" error is raised only when there is no upload item and rv is also
+            // The "no file" error is raised only when there is no upload item and customFormItems is also
             // empty.
-            if ((SelectedItemCount == 0) && (rv.Count == 0))
+            if ((SelectedItemCount == 0) && (customFormItems.Count == 0))
             {
-                Dispatcher.BeginInvoke(new Action(AccessPrivateGe));
+                Dispatcher.BeginInvoke(new Action(FinishWithNoFile));
 
                 string sMessage = LocaleResource.MANAGER_ERR_NOFILE;
                 FireOnErrorEvent(LocaleResource.MANAGER_TITLE_NOSELECTION, sMessage, string.Empty);
@@ -343,23 +343,23 @@ namespace TeldaLin
             }
 
             // When not everything is selected, no open packet is built and control passes to PostGARTEFENUpload.
-            if (!IsSelectedAll)
+            if (!IsPutMode)
             {
                 PostGARTEFENUpload();
                 return;
             }
 
-            ar uploadOpening = new ar();
-            uploadOpening.xx = this;
+            OpenPacketSender uploadOpening = new OpenPacketSender();
+            uploadOpening.Mwin = this;
             OpenFileUploadPacket openUploadContentPacket = new OpenFileUploadPacket();
             openUploadContentPacket.UploadTotalFileCount = SelectedItemCount;
-            openUploadContentPacket.UploadTotalFileSize = sk;
+            openUploadContentPacket.UploadTotalFileSize = uploadTotalFileSize;
             // The packet reports the upload item count and byte total gathered in the loop above.
-            uploadOpening.openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, TeldaLin.GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<OpenFileUploadPacket>(openUploadContentPacket));
-            // The send goes through BeginInvoke, so it runs after this method returns, after we()
+            uploadOpening.openPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, TeldaLin.GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<OpenFileUploadPacket>(openUploadContentPacket));
+            // The send goes through BeginInvoke, so it runs after this method returns, after PutNextReadyFile()
             // has been called.
-            Dispatcher.BeginInvoke(new Action(uploadOpening.xy));
-            we();
+            Dispatcher.BeginInvoke(new Action(uploadOpening.SendOpenPacket));
+            PutNextReadyFile();
         }
     }
 }

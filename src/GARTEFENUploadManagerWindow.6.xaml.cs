@@ -9,7 +9,6 @@ using System.Windows.Browser;
 using System.Windows.Controls;
 using TeldaLin.GARTEFENClasses;
 using TeldaLin.GARTEFENControls;
-using PkgMessageBox = TeldaLin.GARTEFENClasses.GARTEFENMessagePacket;
 
 namespace TeldaLin
 {
@@ -40,35 +39,35 @@ namespace TeldaLin
                     }
                 }
                 openFileUploadPacket.UploadTotalFileCount = num;
-                openFileUploadPacket.UploadTotalFileSize = this.sk;
-                PkgMessageBox openPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<OpenFileUploadPacket>(openFileUploadPacket));
+                openFileUploadPacket.UploadTotalFileSize = this.uploadTotalFileSize;
+                GARTEFENMessagePacket openPacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<OpenFileUploadPacket>(openFileUploadPacket));
                 // This callback runs off the UI thread, so every grid update goes through the
                 // Dispatcher. Each packet is held in its own local so each queued delegate sends
                 // the packet built for it.
                 base.Dispatcher.BeginInvoke(delegate
                 {
-                    this.rz.SendMessagePacket(openPacket);
+                    this.gartefenLocalMessenger.SendMessagePacket(openPacket);
                 });
                 foreach (CustomFormItem current2 in postUploadBox.FormItemCollection)
                 {
                     StringBuilder stringBuilder = new StringBuilder();
-                    stringBuilder.Append(this.sd);
+                    stringBuilder.Append(this.multipartBoundaryLine);
                     stringBuilder.Append(string.Format(EncodedStrings.Get(11630), current2.FormKey));
                     stringBuilder.Append(EncodedStrings.Get(11718));
                     stringBuilder.Append(EncodedStrings.Get(11726));
                     stringBuilder.Append(current2.FormValue);
                     stringBuilder.Append(EncodedStrings.Get(11734));
-                    byte[] bytes = this.sa.GetBytes(stringBuilder.ToString());
+                    byte[] bytes = this.systemDefaultEncoding.GetBytes(stringBuilder.ToString());
                     // The stop flag is checked before each write. Once it is set, nothing more
                     // goes into the body and the request is aborted rather than completed.
-                    if (!this.tl)
+                    if (!this._isCanceled)
                     {
-                        this.wh(stream, bytes, bytes.Length, false);
+                        this.WriteRequestBlocks(stream, bytes, bytes.Length, false);
                         continue;
                     }
                     stream.Close();
                     goGoRequest.Abort();
-                    base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateUDO));
+                    base.Dispatcher.BeginInvoke(new Action(this.CancelDuringFormItems));
                     return;
                 }
                 // Row index among file-type items only. Skipped items do not advance it, so it
@@ -84,34 +83,34 @@ namespace TeldaLin
                     startUploadFilePacket.SelectedItemIndex = num2;
                     startUploadFilePacket.UploadCurFileName = garteFenFileItem.FileName;
                     startUploadFilePacket.UploadCurFileSize = garteFenFileItem.FileSize;
-                    PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartUploadFilePacket>(startUploadFilePacket));
+                    GARTEFENMessagePacket startPacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartUploadFilePacket>(startUploadFilePacket));
                     // The grid takes a one-based current index, while the packets carry the
                     // zero-based one.
                     long curTransferringIndex = num2 + 1L;
                     base.Dispatcher.BeginInvoke(delegate
                     {
                         this.FireOnStartTransferringItemEvent(curTransferringIndex);
-                        this.rz.SendMessagePacket(startPacket);
+                        this.gartefenLocalMessenger.SendMessagePacket(startPacket);
                     });
                     // The start tick is taken per file, so the reported speed and remaining time
                     // refer to the current file only.
                     int tickCount = Environment.TickCount;
                     StringBuilder headerBuilder = new StringBuilder();
-                    headerBuilder.Append(this.sd);
-                    headerBuilder.Append(string.Format(EncodedStrings.Get(11770), this.sb, garteFenFileItem.FileName));
+                    headerBuilder.Append(this.multipartBoundaryLine);
+                    headerBuilder.Append(string.Format(EncodedStrings.Get(11770), this.uploadFileFieldName, garteFenFileItem.FileName));
                     headerBuilder.Append(EncodedStrings.Get(11890));
                     headerBuilder.Append(EncodedStrings.Get(11898));
                     headerBuilder.Append(EncodedStrings.Get(11978));
                     headerBuilder.Append(EncodedStrings.Get(11986));
-                    byte[] headerBytes = this.sa.GetBytes(headerBuilder.ToString());
-                    if (this.tl)
+                    byte[] headerBytes = this.systemDefaultEncoding.GetBytes(headerBuilder.ToString());
+                    if (this._isCanceled)
                     {
                         stream.Close();
                         goGoRequest.Abort();
-                        base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateGr));
+                        base.Dispatcher.BeginInvoke(new Action(this.CancelBeforeFileHeader));
                         return;
                     }
-                    this.wh(stream, headerBytes, headerBytes.Length, false);
+                    this.WriteRequestBlocks(stream, headerBytes, headerBytes.Length, false);
                     FileStream uploadStream = garteFenFileItem.UploadStream;
                     // Rewinds to the start so the whole file is sent even if the stream was read
                     // before.
@@ -121,27 +120,27 @@ namespace TeldaLin
                     // The buffer is 64 KiB at most and shrinks for small files. A 10,000-byte file
                     // gets a 10,000-byte buffer. An empty file gets a zero-length buffer, Read
                     // returns 0, and only the part header and trailer are written.
-                    byte[] array = new byte[(long)((ulong)Math.Min(65536L, uploadStream.Length))];
+                    byte[] array = new byte[Math.Min(GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE, uploadStream.Length)];
                     while ((read = uploadStream.Read(array, 0, array.Length)) != 0)
                     {
-                        if (this.tl)
+                        if (this._isCanceled)
                         {
                             stream.Close();
                             goGoRequest.Abort();
-                            base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateVye));
+                            base.Dispatcher.BeginInvoke(new Action(this.CancelDuringFileData));
                             return;
                         }
-                        this.wh(stream, array, read, false);
+                        this.WriteRequestBlocks(stream, array, read, false);
                         transferred += read;
                         UpdateUploadFilePacket updateUploadFilePacket = new UpdateUploadFilePacket();
                         updateUploadFilePacket.SelectedItemIndex = num2;
                         updateUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
                         updateUploadFilePacket.TransfedUploadCurFileSize = transferred;
-                        updateUploadFilePacket.TransfedUploadTotalFileSize = this.sl + transferred;
+                        updateUploadFilePacket.TransfedUploadTotalFileSize = this.transferredTotalFileSize + transferred;
                         // Percentage of all selected bytes sent so far, counting earlier files
-                        // (sl) plus this one. With nothing selected (sk is 0) and nothing sent,
+                        // (transferredTotalFileSize) plus this one. With nothing selected (uploadTotalFileSize is 0) and nothing sent,
                         // 0/0 gives NaN, which is shown as 0.
-                        double transfedUploadTotalFileRate = (this.sl + transferred) * 100.0 / this.sk;
+                        double transfedUploadTotalFileRate = (this.transferredTotalFileSize + transferred) * 100.0 / this.uploadTotalFileSize;
                         if (double.IsNaN(transfedUploadTotalFileRate))
                         {
                             transfedUploadTotalFileRate = 0.0;
@@ -162,43 +161,43 @@ namespace TeldaLin
                         // example, (1,000,000 − 65,536) / 131,072 is about 7.1 s. The total
                         // estimate uses this file's speed for all the bytes still to go.
                         updateUploadFilePacket.RemainTimeUploadCurFile = (garteFenFileItem.FileSize - transferred) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
-                        updateUploadFilePacket.RemainTimeUploadTotalFile = (this.sk - (this.sl + transferred)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
-                        PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateUploadFilePacket>(updateUploadFilePacket));
+                        updateUploadFilePacket.RemainTimeUploadTotalFile = (this.uploadTotalFileSize - (this.transferredTotalFileSize + transferred)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
+                        GARTEFENMessagePacket updatePacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateUploadFilePacket>(updateUploadFilePacket));
                         base.Dispatcher.BeginInvoke(delegate
                         {
-                            this.rz.SendMessagePacket(updatePacket);
+                            this.gartefenLocalMessenger.SendMessagePacket(updatePacket);
                         });
                     }
                     // Ends this file's part before the next boundary or the closing boundary.
-                    byte[] bytes2 = this.sa.GetBytes(EncodedStrings.Get(11994));
-                    if (this.tl)
+                    byte[] bytes2 = this.systemDefaultEncoding.GetBytes(EncodedStrings.Get(11994));
+                    if (this._isCanceled)
                     {
                         stream.Close();
                         goGoRequest.Abort();
-                        base.Dispatcher.BeginInvoke(new Action(this.AccessPrivateEdit));
+                        base.Dispatcher.BeginInvoke(new Action(this.CancelAfterFileData));
                         return;
                     }
-                    this.wh(stream, bytes2, bytes2.Length, false);
-                    // sl adds the declared file size, not the bytes counted. The totals for the
+                    this.WriteRequestBlocks(stream, bytes2, bytes2.Length, false);
+                    // transferredTotalFileSize adds the declared file size, not the bytes counted. The totals for the
                     // next file start from it.
-                    this.sl += garteFenFileItem.FileSize;
+                    this.transferredTotalFileSize += garteFenFileItem.FileSize;
                     FinishUploadFilePacket finishUploadFilePacket = new FinishUploadFilePacket();
                     finishUploadFilePacket.SelectedItemIndex = num2;
                     finishUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
-                    PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
+                    GARTEFENMessagePacket finishPacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
                     base.Dispatcher.BeginInvoke(delegate
                     {
                         this.FireOnEndTransferringItemEvent(curTransferringIndex);
-                        this.rz.SendMessagePacket(finishPacket);
+                        this.gartefenLocalMessenger.SendMessagePacket(finishPacket);
                     });
                     // Advances only after a file's finish packet has been queued.
                     num2 += 1L;
                 }
                 // The closing boundary is the only write with the final flag set.
-                byte[] bytes3 = this.sa.GetBytes(this.se);
-                if (!this.tl)
+                byte[] bytes3 = this.systemDefaultEncoding.GetBytes(this.multipartClosingBoundary);
+                if (!this._isCanceled)
                 {
-                    this.wh(stream, bytes3, bytes3.Length, true);
+                    this.WriteRequestBlocks(stream, bytes3, bytes3.Length, true);
                 }
                 else
                 {
@@ -212,9 +211,9 @@ namespace TeldaLin
                 goGoRequest.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), goGoRequest);
                 // Boundary and header strings are cleared after a complete body, so they must be
                 // rebuilt before the next multipart upload.
-                this.sc = string.Empty;
-                this.sd = string.Empty;
-                this.se = string.Empty;
+                this.multipartBoundary = string.Empty;
+                this.multipartBoundaryLine = string.Empty;
+                this.multipartClosingBoundary = string.Empty;
             }
             catch (Exception exception)
             {
@@ -229,7 +228,7 @@ namespace TeldaLin
 
         /// <summary>
         /// Callback for the per-file request. The whole body is the raw file bytes with no
-        /// multipart framing. sy is the row index shared across these calls; it only advances after
+        /// multipart framing. currentUploadIndex is the row index shared across these calls; it only advances after
         /// a file finishes.
         /// </summary>
         private void OnPutRequestStream(IAsyncResult result)
@@ -240,15 +239,15 @@ namespace TeldaLin
                 HttpWebRequest goGoRequest = putUploadBox.GoGoRequest;
                 GARTEFENFileItem uploadItem = putUploadBox.UploadItem;
                 StartUploadFilePacket startUploadFilePacket = new StartUploadFilePacket();
-                startUploadFilePacket.SelectedItemIndex = this.sy;
+                startUploadFilePacket.SelectedItemIndex = this.currentUploadIndex;
                 startUploadFilePacket.UploadCurFileName = uploadItem.FileName;
                 startUploadFilePacket.UploadCurFileSize = uploadItem.FileSize;
-                PkgMessageBox startPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartUploadFilePacket>(startUploadFilePacket));
-                long curTransferringIndex = this.sy + 1L;
+                GARTEFENMessagePacket startPacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<StartUploadFilePacket>(startUploadFilePacket));
+                long curTransferringIndex = this.currentUploadIndex + 1L;
                 base.Dispatcher.BeginInvoke(delegate
                 {
                     this.FireOnStartTransferringItemEvent(curTransferringIndex);
-                    this.rz.SendMessagePacket(startPacket);
+                    this.gartefenLocalMessenger.SendMessagePacket(startPacket);
                 });
                 // Timing starts before the request stream is obtained, so the time spent opening
                 // the stream counts toward this file's speed.
@@ -262,21 +261,21 @@ namespace TeldaLin
                         int num2 = 0;
                         // Same buffer rule as the multipart path: at most 64 KiB, and zero-length
                         // for an empty file.
-                        byte[] array = new byte[(long)((ulong)Math.Min(65536L, uploadItem.UploadStream.Length))];
+                        byte[] array = new byte[Math.Min(GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE, uploadItem.UploadStream.Length)];
                         while ((num = uploadItem.UploadStream.Read(array, 0, array.Length)) != 0)
                         {
-                            if (!this.tl)
+                            if (!this._isCanceled)
                             {
                                 // The final flag goes only on the chunk that leaves the stream
                                 // positioned at the declared file size. If the stream length
                                 // differs from FileSize, no chunk gets it.
                                 if (uploadItem.UploadStream.Position != uploadItem.FileSize)
                                 {
-                                    this.wh(stream, array, num, false);
+                                    this.WriteRequestBlocks(stream, array, num, false);
                                 }
                                 else
                                 {
-                                    this.wh(stream, array, num, true);
+                                    this.WriteRequestBlocks(stream, array, num, true);
                                 }
                             }
                             else
@@ -288,13 +287,13 @@ namespace TeldaLin
                             }
                             num2 += num;
                             UpdateUploadFilePacket updateUploadFilePacket = new UpdateUploadFilePacket();
-                            updateUploadFilePacket.SelectedItemIndex = this.sy;
+                            updateUploadFilePacket.SelectedItemIndex = this.currentUploadIndex;
                             updateUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
                             updateUploadFilePacket.TransfedUploadCurFileSize = num2;
-                            updateUploadFilePacket.TransfedUploadTotalFileSize = this.sl + num2;
+                            updateUploadFilePacket.TransfedUploadTotalFileSize = this.transferredTotalFileSize + num2;
                             // Same percentage as the multipart path. 0/0 with no bytes selected
                             // becomes 0.
-                            double transfedUploadTotalFileRate = (double)(100 * (this.sl + (double)num2)) / this.sk;
+                            double transfedUploadTotalFileRate = (double)(100 * (this.transferredTotalFileSize + (double)num2)) / this.uploadTotalFileSize;
                             if (double.IsNaN(transfedUploadTotalFileRate))
                             {
                                 transfedUploadTotalFileRate = 0.0;
@@ -313,39 +312,39 @@ namespace TeldaLin
                             }
                             updateUploadFilePacket.TransfedUploadCurFileSpeed = num5;
                             updateUploadFilePacket.RemainTimeUploadCurFile = (uploadItem.FileSize - num2) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
-                            updateUploadFilePacket.RemainTimeUploadTotalFile = (this.sk - (this.sl + num2)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
-                            PkgMessageBox updatePacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateUploadFilePacket>(updateUploadFilePacket));
+                            updateUploadFilePacket.RemainTimeUploadTotalFile = (this.uploadTotalFileSize - (this.transferredTotalFileSize + num2)) / updateUploadFilePacket.TransfedUploadCurFileSpeed;
+                            GARTEFENMessagePacket updatePacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM, GARTEFENConfigUtil.ObjectToString<UpdateUploadFilePacket>(updateUploadFilePacket));
                             base.Dispatcher.BeginInvoke(delegate
                             {
-                                this.rz.SendMessagePacket(updatePacket);
+                                this.gartefenLocalMessenger.SendMessagePacket(updatePacket);
                             });
                         }
-                        // sr gathers the reply text. For each file sent here, it records the name
+                        // responseData gathers the reply text. For each file sent here, it records the name
                         // and size before the server's reply is appended.
-                        this.sr.Append(EncodedStrings.Get(12002));
-                        this.sr.Append(uploadItem.FileName);
-                        this.sr.Append(EncodedStrings.Get(12010));
-                        this.sr.Append(uploadItem.FileSize.ToString());
+                        this.responseData.Append(EncodedStrings.Get(12002));
+                        this.responseData.Append(uploadItem.FileName);
+                        this.responseData.Append(EncodedStrings.Get(12010));
+                        this.responseData.Append(uploadItem.FileSize.ToString());
                         // The item is marked finished once its bytes are written, before the
                         // server has answered.
                         uploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
-                        this.sl += uploadItem.FileSize;
+                        this.transferredTotalFileSize += uploadItem.FileSize;
                         FinishUploadFilePacket finishUploadFilePacket = new FinishUploadFilePacket();
-                        finishUploadFilePacket.SelectedItemIndex = this.sy;
+                        finishUploadFilePacket.SelectedItemIndex = this.currentUploadIndex;
                         finishUploadFilePacket.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_FINISH;
-                        PkgMessageBox finishPacket = this.rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
+                        GARTEFENMessagePacket finishPacket = this.gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_FILE, GARTEFENConfigUtil.ObjectToString<FinishUploadFilePacket>(finishUploadFilePacket));
                         base.Dispatcher.BeginInvoke(delegate
                         {
                             this.FireOnEndTransferringItemEvent(curTransferringIndex);
-                            this.rz.SendMessagePacket(finishPacket);
+                            this.gartefenLocalMessenger.SendMessagePacket(finishPacket);
                         });
-                        this.sy += 1L;
+                        this.currentUploadIndex += 1L;
                         num = 0;
                     }
                     catch (Exception ex)
                     {
                         // A failure while writing is reported, and the method returns after
-                        // closing the stream. The request gets no response call and sy does not
+                        // closing the stream. The request gets no response call and currentUploadIndex does not
                         // advance.
                         base.Dispatcher.BeginInvoke(delegate
                         {
@@ -369,7 +368,7 @@ namespace TeldaLin
         }
 
         /// <summary>
-        /// Handles replies from both upload paths. A 200 reply has its body appended to sr before
+        /// Handles replies from both upload paths. A 200 reply has its body appended to responseData before
         /// ApplyFileNamesAndFinish is queued. A 201 reply's body is not read. Any other status has its body appended and
         /// is reported with the response.
         /// </summary>
@@ -384,7 +383,7 @@ namespace TeldaLin
                     using (Stream responseStream = ((WebResponse)res).GetResponseStream())
                     {
                         StreamReader streamReader = new StreamReader(responseStream);
-                        this.sr.Append(streamReader.ReadToEnd());
+                        this.responseData.Append(streamReader.ReadToEnd());
                         base.Dispatcher.BeginInvoke(new Action(this.ApplyFileNamesAndFinish));
                         streamReader.Close();
                         responseStream.Close();
@@ -399,7 +398,7 @@ namespace TeldaLin
                     using (Stream responseStream2 = ((WebResponse)res).GetResponseStream())
                     {
                         StreamReader streamReader2 = new StreamReader(responseStream2);
-                        this.sr.Append(streamReader2.ReadToEnd());
+                        this.responseData.Append(streamReader2.ReadToEnd());
                         // The frame is captured here, on the callback thread, before the report is
                         // queued to the UI thread.
                         StackFrame stackFrame = new StackFrame();
@@ -416,14 +415,14 @@ namespace TeldaLin
             catch (WebException webException)
             {
                 // Error statuses arrive as a WebException. The error body goes through RemoveTags before
-                // it is appended to sr. A failure with no reply (a timeout, a lost connection) has no body.
+                // it is appended to responseData. A failure with no reply (a timeout, a lost connection) has no body.
                 HttpWebResponse res2 = (HttpWebResponse)webException.Response;
                 using (Stream responseStream3 = res2 != null ? ((WebResponse)res2).GetResponseStream() : Stream.Null)
                 {
                     StreamReader streamReader3 = new StreamReader(responseStream3);
                     string text = streamReader3.ReadToEnd();
                     // The dispatched report uses the exception, not the body text.
-                    this.sr.Append(GARTEFENConfigUtil.RemoveTags(text));
+                    this.responseData.Append(GARTEFENConfigUtil.RemoveTags(text));
                     base.Dispatcher.BeginInvoke(delegate
                     {
                         this.FireOnErrorEvent("TeldaLin.OnUploadResponse", webException.Message, webException.StackTrace);

@@ -25,7 +25,7 @@ namespace TeldaLin
         {
             List<TeldaLin.GARTEFENClasses.CustomFormItem> tmpcollection = GetTriggerElements();
 
-            foreach (TeldaLin.GARTEFENClasses.CustomFormItem tmpiformitem in this.rv)
+            foreach (TeldaLin.GARTEFENClasses.CustomFormItem tmpiformitem in this.customFormItems)
             {
                 TeldaLin.GARTEFENClasses.CustomFormItem objformitem = new TeldaLin.GARTEFENClasses.CustomFormItem();
                 objformitem.FormKey = tmpiformitem.FormKey;
@@ -35,12 +35,12 @@ namespace TeldaLin
 
             try
             {
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(sf));
+                HttpWebRequest webRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(uploadURL));
 
                 Random rand = new Random();
-                sc = string.Format("---------------------------{0}{1}{2}{3}{4}", rand.Next(), rand.Next(), rand.Next(), rand.Next(), rand.Next());
-                sd = "--" + sc + "\r\n";
-                se = "--" + sc + "--\r\n";
+                multipartBoundary = string.Format("---------------------------{0}{1}{2}{3}{4}", rand.Next(), rand.Next(), rand.Next(), rand.Next(), rand.Next());
+                multipartBoundaryLine = "--" + multipartBoundary + "\r\n";
+                multipartClosingBoundary = "--" + multipartBoundary + "--\r\n";
 
                 long contentlength = 0;
                 byte[] buffer = null;
@@ -51,7 +51,7 @@ namespace TeldaLin
                     do
                     {
                         sb = new StringBuilder();
-                        sb.Append(this.sd);
+                        sb.Append(this.multipartBoundaryLine);
                         sb.Append(string.Format("Content-Disposition: form-data; name=\"{0}\"", tmpcustmformitem.FormKey));
                     } while (false);
 
@@ -60,35 +60,35 @@ namespace TeldaLin
                     sb.Append(tmpcustmformitem.FormValue);
                     sb.Append("\r\n");
 
-                    buffer = sa.GetBytes(sb.ToString());
+                    buffer = systemDefaultEncoding.GetBytes(sb.ToString());
                     contentlength += buffer.Length;
                 }
 
-                foreach (TeldaLin.GARTEFENClasses.GARTEFENFileItem fileitem in this.rt)
+                foreach (TeldaLin.GARTEFENClasses.GARTEFENFileItem fileitem in this.gartefenDataUploadItem)
                 {
                     StringBuilder header = new StringBuilder();
-                    if (fileitem.FileItemType != "FILE")
+                    if (fileitem.FileItemType != GARTEFENClasses.GARTEFENConstants.TYPEKEY_FILEITEMS)
                     {
                         continue;
                     }
 
-                    header.Append(this.sd);
-                    header.Append((string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"", this.sb, fileitem.FileName)));
+                    header.Append(this.multipartBoundaryLine);
+                    header.Append((string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"", this.uploadFileFieldName, fileitem.FileName)));
                     header.Append("\r\n");
                     header.Append("Content-Type: application/octet-stream");
                     header.Append("\r\n");
                     header.Append("\r\n");
 
-                    buffer = sa.GetBytes(header.ToString());
+                    buffer = systemDefaultEncoding.GetBytes(header.ToString());
                     contentlength += buffer.Length;
 
                     contentlength += Convert.ToInt64(fileitem.FileSize);
-                    contentlength += sa.GetBytes("\r\n").Length;
+                    contentlength += systemDefaultEncoding.GetBytes("\r\n").Length;
                 }
 
-                contentlength += sa.GetBytes(this.se).Length;
+                contentlength += systemDefaultEncoding.GetBytes(this.multipartClosingBoundary).Length;
 
-                webRequest.ContentType = string.Format("multipart/form-data; boundary={0}", sc);
+                webRequest.ContentType = string.Format("multipart/form-data; boundary={0}", multipartBoundary);
 
                 webRequest.Method = "POST";
 
@@ -118,7 +118,7 @@ namespace TeldaLin
                     }
                 }
 
-                foreach (KeyValuePair<string, string> tmpitem in ry)
+                foreach (KeyValuePair<string, string> tmpitem in httpHeaders)
                 {
                     webRequest.Headers[tmpitem.Key] = tmpitem.Value;
                 }
@@ -127,7 +127,7 @@ namespace TeldaLin
                 GARTEFENClasses.PostUploadBox pubox = new GARTEFENClasses.PostUploadBox();
 
                 pubox.GoGoRequest = webRequest;
-                pubox.FileItemCollection = this.rt;
+                pubox.FileItemCollection = this.gartefenDataUploadItem;
                 pubox.FormItemCollection = tmpcollection;
 
                 webRequest.BeginGetRequestStream(new AsyncCallback(OnPostRequestStream), pubox);
@@ -135,7 +135,7 @@ namespace TeldaLin
             catch (Exception er)
             {
                 this.FireOnErrorEvent("GOGOUploadStart", er.Message, er.StackTrace);
-                this.rz.SendMessagePacket(this.rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+                this.gartefenLocalMessenger.SendMessagePacket(this.gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                     new GARTEFENClasses.FinishTotalFilePacket(){
                         isResponseResult = false
                     }
@@ -144,15 +144,15 @@ namespace TeldaLin
             }
         }
 
-        private void wh(Stream reqstream, byte[] writebuffer, int writebufferlen, bool bwrite)
+        private void WriteRequestBlocks(Stream reqstream, byte[] writebuffer, int writebufferlen, bool bwrite)
         {
             try
             {
                 using (MemoryStream memoryfilestream = new MemoryStream())
                 {
-                    if (this.sj != null)
+                    if (this.pendingWriteBytes != null)
                     {
-                        memoryfilestream.Write(sj, 0, sj.Length);
+                        memoryfilestream.Write(pendingWriteBytes, 0, pendingWriteBytes.Length);
                         memoryfilestream.Flush();
                     }
 
@@ -166,19 +166,19 @@ namespace TeldaLin
                     int readcnt = 0;
                     long availablesize = 0L;
 
-                    if (memoryfilestream.Length < 65536L)
+                    if (memoryfilestream.Length < GARTEFENClasses.GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE)
                     {
                         availablesize = memoryfilestream.Length;
                     }
                     else
                     {
-                        long blockend = 65536L;
+                        long blockend = GARTEFENClasses.GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE;
                         while (blockend <= memoryfilestream.Length)
                         {
-                            blockend += 65536L;
-                            byte[] blockbuffer = new byte[65536L];
+                            blockend += GARTEFENClasses.GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE;
+                            byte[] blockbuffer = new byte[GARTEFENClasses.GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE];
                             readcnt = memoryfilestream.Read(blockbuffer, 0, blockbuffer.Length);
-                            while (readcnt < 65536L)
+                            while (readcnt < GARTEFENClasses.GARTEFENConstants.FILE_UPLOAD_BUFFER_SIZE)
                             {
                                 blockbuffer[readcnt++] = Convert.ToByte(memoryfilestream.ReadByte());
                             }
@@ -188,25 +188,25 @@ namespace TeldaLin
                         availablesize = memoryfilestream.Length - memoryfilestream.Position;
                     }
 
-                    sj = null;
+                    pendingWriteBytes = null;
                     if (0 < availablesize)
                     {
-                        sj = new byte[availablesize];
-                        readcnt = memoryfilestream.Read(sj, 0, Convert.ToInt32(availablesize));
+                        pendingWriteBytes = new byte[availablesize];
+                        readcnt = memoryfilestream.Read(pendingWriteBytes, 0, Convert.ToInt32(availablesize));
                         while (readcnt < availablesize)
                         {
-                            sj[readcnt++] = Convert.ToByte(memoryfilestream.ReadByte());
+                            pendingWriteBytes[readcnt++] = Convert.ToByte(memoryfilestream.ReadByte());
                         }
                     }
 
                     if (bwrite)
                     {
-                        if (sj != null)
+                        if (pendingWriteBytes != null)
                         {
-                            reqstream.Write(sj, 0, sj.Length);
+                            reqstream.Write(pendingWriteBytes, 0, pendingWriteBytes.Length);
                         }
                         reqstream.Flush();
-                        sj = null;
+                        pendingWriteBytes = null;
                     }
                 }
             }
@@ -216,7 +216,7 @@ namespace TeldaLin
                 {
 
                     FireOnErrorEvent("UploadFileProgressChanged", ex.Message, ex.StackTrace);
-                    rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+                    gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                         new GARTEFENClasses.FinishTotalFilePacket(){
                             isResponseResult= false
                         }
@@ -433,9 +433,9 @@ namespace TeldaLin
 
             if (new Random().Next(4) != 0)
             {
-                if (!tn)
+                if (!_isTransferringFileItem)
                 {
-                    this.RunUploadMethod(pendingUploadInfo);
+                    this.RunUploadMethod(isPutMode);
                 }
                 return;
             }
@@ -443,9 +443,9 @@ namespace TeldaLin
             string reqhost = HtmlPage.Document.DocumentUri.Host.ToLower();
             if (reqhost.Equals("localhost") || reqhost.Equals("127.0.0.1"))
             {
-                if (!tn)
+                if (!_isTransferringFileItem)
                 {
-                    this.RunUploadMethod(pendingUploadInfo);
+                    this.RunUploadMethod(isPutMode);
                 }
                 return;
             }
@@ -474,7 +474,7 @@ namespace TeldaLin
                         Timer.Stop();
                         req.Abort();
 
-                        if (!tn)
+                        if (!_isTransferringFileItem)
                         {
                             RunUploadMethod(false);
                         }
@@ -520,7 +520,7 @@ namespace TeldaLin
                         {
                             FireOnErrorEvent("TimerFunc", ex.Message, ex.StackTrace);
 
-                            rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+                            gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                                 new GARTEFENClasses.FinishTotalFilePacket() { isResponseResult = false }
                               )
                              )
@@ -563,7 +563,7 @@ namespace TeldaLin
                         {
                             FireOnErrorEvent("BeginGetRequestStream", ex.Message, ex.StackTrace);
 
-                            rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+                            gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                                 new GARTEFENClasses.FinishTotalFilePacket() { isResponseResult = false }
                               )
                              )
@@ -583,7 +583,7 @@ namespace TeldaLin
                 {
                     FireOnErrorEvent("WebRequestCreator.Create", ex.Message, ex.StackTrace);
 
-                    rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+                    gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                             new GARTEFENClasses.FinishTotalFilePacket() { isResponseResult = false }
                            ))
                     );
@@ -601,11 +601,11 @@ namespace TeldaLin
         [System.Diagnostics.DebuggerNonUserCode]
         public void InitializeComponent()
         {
-            if (ub)
+            if (_contentLoaded)
             {
                 return;
             }
-            ub = true;
+            _contentLoaded = true;
             System.Windows.Application.LoadComponent(this, new System.Uri("/TeldaLin;component/GARTEFENUploadManagerWindow.xaml", System.UriKind.Relative));
             this.UploadManagerMainGrid = ((System.Windows.Controls.Grid)(this.FindName("UploadManagerMainGrid")));
             this.MainControlPanel = ((System.Windows.Controls.Grid)(this.FindName("MainControlPanel")));
@@ -634,7 +634,7 @@ namespace TeldaLin
 
         private void SendTotalFinished()
         {
-            this.rz.SendMessagePacket(this.rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+            this.gartefenLocalMessenger.SendMessagePacket(this.gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                     new GARTEFENClasses.FinishTotalFilePacket()
                     {
                         isResponseResult= false
@@ -645,7 +645,7 @@ namespace TeldaLin
 
         private void SendCompleteLoadTotalFile()
         {
-            rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.COMPLETE_LOAD_TOTALFILE,string.Empty));
+            gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.COMPLETE_LOAD_TOTALFILE,string.Empty));
         }
 
 
@@ -659,12 +659,12 @@ namespace TeldaLin
             return (e is DataGridRow);
         }
 
-        #region<Lk Private Access 2>
+        #region Finish with no file
 
-        private void AccessPrivateGe()
+        private void FinishWithNoFile()
         {
-            tn = false;
-            this.rz.SendMessagePacket(rz.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
+            _isTransferringFileItem = false;
+            this.gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(GARTEFENClasses.MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENClasses.GARTEFENConfigUtil.ObjectToString<GARTEFENClasses.FinishTotalFilePacket>(
                     new GARTEFENClasses.FinishTotalFilePacket(){
                         isResponseResult = false
                     }
@@ -673,42 +673,42 @@ namespace TeldaLin
         }
         #endregion
 
-        #region<Lyyrr Private Access 3>
+        #region Cancel during form items
 
-        private void AccessPrivateUDO()
+        private void CancelDuringFormItems()
         {
-            tn = false;
+            _isTransferringFileItem = false;
             BeginEditUploadDataGrid();
             FireOnTransferCancelEvent();
         }
         #endregion
 
-        #region<Xf Private Access 4>
+        #region Cancel before file header
 
-        private void AccessPrivateGr()
+        private void CancelBeforeFileHeader()
         {
-            tn = false;
+            _isTransferringFileItem = false;
             BeginEditUploadDataGrid();
             FireOnTransferCancelEvent();
         }
         #endregion
 
 
-        #region <Be Private Access 5>
+        #region Cancel during file data
 
-        private void AccessPrivateVye()
+        private void CancelDuringFileData()
         {
-            tn = false;
+            _isTransferringFileItem = false;
             BeginEditUploadDataGrid();
             FireOnTransferCancelEvent();
         }
         #endregion
 
-        #region <Private Access 6>
+        #region Cancel after file data
 
-        private void AccessPrivateEdit()
+        private void CancelAfterFileData()
         {
-            tn = false;
+            _isTransferringFileItem = false;
             BeginEditUploadDataGrid();
             FireOnTransferCancelEvent();
         }

@@ -17,8 +17,8 @@ namespace TeldaLin
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ResumeUpload()
         {
-            // tn is cleared before BeginEditUploadDataGrid runs, so it always starts with it false.
-            tn = false;
+            // _isTransferringFileItem is cleared before BeginEditUploadDataGrid runs, so it always starts with it false.
+            _isTransferringFileItem = false;
             BeginEditUploadDataGrid();
             FireOnTransferCancelEvent();
         }
@@ -26,7 +26,7 @@ namespace TeldaLin
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ContinueUpload()
         {
-            tn = false;
+            _isTransferringFileItem = false;
             BeginEditUploadDataGrid();
             FireOnTransferCancelEvent();
         }
@@ -34,46 +34,46 @@ namespace TeldaLin
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ApplyFileNamesAndFinish()
         {
-            tn = false;
-            // FireOnTransferCompleteEvent applies sr before the success packet is sent, so the names are in place when the
+            _isTransferringFileItem = false;
+            // FireOnTransferCompleteEvent applies responseData before the success packet is sent, so the names are in place when the
             // host learns the transfer finished.
-            FireOnTransferCompleteEvent(sr.ToString());
+            FireOnTransferCompleteEvent(responseData.ToString());
 
             FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
             FinishTotal.isResponseResult = true;
-            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
-            rz.SendMessagePacket(openPacket);
+            GARTEFENMessagePacket openPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
+            gartefenLocalMessenger.SendMessagePacket(openPacket);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ReleaseSaveByte()
         {
-            // sj is cleared before we runs, so we never sees the previous buffer.
-            sj = null;
-            we();
+            // pendingWriteBytes is cleared before PutNextReadyFile runs, so it never sees the previous buffer.
+            pendingWriteBytes = null;
+            PutNextReadyFile();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void FinishAndApplyFileNames()
         {
-            tn = false;
+            _isTransferringFileItem = false;
 
             // The order here is the reverse of ApplyFileNamesAndFinish. The finish packet goes out
-            // before FireOnTransferCompleteEvent applies sr, so the receiver sees completion before the names are applied.
+            // before FireOnTransferCompleteEvent applies responseData, so the receiver sees completion before the names are applied.
             FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
             FinishTotal.isResponseResult = true;
-            GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
-            rz.SendMessagePacket(openPacket);
+            GARTEFENMessagePacket openPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
+            gartefenLocalMessenger.SendMessagePacket(openPacket);
 
-            FireOnTransferCompleteEvent(sr.ToString());
+            FireOnTransferCompleteEvent(responseData.ToString());
         }
 
         //-----------------------------------------------------------------------------
-        //  Name : PutQueue8()
+        //  Name : OnPutResponse()
         //  Desc : [Async] File Transfer 완료 핸들러 
         //-----------------------------------------------------------------------------
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void PutQueue8(IAsyncResult e)
+        private void OnPutResponse(IAsyncResult e)
         {
             HttpWebRequest oRequest = null;
             HttpWebResponse oResponse = null;
@@ -82,25 +82,25 @@ namespace TeldaLin
             {
                 oRequest = putBox.GoGoRequest;
                 // This callback runs on a background thread, so every call that touches the UI or
-                // wf is sent to the dispatcher rather than made here.
+                // SendFileRequest is sent to the dispatcher rather than made here.
                 oResponse = (HttpWebResponse)oRequest.EndGetResponse(e);
                 if (oResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    if (sn)
+                    if (isOverwriteModeForPutUpload)
                     {
                         // The counter restarts at 0 whenever an item is moved back to UP_LOADING,
                         // so the next run of generated names starts from index 0.
-                        sx = 0;
+                        putFileNameSuffix = 0;
                         putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
-                        Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40108), putBox.UploadItem); });
+                        Dispatcher.BeginInvoke(delegate() { SendFileRequest(EncodedStrings.Get(40108), putBox.UploadItem); });
                     }
                     else
                     {
-                        // sx is read and then incremented, so if sx is 2 this name gets index 2
-                        // and the next reply gets 3. su and sv fill the other two slots.
-                        putBox.UploadItem.FileName = string.Format(EncodedStrings.Get(14676), su, sx++, sv);
+                        // putFileNameSuffix is read and then incremented, so if putFileNameSuffix is 2 this name gets index 2
+                        // and the next reply gets 3. putFileBaseName and putFileExtension fill the other two slots.
+                        putBox.UploadItem.FileName = string.Format(EncodedStrings.Get(14676), putFileBaseName, putFileNameSuffix++, putFileExtension);
 
-                        Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40118), putBox.UploadItem); });
+                        Dispatcher.BeginInvoke(delegate() { SendFileRequest(EncodedStrings.Get(40118), putBox.UploadItem); });
                     }
                 }
 
@@ -113,13 +113,13 @@ namespace TeldaLin
             {
                 HttpWebResponse Res = ex.Response as HttpWebResponse;
                 // A 404 reply arrives as a WebException, not a status code. It is handled like the
-                // sn branch: reset the counter, mark the item UP_LOADING and report with a
+                // isOverwriteModeForPutUpload branch: reset the counter, mark the item UP_LOADING and report with a
                 // different key.
                 if (Res != null && Res.StatusCode == System.Net.HttpStatusCode.NotFound)
                 {
-                    sx = 0;
+                    putFileNameSuffix = 0;
                     putBox.UploadItem.FileUploadStatus = GARTEFENConstants.FileUploadStatus.UP_LOADING;
-                    Dispatcher.BeginInvoke(delegate() { wf(EncodedStrings.Get(40130), putBox.UploadItem); });
+                    Dispatcher.BeginInvoke(delegate() { SendFileRequest(EncodedStrings.Get(40130), putBox.UploadItem); });
                 }
                 else
                 {
@@ -130,7 +130,7 @@ namespace TeldaLin
                         FireOnErrorEvent(EncodedStrings.Get(40140), ex.Message, ex.StackTrace);
                         FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
                         FinishTotal.isResponseResult = false;
-                        rz.SendMessagePacket(rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal)));
+                        gartefenLocalMessenger.SendMessagePacket(gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal)));
                     });
                 }
 
@@ -147,8 +147,8 @@ namespace TeldaLin
                     FireOnErrorEvent(EncodedStrings.Get(40140), Ex.Message, Ex.StackTrace);
                     FinishTotalFilePacket FinishTotal = new FinishTotalFilePacket();
                     FinishTotal.isResponseResult = false;
-                    GARTEFENMessagePacket openPacket = rz.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
-                    rz.SendMessagePacket(openPacket);
+                    GARTEFENMessagePacket openPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.FINISH_UPLOAD_TOTALFILE, GARTEFENConfigUtil.ObjectToString<FinishTotalFilePacket>(FinishTotal));
+                    gartefenLocalMessenger.SendMessagePacket(openPacket);
                 });
             }
         }

@@ -57,23 +57,23 @@ namespace TeldaLin
             mnuDelete.Click += new RoutedEventHandler(RightMenu_OnclicK);
             mnuTransfer.Click += new RoutedEventHandler(RightMenu_OnclicK);
 
-            tk = new ContextMenu();
-            tk.Width = 110;
-            tk.FontFamily = this.FontFamily;
-            tk.FontSize = 11;
+            rightMouseClickMenu = new ContextMenu();
+            rightMouseClickMenu.Width = 110;
+            rightMouseClickMenu.FontFamily = this.FontFamily;
+            rightMouseClickMenu.FontSize = 11;
 
-            tk.VerticalContentAlignment = VerticalAlignment.Center;
+            rightMouseClickMenu.VerticalContentAlignment = VerticalAlignment.Center;
 
             // The order of these four adds fixes the indexes that SetCanAppreand, SetCanRemove and
             // SetCanUpload use: 0 is add, 1 is remove, 2 is the separator and 3 is transfer.
             // Inserting or reordering items here means changing those indexes too, or the casts to
             // MenuItem will hit the Separator.
-            tk.Items.Add(mnuAdd);
-            tk.Items.Add(mnuDelete);
-            tk.Items.Add(separator);
-            tk.Items.Add(mnuTransfer);
+            rightMouseClickMenu.Items.Add(mnuAdd);
+            rightMouseClickMenu.Items.Add(mnuDelete);
+            rightMouseClickMenu.Items.Add(separator);
+            rightMouseClickMenu.Items.Add(mnuTransfer);
 
-            ContextMenuService.SetContextMenu(GARTEFENUploadDataGrid.GartefenDataGrid, tk);
+            ContextMenuService.SetContextMenu(GARTEFENUploadDataGrid.GartefenDataGrid, rightMouseClickMenu);
             
         }
 
@@ -180,7 +180,7 @@ namespace TeldaLin
 
             // The long dialog type reserves 53 pixels and the other type 22. For a 600 pixel host,
             // to becomes 547 or 578.
-            if (tq.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_BOTTOM))
+            if (buttonPanelPosition.Equals(GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_BOTTOM))
             {
                 leftPanelWidth = currentWindowHeight - 53;
             }
@@ -196,9 +196,9 @@ namespace TeldaLin
 
 
         /// <summary>
-        /// Collects name and value pairs from the hosting page. When sp is set, every input, select
+        /// Collects name and value pairs from the hosting page. When enableAutoIncludeFormItem is set, every input, select
         /// and textarea on the page is read. Otherwise only the elements inside buttons whose id is
-        /// listed in ru are read.
+        /// listed in formIDList are read.
         /// </summary>
         private List<CustomFormItem> GetTriggerElements()
         {
@@ -208,7 +208,7 @@ namespace TeldaLin
             HtmlElement targetElement;
             #endregion
 
-            if (sp)
+            if (enableAutoIncludeFormItem)
             {
                 ScriptObjectCollection coll = HtmlPage.Document.GetElementsByTagName("input".ToLower());
                 if ((coll != null) && (coll.Count > 0))
@@ -245,9 +245,9 @@ namespace TeldaLin
             }
             else
             {
-                // A button whose id appears twice in ru is walked twice, and its values are added
+                // A button whose id appears twice in formIDList is walked twice, and its values are added
                 // twice.
-                for (int i = 0; i < ru.Count; i++)
+                for (int i = 0; i < formIDList.Count; i++)
                 {
 
                     var collection = HtmlPage.Document.GetElementsByTagName("button");
@@ -258,7 +258,7 @@ namespace TeldaLin
                             HtmlElement TriggerElement = (HtmlElement)collection[j];
                             // A button with no id attribute has no id property to read, so this
                             // assumes every button on the page has one.
-                            if (ru[i].Equals(((object)((ScriptObject)TriggerElement).GetProperty("id")).ToString()))
+                            if (formIDList[i].Equals(((object)((ScriptObject)TriggerElement).GetProperty("id")).ToString()))
                             {
                                 IterativeElementsGetMethod(TriggerElement, returnvalue);
                             }
@@ -401,29 +401,29 @@ namespace TeldaLin
         }
 
         /// <summary>
-        /// Removes every selected file from rt. Matching entries in rv are not removed; their
-        /// FormKey is blanked instead, which keeps rv's count and order unchanged.
+        /// Removes every selected file from gartefenDataUploadItem. Matching entries in customFormItems are not removed; their
+        /// FormKey is blanked instead, which keeps customFormItems's count and order unchanged.
         /// </summary>
         private void WhileFileRemove()
         {
             var len = GARTEFENUploadDataGrid.GartefenDataGrid.SelectedItems.Count;
             // Indexes run from the end of SelectedItems, so earlier indexes stay valid if removing
-            // an item from rt also drops it from the selection.
+            // an item from gartefenDataUploadItem also drops it from the selection.
             for (; len > 0; )
             {
                 GARTEFENFileItem dxwd = (GARTEFENFileItem)GARTEFENUploadDataGrid.GartefenDataGrid.SelectedItems[len - 1];
 
-                for (int i = 0; i < rv.Count; i++)
+                for (int i = 0; i < customFormItems.Count; i++)
                 {
-                    if (!dxwd.UploadedID.Equals(rv.ElementAt(i).FormValue))
+                    if (!dxwd.UploadedID.Equals(customFormItems.ElementAt(i).FormValue))
                     {
                         continue;
                     }
 
-                    rv.ElementAt(i).FormKey = string.Empty;
+                    customFormItems.ElementAt(i).FormKey = string.Empty;
                 }
 
-                rt.Remove(dxwd);
+                gartefenDataUploadItem.Remove(dxwd);
                 // The shown form list is rebuilt after each single removal, not once at the end.
                 RefreshMultiDownloadItemCountAnimationValue();
                 len = len - 1;
@@ -442,13 +442,13 @@ namespace TeldaLin
         {
             if (result)
             {
-                ((MenuItem)tk.Items[1]).IsEnabled = true;
-                VisualStateManager.GoToState((MenuItem)tk.Items[1], "EnableDelete", true);
+                ((MenuItem)rightMouseClickMenu.Items[1]).IsEnabled = true;
+                VisualStateManager.GoToState((MenuItem)rightMouseClickMenu.Items[1], "EnableDelete", true);
             }
             else
             {
-                ((MenuItem)tk.Items[1]).IsEnabled = false;
-                VisualStateManager.GoToState((MenuItem)tk.Items[1], "DisableDelete", true);
+                ((MenuItem)rightMouseClickMenu.Items[1]).IsEnabled = false;
+                VisualStateManager.GoToState((MenuItem)rightMouseClickMenu.Items[1], "DisableDelete", true);
             }
 
             btnBottomFileDelete.IsEnabled = result;
@@ -476,18 +476,18 @@ namespace TeldaLin
             if (result)
             {
                 btnRightFileUpload.IsEnabled = true;
-                ((MenuItem)tk.Items[3]).IsEnabled = true;
+                ((MenuItem)rightMouseClickMenu.Items[3]).IsEnabled = true;
                 btnRightFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 btnBottomFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
-                VisualStateManager.GoToState((MenuItem)tk.Items[3], "EnableUpload", true);
+                VisualStateManager.GoToState((MenuItem)rightMouseClickMenu.Items[3], "EnableUpload", true);
             }
             else
             {
                 btnRightFileUpload.IsEnabled = false;
-                ((MenuItem)tk.Items[3]).IsEnabled = false;
+                ((MenuItem)rightMouseClickMenu.Items[3]).IsEnabled = false;
                 btnRightFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 btnBottomFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                VisualStateManager.GoToState((MenuItem)tk.Items[3], "DisableUpload", true);
+                VisualStateManager.GoToState((MenuItem)rightMouseClickMenu.Items[3], "DisableUpload", true);
             }
 
 
@@ -500,16 +500,16 @@ namespace TeldaLin
         {
             if (result)
             {
-                ((MenuItem)tk.Items[0]).IsEnabled = true;
-                VisualStateManager.GoToState((MenuItem)tk.Items[0], "EnableAdd", true);
+                ((MenuItem)rightMouseClickMenu.Items[0]).IsEnabled = true;
+                VisualStateManager.GoToState((MenuItem)rightMouseClickMenu.Items[0], "EnableAdd", true);
                 btnRightFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 btnBottomFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 
             }
             else
             {
-                ((MenuItem)tk.Items[0]).IsEnabled = false;
-                VisualStateManager.GoToState((MenuItem)tk.Items[0], "DisableAdd", true);
+                ((MenuItem)rightMouseClickMenu.Items[0]).IsEnabled = false;
+                VisualStateManager.GoToState((MenuItem)rightMouseClickMenu.Items[0], "DisableAdd", true);
                 btnRightFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 btnBottomFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 

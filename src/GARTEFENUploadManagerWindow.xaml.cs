@@ -31,14 +31,14 @@ namespace TeldaLin
     public partial class GARTEFENUploadManagerWindow : UserControl
     {
         // Innerly managed varibales
-        GARTEFENSortableCollection rt = new GARTEFENSortableCollection();
-        List<string> ru = new List<string>();
-        List<CustomFormItem> rv = new List<CustomFormItem>();
+        GARTEFENSortableCollection gartefenDataUploadItem = new GARTEFENSortableCollection();
+        List<string> formIDList = new List<string>();
+        List<CustomFormItem> customFormItems = new List<CustomFormItem>();
         List<string> lstIncludeExtension;
-        List<string> rx = new List<string>();
-        Dictionary<string, string> ry = new Dictionary<string, string>();
-        GARTEFENLocalMessenger rz;
-        Encoding sa;
+        List<string> lstExcludeExtension = new List<string>();
+        Dictionary<string, string> httpHeaders = new Dictionary<string, string>();
+        GARTEFENLocalMessenger gartefenLocalMessenger;
+        Encoding systemDefaultEncoding;
 
         string datagridItemTransferCompleteBackgroundColor;
         string datagridItemTransferTransferErrorBackgroundColor;
@@ -63,9 +63,9 @@ namespace TeldaLin
         private bool _isQueueActive = false;
         private bool _isCurrentTotalFilessChecked = false;
 
-        private StringBuilder ss = new StringBuilder();
-        private StringBuilder st = new StringBuilder();
-        private StringBuilder sr = new StringBuilder();
+        private StringBuilder currentIncludeExtension = new StringBuilder();
+        private StringBuilder currentExcludeExtension = new StringBuilder();
+        private StringBuilder responseData = new StringBuilder();
         private string queryCurrentManager;
 
         private bool isBringThumbnailImage = false;
@@ -78,26 +78,26 @@ namespace TeldaLin
         private bool isFromQueueActive = false;
 
         // Display the scroll bar of the dialog window
-        private bool tg = false;
+        private bool is_show_vertical_scrollbar = false;
         private bool is_show_horizontal_scrollbar = false;
 
         // Indicates whether to cancel the transfer
-        private bool tl = false;
+        private bool _isCanceled = false;
 
-        private bool tp = false;
+        private bool isThumbnailVisible = false;
         private bool isMultiSelect = false;
 
         // Host Infomation
-        private string th = string.Empty;
-        private string ti = string.Empty;
+        private string hostInformationBackColor = string.Empty;
+        private string hostInformationForeColor = string.Empty;
 
-        ScrollBar tj;
-        ContextMenu tk;
+        ScrollBar _scrollBarElement;
+        ContextMenu rightMouseClickMenu;
 
         // Transfer state
         private bool _isTransferBegun = false;
         private bool _isTransferComplete = false;
-        private bool tn = false;
+        private bool _isTransferringFileItem = false;
         private bool _isStartQueueing = false;
 
         // Width of the left thumbnail panel
@@ -114,42 +114,42 @@ namespace TeldaLin
         private string queueFilterString;
         private bool bottomButtonDisplay;
 
-        private List<string> rw = new List<string>();
-        private string sb;
-        private string sc;
-        private string sd;
-        private string se;
-        private string sf;
-        private long sg;
-        private double sh;
-        private double si;
-        private byte[] sj;
-        private double sk;
-        private double sl;
-        private bool pendingUploadInfo;
-        private bool sn;
-        private bool so;
-        private bool sp;
-        private bool sq;
-        private string su;
-        private string sv;
-        private long sw;
-        private int sx;
-        private long sy;
+        private List<string> putUploadFileNames = new List<string>();
+        private string uploadFileFieldName;
+        private string multipartBoundary;
+        private string multipartBoundaryLine;
+        private string multipartClosingBoundary;
+        private string uploadURL;
+        private long maxFileCount;
+        private double maxSingleFileSize;
+        private double maxTotalFileSize;
+        private byte[] pendingWriteBytes;
+        private double uploadTotalFileSize;
+        private double transferredTotalFileSize;
+        private bool isPutMode;
+        private bool isOverwriteModeForPutUpload;
+        private bool isPHPFILES;
+        private bool enableAutoIncludeFormItem;
+        private bool resetFilterToDefault;
+        private string putFileBaseName;
+        private string putFileExtension;
+        private long nextFileItemKey;
+        private int putFileNameSuffix;
+        private long currentUploadIndex;
         private bool showStatusBar;
         private bool isButtonMode;
-        private bool tb;
-        private bool tc;
-        private bool td;
-        private bool te;
-        private bool tf;
-        private bool tm;
-        private string tq = GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT;
-        private GARTEFENDoubleValue ts = new GARTEFENDoubleValue();
-        private GARTEFENDoubleValue tt = new GARTEFENDoubleValue();
+        private bool isBorderLineVisible;
+        private bool isContextMenuVisible;
+        private bool canAddFile;
+        private bool canRemoveFile;
+        private bool canUpload;
+        private bool canDropFile;
+        private string buttonPanelPosition = GARTEFENConstants.UPLOAD_MANAGER_BUTTON_PANEL_RIGHT;
+        private GARTEFENDoubleValue totalFileCountValue = new GARTEFENDoubleValue();
+        private GARTEFENDoubleValue totalFileSizeValue = new GARTEFENDoubleValue();
         private bool isExcludeBMPfile;
         private bool isButtonLock;
-        private bool ub;
+        private bool _contentLoaded;
 
         internal Border UploadManagerRootLine;
         internal Grid UploadManagerRoot;
@@ -176,7 +176,7 @@ namespace TeldaLin
 
         #region 이벤트, 이벤트 핸들러
 
-        DispatcherTimer tu = new DispatcherTimer();
+        DispatcherTimer timerImageResizeConstant = new DispatcherTimer();
 
         [ScriptableMember(ScriptAlias = "OnError")]
         public event EventHandler<GARTEFENClasses.ErrorEventArgs> OnError;
@@ -273,10 +273,10 @@ namespace TeldaLin
                 }
 
                 // The cancel-complete message goes to the monitor on both paths.
-                var cancelPacket = rz.CreateMessagePacket(MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE, string.Empty);
+                var cancelPacket = gartefenLocalMessenger.CreateMessagePacket(MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE, string.Empty);
                 // Queued through the Dispatcher so the message goes out after the listener has
                 // returned and the current UI work has finished.
-                Dispatcher.BeginInvoke(() => rz.SendMessagePacket(cancelPacket));
+                Dispatcher.BeginInvoke(() => gartefenLocalMessenger.SendMessagePacket(cancelPacket));
             }
             catch (Exception ex)
             {
@@ -379,7 +379,7 @@ namespace TeldaLin
             InitializeComponent();
 
             HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMANAGER, this);
-            HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMANAGER_COLLECTION, rt);
+            HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMANAGER_COLLECTION, gartefenDataUploadItem);
 
             this.Loaded += new RoutedEventHandler(UserControl_Loaded);
         }

@@ -89,7 +89,7 @@ namespace TeldaLin.Tests
             page.WaitFor(() => !(bool)P(F(manager, "btnRightFileUpload"), "IsEnabled"));
 
             mon.Invoke("UploadMonitor", "Cancel");
-            page.WaitFor(() => (bool)F(manager, "tl"));     // the manager's cancel flag
+            page.WaitFor(() => (bool)F(manager, "_isCanceled"));     // the manager's cancel flag
             Assert.Equal(0, Calls(page, "CloseWindow"));
             mon.Invoke("UploadMonitor", "Close");
             Assert.Equal(1, Calls(page, "CloseWindow"));

@@ -64,7 +64,7 @@ namespace TeldaLin.Tests
 
         static string[] Names(object window)
         {
-            return ((IEnumerable)Member(window, "rt")).Cast<object>().Select(i => (string)Member(i, "FileName")).ToArray();
+            return ((IEnumerable)Member(window, "gartefenDataUploadItem")).Cast<object>().Select(i => (string)Member(i, "FileName")).ToArray();
         }
 
         static string Text(object window, string name) { return (string)Member(Find(window, name), "Text"); }
@@ -91,11 +91,11 @@ namespace TeldaLin.Tests
             Assert.Equal("2", Text(w, "txtStatusTotalNumber"));
             Assert.Equal("1205", Text(w, "txtStatusTotalBytes"));
             IList columns = Columns(w);
-            object second = ((IEnumerable)Member(w, "rt")).Cast<object>().Last();
+            object second = ((IEnumerable)Member(w, "gartefenDataUploadItem")).Cast<object>().Last();
             MethodInfo cell = columns[0].GetType().GetMethod("GetCellContent", new[] { typeof(object) });
             Assert.Equal("b.txt", Member(cell.Invoke(columns[0], new[] { second }), "Text"));
             Assert.Equal("1,200", Member(cell.Invoke(columns[1], new[] { second }), "Text"));
-            object first = ((IEnumerable)Member(w, "rt")).Cast<object>().First();
+            object first = ((IEnumerable)Member(w, "gartefenDataUploadItem")).Cast<object>().First();
             Assert.Equal("5", Member(cell.Invoke(columns[1], new[] { first }), "Text"));
         }
 
@@ -272,7 +272,7 @@ namespace TeldaLin.Tests
         /// <summary>The upload itself begins behind the licence check: the method that runs after it.</summary>
         static void RunUpload(object w)
         {
-            w.GetType().GetMethod("RunUploadMethod", Any).Invoke(w, new[] { Member(w, "pendingUploadInfo") });
+            w.GetType().GetMethod("RunUploadMethod", Any).Invoke(w, new[] { Member(w, "isPutMode") });
         }
 
         /// <summary>Sets what the host gives the plug-in's page (PageHost's field).</summary>
@@ -378,7 +378,7 @@ namespace TeldaLin.Tests
                     // The connection is refused. Nothing asks for a GET yet: the method that sends it,
                     // with its own answer handler.
                     listener.Stop();
-                    w.GetType().GetMethod("wf", Any).Invoke(w, new object[] { "GET", ((IEnumerable)Member(w, "rt")).Cast<object>().Single() });
+                    w.GetType().GetMethod("SendFileRequest", Any).Invoke(w, new object[] { "GET", ((IEnumerable)Member(w, "gartefenDataUploadItem")).Cast<object>().Single() });
                 }
                 page.WaitFor(() => errors.Count > 0);
                 if (request != null) Assert.StartsWith("PUT /upload/a.txt ", request.Result);
@@ -509,7 +509,7 @@ namespace TeldaLin.Tests
                 page.WaitFor(() => Equals(state(), "Ready"));
                 Assert.Empty(ends);
                 Assert.InRange(received, 1, size - 1);
-                Assert.False((bool)Member(w, "tn"));
+                Assert.False((bool)Member(w, "_isTransferringFileItem"));
             }
             finally { listener.Stop(); if (big != null) File.Delete(big); }
         }
