@@ -48,14 +48,14 @@ namespace TeldaLin
             mnuDelete.Icon = imgDel;
             mnuTransfer.Icon = imgTransfer;
             // Each item carries its action as a GARTEFENDel in Tag, so all three items can share
-            // the single RightMenu_OnclicK handler.
+            // the single RightMenu_OnClick handler.
             mnuAdd.Tag = new GARTEFENDel(WhileFileAppend);
             mnuDelete.Tag = new GARTEFENDel(WhileFileRemove);
             mnuTransfer.Tag = new GARTEFENDel(WhileFileTransfer);
 
-            mnuAdd.Click += new RoutedEventHandler(RightMenu_OnclicK);
-            mnuDelete.Click += new RoutedEventHandler(RightMenu_OnclicK);
-            mnuTransfer.Click += new RoutedEventHandler(RightMenu_OnclicK);
+            mnuAdd.Click += new RoutedEventHandler(RightMenu_OnClick);
+            mnuDelete.Click += new RoutedEventHandler(RightMenu_OnClick);
+            mnuTransfer.Click += new RoutedEventHandler(RightMenu_OnClick);
 
             rightMouseClickMenu = new ContextMenu();
             rightMouseClickMenu.Width = 110;
@@ -64,7 +64,7 @@ namespace TeldaLin
 
             rightMouseClickMenu.VerticalContentAlignment = VerticalAlignment.Center;
 
-            // The order of these four adds fixes the indexes that SetCanAppreand, SetCanRemove and
+            // The order of these four adds fixes the indexes that SetCanAppend, SetCanRemove and
             // SetCanUpload use: 0 is add, 1 is remove, 2 is the separator and 3 is transfer.
             // Inserting or reordering items here means changing those indexes too, or the casts to
             // MenuItem will hit the Separator.
@@ -78,7 +78,7 @@ namespace TeldaLin
         }
 
         #region ContextMenuItemClick
-        private void RightMenu_OnclicK(object sender, RoutedEventArgs e)
+        private void RightMenu_OnClick(object sender, RoutedEventArgs e)
         {
             var contextMenuItem = sender as MenuItem;
             // A disabled item still raises Click here, so the handler checks IsEnabled itself;
@@ -258,7 +258,7 @@ namespace TeldaLin
                             HtmlElement TriggerElement = (HtmlElement)collection[j];
                             // A button with no id attribute has no id property to read, so this
                             // assumes every button on the page has one.
-                            if (formIDList[i].Equals(((object)((ScriptObject)TriggerElement).GetProperty("id")).ToString()))
+                            if (formIDList[i].Equals(((ScriptObject)TriggerElement).GetProperty("id").ToString()))
                             {
                                 IterativeElementsGetMethod(TriggerElement, returnvalue);
                             }
@@ -315,39 +315,39 @@ namespace TeldaLin
             if (TagName.Equals("INPUT"))
             {
                 #region GetInputValues
-                string inputType = ((object)((ScriptObject)term).GetProperty("type")).ToString().ToUpper();
+                string inputType = ((ScriptObject)term).GetProperty("type").ToString().ToUpper();
 
 
                 // Checkboxes and radios count only when checked, the way a browser submits a form.
                 // Every other input type counts only when its value is not empty.
                 if (inputType.Equals("CHECKBOX"))
                 {
-                    if (Convert.ToBoolean(((object)((ScriptObject)term).GetProperty("checked")).ToString()))
+                    if (Convert.ToBoolean(((ScriptObject)term).GetProperty("checked").ToString()))
                     {
                         CustomFormItem checkContent = new CustomFormItem();
-                        checkContent.FormKey = ((object)((ScriptObject)term).GetProperty("name")).ToString();
-                        checkContent.FormValue = ((object)((ScriptObject)term).GetProperty("value")).ToString();
+                        checkContent.FormKey = ((ScriptObject)term).GetProperty("name").ToString();
+                        checkContent.FormValue = ((ScriptObject)term).GetProperty("value").ToString();
                         Collection.Add(checkContent);
                     }
 
                 }
                 else if (inputType.Equals("RADIO"))
                 {
-                    if (Convert.ToBoolean(((object)((ScriptObject)term).GetProperty("checked")).ToString()))
+                    if (Convert.ToBoolean(((ScriptObject)term).GetProperty("checked").ToString()))
                     {
                         CustomFormItem radioContent = new CustomFormItem();
-                        radioContent.FormKey = ((object)((ScriptObject)term).GetProperty("name")).ToString();
-                        radioContent.FormValue = ((object)((ScriptObject)term).GetProperty("value")).ToString();
+                        radioContent.FormKey = ((ScriptObject)term).GetProperty("name").ToString();
+                        radioContent.FormValue = ((ScriptObject)term).GetProperty("value").ToString();
                         Collection.Add(radioContent);
                     }
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(((object)((ScriptObject)term).GetProperty("value")).ToString()))
+                    if (!string.IsNullOrEmpty(((ScriptObject)term).GetProperty("value").ToString()))
                     {
                         CustomFormItem txtContent = new CustomFormItem();
-                        txtContent.FormKey = ((object)((ScriptObject)term).GetProperty("name")).ToString();
-                        txtContent.FormValue = ((object)((ScriptObject)term).GetProperty("value")).ToString();
+                        txtContent.FormKey = ((ScriptObject)term).GetProperty("name").ToString();
+                        txtContent.FormValue = ((ScriptObject)term).GetProperty("value").ToString();
                         Collection.Add(txtContent);
                     }
                 }
@@ -365,11 +365,11 @@ namespace TeldaLin
                 {
                     // Option tag names are compared in upper case only, matching how browsers
                     // report TagName for HTML documents.
-                    if (item.TagName.Equals("OPTION") && Convert.ToBoolean(((object)((ScriptObject)item).GetProperty("selected")).ToString()))
+                    if (item.TagName.Equals("OPTION") && Convert.ToBoolean(((ScriptObject)item).GetProperty("selected").ToString()))
                     {
                         CustomFormItem selectContent = new CustomFormItem();
-                        selectContent.FormKey = ((object)((ScriptObject)term).GetProperty("name")).ToString();
-                        selectContent.FormValue = ((object)((ScriptObject)item).GetProperty("value")).ToString();
+                        selectContent.FormKey = ((ScriptObject)term).GetProperty("name").ToString();
+                        selectContent.FormValue = ((ScriptObject)item).GetProperty("value").ToString();
                         Collection.Add(selectContent);
                     }
                 }
@@ -377,11 +377,11 @@ namespace TeldaLin
 
             if (TagName.Equals("TEXTAREA"))
             {
-                if (!string.IsNullOrEmpty(((object)((ScriptObject)term).GetProperty("value")).ToString()))
+                if (!string.IsNullOrEmpty(((ScriptObject)term).GetProperty("value").ToString()))
                 {
                     CustomFormItem textAreaContent = new CustomFormItem();
-                    textAreaContent.FormKey = ((object)((ScriptObject)term).GetProperty("name")).ToString();
-                    textAreaContent.FormValue = ((object)((ScriptObject)term).GetProperty("value")).ToString();
+                    textAreaContent.FormKey = ((ScriptObject)term).GetProperty("name").ToString();
+                    textAreaContent.FormValue = ((ScriptObject)term).GetProperty("value").ToString();
                     Collection.Add(textAreaContent);
                 }
             }
@@ -425,7 +425,7 @@ namespace TeldaLin
 
                 gartefenDataUploadItem.Remove(dxwd);
                 // The shown form list is rebuilt after each single removal, not once at the end.
-                RefreshMultiDownloadItemCountAnimationValue();
+                RefreshTotalFileCountAndSize();
                 len = len - 1;
 
             }
@@ -496,7 +496,7 @@ namespace TeldaLin
             btnBottomFileUpload.IsEnabled = result;
         }
 
-        private void SetCanAppreand(bool result)
+        private void SetCanAppend(bool result)
         {
             if (result)
             {

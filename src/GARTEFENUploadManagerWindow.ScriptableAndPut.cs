@@ -197,7 +197,7 @@ namespace TeldaLin
 							formItem.FormKey = "";
 					}
 					this.gartefenDataUploadItem.Remove(fileItem);
-					this.RefreshMultiDownloadItemCountAnimationValue();
+					this.RefreshTotalFileCountAndSize();
                     icount--;
 				}
 			}

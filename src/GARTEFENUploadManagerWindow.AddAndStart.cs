@@ -14,7 +14,7 @@ namespace TeldaLin
         /// Both counters cover every item in gartefenDataUploadItem, whatever its FileItemType: totalFileSizeValue gets the summed
         /// FileSize and totalFileCountValue gets the item count.
         /// </summary>
-        private void RefreshMultiDownloadItemCountAnimationValue()
+        private void RefreshTotalFileCountAndSize()
         {
             double TotalFileSize = 0.0;
             foreach (GARTEFENFileItem oItem in gartefenDataUploadItem)
@@ -94,7 +94,7 @@ namespace TeldaLin
                         gartefenDataUploadItem.Add(oItem);
 
                         //Multi Upload Progress Bar refresh action
-                        RefreshMultiDownloadItemCountAnimationValue();
+                        RefreshTotalFileCountAndSize();
                     }
                 }
                 #endregion
@@ -293,7 +293,7 @@ namespace TeldaLin
                     gartefenDataUploadItem.Add(oItem);
 
                     //Multi Upload Progress Bar refresh action
-                    RefreshMultiDownloadItemCountAnimationValue();
+                    RefreshTotalFileCountAndSize();
                 }
             }
         }

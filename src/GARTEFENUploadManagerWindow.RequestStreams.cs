@@ -25,8 +25,8 @@ namespace TeldaLin
             try
             {
                 PostUploadBox postUploadBox = (PostUploadBox)result.AsyncState;
-                HttpWebRequest goGoRequest = postUploadBox.GoGoRequest;
-                Stream stream = goGoRequest.EndGetRequestStream(result);
+                HttpWebRequest request = postUploadBox.GoGoRequest;
+                Stream stream = request.EndGetRequestStream(result);
                 OpenFileUploadPacket openFileUploadPacket = new OpenFileUploadPacket();
                 int num = 0;
                 // Only items of the file type are counted, so the total sent in the open packet
@@ -66,7 +66,7 @@ namespace TeldaLin
                         continue;
                     }
                     stream.Close();
-                    goGoRequest.Abort();
+                    request.Abort();
                     base.Dispatcher.BeginInvoke(new Action(this.CancelDuringFormItems));
                     return;
                 }
@@ -106,7 +106,7 @@ namespace TeldaLin
                     if (this._isCanceled)
                     {
                         stream.Close();
-                        goGoRequest.Abort();
+                        request.Abort();
                         base.Dispatcher.BeginInvoke(new Action(this.CancelBeforeFileHeader));
                         return;
                     }
@@ -126,7 +126,7 @@ namespace TeldaLin
                         if (this._isCanceled)
                         {
                             stream.Close();
-                            goGoRequest.Abort();
+                            request.Abort();
                             base.Dispatcher.BeginInvoke(new Action(this.CancelDuringFileData));
                             return;
                         }
@@ -173,7 +173,7 @@ namespace TeldaLin
                     if (this._isCanceled)
                     {
                         stream.Close();
-                        goGoRequest.Abort();
+                        request.Abort();
                         base.Dispatcher.BeginInvoke(new Action(this.CancelAfterFileData));
                         return;
                     }
@@ -202,13 +202,13 @@ namespace TeldaLin
                 else
                 {
                     stream.Close();
-                    goGoRequest.Abort();
+                    request.Abort();
                     base.Dispatcher.BeginInvoke(new Action(this.ResumeUpload));
                     return;
                 }
                 stream.Close();
                 // The response is requested only after the body stream is closed.
-                goGoRequest.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), goGoRequest);
+                request.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), request);
                 // Boundary and header strings are cleared after a complete body, so they must be
                 // rebuilt before the next multipart upload.
                 this.multipartBoundary = string.Empty;
@@ -236,7 +236,7 @@ namespace TeldaLin
             try
             {
                 PutUploadBox putUploadBox = (PutUploadBox)result.AsyncState;
-                HttpWebRequest goGoRequest = putUploadBox.GoGoRequest;
+                HttpWebRequest request = putUploadBox.GoGoRequest;
                 GARTEFENFileItem uploadItem = putUploadBox.UploadItem;
                 StartUploadFilePacket startUploadFilePacket = new StartUploadFilePacket();
                 startUploadFilePacket.SelectedItemIndex = this.currentUploadIndex;
@@ -252,7 +252,7 @@ namespace TeldaLin
                 // Timing starts before the request stream is obtained, so the time spent opening
                 // the stream counts toward this file's speed.
                 int tickCount = Environment.TickCount;
-                using (Stream stream = goGoRequest.EndGetRequestStream(result))
+                using (Stream stream = request.EndGetRequestStream(result))
                 {
                     try
                     {
@@ -281,7 +281,7 @@ namespace TeldaLin
                             else
                             {
                                 stream.Close();
-                                goGoRequest.Abort();
+                                request.Abort();
                                 base.Dispatcher.BeginInvoke(new Action(this.ContinueUpload));
                                 return;
                             }
@@ -356,7 +356,7 @@ namespace TeldaLin
                     stream.Close();
                 }
                 // Runs only when the body loop completed without a stop or an error.
-                goGoRequest.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), goGoRequest);
+                request.BeginGetResponse(new AsyncCallback(this.OnUploadResponse), request);
             }
             catch (Exception exception)
             {

@@ -266,7 +266,7 @@ namespace TeldaLin {
 
             // The status totals are refreshed only after both the row and its form item are in
             // place.
-            RefreshMultiDownloadItemCountAnimationValue();
+            RefreshTotalFileCountAndSize();
         }
 
         [ScriptableMember(ScriptAlias = "VisibleBorderLine")]
@@ -315,7 +315,7 @@ namespace TeldaLin {
             }
             set {
                 canAddFile = value;
-                SetCanAppreand(canAddFile);
+                SetCanAppend(canAddFile);
             }
         }
 
