@@ -1662,13 +1662,13 @@ namespace TeldaLin
 						// ClientHttp is used so the Range header and custom headers can be set,
 						// since the browser stack does not allow them. Read buffering is off, so
 						// the response stream can be read in chunks as data arrives.
-						HttpWebRequest goGoRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(targetFileItem.DownloadURL));
-						goGoRequest.Method = GARTEFENConstants.HTTP_METHOD_GET;
+						HttpWebRequest downloadRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(targetFileItem.DownloadURL));
+						downloadRequest.Method = GARTEFENConstants.HTTP_METHOD_GET;
 
-						goGoRequest.AllowReadStreamBuffering = false;
-						goGoRequest.AllowWriteStreamBuffering = false;
-						goGoRequest.UseDefaultCredentials = true;
-						goGoRequest.CookieContainer = new CookieContainer();
+						downloadRequest.AllowReadStreamBuffering = false;
+						downloadRequest.AllowWriteStreamBuffering = false;
+						downloadRequest.UseDefaultCredentials = true;
+						downloadRequest.CookieContainer = new CookieContainer();
 
 						// The page's cookies are copied by hand into a fresh container for the
 						// document URI, because the client stack does not share the browser's
@@ -1684,7 +1684,7 @@ namespace TeldaLin
 							{
 								try
 								{
-									goGoRequest.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(splitCookieValues[0].Trim(), copyCookieValues.Trim().Substring(splitCookieValues[0].Length + 1).Trim()));
+									downloadRequest.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(splitCookieValues[0].Trim(), copyCookieValues.Trim().Substring(splitCookieValues[0].Length + 1).Trim()));
 								}
 								catch ( Exception ex )
 								{
@@ -1696,18 +1696,18 @@ namespace TeldaLin
 						// The Range offset is the current length of the save stream. For a paused
 						// item that is the number of bytes already written, which lets the server
 						// resume from there.
-						goGoRequest.Headers[HttpRequestHeader.Range] = string.Format(GARTEFENConstants.REQUEST_DOWNLOAD_HTTP_HEADER_RESUME, targetFileItem.DownloadStream.Length);
+						downloadRequest.Headers[HttpRequestHeader.Range] = string.Format(GARTEFENConstants.REQUEST_DOWNLOAD_HTTP_HEADER_RESUME, targetFileItem.DownloadStream.Length);
 
 						// Headers supplied by the page are applied last, so they override anything
 						// set above under the same name.
 						foreach ( KeyValuePair<string, string> headerField in m_DownloadHTTPHeaders )
 						{
-							goGoRequest.Headers[headerField.Key] = headerField.Value;
+							downloadRequest.Headers[headerField.Key] = headerField.Value;
 						}
 
 						try
 						{
-							goGoRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, GoGoRequest = goGoRequest, DownloadItem = targetFileItem });
+							downloadRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, GoGoRequest = downloadRequest, DownloadItem = targetFileItem });
 						}
 						catch ( WebException ex )
 						{
@@ -1810,21 +1810,21 @@ namespace TeldaLin
 			
 			private void OnDownloadHTTPResponse(IAsyncResult asyncResult)
 			{
-				DownloadBox notifyBox = (DownloadBox)asyncResult.AsyncState;
+				DownloadBox downloadBox = (DownloadBox)asyncResult.AsyncState;
 
 				int nDownloadFileItemIndex = 0;
-				HttpWebRequest goGoRequest = null;
-				HttpWebResponse goGoResponse = null;
+				HttpWebRequest downloadRequest = null;
+				HttpWebResponse downloadResponse = null;
 				GARTEFENFileItem targetFile = null;
 
 				try
 				{
 					try
 					{
-						nDownloadFileItemIndex = notifyBox.DownloadFileItemIndex;
-						goGoRequest = notifyBox.GoGoRequest;
-						goGoResponse = (HttpWebResponse)goGoRequest.EndGetResponse(asyncResult);
-						targetFile = notifyBox.DownloadItem;
+						nDownloadFileItemIndex = downloadBox.DownloadFileItemIndex;
+						downloadRequest = downloadBox.GoGoRequest;
+						downloadResponse = (HttpWebResponse)downloadRequest.EndGetResponse(asyncResult);
+						targetFile = downloadBox.DownloadItem;
 
 						StartDownloadFilePacket startPacket = new StartDownloadFilePacket();
 						startPacket.SelectedItemIndex = m_llTransferringIndex;
@@ -1843,7 +1843,7 @@ namespace TeldaLin
 
 						int nStartTick = Environment.TickCount;
 
-						using ( System.IO.Stream targetResponseStream = goGoResponse.GetResponseStream() )
+						using ( System.IO.Stream targetResponseStream = downloadResponse.GetResponseStream() )
 						{
 							try
 							{
@@ -1894,7 +1894,7 @@ namespace TeldaLin
 										// by a Range request from its current length.
 										targetFile.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_PAUSE;
 										targetResponseStream.Close();
-										goGoRequest.Abort();
+										downloadRequest.Abort();
 
 										this.Dispatcher.BeginInvoke(new Action(ControlCenter_OnCloseTransferring));
 										// This return still runs the finally block. That block
@@ -2018,14 +2018,14 @@ namespace TeldaLin
 					// error or pause stops the sequence at this item.
 					this.Dispatcher.BeginInvoke(() =>
 					{
-						if ( null != goGoResponse )
+						if ( null != downloadResponse )
 						{
-							goGoResponse.Close();
+							downloadResponse.Close();
 						}
 
-						if ( null != goGoRequest )
+						if ( null != downloadRequest )
 						{
-							goGoRequest.Abort();
+							downloadRequest.Abort();
 						}
 
 						if ( null != targetFile )
