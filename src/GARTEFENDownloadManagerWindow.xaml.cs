@@ -624,7 +624,7 @@ namespace TeldaLin
 				}
 			}
 
-			private void Img_MultiDownload_Click(object sender, RoutedEventArgs eventPack)
+			private void Img_MultiDownload_Click(object sender, RoutedEventArgs e)
 			{
 				ControlCenter_ClickTransferButton();
 			}
@@ -635,25 +635,25 @@ namespace TeldaLin
 				e.Row.MouseRightButtonDown -= new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 				e.Row.MouseRightButtonDown += new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 
-				TextBlock fileNameRow = null;
+				TextBlock fileNameCell = null;
 
 				if ( m_bMultiDownloadMode == true )
 				{
-					fileNameRow = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1].GetCellContent(e.Row) as TextBlock;
-					fileNameRow.UseLayoutRounding = true;
+					fileNameCell = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1].GetCellContent(e.Row) as TextBlock;
+					fileNameCell.UseLayoutRounding = true;
 				}
 				else
 				{
-					fileNameRow = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(e.Row) as TextBlock;
-					fileNameRow.UseLayoutRounding = true;
+					fileNameCell = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(e.Row) as TextBlock;
+					fileNameCell.UseLayoutRounding = true;
 				}
 
-				if ( fileNameRow != null )
+				if ( fileNameCell != null )
 				{
 					string szFileAdditionalMessage = (e.Row.DataContext as GARTEFENFileItem).ToolTipFileName;
 					if ( string.IsNullOrEmpty(szFileAdditionalMessage) == false )
 					{
-						ToolTipService.SetToolTip(fileNameRow, (e.Row.DataContext as GARTEFENFileItem).ToolTipFileName);
+						ToolTipService.SetToolTip(fileNameCell, (e.Row.DataContext as GARTEFENFileItem).ToolTipFileName);
 					}
 				}
 			}
@@ -682,12 +682,12 @@ namespace TeldaLin
 							{
 								if ( m_bMultiDownloadMode == true )
 								{
-									DataGridColumn lastColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
-									double lastColumnWidth = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth;
+									DataGridColumn nameColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
+									double nameColumnWidth = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth;
 
-									if ( lastColumnWidth > 17 )
+									if ( nameColumnWidth > 17 )
 									{
-										lastColumn.Width = new DataGridLength(lastColumnWidth - 17, DataGridLengthUnitType.Pixel);
+										nameColumn.Width = new DataGridLength(nameColumnWidth - 17, DataGridLengthUnitType.Pixel);
 									}
 								}
 								else
@@ -710,8 +710,8 @@ namespace TeldaLin
 							{
 								if ( m_bMultiDownloadMode == true )
 								{
-									DataGridColumn lastColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
-									lastColumn.Width = new DataGridLength((GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth + 17, DataGridLengthUnitType.Pixel);
+									DataGridColumn nameColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
+									nameColumn.Width = new DataGridLength((GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth + 17, DataGridLengthUnitType.Pixel);
 								}
 								else
 								{
@@ -752,12 +752,12 @@ namespace TeldaLin
 				if ( m_bMultiDownloadMode == true )
 				{
 					double dTotalWidth = 0;
-					foreach ( DataGridColumn columnOfSquare in targetDataGrid.Columns )
+					foreach ( DataGridColumn column in targetDataGrid.Columns )
 					{
-						if ( columnOfSquare == targetDataGrid.Columns[0] )
+						if ( column == targetDataGrid.Columns[0] )
 						{
-							columnOfSquare.Width = new DataGridLength(columnOfSquare.MinWidth, DataGridLengthUnitType.Pixel);
-							dTotalWidth = columnOfSquare.MinWidth;
+							column.Width = new DataGridLength(column.MinWidth, DataGridLengthUnitType.Pixel);
+							dTotalWidth = column.MinWidth;
 						}
 						else
 						{
@@ -765,7 +765,7 @@ namespace TeldaLin
 							// column, in proportion to their MinWidth. With no grid MinWidth,
 							// MinWidth is treated as a percentage. Example: MinWidth 75 on a
 							// 422-px grid with a 22-px checkbox gives 300 px.
-							columnOfSquare.Width = ( targetDataGrid.MinWidth > 0 ) ? new DataGridLength(columnOfSquare.MinWidth / targetDataGrid.MinWidth * ( targetDataGrid.ActualWidth - dTotalWidth ), DataGridLengthUnitType.Pixel) : new DataGridLength(columnOfSquare.MinWidth * (targetDataGrid.ActualWidth - dTotalWidth) / 100, DataGridLengthUnitType.Pixel);
+							column.Width = ( targetDataGrid.MinWidth > 0 ) ? new DataGridLength(column.MinWidth / targetDataGrid.MinWidth * ( targetDataGrid.ActualWidth - dTotalWidth ), DataGridLengthUnitType.Pixel) : new DataGridLength(column.MinWidth * (targetDataGrid.ActualWidth - dTotalWidth) / 100, DataGridLengthUnitType.Pixel);
 						}
 					}
 				}
@@ -785,11 +785,11 @@ namespace TeldaLin
 			{
 				try
 				{
-					Button buttonStackPanel = e.OriginalSource as Button;
+					Button clickedButton = e.OriginalSource as Button;
 
-					if ( buttonStackPanel != null )
+					if ( clickedButton != null )
 					{
-						GARTEFENFileItem fileItem = buttonStackPanel.DataContext as GARTEFENFileItem;
+						GARTEFENFileItem fileItem = clickedButton.DataContext as GARTEFENFileItem;
 				
 						if ( fileItem != null )
 						{
@@ -1085,10 +1085,10 @@ namespace TeldaLin
 				set
 				{
 					// A blank or whitespace value keeps the previous postfix.
-					string szEff = value.Trim();
-					if ( string.IsNullOrEmpty(szEff) == false )
+					string szPostfixName = value.Trim();
+					if ( string.IsNullOrEmpty(szPostfixName) == false )
 					{
-						m_szEventPostfixName = szEff;
+						m_szEventPostfixName = szPostfixName;
 					}
 				}
 			}
@@ -1404,11 +1404,11 @@ namespace TeldaLin
 			{
 				try
 				{
-					CheckBox carteTopo = sender as CheckBox;
+					CheckBox checkBox = sender as CheckBox;
 
-					if ( carteTopo != null )
+					if ( checkBox != null )
 					{
-						GARTEFENFileItem fileItem = carteTopo.DataContext as GARTEFENFileItem;
+						GARTEFENFileItem fileItem = checkBox.DataContext as GARTEFENFileItem;
 
 						if ( fileItem != null )
 						{
@@ -1429,7 +1429,7 @@ namespace TeldaLin
 								}
 								catch ( Exception ex1 )
 								{
-									carteTopo.IsChecked = false;
+									checkBox.IsChecked = false;
 									fileItem.IsCheckedMultiDownloadItem = false;
 									fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 									ControlCenter_CalculateItemForOnLoadingMode();
@@ -1439,7 +1439,7 @@ namespace TeldaLin
 							}
 							else
 							{
-								carteTopo.IsChecked = false;
+								checkBox.IsChecked = false;
 								fileItem.IsCheckedMultiDownloadItem = false;
 								fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 								ControlCenter_CalculateItemForOnLoadingMode();
@@ -1457,8 +1457,8 @@ namespace TeldaLin
 			/// </summary>
 			private void GartefenCheckBoxStackPanel_UncheckedCheckBoxCallBack(object sender, RoutedEventArgs e)
 			{
-				CheckBox carteTopo = sender as CheckBox;
-				GARTEFENFileItem fileItem = carteTopo.DataContext as GARTEFENFileItem;
+				CheckBox checkBox = sender as CheckBox;
+				GARTEFENFileItem fileItem = checkBox.DataContext as GARTEFENFileItem;
 
 				fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 				fileItem.TransferedSize = 0;
