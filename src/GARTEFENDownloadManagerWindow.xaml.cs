@@ -526,7 +526,7 @@ namespace TeldaLin
 					GARTEFENDownloadDataGrid.GartefenDataGrid.MouseRightButtonDown -= new MouseButtonEventHandler(GartefenDataGrid_MouseRightButtonDown);
 					GARTEFENCheckBoxStackPanel.CheckBoxCallBack -= new CheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_CheckedCheckBoxCallBack);
 					GARTEFENCheckBoxStackPanel.UnCheckBoxCallBack -= new UncheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_UncheckedCheckBoxCallBack);
-					btnMultiDownload.Click -= new RoutedEventHandler(Img_MultiDownload_Click);
+					btnMultiDownload.Click -= new RoutedEventHandler(btnMultiDownload_Click);
 				}
 				else
 				{
@@ -606,7 +606,7 @@ namespace TeldaLin
 					GARTEFENCheckBoxStackPanel.CheckBoxCallBack += new CheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_CheckedCheckBoxCallBack);
 					GARTEFENCheckBoxStackPanel.UnCheckBoxCallBack += new UncheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_UncheckedCheckBoxCallBack);
 
-					btnMultiDownload.Click += new RoutedEventHandler(Img_MultiDownload_Click);
+					btnMultiDownload.Click += new RoutedEventHandler(btnMultiDownload_Click);
 				}
 				else
 				{
@@ -624,7 +624,7 @@ namespace TeldaLin
 				}
 			}
 
-			private void Img_MultiDownload_Click(object sender, RoutedEventArgs e)
+			private void btnMultiDownload_Click(object sender, RoutedEventArgs e)
 			{
 				ControlCenter_ClickTransferButton();
 			}
@@ -1045,17 +1045,17 @@ namespace TeldaLin
 				for ( int i = nItemCount; i > 0; i-- )
 				{
 					GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
-					StackPanel bridgeStackPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
+					StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
 
-					if ( null == bridgeStackPanel )
+					if ( null == cellPanel )
 						continue;
 
-					for ( int j = 0; j < bridgeStackPanel.Children.Count; j++ )
+					for ( int j = 0; j < cellPanel.Children.Count; j++ )
 					{
-						if ( bridgeStackPanel.Children[j] is CheckBox )
+						if ( cellPanel.Children[j] is CheckBox )
 						{
-							CheckBox bridgeCheckBox = bridgeStackPanel.Children[j] as CheckBox;
-							bridgeCheckBox.IsChecked = false;
+							CheckBox cellCheckBox = cellPanel.Children[j] as CheckBox;
+							cellCheckBox.IsChecked = false;
 							fileItem.IsCheckedMultiDownloadItem = false;
 						}
 					}
@@ -1345,17 +1345,17 @@ namespace TeldaLin
 					for ( int i = m_FileCollection.Count; i > 0; i-- )
 					{
 						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
-						StackPanel bridgeStackPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
+						StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
 
-						if ( null == bridgeStackPanel )
+						if ( null == cellPanel )
 							continue;
 
-						for ( int j = 0; j < bridgeStackPanel.Children.Count; j++ )
+						for ( int j = 0; j < cellPanel.Children.Count; j++ )
 						{
-							if ( bridgeStackPanel.Children[j] is CheckBox )
+							if ( cellPanel.Children[j] is CheckBox )
 							{
-								CheckBox bridgeCheckBox = bridgeStackPanel.Children[j] as CheckBox;
-								bridgeCheckBox.IsEnabled = bEnabled;
+								CheckBox cellCheckBox = cellPanel.Children[j] as CheckBox;
+								cellCheckBox.IsEnabled = bEnabled;
 							}
 						}
 					}
@@ -1365,26 +1365,26 @@ namespace TeldaLin
 					for ( int i = m_FileCollection.Count; i > 0; i-- )
 					{
 						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
-						StackPanel bridgeStackPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[2].GetCellContent(fileItem) as StackPanel;
+						StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[2].GetCellContent(fileItem) as StackPanel;
 
-						if ( null == bridgeStackPanel )
+						if ( null == cellPanel )
 							continue;
 
-						for ( int j = 0; j < bridgeStackPanel.Children.Count; j++ )
+						for ( int j = 0; j < cellPanel.Children.Count; j++ )
 						{
-							if ( bridgeStackPanel.Children[j] is Button )
+							if ( cellPanel.Children[j] is Button )
 							{
-								Button bridgeButton = bridgeStackPanel.Children[j] as Button;
+								Button cellButton = cellPanel.Children[j] as Button;
 
 								if ( bEnabled )
 								{
-									bridgeButton.IsEnabled = bEnabled;
-									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+									cellButton.IsEnabled = bEnabled;
+									cellButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 								}
 								else
 								{
-									bridgeButton.IsEnabled = bEnabled;
-									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+									cellButton.IsEnabled = bEnabled;
+									cellButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 								}
 							}
 						}
