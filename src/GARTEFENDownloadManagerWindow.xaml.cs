@@ -544,7 +544,7 @@ namespace TeldaLin
 				int nCount = m_FileCollection.Count;
 				for ( int i = nCount-1; i >= 0; i-- )
 				{
-					GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i);
+					GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i);
 					if ( fileItem != null )
 					{
 						try
@@ -1044,7 +1044,7 @@ namespace TeldaLin
 				// visited. Rows that are not realized have no cell content and are skipped.
 				for ( int i = nItemCount; i > 0; i-- )
 				{
-					GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
+					GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i-1);
 					StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
 
 					if ( null == cellPanel )
@@ -1296,7 +1296,7 @@ namespace TeldaLin
 				{
 					for ( int i = 0; i < m_FileCollection.Count; i++ )
 					{
-						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i);
+						GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i);
 
 						fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 						fileItem.FileName = string.Empty;
@@ -1329,7 +1329,7 @@ namespace TeldaLin
 						if ( m_bEnableTransferButton )
 						{
 							btnMultiDownload.IsEnabled = bEnabled;
-							btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+							btnMultiDownload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 							((MenuItem)m_listContextMenu.Items[0]).IsEnabled = bEnabled;
 							VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
 						}
@@ -1337,14 +1337,14 @@ namespace TeldaLin
 					else
 					{
 						btnMultiDownload.IsEnabled = bEnabled;
-						btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+						btnMultiDownload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 					}
 
 					// This walks the items from Count down to 1 and changes only realized rows. A
 					// row realized later keeps its default state.
 					for ( int i = m_FileCollection.Count; i > 0; i-- )
 					{
-						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
+						GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i-1);
 						StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
 
 						if ( null == cellPanel )
@@ -1364,7 +1364,7 @@ namespace TeldaLin
 				{
 					for ( int i = m_FileCollection.Count; i > 0; i-- )
 					{
-						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
+						GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i-1);
 						StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[2].GetCellContent(fileItem) as StackPanel;
 
 						if ( null == cellPanel )
@@ -1379,12 +1379,12 @@ namespace TeldaLin
 								if ( bEnabled )
 								{
 									cellButton.IsEnabled = bEnabled;
-									cellButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+									cellButton.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 								}
 								else
 								{
 									cellButton.IsEnabled = bEnabled;
-									cellButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+									cellButton.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 								}
 							}
 						}
@@ -1651,7 +1651,7 @@ namespace TeldaLin
 						return;
 					}
 
-					GARTEFENFileItem targetFileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(nTargetItemIndex);
+					GARTEFENFileItem targetFileItem = m_FileCollection.GetItemAt(nTargetItemIndex);
 
 					if ( null == targetFileItem )
 						return;
