@@ -1851,7 +1851,7 @@ namespace TeldaLin
 								// 10,000-byte file gets a 10,000-byte buffer. A FileSize of 0
 								// gives a zero-length buffer, so the first Read returns 0 at once
 								// and the item is marked finished with nothing written.
-								byte[] downloadBuffer = new byte[(int)Math.Min(65536.0, targetFile.FileSize)];
+								byte[] downloadBuffer = new byte[(int)Math.Min(GARTEFENConstants.FILE_DOWNLOAD_BUFFER_SIZE, targetFile.FileSize)];
 								double downloadedSize = 0;
 								int readSize = 0;
 
