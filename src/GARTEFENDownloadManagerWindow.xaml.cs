@@ -526,7 +526,7 @@ namespace TeldaLin
 					GARTEFENDownloadDataGrid.GartefenDataGrid.MouseRightButtonDown -= new MouseButtonEventHandler(GartefenDataGrid_MouseRightButtonDown);
 					GARTEFENCheckBoxStackPanel.CheckBoxCallBack -= new CheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_CheckedCheckBoxCallBack);
 					GARTEFENCheckBoxStackPanel.UnCheckBoxCallBack -= new UncheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_UncheckedCheckBoxCallBack);
-					btnMultiDownload.Click -= new RoutedEventHandler(Img_MultiDownload_Click);
+					btnMultiDownload.Click -= new RoutedEventHandler(btnMultiDownload_Click);
 				}
 				else
 				{
@@ -544,7 +544,7 @@ namespace TeldaLin
 				int nCount = m_FileCollection.Count;
 				for ( int i = nCount-1; i >= 0; i-- )
 				{
-					GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i);
+					GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i);
 					if ( fileItem != null )
 					{
 						try
@@ -606,7 +606,7 @@ namespace TeldaLin
 					GARTEFENCheckBoxStackPanel.CheckBoxCallBack += new CheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_CheckedCheckBoxCallBack);
 					GARTEFENCheckBoxStackPanel.UnCheckBoxCallBack += new UncheckedCheckBoxDelegate(GartefenCheckBoxStackPanel_UncheckedCheckBoxCallBack);
 
-					btnMultiDownload.Click += new RoutedEventHandler(Img_MultiDownload_Click);
+					btnMultiDownload.Click += new RoutedEventHandler(btnMultiDownload_Click);
 				}
 				else
 				{
@@ -624,7 +624,7 @@ namespace TeldaLin
 				}
 			}
 
-			private void Img_MultiDownload_Click(object sender, RoutedEventArgs eventPack)
+			private void btnMultiDownload_Click(object sender, RoutedEventArgs e)
 			{
 				ControlCenter_ClickTransferButton();
 			}
@@ -635,25 +635,25 @@ namespace TeldaLin
 				e.Row.MouseRightButtonDown -= new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 				e.Row.MouseRightButtonDown += new MouseButtonEventHandler(DataGridRow_MouseRightButtonDown);
 
-				TextBlock fileNameRow = null;
+				TextBlock fileNameCell = null;
 
 				if ( m_bMultiDownloadMode == true )
 				{
-					fileNameRow = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1].GetCellContent(e.Row) as TextBlock;
-					fileNameRow.UseLayoutRounding = true;
+					fileNameCell = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1].GetCellContent(e.Row) as TextBlock;
+					fileNameCell.UseLayoutRounding = true;
 				}
 				else
 				{
-					fileNameRow = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(e.Row) as TextBlock;
-					fileNameRow.UseLayoutRounding = true;
+					fileNameCell = this.GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(e.Row) as TextBlock;
+					fileNameCell.UseLayoutRounding = true;
 				}
 
-				if ( fileNameRow != null )
+				if ( fileNameCell != null )
 				{
 					string szFileAdditionalMessage = (e.Row.DataContext as GARTEFENFileItem).ToolTipFileName;
 					if ( string.IsNullOrEmpty(szFileAdditionalMessage) == false )
 					{
-						ToolTipService.SetToolTip(fileNameRow, (e.Row.DataContext as GARTEFENFileItem).ToolTipFileName);
+						ToolTipService.SetToolTip(fileNameCell, (e.Row.DataContext as GARTEFENFileItem).ToolTipFileName);
 					}
 				}
 			}
@@ -682,12 +682,12 @@ namespace TeldaLin
 							{
 								if ( m_bMultiDownloadMode == true )
 								{
-									DataGridColumn lastColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
-									double lastColumnWidth = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth;
+									DataGridColumn nameColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
+									double nameColumnWidth = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth;
 
-									if ( lastColumnWidth > 17 )
+									if ( nameColumnWidth > 17 )
 									{
-										lastColumn.Width = new DataGridLength(lastColumnWidth - 17, DataGridLengthUnitType.Pixel);
+										nameColumn.Width = new DataGridLength(nameColumnWidth - 17, DataGridLengthUnitType.Pixel);
 									}
 								}
 								else
@@ -710,8 +710,8 @@ namespace TeldaLin
 							{
 								if ( m_bMultiDownloadMode == true )
 								{
-									DataGridColumn lastColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
-									lastColumn.Width = new DataGridLength((GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth + 17, DataGridLengthUnitType.Pixel);
+									DataGridColumn nameColumn = (GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]);
+									nameColumn.Width = new DataGridLength((GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[1]).ActualWidth + 17, DataGridLengthUnitType.Pixel);
 								}
 								else
 								{
@@ -752,12 +752,12 @@ namespace TeldaLin
 				if ( m_bMultiDownloadMode == true )
 				{
 					double dTotalWidth = 0;
-					foreach ( DataGridColumn columnOfSquare in targetDataGrid.Columns )
+					foreach ( DataGridColumn column in targetDataGrid.Columns )
 					{
-						if ( columnOfSquare == targetDataGrid.Columns[0] )
+						if ( column == targetDataGrid.Columns[0] )
 						{
-							columnOfSquare.Width = new DataGridLength(columnOfSquare.MinWidth, DataGridLengthUnitType.Pixel);
-							dTotalWidth = columnOfSquare.MinWidth;
+							column.Width = new DataGridLength(column.MinWidth, DataGridLengthUnitType.Pixel);
+							dTotalWidth = column.MinWidth;
 						}
 						else
 						{
@@ -765,7 +765,7 @@ namespace TeldaLin
 							// column, in proportion to their MinWidth. With no grid MinWidth,
 							// MinWidth is treated as a percentage. Example: MinWidth 75 on a
 							// 422-px grid with a 22-px checkbox gives 300 px.
-							columnOfSquare.Width = ( targetDataGrid.MinWidth > 0 ) ? new DataGridLength(columnOfSquare.MinWidth / targetDataGrid.MinWidth * ( targetDataGrid.ActualWidth - dTotalWidth ), DataGridLengthUnitType.Pixel) : new DataGridLength(columnOfSquare.MinWidth * (targetDataGrid.ActualWidth - dTotalWidth) / 100, DataGridLengthUnitType.Pixel);
+							column.Width = ( targetDataGrid.MinWidth > 0 ) ? new DataGridLength(column.MinWidth / targetDataGrid.MinWidth * ( targetDataGrid.ActualWidth - dTotalWidth ), DataGridLengthUnitType.Pixel) : new DataGridLength(column.MinWidth * (targetDataGrid.ActualWidth - dTotalWidth) / 100, DataGridLengthUnitType.Pixel);
 						}
 					}
 				}
@@ -785,11 +785,11 @@ namespace TeldaLin
 			{
 				try
 				{
-					Button buttonStackPanel = e.OriginalSource as Button;
+					Button clickedButton = e.OriginalSource as Button;
 
-					if ( buttonStackPanel != null )
+					if ( clickedButton != null )
 					{
-						GARTEFENFileItem fileItem = buttonStackPanel.DataContext as GARTEFENFileItem;
+						GARTEFENFileItem fileItem = clickedButton.DataContext as GARTEFENFileItem;
 				
 						if ( fileItem != null )
 						{
@@ -1044,18 +1044,18 @@ namespace TeldaLin
 				// visited. Rows that are not realized have no cell content and are skipped.
 				for ( int i = nItemCount; i > 0; i-- )
 				{
-					GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
-					StackPanel bridgeStackPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
+					GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i-1);
+					StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
 
-					if ( null == bridgeStackPanel )
+					if ( null == cellPanel )
 						continue;
 
-					for ( int j = 0; j < bridgeStackPanel.Children.Count; j++ )
+					for ( int j = 0; j < cellPanel.Children.Count; j++ )
 					{
-						if ( bridgeStackPanel.Children[j] is CheckBox )
+						if ( cellPanel.Children[j] is CheckBox )
 						{
-							CheckBox bridgeCheckBox = bridgeStackPanel.Children[j] as CheckBox;
-							bridgeCheckBox.IsChecked = false;
+							CheckBox cellCheckBox = cellPanel.Children[j] as CheckBox;
+							cellCheckBox.IsChecked = false;
 							fileItem.IsCheckedMultiDownloadItem = false;
 						}
 					}
@@ -1085,10 +1085,10 @@ namespace TeldaLin
 				set
 				{
 					// A blank or whitespace value keeps the previous postfix.
-					string szEff = value.Trim();
-					if ( string.IsNullOrEmpty(szEff) == false )
+					string szPostfixName = value.Trim();
+					if ( string.IsNullOrEmpty(szPostfixName) == false )
 					{
-						m_szEventPostfixName = szEff;
+						m_szEventPostfixName = szPostfixName;
 					}
 				}
 			}
@@ -1296,7 +1296,7 @@ namespace TeldaLin
 				{
 					for ( int i = 0; i < m_FileCollection.Count; i++ )
 					{
-						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i);
+						GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i);
 
 						fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 						fileItem.FileName = string.Empty;
@@ -1329,7 +1329,7 @@ namespace TeldaLin
 						if ( m_bEnableTransferButton )
 						{
 							btnMultiDownload.IsEnabled = bEnabled;
-							btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+							btnMultiDownload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 							((MenuItem)m_listContextMenu.Items[0]).IsEnabled = bEnabled;
 							VisualStateManager.GoToState((MenuItem)m_listContextMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
 						}
@@ -1337,25 +1337,25 @@ namespace TeldaLin
 					else
 					{
 						btnMultiDownload.IsEnabled = bEnabled;
-						btnMultiDownload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+						btnMultiDownload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 					}
 
 					// This walks the items from Count down to 1 and changes only realized rows. A
 					// row realized later keeps its default state.
 					for ( int i = m_FileCollection.Count; i > 0; i-- )
 					{
-						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
-						StackPanel bridgeStackPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
+						GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i-1);
+						StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[0].GetCellContent(fileItem) as StackPanel;
 
-						if ( null == bridgeStackPanel )
+						if ( null == cellPanel )
 							continue;
 
-						for ( int j = 0; j < bridgeStackPanel.Children.Count; j++ )
+						for ( int j = 0; j < cellPanel.Children.Count; j++ )
 						{
-							if ( bridgeStackPanel.Children[j] is CheckBox )
+							if ( cellPanel.Children[j] is CheckBox )
 							{
-								CheckBox bridgeCheckBox = bridgeStackPanel.Children[j] as CheckBox;
-								bridgeCheckBox.IsEnabled = bEnabled;
+								CheckBox cellCheckBox = cellPanel.Children[j] as CheckBox;
+								cellCheckBox.IsEnabled = bEnabled;
 							}
 						}
 					}
@@ -1364,27 +1364,27 @@ namespace TeldaLin
 				{
 					for ( int i = m_FileCollection.Count; i > 0; i-- )
 					{
-						GARTEFENFileItem fileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(i-1);
-						StackPanel bridgeStackPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[2].GetCellContent(fileItem) as StackPanel;
+						GARTEFENFileItem fileItem = m_FileCollection.GetItemAt(i-1);
+						StackPanel cellPanel = GARTEFENDownloadDataGrid.GartefenDataGrid.Columns[2].GetCellContent(fileItem) as StackPanel;
 
-						if ( null == bridgeStackPanel )
+						if ( null == cellPanel )
 							continue;
 
-						for ( int j = 0; j < bridgeStackPanel.Children.Count; j++ )
+						for ( int j = 0; j < cellPanel.Children.Count; j++ )
 						{
-							if ( bridgeStackPanel.Children[j] is Button )
+							if ( cellPanel.Children[j] is Button )
 							{
-								Button bridgeButton = bridgeStackPanel.Children[j] as Button;
+								Button cellButton = cellPanel.Children[j] as Button;
 
 								if ( bEnabled )
 								{
-									bridgeButton.IsEnabled = bEnabled;
-									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+									cellButton.IsEnabled = bEnabled;
+									cellButton.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
 								}
 								else
 								{
-									bridgeButton.IsEnabled = bEnabled;
-									bridgeButton.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+									cellButton.IsEnabled = bEnabled;
+									cellButton.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
 								}
 							}
 						}
@@ -1404,11 +1404,11 @@ namespace TeldaLin
 			{
 				try
 				{
-					CheckBox carteTopo = sender as CheckBox;
+					CheckBox checkBox = sender as CheckBox;
 
-					if ( carteTopo != null )
+					if ( checkBox != null )
 					{
-						GARTEFENFileItem fileItem = carteTopo.DataContext as GARTEFENFileItem;
+						GARTEFENFileItem fileItem = checkBox.DataContext as GARTEFENFileItem;
 
 						if ( fileItem != null )
 						{
@@ -1429,7 +1429,7 @@ namespace TeldaLin
 								}
 								catch ( Exception ex1 )
 								{
-									carteTopo.IsChecked = false;
+									checkBox.IsChecked = false;
 									fileItem.IsCheckedMultiDownloadItem = false;
 									fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 									ControlCenter_CalculateItemForOnLoadingMode();
@@ -1439,7 +1439,7 @@ namespace TeldaLin
 							}
 							else
 							{
-								carteTopo.IsChecked = false;
+								checkBox.IsChecked = false;
 								fileItem.IsCheckedMultiDownloadItem = false;
 								fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 								ControlCenter_CalculateItemForOnLoadingMode();
@@ -1457,8 +1457,8 @@ namespace TeldaLin
 			/// </summary>
 			private void GartefenCheckBoxStackPanel_UncheckedCheckBoxCallBack(object sender, RoutedEventArgs e)
 			{
-				CheckBox carteTopo = sender as CheckBox;
-				GARTEFENFileItem fileItem = carteTopo.DataContext as GARTEFENFileItem;
+				CheckBox checkBox = sender as CheckBox;
+				GARTEFENFileItem fileItem = checkBox.DataContext as GARTEFENFileItem;
 
 				fileItem.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
 				fileItem.TransferedSize = 0;
@@ -1651,7 +1651,7 @@ namespace TeldaLin
 						return;
 					}
 
-					GARTEFENFileItem targetFileItem = (GARTEFENFileItem)m_FileCollection.GetItemAt(nTargetItemIndex);
+					GARTEFENFileItem targetFileItem = m_FileCollection.GetItemAt(nTargetItemIndex);
 
 					if ( null == targetFileItem )
 						return;
@@ -1662,13 +1662,13 @@ namespace TeldaLin
 						// ClientHttp is used so the Range header and custom headers can be set,
 						// since the browser stack does not allow them. Read buffering is off, so
 						// the response stream can be read in chunks as data arrives.
-						HttpWebRequest goGoRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(targetFileItem.DownloadURL));
-						goGoRequest.Method = GARTEFENConstants.HTTP_METHOD_GET;
+						HttpWebRequest downloadRequest = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(targetFileItem.DownloadURL));
+						downloadRequest.Method = GARTEFENConstants.HTTP_METHOD_GET;
 
-						goGoRequest.AllowReadStreamBuffering = false;
-						goGoRequest.AllowWriteStreamBuffering = false;
-						goGoRequest.UseDefaultCredentials = true;
-						goGoRequest.CookieContainer = new CookieContainer();
+						downloadRequest.AllowReadStreamBuffering = false;
+						downloadRequest.AllowWriteStreamBuffering = false;
+						downloadRequest.UseDefaultCredentials = true;
+						downloadRequest.CookieContainer = new CookieContainer();
 
 						// The page's cookies are copied by hand into a fresh container for the
 						// document URI, because the client stack does not share the browser's
@@ -1684,7 +1684,7 @@ namespace TeldaLin
 							{
 								try
 								{
-									goGoRequest.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(splitCookieValues[0].Trim(), copyCookieValues.Trim().Substring(splitCookieValues[0].Length + 1).Trim()));
+									downloadRequest.CookieContainer.Add(new Uri(HtmlPage.Document.DocumentUri.AbsoluteUri, UriKind.Absolute), new Cookie(splitCookieValues[0].Trim(), copyCookieValues.Trim().Substring(splitCookieValues[0].Length + 1).Trim()));
 								}
 								catch ( Exception ex )
 								{
@@ -1696,18 +1696,18 @@ namespace TeldaLin
 						// The Range offset is the current length of the save stream. For a paused
 						// item that is the number of bytes already written, which lets the server
 						// resume from there.
-						goGoRequest.Headers[HttpRequestHeader.Range] = string.Format(GARTEFENConstants.REQUEST_DOWNLOAD_HTTP_HEADER_RESUME, targetFileItem.DownloadStream.Length);
+						downloadRequest.Headers[HttpRequestHeader.Range] = string.Format(GARTEFENConstants.REQUEST_DOWNLOAD_HTTP_HEADER_RESUME, targetFileItem.DownloadStream.Length);
 
 						// Headers supplied by the page are applied last, so they override anything
 						// set above under the same name.
 						foreach ( KeyValuePair<string, string> headerField in m_DownloadHTTPHeaders )
 						{
-							goGoRequest.Headers[headerField.Key] = headerField.Value;
+							downloadRequest.Headers[headerField.Key] = headerField.Value;
 						}
 
 						try
 						{
-							goGoRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, GoGoRequest = goGoRequest, DownloadItem = targetFileItem });
+							downloadRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, GoGoRequest = downloadRequest, DownloadItem = targetFileItem });
 						}
 						catch ( WebException ex )
 						{
@@ -1810,21 +1810,21 @@ namespace TeldaLin
 			
 			private void OnDownloadHTTPResponse(IAsyncResult asyncResult)
 			{
-				DownloadBox notifyBox = (DownloadBox)asyncResult.AsyncState;
+				DownloadBox downloadBox = (DownloadBox)asyncResult.AsyncState;
 
 				int nDownloadFileItemIndex = 0;
-				HttpWebRequest goGoRequest = null;
-				HttpWebResponse goGoResponse = null;
+				HttpWebRequest downloadRequest = null;
+				HttpWebResponse downloadResponse = null;
 				GARTEFENFileItem targetFile = null;
 
 				try
 				{
 					try
 					{
-						nDownloadFileItemIndex = notifyBox.DownloadFileItemIndex;
-						goGoRequest = notifyBox.GoGoRequest;
-						goGoResponse = (HttpWebResponse)goGoRequest.EndGetResponse(asyncResult);
-						targetFile = notifyBox.DownloadItem;
+						nDownloadFileItemIndex = downloadBox.DownloadFileItemIndex;
+						downloadRequest = downloadBox.GoGoRequest;
+						downloadResponse = (HttpWebResponse)downloadRequest.EndGetResponse(asyncResult);
+						targetFile = downloadBox.DownloadItem;
 
 						StartDownloadFilePacket startPacket = new StartDownloadFilePacket();
 						startPacket.SelectedItemIndex = m_llTransferringIndex;
@@ -1843,7 +1843,7 @@ namespace TeldaLin
 
 						int nStartTick = Environment.TickCount;
 
-						using ( System.IO.Stream targetResponseStream = goGoResponse.GetResponseStream() )
+						using ( System.IO.Stream targetResponseStream = downloadResponse.GetResponseStream() )
 						{
 							try
 							{
@@ -1851,7 +1851,7 @@ namespace TeldaLin
 								// 10,000-byte file gets a 10,000-byte buffer. A FileSize of 0
 								// gives a zero-length buffer, so the first Read returns 0 at once
 								// and the item is marked finished with nothing written.
-								byte[] downloadBuffer = new byte[(int)Math.Min(65536.0, targetFile.FileSize)];
+								byte[] downloadBuffer = new byte[(int)Math.Min(GARTEFENConstants.FILE_DOWNLOAD_BUFFER_SIZE, targetFile.FileSize)];
 								double downloadedSize = 0;
 								int readSize = 0;
 
@@ -1894,7 +1894,7 @@ namespace TeldaLin
 										// by a Range request from its current length.
 										targetFile.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_PAUSE;
 										targetResponseStream.Close();
-										goGoRequest.Abort();
+										downloadRequest.Abort();
 
 										this.Dispatcher.BeginInvoke(new Action(ControlCenter_OnCloseTransferring));
 										// This return still runs the finally block. That block
@@ -2018,14 +2018,14 @@ namespace TeldaLin
 					// error or pause stops the sequence at this item.
 					this.Dispatcher.BeginInvoke(() =>
 					{
-						if ( null != goGoResponse )
+						if ( null != downloadResponse )
 						{
-							goGoResponse.Close();
+							downloadResponse.Close();
 						}
 
-						if ( null != goGoRequest )
+						if ( null != downloadRequest )
 						{
-							goGoRequest.Abort();
+							downloadRequest.Abort();
 						}
 
 						if ( null != targetFile )
