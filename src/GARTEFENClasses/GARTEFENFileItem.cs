@@ -15,7 +15,7 @@ namespace TeldaLin.GARTEFENClasses
     public class GARTEFENFileItem : INotifyPropertyChanged
     {
 
-        private Dictionary<string,object> _dexttblwork = new Dictionary<string,object>();
+        private Dictionary<string,object> _columnValues = new Dictionary<string,object>();
         private long _key;
         private bool _isCheckedMulti;
         private string strFileName;
@@ -262,7 +262,7 @@ namespace TeldaLin.GARTEFENClasses
 
         public ICollection<string> ColumnNames
         {
-            get { return _dexttblwork.Keys; }
+            get { return _columnValues.Keys; }
         }
 
         /// <summary>
@@ -271,8 +271,8 @@ namespace TeldaLin.GARTEFENClasses
         /// </summary>
         public object this[string index]
         {
-            get { return _dexttblwork[index]; }
-            set { _dexttblwork[index] = value; FirePropertyChanged("GARTEFENFileItemRow"); }
+            get { return _columnValues[index]; }
+            set { _columnValues[index] = value; FirePropertyChanged("GARTEFENFileItemRow"); }
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace TeldaLin.GARTEFENClasses
             {
                 // A value of any other type makes pvc null, so the next line throws.
                 PropertyValueChange pvc = value as PropertyValueChange;
-                _dexttblwork[pvc.PropertyName] = pvc.Value;
+                _columnValues[pvc.PropertyName] = pvc.Value;
             }
         }
 

@@ -20,9 +20,9 @@ namespace TeldaLin.GARTEFENClasses
         {
             // A value that is not a GARTEFENFileItem becomes null here, and the indexer call below
             // then throws.
-            GARTEFENFileItem expandoObject = value as GARTEFENFileItem;
+            GARTEFENFileItem fileItem = value as GARTEFENFileItem;
             string parameterString = parameter as string;
-            object val = expandoObject[parameterString];
+            object val = fileItem[parameterString];
             if (FieldValueConverter != null)
             {
                 val = FieldValueConverter.Convert(val, targetType, parameter, culture);

@@ -243,8 +243,8 @@ namespace TeldaLin.GARTEFENClasses
                     CheckBox objbox = this.Children[i] as CheckBox;
                     if (objbox != null)
                     {
-                        objbox.Checked += new RoutedEventHandler(DynamicObject1_Checked);
-                        objbox.Unchecked += new RoutedEventHandler(DynamicObject1_Unchecked);
+                        objbox.Checked += new RoutedEventHandler(CheckBox_Checked);
+                        objbox.Unchecked += new RoutedEventHandler(CheckBox_Unchecked);
                     }
                 }
             }
@@ -256,11 +256,11 @@ namespace TeldaLin.GARTEFENClasses
         public static CheckedCheckBoxDelegate CheckBoxCallBack;
         public static UncheckedCheckBoxDelegate UnCheckBoxCallBack;
 
-        public void DynamicObject1_Checked(object sender, RoutedEventArgs e)
+        public void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
             CheckBoxCallBack(sender, e);
         }
-        public void DynamicObject1_Unchecked(object sender, RoutedEventArgs e)
+        public void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
             UnCheckBoxCallBack(sender, e);
         }
@@ -314,13 +314,13 @@ namespace TeldaLin.GARTEFENClasses
                     Button objbtn = this.Children[i] as Button;
                     if (objbtn != null)
                     {
-                        objbtn.Click += new RoutedEventHandler(DynamicObject2_Click);
+                        objbtn.Click += new RoutedEventHandler(Button_Click);
                     }
                 }
             }
         }
         public static ClickButtonDelegate ClickButtonCallBack;
-        public void DynamicObject2_Click(object sender, RoutedEventArgs e)
+        public void Button_Click(object sender, RoutedEventArgs e)
         {
             ClickButtonCallBack(sender, e);
         }
