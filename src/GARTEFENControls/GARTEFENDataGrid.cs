@@ -16,7 +16,7 @@ namespace TeldaLin.GARTEFENControls
             InitializeComponent();
         }
 
-        #region Part
+        #region Loaded from GARTEFENDataGrid.xaml
 
         internal System.Windows.Controls.DataGrid GartefenDataGrid;
         private bool _contentLoaded;
@@ -102,7 +102,7 @@ namespace TeldaLin.GARTEFENControls
                                                    double minWidth)
         {
             GARTEFENFileItemIndexConverter converter = new GARTEFENFileItemIndexConverter();
-            DataGridTextColumn clomn = new DataGridTextColumn();
+            DataGridTextColumn column = new DataGridTextColumn();
             // The title is spliced into the XAML text as is. Quotes, '<' or '&' in it break the
             // XamlReader.Load parse and throw.
             DataTemplate headerTemplate = (DataTemplate)XamlReader.Load("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"><CheckBox Content=\"" + ColumnTitle + "\" HorizontalAlignment=\"Center\" VerticalAlignment=\"Center\"/></DataTemplate>");
@@ -113,14 +113,14 @@ namespace TeldaLin.GARTEFENControls
             // Header stays unset.
             columnHeaderStyle.Setters.Add(new Setter(ContentControl.ContentTemplateProperty, headerTemplate));
             
-            clomn.HeaderStyle = columnHeaderStyle;
-            clomn.CanUserSort = isSort;
-            clomn.SortMemberPath = UserDataField;
-            clomn.IsReadOnly = true;
-            clomn.MinWidth = minWidth;
-            clomn.Binding = new Binding(BindingItemType) { Converter = converter, ConverterParameter = UserDataField };
+            column.HeaderStyle = columnHeaderStyle;
+            column.CanUserSort = isSort;
+            column.SortMemberPath = UserDataField;
+            column.IsReadOnly = true;
+            column.MinWidth = minWidth;
+            column.Binding = new Binding(BindingItemType) { Converter = converter, ConverterParameter = UserDataField };
 
-            return clomn;
+            return column;
         }
         public static DataGridTemplateColumn CreateProgressBarColumn(string ColumnTitle, double minWidth, string szHeaderFontFamily)
         {
@@ -215,7 +215,7 @@ namespace TeldaLin.GARTEFENControls
             Style columnHeaderStyle = new Style(typeof(System.Windows.Controls.Primitives.DataGridColumnHeader));
             columnHeaderStyle.BasedOn = Application.Current.Resources["GARTEFENButtonColumnHeader"] as Style;
             columnHeaderStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Center));
-            columnHeaderStyle.Setters.Add(new Setter(Control.FontSizeProperty, "12"));
+            columnHeaderStyle.Setters.Add(new Setter(Control.FontSizeProperty, GARTEFENConstants.TELDALIN_DATAGRID_FONTSIZE));
             columnHeaderStyle.Setters.Add(new Setter(FrameworkElement.HeightProperty, "23"));
             columnHeaderStyle.Setters.Add(new Setter(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center));
             columnHeaderStyle.Setters.Add(new Setter(Control.VerticalContentAlignmentProperty, VerticalAlignment.Center));
@@ -234,12 +234,12 @@ namespace TeldaLin.GARTEFENControls
         /// bound to the same member. The column is editable because IsReadOnly is left at its
         /// default.
         /// </summary>
-        public static DataGridTemplateColumn CreateTemplateColumn(int i, string UserDataNumber)
+        public static DataGridTemplateColumn CreateTemplateColumn(int i, string propertyName)
         {
             DataGridTemplateColumn column = new DataGridTemplateColumn();
             column.Header = string.Format("Template Column: {0}", i);
-            column.CellEditingTemplate = (DataTemplate)XamlReader.Load(CreateColumnEditTemplate(i, UserDataNumber));
-            column.CellTemplate = (DataTemplate)XamlReader.Load(CreateColumnTemplate(i, UserDataNumber));
+            column.CellEditingTemplate = (DataTemplate)XamlReader.Load(CreateColumnEditTemplate(i, propertyName));
+            column.CellTemplate = (DataTemplate)XamlReader.Load(CreateColumnTemplate(i, propertyName));
             return column;
         }
         public static string CreateColumnTemplate(int index, string propertyName)
