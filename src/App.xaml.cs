@@ -208,10 +208,10 @@ namespace TeldaLin
         private void Application_UnhandledException(object sender, ApplicationUnhandledExceptionEventArgs e)
         {
             // Stack 추적
-            StackTrace shackTrace = new StackTrace(e.ExceptionObject);
+            StackTrace stackTrace = new StackTrace(e.ExceptionObject);
 
             // UnhandledException 이벤트가 발생하면 StakTrace가 Count 된다.
-            if (shackTrace.FrameCount > 0)
+            if (stackTrace.FrameCount > 0)
             {
                 switch (ConfigUtil.GARTEFENCurrentMode)
                 {
