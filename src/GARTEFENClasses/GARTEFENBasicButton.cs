@@ -44,22 +44,18 @@ namespace TeldaLin.GARTEFENClasses
 
         private static void OnImageSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var button = d as GARTEFENBasicButton;
         }
 
         private static void OnMouseOverImageSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var button = d as GARTEFENBasicButton;
         }
 
         private static void OnPressedImageSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var button = d as GARTEFENBasicButton;
         }
 
         private static void OnDisabledImageSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var button = d as GARTEFENBasicButton;
         }
     }
 }

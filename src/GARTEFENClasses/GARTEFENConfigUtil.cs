@@ -164,18 +164,18 @@ namespace TeldaLin.GARTEFENClasses
                     case 3:
                         {
                             var rgbValue = colorType.Split(',');
-                            color = Color.FromArgb(255, Convert.ToByte((rgbValue[0]).ToString()),
-                                                   Convert.ToByte((rgbValue[1]).ToString()),
-                                                   Convert.ToByte((rgbValue[2]).ToString()));
+                            color = Color.FromArgb(255, Convert.ToByte(rgbValue[0]),
+                                                   Convert.ToByte(rgbValue[1]),
+                                                   Convert.ToByte(rgbValue[2]));
                             break;
                         }
                     case 4:
                         {
                             var rgbValue = colorType.Split(',');
-                            color = Color.FromArgb(Convert.ToByte((rgbValue[0]).ToString()),
-                                                   Convert.ToByte((rgbValue[1]).ToString()),
-                                                   Convert.ToByte((rgbValue[2]).ToString()),
-                                                   Convert.ToByte((rgbValue[3]).ToString()));
+                            color = Color.FromArgb(Convert.ToByte(rgbValue[0]),
+                                                   Convert.ToByte(rgbValue[1]),
+                                                   Convert.ToByte(rgbValue[2]),
+                                                   Convert.ToByte(rgbValue[3]));
                             break;
                         }
                 }
