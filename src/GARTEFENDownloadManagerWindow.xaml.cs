@@ -1707,7 +1707,7 @@ namespace TeldaLin
 
 						try
 						{
-							goGoRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, GoGoRequest = goGoRequest, DownloadItem = targetFileItem });
+							goGoRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, Request = goGoRequest, DownloadItem = targetFileItem });
 						}
 						catch ( WebException ex )
 						{
@@ -1822,7 +1822,7 @@ namespace TeldaLin
 					try
 					{
 						nDownloadFileItemIndex = notifyBox.DownloadFileItemIndex;
-						goGoRequest = notifyBox.GoGoRequest;
+						goGoRequest = notifyBox.Request;
 						goGoResponse = (HttpWebResponse)goGoRequest.EndGetResponse(asyncResult);
 						targetFile = notifyBox.DownloadItem;
 

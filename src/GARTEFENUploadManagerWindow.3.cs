@@ -362,7 +362,7 @@ namespace TeldaLin
 				request.UseDefaultCredentials = true;
 
 				PutUploadBox uploadBox = new PutUploadBox();
-				uploadBox.GoGoRequest = request;
+				uploadBox.Request = request;
 				uploadBox.UploadItem = fileItem;
 				// GET goes straight to the response. PUT first obtains the request stream so the
 				// file body can be written.

@@ -26,7 +26,7 @@ namespace TeldaLin
             try
             {
                 PostUploadBox postUploadBox = (PostUploadBox)result.AsyncState;
-                HttpWebRequest goGoRequest = postUploadBox.GoGoRequest;
+                HttpWebRequest goGoRequest = postUploadBox.Request;
                 Stream stream = goGoRequest.EndGetRequestStream(result);
                 OpenFileUploadPacket openFileUploadPacket = new OpenFileUploadPacket();
                 int num = 0;
@@ -237,7 +237,7 @@ namespace TeldaLin
             try
             {
                 PutUploadBox putUploadBox = (PutUploadBox)result.AsyncState;
-                HttpWebRequest goGoRequest = putUploadBox.GoGoRequest;
+                HttpWebRequest goGoRequest = putUploadBox.Request;
                 GARTEFENFileItem uploadItem = putUploadBox.UploadItem;
                 StartUploadFilePacket startUploadFilePacket = new StartUploadFilePacket();
                 startUploadFilePacket.SelectedItemIndex = this.sy;

@@ -126,7 +126,7 @@ namespace TeldaLin
 
                 GARTEFENClasses.PostUploadBox pubox = new GARTEFENClasses.PostUploadBox();
 
-                pubox.GoGoRequest = webRequest;
+                pubox.Request = webRequest;
                 pubox.FileItemCollection = this.rt;
                 pubox.FormItemCollection = tmpcollection;
 

@@ -80,7 +80,7 @@ namespace TeldaLin
             GARTEFENClasses.PutUploadBox putBox = (GARTEFENClasses.PutUploadBox)e.AsyncState;
             try
             {
-                oRequest = putBox.GoGoRequest;
+                oRequest = putBox.Request;
                 // This callback runs on a background thread, so every call that touches the UI or
                 // wf is sent to the dispatcher rather than made here.
                 oResponse = (HttpWebResponse)oRequest.EndGetResponse(e);

@@ -8,7 +8,7 @@ namespace TeldaLin.GARTEFENClasses
     public class DownloadBox
     {
         public int DownloadFileItemIndex = 0;  
-        public HttpWebRequest GoGoRequest = null;
+        public HttpWebRequest Request = null;
         public GARTEFENFileItem DownloadItem = null;
     }
 }

@@ -11,7 +11,7 @@ namespace TeldaLin.GARTEFENClasses
     /// </summary>
     public class PostUploadBox
     {
-        public HttpWebRequest GoGoRequest = null;
+        public HttpWebRequest Request = null;
         public GARTEFENSortableCollection FileItemCollection = null; 
         public List<CustomFormItem> FormItemCollection = null;
     }

@@ -8,7 +8,7 @@ namespace TeldaLin.GARTEFENClasses
     /// </summary>
     public class PutUploadBox
     {
-        public HttpWebRequest GoGoRequest = null;
+        public HttpWebRequest Request = null;
         public GARTEFENFileItem UploadItem = null;
     }
 }
