@@ -41,7 +41,7 @@ namespace TeldaLin.GARTEFENControls
         /// </summary>
         public static DataGridTextColumn CreateTextColumn(string ColumnTitle,
                                                    string UserDataField,
-                                                   string BindingItemType,
+                                                   string BindingPath,
                                                    bool isSort,
                                                    double minWidth,
                                                    HorizontalAlignment headerAlignment,
@@ -87,7 +87,7 @@ namespace TeldaLin.GARTEFENControls
             // The path names the row member that holds the item. The converter receives that
             // object and picks the field named by ConverterParameter, so both strings must match
             // the item's shape.
-            gridColumn.Binding = new Binding(BindingItemType) { Converter = converter, ConverterParameter = UserDataField };
+            gridColumn.Binding = new Binding(BindingPath) { Converter = converter, ConverterParameter = UserDataField };
 
             return gridColumn;
         }
@@ -97,7 +97,7 @@ namespace TeldaLin.GARTEFENControls
         /// </summary>
         public static DataGridTextColumn CreateFirstColumn(string ColumnTitle,
                                                    string UserDataField,
-                                                   string BindingItemType,
+                                                   string BindingPath,
                                                    bool isSort,
                                                    double minWidth)
         {
@@ -118,7 +118,7 @@ namespace TeldaLin.GARTEFENControls
             column.SortMemberPath = UserDataField;
             column.IsReadOnly = true;
             column.MinWidth = minWidth;
-            column.Binding = new Binding(BindingItemType) { Converter = converter, ConverterParameter = UserDataField };
+            column.Binding = new Binding(BindingPath) { Converter = converter, ConverterParameter = UserDataField };
 
             return column;
         }
