@@ -1707,7 +1707,7 @@ namespace TeldaLin
 
 						try
 						{
-							downloadRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, GoGoRequest = downloadRequest, DownloadItem = targetFileItem });
+							downloadRequest.BeginGetResponse(new AsyncCallback(OnDownloadHTTPResponse), new DownloadBox(){ DownloadFileItemIndex = nTargetItemIndex, Request = downloadRequest, DownloadItem = targetFileItem });
 						}
 						catch ( WebException ex )
 						{
@@ -1822,7 +1822,7 @@ namespace TeldaLin
 					try
 					{
 						nDownloadFileItemIndex = downloadBox.DownloadFileItemIndex;
-						downloadRequest = downloadBox.GoGoRequest;
+						downloadRequest = downloadBox.Request;
 						downloadResponse = (HttpWebResponse)downloadRequest.EndGetResponse(asyncResult);
 						targetFile = downloadBox.DownloadItem;
 

@@ -25,7 +25,7 @@ namespace TeldaLin
             try
             {
                 PostUploadBox postUploadBox = (PostUploadBox)result.AsyncState;
-                HttpWebRequest request = postUploadBox.GoGoRequest;
+                HttpWebRequest request = postUploadBox.Request;
                 Stream stream = request.EndGetRequestStream(result);
                 OpenFileUploadPacket openFileUploadPacket = new OpenFileUploadPacket();
                 int num = 0;
@@ -236,7 +236,7 @@ namespace TeldaLin
             try
             {
                 PutUploadBox putUploadBox = (PutUploadBox)result.AsyncState;
-                HttpWebRequest request = putUploadBox.GoGoRequest;
+                HttpWebRequest request = putUploadBox.Request;
                 GARTEFENFileItem uploadItem = putUploadBox.UploadItem;
                 StartUploadFilePacket startUploadFilePacket = new StartUploadFilePacket();
                 startUploadFilePacket.SelectedItemIndex = this.currentUploadIndex;
