@@ -26,7 +26,7 @@ namespace TeldaLin.GARTEFENMonitorType
         /// message.
         /// </summary>
         private GARTEFENLocalMessenger obj_Messanger;
-        private GARTEFENSortableCollection gc_ExecuteList_FileContents;
+        private GARTEFENSortableCollection fileList;
         private bool bl_IsUploadMonitorType;
         private bool bl_IsTransferFinished;
         private bool bl_isLineMode;
@@ -36,7 +36,7 @@ namespace TeldaLin.GARTEFENMonitorType
         private double md_RemainingTime;
         private double md_TransferSpeed;
         private string ms_InforMessage;
-        private DispatcherTimer goBalancer;
+        private DispatcherTimer refreshTimer;
         private GARTEFENStringValue f_CurrentName;
         private GARTEFENDoubleValue f_CurrentfileCount;
         private GARTEFENDoubleValue f_TotalFileCount;
@@ -54,8 +54,8 @@ namespace TeldaLin.GARTEFENMonitorType
 
             // true: upload monitor ("simple"), false: download monitor ("simplemonitoronly").
             bl_IsUploadMonitorType = isUploadMonitorType;
-            gc_ExecuteList_FileContents = new GARTEFENSortableCollection();
-            goBalancer = new DispatcherTimer();
+            fileList = new GARTEFENSortableCollection();
+            refreshTimer = new DispatcherTimer();
             f_CurrentName = new GARTEFENStringValue();
             f_CurrentfileCount = new GARTEFENDoubleValue();
             f_TotalFileCount = new GARTEFENDoubleValue();
@@ -246,8 +246,8 @@ namespace TeldaLin.GARTEFENMonitorType
             // A 0.2 second interval pushes the buffered speed, size, remaining time and message to
             // the screen at most five times per second. The timer only runs between an open
             // message and a finish or cancel message.
-            goBalancer.Interval = TimeSpan.FromSeconds(0.2);
-            goBalancer.Tick += new EventHandler(Balancer_Tick);
+            refreshTimer.Interval = TimeSpan.FromSeconds(0.2);
+            refreshTimer.Tick += new EventHandler(RefreshTimer_Tick);
             // The plugin takes keyboard focus as soon as the layout is ready.
             HtmlPage.Plugin.Focus();
 
@@ -256,7 +256,7 @@ namespace TeldaLin.GARTEFENMonitorType
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Balancer_Tick(object sender, EventArgs e)
+        private void RefreshTimer_Tick(object sender, EventArgs e)
         {
             // Only the buffered fields are copied here. The progress rate, file counts and current
             // name are set directly when their messages arrive.
@@ -525,12 +525,12 @@ namespace TeldaLin.GARTEFENMonitorType
                     item.FileDownloadStatus = GARTEFENConstants.FileDownloadStatus.DOWN_UNCHECKEDREADY;
                     item.IsCheckedMultiDownloadItem = false;
                     item.ToolTipFileName = string.Empty;
-                    gc_ExecuteList_FileContents.Add(item);
+                    fileList.Add(item);
                     // The file count and total size grow with each added item. The first item in
                     // the list gives the current name until a start message arrives.
                     f_TotalFileCount.Value += 1;
                     f_totalLength.Value += stAddPacket.FileSize;
-                    if (gc_ExecuteList_FileContents.Count == 1)
+                    if (fileList.Count == 1)
                         f_CurrentName.Value = stAddPacket.FileName;
                     break;
                 }
@@ -555,14 +555,14 @@ namespace TeldaLin.GARTEFENMonitorType
                     // packet's totals, so the last item added decides what is shown.
                     f_transferedLength.Value = stAddPacket.TransfedDownloadTotalFileSize;
                     f_TransferTotalFileRate.Value = (int)stAddPacket.TransfedDownloadTotalFileRate;
-                    gc_ExecuteList_FileContents.Add(item);
+                    fileList.Add(item);
                     f_TotalFileCount.Value += 1;
                     f_totalLength.Value += stAddPacket.FileSize;
                     f_InforMessage.Value = string.Format(TeldaLin.Resources.LocaleResource.MONITOR_TXT_DOWNLOAD_INFORMSG,
                         string.Format("{0}", stAddPacket.TransfedDownloadTotalFileSize),
                         string.Format("{0}", f_totalLength.Value),
                         (int)stAddPacket.TransfedDownloadTotalFileRate);
-                    if (gc_ExecuteList_FileContents.Count == 1)
+                    if (fileList.Count == 1)
                         f_CurrentName.Value = stAddPacket.FileName;
                     // An item that was already finished counts as done straight away and becomes
                     // the current name.
@@ -576,11 +576,11 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.DELETE_LIST_ITEM:
                 {
                     var stDeletePacket = GARTEFENConfigUtil.StringToObject<DeleteUploadGridItemPacket>(stPacket.MsgData);
-                    gc_ExecuteList_FileContents.RemoveAt(stDeletePacket.SelectedItemIndex);
+                    fileList.RemoveAt(stDeletePacket.SelectedItemIndex);
                     break;
                 }
                 case MESSAGE_TYPE.CLEAR_LIST_ITEM:
-                    gc_ExecuteList_FileContents.Clear();
+                    fileList.Clear();
                     break;
                 case MESSAGE_TYPE.OPEN_UPLOAD_LIST_ITEM:
                 {
@@ -591,7 +591,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     f_TotalFileCount.Value = stOpenPacket.UploadTotalFileCount;
                     f_totalLength.Value = stOpenPacket.UploadTotalFileSize;
                     ResetTransferInformation();
-                    goBalancer.Start();
+                    refreshTimer.Start();
                     break;
                 }
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
@@ -600,7 +600,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     f_TotalFileCount.Value = stOpenPacket.DownloadTotalFileCount;
                     f_totalLength.Value = stOpenPacket.DownloadTotalFileSize;
                     ResetTransferInformation();
-                    goBalancer.Start();
+                    refreshTimer.Start();
                     break;
                 }
                 case MESSAGE_TYPE.START_UPLOAD_FILE:
@@ -623,7 +623,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM:
                 {
                     var stUpdatePacket = GARTEFENConfigUtil.StringToObject<UpdateUploadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
+                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
                     item.FileUploadStatus = stUpdatePacket.FileUploadStatus;
                     item.TransferedSize = stUpdatePacket.TransfedUploadCurFileSize;
                     f_TransferTotalFileRate.Value = (int)stUpdatePacket.TransfedUploadTotalFileRate;
@@ -643,7 +643,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
                 {
                     var stUpdatePacket = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
+                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
                     item.FileDownloadStatus = stUpdatePacket.FileDownloadStatus;
                     item.TransferedSize = stUpdatePacket.TransfedDownloadCurFileSize;
                     f_TransferTotalFileRate.Value = (int)stUpdatePacket.TransfedDownloadTotalFileRate;
@@ -659,14 +659,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
                 {
                     var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
+                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
                     item.FileUploadStatus = stFinishPacket.FileUploadStatus;
                     break;
                 }
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:
                 {
                     var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)gc_ExecuteList_FileContents.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
+                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
                     item.FileDownloadStatus = stFinishPacket.FileDownloadStatus;
                     break;
                 }
@@ -685,7 +685,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // Marking the transfer as finished makes a later Cancel close the window
                     // instead of sending a cancel.
                     bl_IsTransferFinished = true;
-                    goBalancer.Stop();
+                    refreshTimer.Stop();
                     // The timer is stopped at this point, so the last buffered values are copied
                     // by hand to avoid leaving an older tick on screen.
                     f_transferedLength.Value = md_TransferedTotalSize;
@@ -699,11 +699,11 @@ namespace TeldaLin.GARTEFENMonitorType
                     // An upload cancel only resets and stops the timer. Unlike a download cancel,
                     // it does not copy the buffered values.
                     ResetTransferInformation();
-                    goBalancer.Stop();
+                    refreshTimer.Stop();
                     break;
                 case MESSAGE_TYPE.COMPLETE_CANCEL_DOWNLOADFILE:
                     ResetTransferInformation();
-                    goBalancer.Stop();
+                    refreshTimer.Stop();
                     // ResetTransferInformation has set the buffered fields to the reset values, so
                     // this shows the reset.
                     f_transferedLength.Value = md_TransferedTotalSize;
@@ -738,7 +738,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 f_transferedLength.Value = 0;
                 f_TransferTotalFileRate.Value = 0;
                 f_remainingTime.Value = 0;
-                foreach (GARTEFENFileItem item in gc_ExecuteList_FileContents)
+                foreach (GARTEFENFileItem item in fileList)
                     item.TransferedSize = 0;
                 return;
             }
@@ -748,7 +748,7 @@ namespace TeldaLin.GARTEFENMonitorType
             // For example, with a total of 300 and finished files of size 100, the transferred
             // size becomes 100 and the rate becomes (int)(100*100/300) = 33.
             double dbFinishedSize = 0;
-            foreach (GARTEFENFileItem item in gc_ExecuteList_FileContents)
+            foreach (GARTEFENFileItem item in fileList)
             {
                 if (item.FileDownloadStatus == GARTEFENConstants.FileDownloadStatus.DOWN_FINISH)
                     dbFinishedSize += item.FileSize;
@@ -784,17 +784,17 @@ namespace TeldaLin.GARTEFENMonitorType
             // MonitorWindow 닫기버튼 이벤트 핸들러 파기;
             btnMonitorHeadClose.Click -= new RoutedEventHandler(btnMonitorHeadClose_Click);
             // 후보정 타이머 파기;
-            goBalancer.Tick -= new EventHandler(Balancer_Tick);
-            goBalancer.Stop();
+            refreshTimer.Tick -= new EventHandler(RefreshTimer_Tick);
+            refreshTimer.Stop();
 
-            var stFileListCount = gc_ExecuteList_FileContents.Count;
+            var fileCount = fileList.Count;
             // 마지막 Index 아이템 부터 지우기 시작.
-            for (var i = stFileListCount - 1; i > 0; i--) // 0 번째 아이템은 지우지 않음.
-                gc_ExecuteList_FileContents.RemoveAt(i);
+            for (var i = fileCount - 1; i > 0; i--) // 0 번째 아이템은 지우지 않음.
+                fileList.RemoveAt(i);
 
             // Once the list and messenger are null, Start, Cancel and Close return early. Any
             // message arriving afterwards would find no list.
-            gc_ExecuteList_FileContents = null;
+            fileList = null;
             obj_Messanger = null;
 
             lock (this)

@@ -71,7 +71,7 @@ namespace TeldaLin.Tests
 
         [Theory]
         [InlineData("basic", "_collection")]
-        [InlineData("simple", "gc_ExecuteList_FileContents")]
+        [InlineData("simple", "fileList")]
         [InlineData("bar", "monitorListItems")]
         public void UploadMonitorShowsTheListAndSendsTransferCancelAndCloseToTheManager(string mode, string list)
         {
