@@ -19,7 +19,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
         GARTEFENSortableCollection monitorListItems;                    //전송 리스트 아이템
         bool isIdle;                                                //전송 상태
-        bool isBackup;
+        bool isUploadMonitor;
         GARTEFENDoubleValue progressBarRate;
         GARTEFENStringValue txtIndexInfo;
 
@@ -31,20 +31,20 @@ namespace TeldaLin.GARTEFENMonitorType
 
         string txtEventPostfixName;
         string txtStatusMessage;
-        DispatcherTimer timerGetLocalMessenger;
+        DispatcherTimer statusTimer;
 
-        /// <summary>isBackup true: upload monitor ("bar"), false: download monitor ("barmonitoronly").</summary>
-        public GARTEFENBarMonitorWindow(bool isBackupMonitor)
+        /// <summary>isUploadMonitor true: upload monitor ("bar"), false: download monitor ("barmonitoronly").</summary>
+        public GARTEFENBarMonitorWindow(bool isUpload)
         {
             InitializeComponent();
 
-            isBackup = isBackupMonitor;
+            isUploadMonitor = isUpload;
             monitorListItems = new GARTEFENSortableCollection();
             progressBarRate = new GARTEFENDoubleValue();
             txtIndexInfo = new GARTEFENStringValue();
-            timerGetLocalMessenger = new DispatcherTimer();
+            statusTimer = new DispatcherTimer();
 
-            if (isBackup)
+            if (isUploadMonitor)
             {
                 HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMONITOR, this);
             }
@@ -205,14 +205,14 @@ namespace TeldaLin.GARTEFENMonitorType
 
             // The timer is only configured here. It starts when a list is opened and stops on
             // finish or cancel.
-            timerGetLocalMessenger.Interval = TimeSpan.FromSeconds(0.2);
-            timerGetLocalMessenger.Tick += new EventHandler(OnGetLocalMessenger);
+            statusTimer.Interval = TimeSpan.FromSeconds(0.2);
+            statusTimer.Tick += new EventHandler(OnStatusTimerTick);
             
             System.Windows.Browser.HtmlPage.Plugin.Focus();
             Application.Current.Host.Content.Resized += OnResized;
         }
 
-        void OnGetLocalMessenger(object Seder, EventArgs e)
+        void OnStatusTimerTick(object sender, EventArgs e)
         {
             // Publishes the latest pending status text to the bound label. This runs only while
             // the timer has been started by an OPEN_* message.
@@ -317,7 +317,7 @@ namespace TeldaLin.GARTEFENMonitorType
             txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", 0, 0, 0);
 
             // The default title depends on direction; TitleText can override it afterwards.
-            if (isBackup)
+            if (isUploadMonitor)
             {
                 txtMonitorHeadTitle.Text = TeldaLin.Resources.LocaleResource.MONITOR_TXT_UPLOAD_TITLE;
             }
@@ -333,7 +333,7 @@ namespace TeldaLin.GARTEFENMonitorType
             // For upload, every item is rewound and the bar goes back to 0. For download, items
             // already in DOWN_FINISH keep their size in the total, and only unfinished items are
             // rewound.
-            if (isBackup)
+            if (isUploadMonitor)
             {
                 progressBarRate.Value = 0;
                 txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", 0, nTotalFileSize, 0);
@@ -388,7 +388,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     return;
                 }
 
-                if (isBackup)
+                if (isUploadMonitor)
                 {
                     GARTEFENMessagePacket sendPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_TOTALFILE, String.Empty);
                     // The send is queued on the dispatcher, so it happens after this method
@@ -437,7 +437,7 @@ namespace TeldaLin.GARTEFENMonitorType
                         return;
                     }
 
-                    if (isBackup)
+                    if (isUploadMonitor)
                     {
                         GARTEFENMessagePacket cancelPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.CANCEL_UPLOAD_TOTALFILE, String.Empty);
                         Dispatcher.BeginInvoke(delegate() { localMessenger.SendMessagePacket(cancelPacket); });
@@ -480,7 +480,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
 
                 GARTEFENMessagePacket cancelPacket = null;
-                if (isBackup)
+                if (isUploadMonitor)
                 {
                     cancelPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.CANCEL_UPLOAD_TOTALFILE, String.Empty);                        
                 }
@@ -674,7 +674,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     nTotalFileSize = openUploadItemPacket.UploadTotalFileSize;
 
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Start();
+                    statusTimer.Start();
                 }
                 break;
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
@@ -684,7 +684,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     nTotalFileSize = openDownloadItemPacket.DownloadTotalFileSize;
 
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Start();
+                    statusTimer.Start();
                 }
                 break;
                     #endregion Multi
@@ -703,7 +703,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     }
 
                     isIdle = true;
-                    timerGetLocalMessenger.Stop();
+                    statusTimer.Stop();
                     // The timer has just been stopped, so the last pending status is copied now;
                     // otherwise the label would keep a stale value.
                     txtIndexInfo.Value = txtStatusMessage;
@@ -743,7 +743,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE:
                 {
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Stop();
+                    statusTimer.Stop();
                 }
                 break;
                 case MESSAGE_TYPE.COMPLETE_CANCEL_DOWNLOADFILE:
@@ -751,7 +751,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // Unlike the upload case, the pending status text is pushed to the label here
                     // right after the reset.
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Stop();
+                    statusTimer.Stop();
                     txtIndexInfo.Value = txtStatusMessage;
                 }
                 break;
@@ -858,8 +858,8 @@ namespace TeldaLin.GARTEFENMonitorType
             localMessenger.MsgReceiver.MessageReceived -= new EventHandler<MessageReceivedEventArgs>(OnMessageReceived);
             Application.Current.Host.Content.Resized -= OnResized;
             btnMonitorHeadClose.Click -= new RoutedEventHandler(OnMonitorHeadClose);
-            timerGetLocalMessenger.Tick -= new EventHandler(OnGetLocalMessenger);
-            timerGetLocalMessenger.Stop();
+            statusTimer.Tick -= new EventHandler(OnStatusTimerTick);
+            statusTimer.Stop();
 
             for (int index = monitorListItems.Count - 1; index > 0; index--)
             {
@@ -867,7 +867,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
 
             monitorListItems = null;
-            timerGetLocalMessenger = null;
+            statusTimer = null;
 
             // Forces a full collection and waits for finalizers so the released list and timer are
             // reclaimed now.
