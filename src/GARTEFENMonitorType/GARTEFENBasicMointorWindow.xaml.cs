@@ -70,7 +70,7 @@ namespace TeldaLin.GARTEFENMonitorType
         /// Holds the total bytes moved so far for the whole list, even in upload mode. It is shown
         /// in the transferred-size cell.
         /// </summary>
-        private double totalFileSizeDownload = 0;               //전송 Byte수     
+        private double _transferredTotalSize = 0;               //전송 Byte수     
         private double _remainingTime = 0;                      //남은시간(분)
         private int _barProgress = 0;
 
@@ -81,7 +81,7 @@ namespace TeldaLin.GARTEFENMonitorType
         /// values every 0.2 seconds, so a burst of progress messages turns into at most five screen
         /// updates per second.
         /// </summary>
-        private DispatcherTimer dt;
+        private DispatcherTimer _progressTimer;
 
         private GARTEFENDoubleValue _txt_curFileNumber_value;
         private GARTEFENDoubleValue _txt_totalFileCount_value;
@@ -101,7 +101,7 @@ namespace TeldaLin.GARTEFENMonitorType
             _isUploadMode = isUploadMode;
 
             _collection = new GARTEFENSortableCollection();
-            dt = new DispatcherTimer();
+            _progressTimer = new DispatcherTimer();
             _txt_curFileNumber_value = new GARTEFENDoubleValue();
             _txt_totalFileCount_value = new GARTEFENDoubleValue();
             _txt_curFileSpeed_value = new GARTEFENDoubleValue();
@@ -247,8 +247,8 @@ namespace TeldaLin.GARTEFENMonitorType
 
             // The timer is set up here but started only when an OPEN_*_LIST_ITEM message arrives.
             // It is stopped again on a whole-transfer finish or a completed cancel.
-            dt.Interval = TimeSpan.FromSeconds(0.2);
-            dt.Tick += new EventHandler(dt_Tick);
+            _progressTimer.Interval = TimeSpan.FromSeconds(0.2);
+            _progressTimer.Tick += new EventHandler(ProgressTimer_Tick);
             HtmlPage.Plugin.Focus();
             // Each host resize recomputes the DataGrid row height from the new content height.
             Application.Current.Host.Content.Resized += new EventHandler(Content_Resized);
@@ -257,11 +257,11 @@ namespace TeldaLin.GARTEFENMonitorType
         /// <summary>
         /// 진행 상태 값을 화면에 반영한다.
         /// </summary>
-        private void dt_Tick(object sender, EventArgs e)
+        private void ProgressTimer_Tick(object sender, EventArgs e)
         {
             // These copy the backing fields only. The file index, totals and the progress bar are
             // written directly by the message handler.
-            _txt_transferredCurFile_value.Value = totalFileSizeDownload;
+            _txt_transferredCurFile_value.Value = _transferredTotalSize;
             _txt_curFileSpeed_value.Value = _currentTransferSpeed;
             _txt_remainingTime_value.Value = _remainingTime;
             _txt_total_value.Value = _barProgress;
@@ -363,7 +363,7 @@ namespace TeldaLin.GARTEFENMonitorType
         {
             // Resets both the backing fields and the bound values. If only the fields were reset,
             // stale numbers would stay on screen until the timer ticked again.
-            totalFileSizeDownload = 0;
+            _transferredTotalSize = 0;
             _remainingTime = 0;
             _currentTransferSpeed = 0;
 
@@ -503,7 +503,7 @@ namespace TeldaLin.GARTEFENMonitorType
             GARTEFENFileItem temp_UpdateUpload_Item = null;
             UpdateDownloadFilePacket temp_UpdateDownload = null;
             GARTEFENFileItem temp_UpdateFileitem = null;
-            FinishUploadFilePacket temp_FinishUpfloadPacket = null;
+            FinishUploadFilePacket temp_FinishUploadPacket = null;
             GARTEFENFileItem temp_FinishUploadItem = null;
             FinishDownloadFilePacket temp_FinishDownload = null;
             GARTEFENFileItem temp_FinishDownloadItem = null;
@@ -565,7 +565,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // The bar is set directly, but the percentage text uses _barProgress and waits
                     // for the next timer tick. For a short time the two can show different values.
                     _prg_progress_value.Value = (int)temp_UpdateUploadPacket.TransfedUploadTotalFileRate;
-                    totalFileSizeDownload = temp_UpdateUploadPacket.TransfedUploadTotalFileSize;
+                    _transferredTotalSize = temp_UpdateUploadPacket.TransfedUploadTotalFileSize;
                     _currentTransferSpeed = (double)temp_UpdateUploadPacket.TransfedUploadCurFileSpeed;
 
                     _remainingTime = temp_UpdateUploadPacket.RemainTimeUploadTotalFile;
@@ -581,7 +581,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     temp_UpdateFileitem.TransferedSize = temp_UpdateDownload.TransfedDownloadCurFileSize;
 
                     _prg_progress_value.Value = (int)temp_UpdateDownload.TransfedDownloadTotalFileRate;
-                    totalFileSizeDownload = temp_UpdateDownload.TransfedDownloadTotalFileSize;
+                    _transferredTotalSize = temp_UpdateDownload.TransfedDownloadTotalFileSize;
                     _currentTransferSpeed = (double)temp_UpdateDownload.TransfedDownloadCurFileSpeed;
 
                     _remainingTime = temp_UpdateDownload.RemainTimeDownloadTotalFile;
@@ -590,9 +590,9 @@ namespace TeldaLin.GARTEFENMonitorType
                     break;
 
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:       //파일 전송 종료를 알림. (하나의 파일업로드가 완료될 때 마다.)
-                    temp_FinishUpfloadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(packet.MsgData);
-                    temp_FinishUploadItem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_FinishUpfloadPacket.SelectedItemIndex));
-                    temp_FinishUploadItem.FileUploadStatus = temp_FinishUpfloadPacket.FileUploadStatus;
+                    temp_FinishUploadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(packet.MsgData);
+                    temp_FinishUploadItem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_FinishUploadPacket.SelectedItemIndex));
+                    temp_FinishUploadItem.FileUploadStatus = temp_FinishUploadPacket.FileUploadStatus;
                     temp_FinishUploadItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_COMPLETE;
 
                     break;
@@ -609,8 +609,8 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_TOTALFILE:    //파일 전송 종료를 알림.
                     // isResponseResult false means the transfer was stopped rather than completed,
                     // so progress is reset and the window is not auto-closed.
-                    FinishTotalFilePacket temp_FinShtotalPacket = GARTEFENConfigUtil.StringToObject<FinishTotalFilePacket>(packet.MsgData);
-                    if (!temp_FinShtotalPacket.isResponseResult)
+                    FinishTotalFilePacket temp_FinishTotalPacket = GARTEFENConfigUtil.StringToObject<FinishTotalFilePacket>(packet.MsgData);
+                    if (!temp_FinishTotalPacket.isResponseResult)
                     {
                         //사용자 중지일 경우 진행상태 초기화
                         InitForContinueTransfer();
@@ -619,8 +619,8 @@ namespace TeldaLin.GARTEFENMonitorType
                     // The timer is stopped first, and then the last values are copied once.
                     // Without this final copy, the last update received before the finish would
                     // never be shown.
-                    dt.Stop();
-                    _txt_transferredCurFile_value.Value = totalFileSizeDownload;
+                    _progressTimer.Stop();
+                    _txt_transferredCurFile_value.Value = _transferredTotalSize;
                     _txt_curFileSpeed_value.Value = _currentTransferSpeed;
                     _txt_remainingTime_value.Value = _remainingTime;
                     _txt_total_value.Value = _barProgress;
@@ -636,7 +636,7 @@ namespace TeldaLin.GARTEFENMonitorType
                                 }
                                 btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;
 
-                                if (temp_FinShtotalPacket.isResponseResult)
+                                if (temp_FinishTotalPacket.isResponseResult)
                                 {
                                     FireOnCloseCancelWindowEvent();
                                 }
@@ -673,14 +673,14 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE:    //취소 완료에 대한 초기화값 처리
                     InitForContinueTransfer();
-                    dt.Stop();
+                    _progressTimer.Stop();
                     break;
 
                 case MESSAGE_TYPE.COMPLETE_CANCEL_DOWNLOADFILE:  //취소 완료에 대한 초기화값 처리
                     InitForContinueTransfer();
-                    dt.Stop();
+                    _progressTimer.Stop();
 
-                    _txt_transferredCurFile_value.Value = totalFileSizeDownload;
+                    _txt_transferredCurFile_value.Value = _transferredTotalSize;
                     _txt_curFileSpeed_value.Value = _currentTransferSpeed;
                     _txt_remainingTime_value.Value = _remainingTime;
                     _txt_total_value.Value = _barProgress;
@@ -774,7 +774,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // Resets the shown progress before the timer starts. Without this, values from
                     // an earlier run would show at the start of this one.
                     InitForContinueTransfer();
-                    dt.Start();
+                    _progressTimer.Start();
                     break;
 
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
@@ -784,7 +784,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     _txt_totalFileSize_value.Value = temp_OpenPacketDownloadGrid.DownloadTotalFileSize;
 
                     InitForContinueTransfer();
-                    dt.Start();
+                    _progressTimer.Start();
                     break;
 
                 case MESSAGE_TYPE.MONITOR_LOAD_COMPLETE:
@@ -916,7 +916,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
             // The backing fields follow the reset, so neither the timer nor a final copy shows the
             // earlier run's values again.
-            totalFileSizeDownload = _txt_transferredCurFile_value.Value;
+            _transferredTotalSize = _txt_transferredCurFile_value.Value;
             _currentTransferSpeed = 0;
             _remainingTime = 0;
             _barProgress = (int)_txt_total_value.Value;
@@ -1495,8 +1495,8 @@ namespace TeldaLin.GARTEFENMonitorType
             this.btnCancelCloseMode.Click -= new RoutedEventHandler(btnCancelClose_Click);
             this.btnMonitorHeadClose.Click -= new RoutedEventHandler(btnMonitorHeadClose_Click);
 
-            dt.Tick -= dt_Tick;
-            dt.Stop();
+            _progressTimer.Tick -= ProgressTimer_Tick;
+            _progressTimer.Stop();
 
             int count = _collection.Count;
 
@@ -1509,7 +1509,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
 
             _collection = null;
-            dt = null;
+            _progressTimer = null;
 
             bool gotLock = false;
             GARTEFENBasicMointorWindow control = this;
