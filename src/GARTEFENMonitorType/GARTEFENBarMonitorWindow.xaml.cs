@@ -626,7 +626,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // The packet index refers to a position in monitorListItems. The item lists on
                     // both sides must stay in the same order, and the index must be in range, or
                     // GetItemAt fails.
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(updateUploadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(updateUploadPacket.SelectedItemIndex));
                     fileItem.TransferedSize = updateUploadPacket.TransfedUploadCurFileSize;
                     fileItem.FileUploadStatus = updateUploadPacket.FileUploadStatus;
 
@@ -640,7 +640,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
                 {
                     UpdateDownloadFilePacket updateDownloadPacket = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(recvPacket.MsgData);
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(updateDownloadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(updateDownloadPacket.SelectedItemIndex));
                     fileItem.TransferedSize = updateDownloadPacket.TransfedDownloadCurFileSize;
                     fileItem.FileDownloadStatus = updateDownloadPacket.FileDownloadStatus;
 
@@ -653,14 +653,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
                 {
                     FinishUploadFilePacket finishUploadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(recvPacket.MsgData);
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(finishUploadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(finishUploadPacket.SelectedItemIndex));
                     fileItem.FileUploadStatus = finishUploadPacket.FileUploadStatus;
                 }
                 break;
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:
                 {
                     FinishDownloadFilePacket finishDownloadPacket = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(recvPacket.MsgData);
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(finishDownloadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(finishDownloadPacket.SelectedItemIndex));
 
                     fileItem.FileDownloadStatus = finishDownloadPacket.FileDownloadStatus;
                 }

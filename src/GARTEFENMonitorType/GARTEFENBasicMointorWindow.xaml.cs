@@ -524,7 +524,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     temp_StartUploadPacket = GARTEFENConfigUtil.StringToObject<StartUploadFilePacket>(packet.MsgData);
                     // SelectedItemIndex is used as a position in _collection. The sender and this
                     // list must agree on item order, and an index outside the list throws.
-                    temp_StartTransfer_Item = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_StartUploadPacket.SelectedItemIndex));
+                    temp_StartTransfer_Item = _collection.GetItemAt(Convert.ToInt32(temp_StartUploadPacket.SelectedItemIndex));
 
                     GARTEFENDataGridPanel.GartefenDataGrid.Focus();
                     GARTEFENDataGridPanel.GartefenDataGrid.SelectedItem = temp_StartTransfer_Item;
@@ -535,7 +535,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.START_DOWNLOAD_FILE:          //전송 시작을 알림.
                     temp_StartDownload = GARTEFENConfigUtil.StringToObject<StartDownloadFilePacket>(packet.MsgData);
-                    temp_StartDownload_Item = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_StartDownload.SelectedItemIndex));
+                    temp_StartDownload_Item = _collection.GetItemAt(Convert.ToInt32(temp_StartDownload.SelectedItemIndex));
 
                     GARTEFENDataGridPanel.GartefenDataGrid.Focus();                          //Add CurRowStyle
                     GARTEFENDataGridPanel.GartefenDataGrid.SelectedItem = temp_StartDownload_Item;
@@ -554,7 +554,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM:  //진행상황 정보
                     temp_UpdateUploadPacket = GARTEFENConfigUtil.StringToObject<UpdateUploadFilePacket>(packet.MsgData);
-                    temp_UpdateUpload_Item = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_UpdateUploadPacket.SelectedItemIndex));
+                    temp_UpdateUpload_Item = _collection.GetItemAt(Convert.ToInt32(temp_UpdateUploadPacket.SelectedItemIndex));
 
                     temp_UpdateUpload_Item.FileUploadStatus = temp_UpdateUploadPacket.FileUploadStatus;
                     temp_UpdateUpload_Item.TransferedSize = temp_UpdateUploadPacket.TransfedUploadCurFileSize;
@@ -566,7 +566,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // for the next timer tick. For a short time the two can show different values.
                     _prg_progress_value.Value = (int)temp_UpdateUploadPacket.TransfedUploadTotalFileRate;
                     _transferredTotalSize = temp_UpdateUploadPacket.TransfedUploadTotalFileSize;
-                    _currentTransferSpeed = (double)temp_UpdateUploadPacket.TransfedUploadCurFileSpeed;
+                    _currentTransferSpeed = temp_UpdateUploadPacket.TransfedUploadCurFileSpeed;
 
                     _remainingTime = temp_UpdateUploadPacket.RemainTimeUploadTotalFile;
                     _barProgress = (int)temp_UpdateUploadPacket.TransfedUploadTotalFileRate;
@@ -575,14 +575,14 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:  //진행상황 정보
                     temp_UpdateDownload = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(packet.MsgData);
-                    temp_UpdateFileitem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_UpdateDownload.SelectedItemIndex));
+                    temp_UpdateFileitem = _collection.GetItemAt(Convert.ToInt32(temp_UpdateDownload.SelectedItemIndex));
 
                     temp_UpdateFileitem.FileDownloadStatus = temp_UpdateDownload.FileDownloadStatus;
                     temp_UpdateFileitem.TransferedSize = temp_UpdateDownload.TransfedDownloadCurFileSize;
 
                     _prg_progress_value.Value = (int)temp_UpdateDownload.TransfedDownloadTotalFileRate;
                     _transferredTotalSize = temp_UpdateDownload.TransfedDownloadTotalFileSize;
-                    _currentTransferSpeed = (double)temp_UpdateDownload.TransfedDownloadCurFileSpeed;
+                    _currentTransferSpeed = temp_UpdateDownload.TransfedDownloadCurFileSpeed;
 
                     _remainingTime = temp_UpdateDownload.RemainTimeDownloadTotalFile;
                     _barProgress = (int)temp_UpdateDownload.TransfedDownloadTotalFileRate;
@@ -591,7 +591,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:       //파일 전송 종료를 알림. (하나의 파일업로드가 완료될 때 마다.)
                     temp_FinishUploadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(packet.MsgData);
-                    temp_FinishUploadItem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_FinishUploadPacket.SelectedItemIndex));
+                    temp_FinishUploadItem = _collection.GetItemAt(Convert.ToInt32(temp_FinishUploadPacket.SelectedItemIndex));
                     temp_FinishUploadItem.FileUploadStatus = temp_FinishUploadPacket.FileUploadStatus;
                     temp_FinishUploadItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_COMPLETE;
 
@@ -599,7 +599,7 @@ namespace TeldaLin.GARTEFENMonitorType
 
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:    //파일 전송 종료를 알림. (하나의 파일다운로드가 완료될 때 마다.)
                     temp_FinishDownload = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(packet.MsgData);
-                    temp_FinishDownloadItem = (GARTEFENFileItem)_collection.GetItemAt(Convert.ToInt32(temp_FinishDownload.SelectedItemIndex));
+                    temp_FinishDownloadItem = _collection.GetItemAt(Convert.ToInt32(temp_FinishDownload.SelectedItemIndex));
                     temp_FinishDownloadItem.FileDownloadStatus = temp_FinishDownload.FileDownloadStatus;
                     temp_FinishDownloadItem[GARTEFENConstants.DATAGRID_COLUMN_TRANSFERMODE] = LocaleResource.DATAGRID_STS_COMPLETE;
 
@@ -1504,30 +1504,18 @@ namespace TeldaLin.GARTEFENMonitorType
             // reference is dropped.
             for (int i = count - 1; i > 0; i--)
             {
-                GARTEFENFileItem item = (GARTEFENFileItem)_collection.GetItemAt(i);
                 _collection.RemoveAt(i);
             }
 
             _collection = null;
             _progressTimer = null;
 
-            bool gotLock = false;
-            GARTEFENBasicMointorWindow control = this;
-
-            try
+            lock (this)
             {
-                Monitor.Enter(control, ref gotLock);
                 GC.Collect();
 
                 GC.WaitForPendingFinalizers();
                 GC.Collect();
-            }
-            finally
-            {
-                if (gotLock)
-                {
-                    Monitor.Exit(control);
-                }
             }
         }
         #endregion

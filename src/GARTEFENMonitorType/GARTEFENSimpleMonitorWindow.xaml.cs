@@ -623,14 +623,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.UPDATE_UPLOAD_LIST_ITEM:
                 {
                     var stUpdatePacket = GARTEFENConfigUtil.StringToObject<UpdateUploadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
+                    var item = fileList.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
                     item.FileUploadStatus = stUpdatePacket.FileUploadStatus;
                     item.TransferedSize = stUpdatePacket.TransfedUploadCurFileSize;
                     f_TransferTotalFileRate.Value = (int)stUpdatePacket.TransfedUploadTotalFileRate;
                     // The rate is shown at once, but the size, speed and remaining time wait for
                     // the next balancer tick.
                     md_TransferedTotalSize = stUpdatePacket.TransfedUploadTotalFileSize;
-                    md_TransferSpeed = (double)stUpdatePacket.TransfedUploadCurFileSpeed;
+                    md_TransferSpeed = stUpdatePacket.TransfedUploadCurFileSpeed;
                     md_RemainingTime = stUpdatePacket.RemainTimeUploadTotalFile;
                     // The format takes three values in this order: transferred size, total size
                     // and whole-number percent. It is shared with downloads.
@@ -643,12 +643,12 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
                 {
                     var stUpdatePacket = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
+                    var item = fileList.GetItemAt(Convert.ToInt32(stUpdatePacket.SelectedItemIndex));
                     item.FileDownloadStatus = stUpdatePacket.FileDownloadStatus;
                     item.TransferedSize = stUpdatePacket.TransfedDownloadCurFileSize;
                     f_TransferTotalFileRate.Value = (int)stUpdatePacket.TransfedDownloadTotalFileRate;
                     md_TransferedTotalSize = stUpdatePacket.TransfedDownloadTotalFileSize;
-                    md_TransferSpeed = (double)stUpdatePacket.TransfedDownloadCurFileSpeed;
+                    md_TransferSpeed = stUpdatePacket.TransfedDownloadCurFileSpeed;
                     md_RemainingTime = stUpdatePacket.RemainTimeDownloadTotalFile;
                     ms_InforMessage = string.Format(TeldaLin.Resources.LocaleResource.MONITOR_TXT_DOWNLOAD_INFORMSG,
                         string.Format("{0}", md_TransferedTotalSize),
@@ -659,14 +659,14 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
                 {
                     var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
+                    var item = fileList.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
                     item.FileUploadStatus = stFinishPacket.FileUploadStatus;
                     break;
                 }
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:
                 {
                     var stFinishPacket = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(stPacket.MsgData);
-                    var item = (GARTEFENFileItem)fileList.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
+                    var item = fileList.GetItemAt(Convert.ToInt32(stFinishPacket.SelectedItemIndex));
                     item.FileDownloadStatus = stFinishPacket.FileDownloadStatus;
                     break;
                 }
