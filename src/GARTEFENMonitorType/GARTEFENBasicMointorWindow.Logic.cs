@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows.Messaging;
 using TeldaLin.Resources;
 using TeldaLin.GARTEFENClasses;
@@ -114,7 +113,7 @@ namespace TeldaLin.GARTEFENMonitorType
             _isCloseMode = false;
             _isTransferring = true;
             btnTransfer.IsEnabled = false;
-            btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+            btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CANCEL;
         }
 

@@ -4,7 +4,6 @@ using System.IO.IsolatedStorage;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using TeldaLin.Resources;
 using TeldaLin.GARTEFENClasses;
 using TeldaLin.GARTEFENControls;
@@ -167,7 +166,7 @@ namespace TeldaLin.GARTEFENMonitorType
             if (_isEnableTransferButton)
             {
                 btnTransfer.IsEnabled = true;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
             }
 
             btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;

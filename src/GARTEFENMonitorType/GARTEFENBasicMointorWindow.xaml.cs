@@ -632,7 +632,7 @@ namespace TeldaLin.GARTEFENMonitorType
                                 if (_isEnableTransferButton)
                                 {
                                     btnTransfer.IsEnabled = false;
-                                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                                    btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                                 }
                                 btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;
 
@@ -825,15 +825,15 @@ namespace TeldaLin.GARTEFENMonitorType
             {
                 btnTransfer.IsEnabled = isEnabled;
                 btnCancelCloseMode.IsEnabled = isEnabled;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
-                btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                btnCancelCloseMode.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
             }
             else
             {
                 btnTransfer.IsEnabled = isEnabled;
                 btnCancelCloseMode.IsEnabled = isEnabled;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnCancelCloseMode.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
         }
 
@@ -845,7 +845,7 @@ namespace TeldaLin.GARTEFENMonitorType
             if (_isEnableTransferButton)
             {
                 btnTransfer.IsEnabled = false;
-                btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
 
             btnCancelCloseMode.Content = LocaleResource.MONITOR_BTN_CLOSE;
@@ -1143,12 +1143,12 @@ namespace TeldaLin.GARTEFENMonitorType
                 if (_isEnableTransferButton)
                 {
                     btnTransfer.IsEnabled = _isEnableTransferButton;
-                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                    btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 }
                 else
                 {
                     btnTransfer.IsEnabled = _isEnableTransferButton;
-                    btnTransfer.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                    btnTransfer.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 }
             }
 
@@ -1189,12 +1189,12 @@ namespace TeldaLin.GARTEFENMonitorType
                 if (_isEnableCloseButton)
                 {
                     btnCancelCloseMode.IsEnabled = _isEnableCloseButton;
-                    btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                    btnCancelCloseMode.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                 }
                 else
                 {
                     btnCancelCloseMode.IsEnabled = _isEnableCloseButton;
-                    btnCancelCloseMode.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                    btnCancelCloseMode.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
                 }
             }
 
