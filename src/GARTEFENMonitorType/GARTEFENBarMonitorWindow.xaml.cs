@@ -21,7 +21,7 @@ namespace TeldaLin.GARTEFENMonitorType
         bool isIdle;                                                //전송 상태
         bool isUploadMonitor;
         GARTEFENDoubleValue progressBarRate;
-        GARTEFENStringValue txtIndexInfo;
+        GARTEFENStringValue progressText;
 
         bool isRootBorderLine;                                      //윈도우창 전체 보더의 표시
         bool isTitlePanel;                                          //윈도우 타이틀바 표시
@@ -29,8 +29,8 @@ namespace TeldaLin.GARTEFENMonitorType
         double nTransfedTotalFileSize;
         double nTransfedTotalFileRate;
 
-        string txtEventPostfixName;
-        string txtStatusMessage;
+        string eventPostfixName;
+        string pendingProgressText;
         DispatcherTimer statusTimer;
 
         /// <summary>isUploadMonitor true: upload monitor ("bar"), false: download monitor ("barmonitoronly").</summary>
@@ -41,7 +41,7 @@ namespace TeldaLin.GARTEFENMonitorType
             isUploadMonitor = isUpload;
             monitorListItems = new GARTEFENSortableCollection();
             progressBarRate = new GARTEFENDoubleValue();
-            txtIndexInfo = new GARTEFENStringValue();
+            progressText = new GARTEFENStringValue();
             statusTimer = new DispatcherTimer();
 
             if (isUploadMonitor)
@@ -109,7 +109,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 else
                 {
-                    string functionName = string.Format("{0}_OnReadyTransfer", txtEventPostfixName);
+                    string functionName = string.Format("{0}_OnReadyTransfer", eventPostfixName);
                     // When no handler is attached, the page's global function named
                     // "<postfix>_OnReadyTransfer" is called if it exists; for a postfix of Mon1
                     // that is Mon1_OnReadyTransfer.
@@ -146,7 +146,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 {
                     // This uses the same naming rule as the other events:
                     // "<postfix>_OnCloseWindow".
-                    string functionName = string.Format("{0}_OnCloseWindow", txtEventPostfixName);
+                    string functionName = string.Format("{0}_OnCloseWindow", eventPostfixName);
                     if (HtmlPage.Window.GetProperty(functionName) != null)
                     {                        
                         ScriptObject eventMethod = (ScriptObject)HtmlPage.Window.GetProperty(functionName);
@@ -174,7 +174,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 // attached handler receives the same values in ErrorEventArgs.
                 if (this.OnError == null)
                 {
-                    string functionName = string.Format("{0}_OnError", txtEventPostfixName);
+                    string functionName = string.Format("{0}_OnError", eventPostfixName);
                     if (HtmlPage.Window.GetProperty(functionName) != null)
                     {
                         ScriptObject eventMethod = (ScriptObject)HtmlPage.Window.GetProperty(functionName);
@@ -216,7 +216,7 @@ namespace TeldaLin.GARTEFENMonitorType
         {
             // Publishes the latest pending status text to the bound label. This runs only while
             // the timer has been started by an OPEN_* message.
-            txtIndexInfo.Value = txtStatusMessage;
+            progressText.Value = pendingProgressText;
         }
 
         ///<summary>UI Resource를 설정합니다.</summary>
@@ -308,13 +308,13 @@ namespace TeldaLin.GARTEFENMonitorType
         private void InitProgressObject()
         {
             prgProgressBar.DataContext = progressBarRate;
-            txtProgressBar.DataContext = txtIndexInfo;
+            txtProgressBar.DataContext = progressText;
 
             nTransfedTotalFileSize = 0;
             nTransfedTotalFileRate = 0;
             progressBarRate.Value = 0;
             // The label starts as zero sizes; the real totals arrive with the list messages.
-            txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", 0, 0, 0);
+            progressText.Value = string.Format("{0} KB / {1} KB / {2}%", 0, 0, 0);
 
             // The default title depends on direction; TitleText can override it afterwards.
             if (isUploadMonitor)
@@ -336,7 +336,7 @@ namespace TeldaLin.GARTEFENMonitorType
             if (isUploadMonitor)
             {
                 progressBarRate.Value = 0;
-                txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", 0, nTotalFileSize, 0);
+                progressText.Value = string.Format("{0} KB / {1} KB / {2}%", 0, nTotalFileSize, 0);
 
                 foreach (GARTEFENFileItem fileItem in monitorListItems)
                 {
@@ -364,10 +364,10 @@ namespace TeldaLin.GARTEFENMonitorType
                 nTransfedTotalFileRate = nTotalFileSize > 0 ? nTransfedTotalFileSize * 100 / nTotalFileSize : 0;
 
                 progressBarRate.Value = nTransfedTotalFileRate;
-                txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:N1}", nTransfedTotalFileSize), string.Format("{0:N1}", nTotalFileSize), (int)nTransfedTotalFileRate);
+                progressText.Value = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:N1}", nTransfedTotalFileSize), string.Format("{0:N1}", nTotalFileSize), (int)nTransfedTotalFileRate);
             }
             // The pending status follows the reset, so no later copy brings back an earlier run's text.
-            txtStatusMessage = txtIndexInfo.Value;
+            pendingProgressText = progressText.Value;
         }
         #endregion EVENT및UITHEME
 
@@ -603,7 +603,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     nTotalFileSize += addDownloadItemPacket.FileSize;
 
                     progressBarRate.Value = addDownloadItemPacket.TransfedDownloadTotalFileRate;
-                    txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", (addDownloadItemPacket.TransfedDownloadTotalFileSize).ToString("N1"), nTotalFileSize.ToString("N1"), (int)(addDownloadItemPacket.TransfedDownloadTotalFileRate));
+                    progressText.Value = string.Format("{0} KB / {1} KB / {2}%", (addDownloadItemPacket.TransfedDownloadTotalFileSize).ToString("N1"), nTotalFileSize.ToString("N1"), (int)(addDownloadItemPacket.TransfedDownloadTotalFileRate));
                 }
                 break;
                 case MESSAGE_TYPE.START_UPLOAD_FILE:
@@ -634,7 +634,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // Upload progress writes only the pending status text, not the bound value.
                     // The timer copies it to the display every 0.2 seconds, so frequent updates
                     // don't redraw the text on every message.
-                    txtStatusMessage = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:0.#}", updateUploadPacket.TransfedUploadTotalFileSize), string.Format("{0:0.#}", nTotalFileSize), (int)updateUploadPacket.TransfedUploadTotalFileRate);
+                    pendingProgressText = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:0.#}", updateUploadPacket.TransfedUploadTotalFileSize), string.Format("{0:0.#}", nTotalFileSize), (int)updateUploadPacket.TransfedUploadTotalFileRate);
                 }
                 break;
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
@@ -647,7 +647,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     progressBarRate.Value = updateDownloadPacket.TransfedDownloadTotalFileRate;                    
                     // Download progress writes to the same pending text the timer publishes. The
                     // bar itself is updated right away.
-                    txtStatusMessage = string.Format("{0} KB / {1} KB / {2}%", (updateDownloadPacket.TransfedDownloadTotalFileSize).ToString("N1"), (nTotalFileSize).ToString("N1"), (int)(updateDownloadPacket.TransfedDownloadTotalFileRate));
+                    pendingProgressText = string.Format("{0} KB / {1} KB / {2}%", (updateDownloadPacket.TransfedDownloadTotalFileSize).ToString("N1"), (nTotalFileSize).ToString("N1"), (int)(updateDownloadPacket.TransfedDownloadTotalFileRate));
                 }
                 break;
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
@@ -706,7 +706,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     statusTimer.Stop();
                     // The timer has just been stopped, so the last pending status is copied now;
                     // otherwise the label would keep a stale value.
-                    txtIndexInfo.Value = txtStatusMessage;
+                    progressText.Value = pendingProgressText;
                     // The close event is queued rather than raised inside the message handler, so
                     // page script runs after this handler has returned.
                     Dispatcher.BeginInvoke(delegate() { FireOnCloseWindowEvent(); });
@@ -752,7 +752,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // right after the reset.
                     ReloadProgressObject();
                     statusTimer.Stop();
-                    txtIndexInfo.Value = txtStatusMessage;
+                    progressText.Value = pendingProgressText;
                 }
                 break;
 
@@ -784,7 +784,7 @@ namespace TeldaLin.GARTEFENMonitorType
         {
             get
             {
-                return txtEventPostfixName;
+                return eventPostfixName;
             }
             set
             {
@@ -792,7 +792,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 string postfixName = value.Trim();
                 if (!string.IsNullOrEmpty(postfixName))
                 {
-                    txtEventPostfixName = postfixName;
+                    eventPostfixName = postfixName;
                 }
             }
         }
