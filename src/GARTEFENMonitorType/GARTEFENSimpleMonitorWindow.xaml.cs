@@ -29,7 +29,7 @@ namespace TeldaLin.GARTEFENMonitorType
         private GARTEFENSortableCollection fileList;
         private bool bl_IsUploadMonitorType;
         private bool bl_IsTransferFinished;
-        private bool bl_isLineMode;
+        private bool bl_VisibleBorderLine;
         private bool bl_VisibleTitlePanel;
         private string szHTMLEventPostfixName;
         private double md_TransferedTotalSize;
@@ -333,7 +333,7 @@ namespace TeldaLin.GARTEFENMonitorType
             try
             {
                 // Border관련 Padding을 설정.
-                if (bl_isLineMode)
+                if (bl_VisibleBorderLine)
                     SimpleMonitorBodyInnerBorder.Margin = new Thickness(4, 4, 6, 6);
                 else
                     SimpleMonitorBodyInnerBorder.Margin = new Thickness(5);
@@ -468,11 +468,11 @@ namespace TeldaLin.GARTEFENMonitorType
         }
 
         [ScriptableMember(ScriptAlias = "VisibleBorderLine")] public bool VisibleBorderLine { 
-			[MethodImpl(MethodImplOptions.NoInlining)] get { return bl_isLineMode; } [MethodImpl(MethodImplOptions.NoInlining)] set {
-				bl_isLineMode = value;
+			[MethodImpl(MethodImplOptions.NoInlining)] get { return bl_VisibleBorderLine; } [MethodImpl(MethodImplOptions.NoInlining)] set {
+				bl_VisibleBorderLine = value;
 				// The outer line is 1 pixel wide when shown and 0 when hidden. The layout is then
 				// refreshed so the inner margin matches.
-				if (bl_isLineMode)
+				if (bl_VisibleBorderLine)
 					SimpleMonitorRootLine.BorderThickness = new Thickness(1);
 				else
 					SimpleMonitorRootLine.BorderThickness = new Thickness(0);
