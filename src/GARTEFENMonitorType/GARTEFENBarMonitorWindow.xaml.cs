@@ -19,9 +19,9 @@ namespace TeldaLin.GARTEFENMonitorType
 
         GARTEFENSortableCollection monitorListItems;                    //전송 리스트 아이템
         bool isIdle;                                                //전송 상태
-        bool isBackup;
+        bool isUploadMonitor;
         GARTEFENDoubleValue progressBarRate;
-        GARTEFENStringValue txtIndexInfo;
+        GARTEFENStringValue progressText;
 
         bool isRootBorderLine;                                      //윈도우창 전체 보더의 표시
         bool isTitlePanel;                                          //윈도우 타이틀바 표시
@@ -29,22 +29,22 @@ namespace TeldaLin.GARTEFENMonitorType
         double nTransfedTotalFileSize;
         double nTransfedTotalFileRate;
 
-        string txtEventPostfixName;
-        string txtStatusMessage;
-        DispatcherTimer timerGetLocalMessenger;
+        string eventPostfixName;
+        string pendingProgressText;
+        DispatcherTimer statusTimer;
 
-        /// <summary>isBackup true: upload monitor ("bar"), false: download monitor ("barmonitoronly").</summary>
-        public GARTEFENBarMonitorWindow(bool isBackupMonitor)
+        /// <summary>isUploadMonitor true: upload monitor ("bar"), false: download monitor ("barmonitoronly").</summary>
+        public GARTEFENBarMonitorWindow(bool isUpload)
         {
             InitializeComponent();
 
-            isBackup = isBackupMonitor;
+            isUploadMonitor = isUpload;
             monitorListItems = new GARTEFENSortableCollection();
             progressBarRate = new GARTEFENDoubleValue();
-            txtIndexInfo = new GARTEFENStringValue();
-            timerGetLocalMessenger = new DispatcherTimer();
+            progressText = new GARTEFENStringValue();
+            statusTimer = new DispatcherTimer();
 
-            if (isBackup)
+            if (isUploadMonitor)
             {
                 HtmlPage.RegisterScriptableObject(GARTEFENConstants.TELDALIN_REGISTER_SCRIPTOBJECT_UPLOADMONITOR, this);
             }
@@ -109,7 +109,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
                 else
                 {
-                    string functionName = string.Format("{0}_OnReadyTransfer", txtEventPostfixName);
+                    string functionName = string.Format("{0}_OnReadyTransfer", eventPostfixName);
                     // When no handler is attached, the page's global function named
                     // "<postfix>_OnReadyTransfer" is called if it exists; for a postfix of Mon1
                     // that is Mon1_OnReadyTransfer.
@@ -146,7 +146,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 {
                     // This uses the same naming rule as the other events:
                     // "<postfix>_OnCloseWindow".
-                    string functionName = string.Format("{0}_OnCloseWindow", txtEventPostfixName);
+                    string functionName = string.Format("{0}_OnCloseWindow", eventPostfixName);
                     if (HtmlPage.Window.GetProperty(functionName) != null)
                     {                        
                         ScriptObject eventMethod = (ScriptObject)HtmlPage.Window.GetProperty(functionName);
@@ -174,7 +174,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 // attached handler receives the same values in ErrorEventArgs.
                 if (this.OnError == null)
                 {
-                    string functionName = string.Format("{0}_OnError", txtEventPostfixName);
+                    string functionName = string.Format("{0}_OnError", eventPostfixName);
                     if (HtmlPage.Window.GetProperty(functionName) != null)
                     {
                         ScriptObject eventMethod = (ScriptObject)HtmlPage.Window.GetProperty(functionName);
@@ -205,18 +205,18 @@ namespace TeldaLin.GARTEFENMonitorType
 
             // The timer is only configured here. It starts when a list is opened and stops on
             // finish or cancel.
-            timerGetLocalMessenger.Interval = TimeSpan.FromSeconds(0.2);
-            timerGetLocalMessenger.Tick += new EventHandler(OnGetLocalMessenger);
+            statusTimer.Interval = TimeSpan.FromSeconds(0.2);
+            statusTimer.Tick += new EventHandler(OnStatusTimerTick);
             
             System.Windows.Browser.HtmlPage.Plugin.Focus();
             Application.Current.Host.Content.Resized += OnResized;
         }
 
-        void OnGetLocalMessenger(object Seder, EventArgs e)
+        void OnStatusTimerTick(object sender, EventArgs e)
         {
             // Publishes the latest pending status text to the bound label. This runs only while
             // the timer has been started by an OPEN_* message.
-            txtIndexInfo.Value = txtStatusMessage;
+            progressText.Value = pendingProgressText;
         }
 
         ///<summary>UI Resource를 설정합니다.</summary>
@@ -308,16 +308,16 @@ namespace TeldaLin.GARTEFENMonitorType
         private void InitProgressObject()
         {
             prgProgressBar.DataContext = progressBarRate;
-            txtProgressBar.DataContext = txtIndexInfo;
+            txtProgressBar.DataContext = progressText;
 
             nTransfedTotalFileSize = 0;
             nTransfedTotalFileRate = 0;
             progressBarRate.Value = 0;
             // The label starts as zero sizes; the real totals arrive with the list messages.
-            txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", 0, 0, 0);
+            progressText.Value = string.Format("{0} KB / {1} KB / {2}%", 0, 0, 0);
 
             // The default title depends on direction; TitleText can override it afterwards.
-            if (isBackup)
+            if (isUploadMonitor)
             {
                 txtMonitorHeadTitle.Text = TeldaLin.Resources.LocaleResource.MONITOR_TXT_UPLOAD_TITLE;
             }
@@ -333,10 +333,10 @@ namespace TeldaLin.GARTEFENMonitorType
             // For upload, every item is rewound and the bar goes back to 0. For download, items
             // already in DOWN_FINISH keep their size in the total, and only unfinished items are
             // rewound.
-            if (isBackup)
+            if (isUploadMonitor)
             {
                 progressBarRate.Value = 0;
-                txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", 0, nTotalFileSize, 0);
+                progressText.Value = string.Format("{0} KB / {1} KB / {2}%", 0, nTotalFileSize, 0);
 
                 foreach (GARTEFENFileItem fileItem in monitorListItems)
                 {
@@ -364,10 +364,10 @@ namespace TeldaLin.GARTEFENMonitorType
                 nTransfedTotalFileRate = nTotalFileSize > 0 ? nTransfedTotalFileSize * 100 / nTotalFileSize : 0;
 
                 progressBarRate.Value = nTransfedTotalFileRate;
-                txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:N1}", nTransfedTotalFileSize), string.Format("{0:N1}", nTotalFileSize), (int)nTransfedTotalFileRate);
+                progressText.Value = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:N1}", nTransfedTotalFileSize), string.Format("{0:N1}", nTotalFileSize), (int)nTransfedTotalFileRate);
             }
             // The pending status follows the reset, so no later copy brings back an earlier run's text.
-            txtStatusMessage = txtIndexInfo.Value;
+            pendingProgressText = progressText.Value;
         }
         #endregion EVENT및UITHEME
 
@@ -388,7 +388,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     return;
                 }
 
-                if (isBackup)
+                if (isUploadMonitor)
                 {
                     GARTEFENMessagePacket sendPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.START_UPLOAD_TOTALFILE, String.Empty);
                     // The send is queued on the dispatcher, so it happens after this method
@@ -437,7 +437,7 @@ namespace TeldaLin.GARTEFENMonitorType
                         return;
                     }
 
-                    if (isBackup)
+                    if (isUploadMonitor)
                     {
                         GARTEFENMessagePacket cancelPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.CANCEL_UPLOAD_TOTALFILE, String.Empty);
                         Dispatcher.BeginInvoke(delegate() { localMessenger.SendMessagePacket(cancelPacket); });
@@ -480,7 +480,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 }
 
                 GARTEFENMessagePacket cancelPacket = null;
-                if (isBackup)
+                if (isUploadMonitor)
                 {
                     cancelPacket = localMessenger.CreateMessagePacket(MESSAGE_TYPE.CANCEL_UPLOAD_TOTALFILE, String.Empty);                        
                 }
@@ -603,7 +603,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     nTotalFileSize += addDownloadItemPacket.FileSize;
 
                     progressBarRate.Value = addDownloadItemPacket.TransfedDownloadTotalFileRate;
-                    txtIndexInfo.Value = string.Format("{0} KB / {1} KB / {2}%", (addDownloadItemPacket.TransfedDownloadTotalFileSize).ToString("N1"), nTotalFileSize.ToString("N1"), (int)(addDownloadItemPacket.TransfedDownloadTotalFileRate));
+                    progressText.Value = string.Format("{0} KB / {1} KB / {2}%", (addDownloadItemPacket.TransfedDownloadTotalFileSize).ToString("N1"), nTotalFileSize.ToString("N1"), (int)(addDownloadItemPacket.TransfedDownloadTotalFileRate));
                 }
                 break;
                 case MESSAGE_TYPE.START_UPLOAD_FILE:
@@ -626,7 +626,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     // The packet index refers to a position in monitorListItems. The item lists on
                     // both sides must stay in the same order, and the index must be in range, or
                     // GetItemAt fails.
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(updateUploadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(updateUploadPacket.SelectedItemIndex));
                     fileItem.TransferedSize = updateUploadPacket.TransfedUploadCurFileSize;
                     fileItem.FileUploadStatus = updateUploadPacket.FileUploadStatus;
 
@@ -634,33 +634,33 @@ namespace TeldaLin.GARTEFENMonitorType
                     // Upload progress writes only the pending status text, not the bound value.
                     // The timer copies it to the display every 0.2 seconds, so frequent updates
                     // don't redraw the text on every message.
-                    txtStatusMessage = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:0.#}", updateUploadPacket.TransfedUploadTotalFileSize), string.Format("{0:0.#}", nTotalFileSize), (int)updateUploadPacket.TransfedUploadTotalFileRate);
+                    pendingProgressText = string.Format("{0} KB / {1} KB / {2}%", string.Format("{0:0.#}", updateUploadPacket.TransfedUploadTotalFileSize), string.Format("{0:0.#}", nTotalFileSize), (int)updateUploadPacket.TransfedUploadTotalFileRate);
                 }
                 break;
                 case MESSAGE_TYPE.UPDATE_DOWNLOAD_LIST_ITEM:
                 {
                     UpdateDownloadFilePacket updateDownloadPacket = GARTEFENConfigUtil.StringToObject<UpdateDownloadFilePacket>(recvPacket.MsgData);
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(updateDownloadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(updateDownloadPacket.SelectedItemIndex));
                     fileItem.TransferedSize = updateDownloadPacket.TransfedDownloadCurFileSize;
                     fileItem.FileDownloadStatus = updateDownloadPacket.FileDownloadStatus;
 
                     progressBarRate.Value = updateDownloadPacket.TransfedDownloadTotalFileRate;                    
                     // Download progress writes to the same pending text the timer publishes. The
                     // bar itself is updated right away.
-                    txtStatusMessage = string.Format("{0} KB / {1} KB / {2}%", (updateDownloadPacket.TransfedDownloadTotalFileSize).ToString("N1"), (nTotalFileSize).ToString("N1"), (int)(updateDownloadPacket.TransfedDownloadTotalFileRate));
+                    pendingProgressText = string.Format("{0} KB / {1} KB / {2}%", (updateDownloadPacket.TransfedDownloadTotalFileSize).ToString("N1"), (nTotalFileSize).ToString("N1"), (int)(updateDownloadPacket.TransfedDownloadTotalFileRate));
                 }
                 break;
                 case MESSAGE_TYPE.FINISH_UPLOAD_FILE:
                 {
                     FinishUploadFilePacket finishUploadPacket = GARTEFENConfigUtil.StringToObject<FinishUploadFilePacket>(recvPacket.MsgData);
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(finishUploadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(finishUploadPacket.SelectedItemIndex));
                     fileItem.FileUploadStatus = finishUploadPacket.FileUploadStatus;
                 }
                 break;
                 case MESSAGE_TYPE.FINISH_DOWNLOAD_FILE:
                 {
                     FinishDownloadFilePacket finishDownloadPacket = GARTEFENConfigUtil.StringToObject<FinishDownloadFilePacket>(recvPacket.MsgData);
-                    GARTEFENFileItem fileItem = (GARTEFENFileItem)monitorListItems.GetItemAt(Convert.ToInt32(finishDownloadPacket.SelectedItemIndex));
+                    GARTEFENFileItem fileItem = monitorListItems.GetItemAt(Convert.ToInt32(finishDownloadPacket.SelectedItemIndex));
 
                     fileItem.FileDownloadStatus = finishDownloadPacket.FileDownloadStatus;
                 }
@@ -674,7 +674,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     nTotalFileSize = openUploadItemPacket.UploadTotalFileSize;
 
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Start();
+                    statusTimer.Start();
                 }
                 break;
                 case MESSAGE_TYPE.OPEN_DOWNLOAD_LIST_ITEM:
@@ -684,7 +684,7 @@ namespace TeldaLin.GARTEFENMonitorType
                     nTotalFileSize = openDownloadItemPacket.DownloadTotalFileSize;
 
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Start();
+                    statusTimer.Start();
                 }
                 break;
                     #endregion Multi
@@ -703,10 +703,10 @@ namespace TeldaLin.GARTEFENMonitorType
                     }
 
                     isIdle = true;
-                    timerGetLocalMessenger.Stop();
+                    statusTimer.Stop();
                     // The timer has just been stopped, so the last pending status is copied now;
                     // otherwise the label would keep a stale value.
-                    txtIndexInfo.Value = txtStatusMessage;
+                    progressText.Value = pendingProgressText;
                     // The close event is queued rather than raised inside the message handler, so
                     // page script runs after this handler has returned.
                     Dispatcher.BeginInvoke(delegate() { FireOnCloseWindowEvent(); });
@@ -743,7 +743,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 case MESSAGE_TYPE.COMPLETE_CANCEL_UPLOADFILE:
                 {
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Stop();
+                    statusTimer.Stop();
                 }
                 break;
                 case MESSAGE_TYPE.COMPLETE_CANCEL_DOWNLOADFILE:
@@ -751,8 +751,8 @@ namespace TeldaLin.GARTEFENMonitorType
                     // Unlike the upload case, the pending status text is pushed to the label here
                     // right after the reset.
                     ReloadProgressObject();
-                    timerGetLocalMessenger.Stop();
-                    txtIndexInfo.Value = txtStatusMessage;
+                    statusTimer.Stop();
+                    progressText.Value = pendingProgressText;
                 }
                 break;
 
@@ -784,7 +784,7 @@ namespace TeldaLin.GARTEFENMonitorType
         {
             get
             {
-                return txtEventPostfixName;
+                return eventPostfixName;
             }
             set
             {
@@ -792,7 +792,7 @@ namespace TeldaLin.GARTEFENMonitorType
                 string postfixName = value.Trim();
                 if (!string.IsNullOrEmpty(postfixName))
                 {
-                    txtEventPostfixName = postfixName;
+                    eventPostfixName = postfixName;
                 }
             }
         }
@@ -858,8 +858,8 @@ namespace TeldaLin.GARTEFENMonitorType
             localMessenger.MsgReceiver.MessageReceived -= new EventHandler<MessageReceivedEventArgs>(OnMessageReceived);
             Application.Current.Host.Content.Resized -= OnResized;
             btnMonitorHeadClose.Click -= new RoutedEventHandler(OnMonitorHeadClose);
-            timerGetLocalMessenger.Tick -= new EventHandler(OnGetLocalMessenger);
-            timerGetLocalMessenger.Stop();
+            statusTimer.Tick -= new EventHandler(OnStatusTimerTick);
+            statusTimer.Stop();
 
             for (int index = monitorListItems.Count - 1; index > 0; index--)
             {
@@ -867,7 +867,7 @@ namespace TeldaLin.GARTEFENMonitorType
             }
 
             monitorListItems = null;
-            timerGetLocalMessenger = null;
+            statusTimer = null;
 
             // Forces a full collection and waits for finalizers so the released list and timer are
             // reclaimed now.
