@@ -316,9 +316,9 @@ namespace TeldaLin
             // putUploadFileNames is refilled only when IsPutMode is true. Otherwise it stays empty after this
             // clear.
             putUploadFileNames.Clear();
-            for (int MultiDownloadItemListCount = 0; MultiDownloadItemListCount < gartefenDataUploadItem.Count; MultiDownloadItemListCount++)
+            for (int ItemIndex = 0; ItemIndex < gartefenDataUploadItem.Count; ItemIndex++)
             {
-                GARTEFENFileItem TempCheckItem = (GARTEFENFileItem)gartefenDataUploadItem.GetItemAt(MultiDownloadItemListCount);
+                GARTEFENFileItem TempCheckItem = gartefenDataUploadItem.GetItemAt(ItemIndex);
 
                 if (TempCheckItem.FileItemType != GARTEFENConstants.TYPEKEY_FILEITEMS)
                     continue;

@@ -34,8 +34,8 @@ namespace TeldaLin
                 {
                     this.btnRightFileAppend.IsEnabled = enabled;
                     this.btnBottomFileAppend.IsEnabled = enabled;
-                    this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_BLUE_COLOR);
-                    this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_BLUE_COLOR);
+                    this.btnRightFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_BLUE_COLOR);
+                    this.btnBottomFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_BLUE_COLOR);
                     ((MenuItem)this.rightMouseClickMenu.Items[0]).IsEnabled = enabled;
                     // The over state is applied so the enabled item redraws in its active look.
                     VisualStateManager.GoToState((MenuItem)this.rightMouseClickMenu.Items[0], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
@@ -44,8 +44,8 @@ namespace TeldaLin
                 {
                     this.btnRightFileDelete.IsEnabled = enabled;
                     this.btnBottomFileDelete.IsEnabled = enabled;
-                    this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_RED_COLOR);
-                    this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_RED_COLOR);
+                    this.btnRightFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.R_BTN_FOREGROUND_RED_COLOR);
+                    this.btnBottomFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.B_BTN_FOREGROUND_RED_COLOR);
                     ((MenuItem)this.rightMouseClickMenu.Items[1]).IsEnabled = enabled;
                     VisualStateManager.GoToState((MenuItem)this.rightMouseClickMenu.Items[1], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
@@ -53,8 +53,8 @@ namespace TeldaLin
                 {
                     this.btnRightFileUpload.IsEnabled = enabled;
                     this.btnBottomFileUpload.IsEnabled = enabled;
-                    this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
-                    this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                    this.btnRightFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
+                    this.btnBottomFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_NORMAL);
                     ((MenuItem)this.rightMouseClickMenu.Items[3]).IsEnabled = enabled;
                     VisualStateManager.GoToState((MenuItem)this.rightMouseClickMenu.Items[3], GARTEFENConstants.CONTEXTMENU_STATE_NORMAL, true);
                 }
@@ -70,12 +70,12 @@ namespace TeldaLin
                 this.btnBottomFileDelete.IsEnabled = false;
                 this.btnBottomFileUpload.IsEnabled = false;
 
-                this.btnRightFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                this.btnRightFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                this.btnRightFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                this.btnBottomFileAppend.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                this.btnBottomFileDelete.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
-                this.btnBottomFileUpload.Foreground = (Brush)GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnRightFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnRightFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnRightFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnBottomFileAppend.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnBottomFileDelete.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
+                this.btnBottomFileUpload.Foreground = GARTEFENConfigUtil.ConvertStringToSolidColorBrush(GARTEFENConstants.BUTTON_FOREGROUND_DISABLED);
             }
 
             // The context menu is only attached or detached when the auto menu option is on;

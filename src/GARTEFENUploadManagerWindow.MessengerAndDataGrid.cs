@@ -85,7 +85,7 @@ namespace TeldaLin
 
                     for (int index = 0; index < gartefenDataUploadItem.Count; index++)
                     {
-                        GARTEFENFileItem item = (GARTEFENFileItem)gartefenDataUploadItem.GetItemAt(index);
+                        GARTEFENFileItem item = gartefenDataUploadItem.GetItemAt(index);
                         item.FileName = putUploadFileNames[index];
                     }
                     break;

@@ -289,7 +289,7 @@ namespace TeldaLin
 
                             BitmapImage bitmapImg = new BitmapImage();
 
-                            GARTEFENFileItem item = (GARTEFENFileItem)gartefenDataUploadItem.GetItemAt(index);
+                            GARTEFENFileItem item = gartefenDataUploadItem.GetItemAt(index);
 
                             // Rows whose file is uploading are skipped for the same reason as on
                             // click: rewinding would disturb the upload's read position.
