@@ -342,7 +342,7 @@ namespace TeldaLin
                 return;
             }
 
-            // When not everything is selected, no open packet is built and control passes to PostGARTEFENUpload.
+            // Outside PUT mode no open packet is built, and control passes to PostGARTEFENUpload.
             if (!IsPutMode)
             {
                 PostGARTEFENUpload();
